@@ -1,0 +1,8 @@
+namespace Elmevo
+{
+    public interface IAndroid
+    {
+        void Uaktualnienie();
+        void Close();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace Elmevo.Services
+{
+    public interface IMyOwnNetService
+    {
+        HttpClientHandler GetHttpClientHandler();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Elmevo.Services
+{
+    public interface IScreenInterface
+    {
+        void RequestWakeClock();
+        void CancelRequest();
+    }
+}

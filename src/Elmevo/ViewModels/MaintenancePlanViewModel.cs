@@ -1,0 +1,97 @@
+using System;
+using System.Collections.ObjectModel;
+using Elmevo.Constants;
+using Elmevo.Models;
+using Elmevo.Resources;
+using GardaNor;
+using MauiEx;
+using Microsoft.Maui.Graphics;
+
+namespace Elmevo.ViewModels
+{
+    public class MaintenancePlanViewModel : BaseViewModel
+    {
+        private readonly string login;
+        private readonly string selectedDistrict;
+
+        private bool _noMaintenance;
+
+        public bool NoMaintenance
+        {
+            get => _noMaintenance;
+            set
+            {
+                _noMaintenance = value;
+                RaisePropertyChanged(nameof(NoMaintenance));
+            }
+        }
+
+        private ObservableCollection<PlanPracResponseValues> _prace;
+
+        public ObservableCollection<PlanPracResponseValues> Prace
+        {
+            get => _prace;
+            set
+            {
+                _prace = value;
+                RaisePropertyChanged(nameof(Prace));
+            }
+        }
+
+        /// <summary>
+        /// async void; a response with a null tab throws at the foreach and is not caught.
+        /// </summary>
+        public async void LoadPlan()
+        {
+            Prace.Clear();
+            var response = await App.ApiService.PokazPlanPrac(selectedDistrict);
+            if (response == null)
+            {
+                NoMaintenance = true;
+                return;
+            }
+
+            foreach (var item in response.tab)
+            {
+                try
+                {
+                    // Full jobs, where the worker count is at least the maximum, are marked pink.
+                    if (int.Parse(item.IloscPracownikow) >= int.Parse(item.MaxIloscOsob))
+                    {
+                        item.BgColor = Color.FromArgb("#F0B2BE");
+                    }
+
+                    var dataOds = item.DataPracy.Split('-');
+                    // DataPracy must be "yyyy-MM-dd"; other formats throw and are caught, so the
+                    // item is still added without its date colour.
+                    var checkDate = new DateTime(int.Parse(dataOds[0]), int.Parse(dataOds[1]), int.Parse(dataOds[2]));
+                    // Compares midnight with the current time, so today's job counts as past once
+                    // the day has started.
+                    if (checkDate.Date < DateTime.Now)
+                    {
+                        item.BgColor = Color.FromArgb("#F0B2BE");
+                    }
+
+                    // Only items still without a colour get the green default; red 0 is treated as
+                    // unset. An unset BgColor that is null would throw here, which the catch
+                    // absorbs.
+                    if (item.BgColor.Red == 0)
+                    {
+                        item.BgColor = Color.FromArgb("#EDF7F2");
+                    }
+                }
+                catch { }
+
+                Prace.Add(item);
+            }
+        }
+
+        public MaintenancePlanViewModel(string login, string selectedDistrict)
+        {
+            Title = "Plan prac gospodarczych";
+            Prace = new ObservableCollection<PlanPracResponseValues>();
+            this.login = login;
+            this.selectedDistrict = selectedDistrict;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using Elmevo.Constants;
+using Elmevo.Enums;
+using Elmevo.Models;
+using Elmevo.Resources;
+using Elmevo.Services;
+using GardaNor;
+using MauiEx;
+using Microsoft.Maui.Storage;
+using Plugin.LocalNotification;
+
+namespace Elmevo.ViewModels
+{
+    public class NewMapPostViewModel : NewPostBaseViewModel
+    {
+        /// <summary>
+        /// Loads the stored settings immediately; district and address are filled only when
+        /// SetDiscrictAndAddress is called.
+        /// </summary>
+        public NewMapPostViewModel(INavigation navigation)
+        {
+            Navigation = navigation;
+            SetProperties();
+        }
+
+        public void SetDiscrictAndAddress()
+        {
+            SelectedDiscrict = Preferences.Default.ContainsKey("district") ? Preferences.Default.Get("district", string.Empty) : string.Empty;
+            Address = Preferences.Default.ContainsKey("address") ? Preferences.Default.Get("address", string.Empty) : string.Empty;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace GardaNor;
+
+public partial class Polowania : ContentPage
+{
+}
