@@ -45,6 +45,22 @@ public static class Settings
     public static string IDUzytkownika { get; set; }
     public static string BlokujCzasPoPolowaniu { get; set; }
 
+    // The outside servers the app calls, each defaulting to the code's own address.
+    // UseServer points all of them at one origin (MauiProgram does so when ELMEVO_SERVER is set).
+    public static string HuntingPortalAddress { get; set; } = "https://www.hunting-portal.example/";
+    public static string AppPortalAddress { get; set; } = "https://www.app-portal.example/";
+    public static string ApkAddress { get; set; } = "https://www.app-portal-pl.example/";
+    public static string UpdateAddress { get; set; } = "https://www.app-updates.example/";
+    public static string ZipodAddress { get; set; } = "https://zipod.wetgiw.gov.pl:4443/";
+    public static string WeatherAddress { get; set; } = "https://www.weather.example/";
+
+    public static void UseServer(string address)
+    {
+        if (!address.EndsWith("/"))
+            address += "/";
+        HuntingPortalAddress = AppPortalAddress = ApkAddress = UpdateAddress = ZipodAddress = WeatherAddress = address;
+    }
+
     /// <summary>
     /// Builds a new dictionary on every call. Only the exact, case-sensitive value "light" gives
     /// the light palette. Any other Theme, including null, gives the dark one. Any code that looks
