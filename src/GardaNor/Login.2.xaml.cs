@@ -40,11 +40,11 @@ public partial class Login : ContentPage
                 string combinedUrl = string.Empty;
                 if (strttolower.Text == "demo" || strttolower.Text == string.Empty)
                 {
-                    combinedUrl = "https://www.hunting-portal.example/AndroidCross.php?";
+                    combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + "AndroidCross.php?";
                 }
                 else
                 {
-                    combinedUrl = "https://www.hunting-portal.example/" + strttolower.Text + "/AndroidCross.php?";
+                    combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?";
                 }
                 var uri = new Uri(combinedUrl);
                 var response = await wb.UploadValuesTaskAsync(uri, "POST", data);
@@ -166,7 +166,7 @@ public partial class Login : ContentPage
         {
             // The identifier is always used as a path segment here, unlike Districts and
             // Offline_Clicked, which send "demo" and empty to the root endpoint.
-            bool isPassChange = await App.ApiService.LostPass(imie.Text?.Trim(), nazwisko.Text?.Trim(), email.Text?.Trim(), "https://www.hunting-portal.example/" + strttolower.Text + "/AndroidCross.php?");
+            bool isPassChange = await App.ApiService.LostPass(imie.Text?.Trim(), nazwisko.Text?.Trim(), email.Text?.Trim(), Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?");
 
             await DisplayAlert("Uwaga!", isPassChange ? "Hasło zostało wysłane na wskazany adres email." : $"Wystąpił błąd. Możliwe przyczyny: \n- brak wpisanego identyfikatora \n- podany email nie jest poprawny \n- brak wpisanego adresu email do bazy w ELMEVO", "OK");
 
@@ -290,11 +290,11 @@ public partial class Login : ContentPage
             string combinedUrl = string.Empty;
             if (strttolower.Text == "demo" || strttolower.Text == string.Empty)
             {
-                combinedUrl = "https://www.hunting-portal.example/AndroidCross.php?";
+                combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + "AndroidCross.php?";
             }
             else
             {
-                combinedUrl = "https://www.hunting-portal.example/" + strttolower.Text + "/AndroidCross.php?";
+                combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?";
             }
 
             // Defaults to light when neither theme option was chosen.

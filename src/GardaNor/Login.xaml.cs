@@ -38,15 +38,15 @@ namespace GardaNor
 
             // Nowy Rok — 31 grudnia
             if ((today.Month == 12 && today.Day > 30) || (today.Month == 1 && today.Day < 1))
-                logo.Source = ImageSource.FromUri(new Uri("https://www.app-portal.example/images/logo_NewYear.png"));
+                logo.Source = ImageSource.FromUri(new Uri(Elmevo.Constants.Settings.AppPortalAddress + "images/logo_NewYear.png"));
 
             // Mikołajki
             else if (today.Month == 12 && today.Day > 22 && today.Month == 12 && today.Day < 27)
-                logo.Source = ImageSource.FromUri(new Uri("https://www.app-portal.example/images/logo_Mikolaj.png"));
+                logo.Source = ImageSource.FromUri(new Uri(Elmevo.Constants.Settings.AppPortalAddress + "images/logo_Mikolaj.png"));
 
             // Wielkanoc — 4-6 kwietnia
             else if (today.Month == 4 && today.Day > 3 && today.Month == 4 && today.Day < 7)
-                logo.Source = ImageSource.FromUri(new Uri("https://www.app-portal.example/images/logo_Wielkanoc.png"));
+                logo.Source = ImageSource.FromUri(new Uri(Elmevo.Constants.Settings.AppPortalAddress + "images/logo_Wielkanoc.png"));
 
             // Default logo
             else
@@ -750,7 +750,7 @@ namespace GardaNor
                 // The request waits at most 20 seconds. used_address is appended as the last path
                 // segment of the message URL.
                 using var clientInformacja = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
-                string zapytanieInformacja = $"https://www.app-portal.example/welcome/komunikat/{used_address}";
+                string zapytanieInformacja = $"{Elmevo.Constants.Settings.AppPortalAddress}welcome/komunikat/{used_address}";
 
                 HttpResponseMessage responseInformacja = await clientInformacja.GetAsync(zapytanieInformacja);
                 string jsonInformacja = await responseInformacja.Content.ReadAsStringAsync();
@@ -767,7 +767,7 @@ namespace GardaNor
                     if (wersjaApp != wersja_backapp)
                     {
 
-                        var uri = new Uri("https://www.app-portal-pl.example/apk/app.apk");
+                        var uri = new Uri(Elmevo.Constants.Settings.ApkAddress + "apk/app.apk");
                         await Browser.Default.OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
                     }
                     else
@@ -800,7 +800,7 @@ namespace GardaNor
             else if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 using var clientInformacja = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
-                string zapytanieInformacja = $"https://www.app-portal.example/welcome/komunikat/{used_address}";
+                string zapytanieInformacja = $"{Elmevo.Constants.Settings.AppPortalAddress}welcome/komunikat/{used_address}";
 
                 HttpResponseMessage responseInformacja = await clientInformacja.GetAsync(zapytanieInformacja);
                 string jsonInformacja = await responseInformacja.Content.ReadAsStringAsync();

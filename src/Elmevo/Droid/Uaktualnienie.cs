@@ -67,7 +67,7 @@ namespace Elmevo.Droid
             {
                 procenty.Visibility = ViewStates.Visible;
                 if (file.Exists()) file.Delete();
-                var uri = new System.Uri("https://www.app-updates.example/pobierzAPK.php");
+                var uri = new System.Uri(Elmevo.Constants.Settings.UpdateAddress + "pobierzAPK.php");
                 var webClient = new WebClient();
                 webClient.DownloadFileCompleted += Completed;
                 webClient.DownloadProgressChanged += ProgressChanged;

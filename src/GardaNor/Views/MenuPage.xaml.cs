@@ -112,7 +112,7 @@ public partial class MenuPage : FlyoutPage
         {
             // Opens the system browser. Detail is unchanged and the flyout still closes
             // afterwards.
-            await Launcher.OpenAsync("https://zipod.wetgiw.gov.pl:4443/");
+            await Launcher.OpenAsync(Elmevo.Constants.Settings.ZipodAddress);
         }
         else if (item.Title == "Obserwacje")
         {
