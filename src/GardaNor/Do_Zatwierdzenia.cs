@@ -20,7 +20,7 @@ namespace GardaNor
     {
         DateTime koniec;
         public ObservableCollection<KomunikatyModel> komunikatyList { get; set; }
-        private ObservableCollection<Komunikaty> lista_komunikatow;
+        private ObservableCollection<Elmevo.db.Komunikaty> lista_komunikatow;
 
         string selected_district = string.Empty;
         string theme = string.Empty;
@@ -32,7 +32,7 @@ namespace GardaNor
         {
             InitializeComponent();
 
-            lista_komunikatow = new ObservableCollection<Komunikaty>();
+            lista_komunikatow = new ObservableCollection<Elmevo.db.Komunikaty>();
 
             if (Preferences.Default.ContainsKey("district"))
             {
@@ -151,7 +151,7 @@ namespace GardaNor
 
                                 // nr and i both rise only for kept notices, so the picker title
                                 // number and No stay in step with the list.
-                                Komunikaty k = new Komunikaty();
+                                Elmevo.db.Komunikaty k = new Elmevo.db.Komunikaty();
                                 k.TYTUL = "Komunikat nr. " + nr.ToString();
                                 k.DATA_DO = itm.data_do;
                                 k.ID_INFO = itm.id_info;
@@ -236,7 +236,7 @@ namespace GardaNor
         {
             try
             {
-                foreach (Komunikaty itm in lista_komunikatow)
+                foreach (Elmevo.db.Komunikaty itm in lista_komunikatow)
                 {
                     // The match is by title text, so titles must stay unique; the running number
                     // in "Komunikat nr." keeps them so. A selected index of -1 throws and the

@@ -7,5 +7,17 @@ namespace GardaNor
 {
     public partial class Edycja : ContentPage
     {
+        // The views InitializeComponent (Edycja.7) builds in code.
+        StackLayout display, Stack, Stack2, Stack3, animals, map1, Spinner;
+        Label idbook, animal, miejsce_pol, nazwa_low_miejsce, name;
+        Switch hunt_ex, cancel, mail;
+        DatePicker data_end;
+        TimePicker Hours2;
+        Entry comments, shoots;
+        Border lowczy;
+        Picker hunterMails, mapStyle;
+        Button Save, Finish;
+        Maui.GoogleMaps.Map map;
+        ContentView OverlayShadow;
     }
 }

@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 
 namespace GardaNor;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class Edycja : ContentPage
 {
     /// <summary>

@@ -32,14 +32,14 @@ public partial class Edycja : ContentPage
     {
         Spinner.IsVisible = true;
         OverlayShadow.IsVisible = true;
-        // This flag stops Save_Clicked from calling SaveEdit(false), so the finish path saves only
-        // through SaveEdit(true) below.
+        // This flag stops Save_Clicked from calling Addrow2Clicked(false), so the finish path saves only
+        // through Addrow2Clicked(true) below.
         finishClicked = true;
         
         // Save_Clicked is async void and is not awaited. It runs until its first await, and then
-        // SaveEdit(true) starts.
+        // Addrow2Clicked(true) starts.
         Save_Clicked(sender, e);
-        await SaveEdit(true);
+        await Addrow2Clicked(true);
     }
 
  
@@ -342,7 +342,7 @@ public partial class Edycja : ContentPage
             // When finishClicked is set, a valid form shows no message here and is saved by
             // Finish_Clicked instead.
             if(!finishClicked)
-            await SaveEdit(false);
+            await Addrow2Clicked(false);
         }
         #endregion
 

@@ -184,7 +184,7 @@ public partial class Edycja : ContentPage
         // The button is remembered so Map_MapClicked can find the same item's coordinate entries
         // later.
         sendbutt = sender as Button;
-        await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
+        await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>();
         
         string ds = (stackLayout.Children[stackLayout.Children.Count - 1] as Entry).Text;
         string dd = (stackLayout1.Children[stackLayout1.Children.Count - 1] as Entry).Text;

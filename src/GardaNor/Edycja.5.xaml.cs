@@ -155,7 +155,7 @@ public partial class Edycja : ContentPage {
 		StackLayout latStack = stacks[stacks.Count-2] as StackLayout;
 		StackLayout lonStack = stacks[stacks.Count - 1] as StackLayout;
 
-		var permission_status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
+		var permission_status = await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>();
 
 		if (permission_status != Microsoft.Maui.ApplicationModel.PermissionStatus.Granted)
 		{

@@ -1,10 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using GardaNor.AppLogic;
-using GardaNor.Domains.Books.Models;
-using GardaNor.Domains.Common;
-using GardaNor.Domains.Common.SQLite;
-using GardaNor.Domains.Config.Models;
-using GardaNor.Infrastructure.Static;
 using MauiPages.Pages.Basics;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Layouts;

@@ -1,4 +1,3 @@
-using Elmevo.ViewsModels;
 using Microsoft.Maui.Controls.Shapes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -15,7 +14,7 @@ namespace GardaNor;
 
 public partial class Edycja : ContentPage
 {
-    async void Addrow2Clicked(bool zakonczTeraz)
+    async Task Addrow2Clicked(bool zakonczTeraz)
     {
         // When ToNine is "1" and the hunt ends on a later day than it started, the end hour may be
         // at most 9. Only the hour is compared, so 09:59 passes (9 is not > 9) and 10:00 is

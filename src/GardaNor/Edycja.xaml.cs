@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using Elmevo.Constants;
 using Elmevo.db;
-using Elmevo.JSONModel;
 using Elmevo.Services;
 using GardaNor;
 using GeolocatorPlugin;

@@ -11,7 +11,6 @@ using Elmevo.Constants;
 
 namespace GardaNor;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 {
     /// <summary>

@@ -333,11 +333,11 @@ public partial class Konfiguracja : ContentPage
 		    {
 			    // Android grants background location only after foreground location has been
 			    // granted, so LocationWhenInUse is checked first.
-			    var locationPermissionStatus = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
+			    var locationPermissionStatus = await Microsoft.Maui.ApplicationModel.Permissions.CheckStatusAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>();
 		    
 			    if (locationPermissionStatus != PermissionStatus.Granted)
 			    {
-				    var locationPermissionResult = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
+				    var locationPermissionResult = await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>();
 		        
 				    if (locationPermissionResult != PermissionStatus.Granted)
 				    {
@@ -367,14 +367,14 @@ public partial class Konfiguracja : ContentPage
 
     private async void CheckPositionAlwaysPermissionForAccidentDetection()
     {
-	    var locationAlwaysPermissionStatus = await Permissions.CheckStatusAsync<Permissions.LocationAlways>();
+	    var locationAlwaysPermissionStatus = await Microsoft.Maui.ApplicationModel.Permissions.CheckStatusAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationAlways>();
 	    if (locationAlwaysPermissionStatus != PermissionStatus.Granted)
 	    {
 		    // The explanation is shown before the request because the user must pick "Zawsze
 		    // zezwalaj" on the system screen that follows.
 		    await DisplayAlert("Wykrywanie wypadków", "ELMEVO w celu wysłania SMS pod Numer Alarmowy o Twoim wypadku, potrzebuje dostępu do lokalizacji w tle. Twoją lokalizację uzyskamy nawet wtedy gdy ekran telefonu będzie zablokowany lub aplikacja zamknięta. Aby włączyć funkcję 'WYKRYWANIE WYPADKÓW' na następnym ekranie, w Uprawnieniach aplikacji, zaznacz opcję 'Zawsze zezwalaj'.", "OK");
 	        
-		    var locationAlwaysPermissionResult = await Permissions.RequestAsync<Permissions.LocationAlways>();
+		    var locationAlwaysPermissionResult = await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationAlways>();
 		    if (locationAlwaysPermissionResult != PermissionStatus.Granted)
 		    {
 			    accidentDetectionPhoneNumber = string.Empty;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core;
-using Elmevo.DataAccess.Requests;
 using Elmevo.db;
 using Elmevo.Models;
 using Elmevo.ViewModels;
@@ -218,105 +217,128 @@ public partial class Login : ContentPage
 
     }
 
-
-    private void Light_Theme_Clicked(object sender, EventArgs e)
+    /// <summary>
+    /// Logs in at the club's API (method Zaloguj) with the MD5 of the password. On success the
+    /// settings row, the session settings and the preferences are filled and the menu opens.
+    /// </summary>
+    private async System.Threading.Tasks.Task Log()
     {
-        // Resources is replaced with a new dictionary instead of being edited, so only these five
-        // keys exist on the page after switching theme.
-        ResourceDictionary rd = new ResourceDictionary();
-        rd.Add("backgroundColor", Color.FromArgb("#ffffff"));
-        rd.Add("textColor", Color.FromArgb("#000000"));
-        rd.Add("backgroundTextColor", Color.FromArgb("#ffffff"));
-        rd.Add("placeholder", Colors.Black );
-        rd.Add("line", Colors.DarkGray);
-        Resources = rd;
-        SetLogoSource(true);
-        strttolower.BackgroundColor = Color.FromArgb("#ffffff");
-        theme = "light";
-    }
-
-    private void Dark_Theme_Clicked(object sender, EventArgs e)
-    {
-        ResourceDictionary rd = new ResourceDictionary();
-        rd.Add("backgroundColor", Color.FromArgb("#414040"));
-        rd.Add("textColor", Color.FromArgb("#ffffff"));
-        rd.Add("backgroundTextColor", Color.FromArgb("#3f3f3f"));
-        rd.Add("placeholder", Colors.White);
-        rd.Add("line", Colors.Black);
-        Resources = rd;
-        theme = "dark";
-        SetLogoSource(false);
-        strttolower.BackgroundColor = Color.FromArgb("#414040");
-
-    }
-
-    private void Ident_Clicked(object sender, EventArgs e)
-    {
-        strttolower.IsVisible = true;
-        districtLine.IsVisible = true;
-        if (!controlGrid.Children.Contains(rememberStack))
+        IsSpinnerVisible = true;
+        try
         {
-            // Guarded by the Contains check because adding the same view to the grid a second time
-            // is not allowed.
-            controlGrid.Add(rememberStack, 0, 1);
+            using (WebClient wb = new WebClient())
+            {
+                string combinedUrl = string.Empty;
+                if (strttolower.Text == "demo" || strttolower.Text == string.Empty)
+                {
+                    combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + "AndroidCross.php?";
+                }
+                else
+                {
+                    combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?";
+                }
+
+                var data = new System.Collections.Specialized.NameValueCollection();
+                data["method"] = "Zaloguj";
+                data["login"] = login.Text;
+                data["haslo"] = CalculateMD5Hash(password.Text);
+                data["nr_obw"] = selected_district;
+
+                var response = await wb.UploadValuesTaskAsync(new Uri(combinedUrl), "POST", data);
+                JObject api_obj = JObject.Parse(Encoding.UTF8.GetString(response));
+                if ((string)api_obj["status"] != "OK")
+                {
+                    IsSpinnerVisible = false;
+                    await DisplayAlert("Błąd - 0001", (string)api_obj["Info"] ?? "Niepowodzenie autoryzacji lub błąd API", "OK");
+                    return;
+                }
+                JObject user = (JObject)api_obj["tab"][0];
+
+                if (theme == string.Empty) theme = "light";
+                // Row "1" keeps its configuration fields; the password is kept only with "Zapamiętaj mnie".
+                Settings row = db_settings.Find<Settings>("1") ?? new Settings { ID = "1" };
+                row.LOGIN = login.Text;
+                row.PASSWORD = rememberMe.IsToggled ? password.Text : string.Empty;
+                row.THEME = theme;
+                row.ADDRESS = strttolower.Text;
+                row.DISTRICTS = selected_district;
+                row.LAST_DISTRICT = selected_district;
+                row.WPIS = (string)user["WPIS"];
+                row.WPIS_OLD = (string)user["WPIS_OLD"];
+                row.WPIS_NEW = (string)user["WPIS_NEW"];
+                row.PLAN = (string)user["PLAN"];
+                row.ODSTRZALY_JEDNOZNACZNE = (string)user["ODSTRZALY_JEDNOZNACZNE"];
+                row.STRAZ_GRANICZNA = (string)user["STRAZ_GRANICZNA"];
+                row.POWIADOM_LOWCZEGO = (string)user["POWIADOM_LOWCZEGO"];
+                row.NAZWISKO_SZTYWNE = (string)user["NAZWISKO_SZTYWNE"];
+                row.CZAS_ZMIANY = (string)user["CZAS_ZMIANY"];
+                row.DOKLADNA_GODZINA = (string)user["DOKLADNA_GODZINA"];
+                row.SMS = (string)user["SMS"];
+                row.ShowFinancialInfo = (string)user["ShowFinancialInfo"];
+                row.BlokujCzasPoPolowaniu = (string)user["BlokujCzasPoPolowaniu"];
+                db_settings.InsertOrReplace(row);
+
+                // The identifier is offered by the autocomplete on the next start.
+                if (db_settings.Table<Identyfikator>().Where(i => i.Ident == strttolower.Text).Count() == 0)
+                {
+                    db_settings.Insert(new Identyfikator { Ident = strttolower.Text });
+                }
+
+                Elmevo.Constants.Settings.Address = combinedUrl;
+                Elmevo.Constants.Settings.Login = login.Text;
+                Elmevo.Constants.Settings.Identyfikator = strttolower.Text;
+                Elmevo.Constants.Settings.Theme = theme;
+                Elmevo.Constants.Settings.Districts = selected_district;
+                Elmevo.Constants.Settings.IDUzytkownika = (string)user["id_uzyt"];
+                Elmevo.Constants.Settings.TypCzlonka = (string)user["typ_czlonka"];
+                Elmevo.Constants.Settings.Zarzad = (string)user["zarzad"];
+                Elmevo.Constants.Settings.Wpis = row.WPIS;
+                Elmevo.Constants.Settings.WpisOld = row.WPIS_OLD;
+                Elmevo.Constants.Settings.WpisNew = row.WPIS_NEW;
+                Elmevo.Constants.Settings.Plan = row.PLAN;
+                Elmevo.Constants.Settings.OdstrzałyJednoznaczne = row.ODSTRZALY_JEDNOZNACZNE;
+                Elmevo.Constants.Settings.StrazGraniczna = row.STRAZ_GRANICZNA;
+                Elmevo.Constants.Settings.PowiadomLowczego = row.POWIADOM_LOWCZEGO;
+                Elmevo.Constants.Settings.NazwiskoSztywne = row.NAZWISKO_SZTYWNE;
+                Elmevo.Constants.Settings.CzasZmiany = row.CZAS_ZMIANY;
+                Elmevo.Constants.Settings.DokladnaGodzina = row.DOKLADNA_GODZINA;
+                Elmevo.Constants.Settings.SMS = row.SMS;
+                Elmevo.Constants.Settings.ShowFinancialInfo = row.ShowFinancialInfo;
+                Elmevo.Constants.Settings.BlokujCzasPoPolowaniu = row.BlokujCzasPoPolowaniu;
+                Elmevo.Constants.Settings.PokazUrodziny = (string)user["PokazUrodziny"];
+                Elmevo.Constants.Settings.KontoKola = (string)user["KontoKola"];
+                Elmevo.Constants.Settings.DniDoZbiorowki = (string)user["DniDoZbiorowki"];
+                Elmevo.Constants.Settings.InformujOZajetymLowisku = (string)user["InformujOZajetymLowisku"];
+                Elmevo.Constants.Settings.ZipodEmail = (string)user["ZipodEmail"];
+                Elmevo.Constants.Settings.EdycjaWpisu = (string)user["EdycjaWpisu"] == "1";
+                Elmevo.Constants.Settings.DodatkoweInfoDziki = (string)user["DodatkoweInfoDziki"] == "1";
+                Elmevo.Constants.Settings.SendZipod = (string)user["SendZipod"] == "1";
+                Elmevo.Constants.Settings.SzkodyLowieckieDodawanie = (string)user["SzkodyLowieckieDodawanie"] == "1";
+                Elmevo.Constants.Settings.ReklamyTest = user.ToObject<Elmevo.Constants.ReklamaRoot>().Reklamy;
+                Elmevo.Constants.Settings.IsNewMessage = await App.ApiService.IsNewMessage(login.Text, selected_district, combinedUrl);
+
+                Preferences.Default.Set("address", combinedUrl);
+                Preferences.Default.Set("district", selected_district);
+                Preferences.Default.Set("huntingClubAcrronym", strttolower.Text);
+                Preferences.Default.Set("pauza", (string)user["pauza"]);
+                Preferences.Default.Set("login", login.Text);
+                used_address = strttolower.Text;
+
+                AccidentDetectionViewModel.CleanUp();
+                IsSpinnerVisible = false;
+                // Replacing MainPage drops the login page from navigation, so Back does not return to
+                // it.
+                Application.Current.MainPage = new MenuPage();
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e.Message);
+            IsSpinnerVisible = false;
+            await DisplayAlert("Błąd - 0001", "Niepowodzenie autoryzacji lub błąd API", "OK");
         }
     }
 
-    private async void Refresh_Clicked(object sender, EventArgs e)
-	{
-		if(busy_districts.Equals(false))
-		{
-			await Districts();
-		}
-	}
-
-	private async void Offline_Clicked(object sender, EventArgs e)
-	{
-		int error = 0;
-		try
-		{
-			// Unlike Button_Clicked, an empty string also counts as an error here. The password is
-			// not checked at all, since this path only opens the menu offline.
-			if (login.Text.Equals(string.Empty)) error++;
-		}
-		catch
-		{
-            login.Placeholder = "Nie może być puste";
-            login.PlaceholderColor = Colors.Red;
-            error++;
-		}
-		if (error == 0)
-		{
-            string combinedUrl = string.Empty;
-            if (strttolower.Text == "demo" || strttolower.Text == string.Empty)
-            {
-                combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + "AndroidCross.php?";
-            }
-            else
-            {
-                combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?";
-            }
-
-            // Defaults to light when neither theme option was chosen.
-            if (theme == string.Empty) theme = "light";
-            // These preferences give the menu its district, endpoint and club identifier when no
-            // online login has happened.
-            Preferences.Default.Set("district", selected_district);
-            Preferences.Default.Set("address", combinedUrl);
-            Preferences.Default.Set("huntingClubAcrronym", strttolower.Text);
-            AccidentDetectionViewModel.CleanUp();
-            // Replacing MainPage drops the login page from navigation, so Back does not return to
-            // it.
-            Application.Current.MainPage = new MenuPage();
-            
-        }
-		else await DisplayAlert("Logowanie", "Proszę wpisać login.", "OK");
-	}
-
-    private async void About_Clicked(object sender, EventArgs e)
-    {
-        await Navigation.PushAsync(new Author());
-    }
 
     private async void More_Clicked(object sender, EventArgs e)
     {

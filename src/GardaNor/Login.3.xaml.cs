@@ -9,6 +9,21 @@ namespace GardaNor
 {
     public partial class Login : ContentPage
     {
+        private AbsoluteLayout navigationDrawer;
+        private ScrollView scroll;
+        private Image logo;
+        private Entry login, password, imie, nazwisko, email;
+        private Grid controlGrid;
+        private AutoSuggestBox strttolower;
+        private BoxView districtLine;
+        private Picker district;
+        private StackLayout rememberStack, listView2, passReminder, Spinner;
+        private Switch rememberMe;
+        private Label appVersion;
+        private Button download;
+        private ListView listView;
+        private ContentView OverlayShadow;
+
         /// <summary>
         /// Children added later draw on top: overlay, reminder panel, then spinner last.
         /// </summary>

@@ -663,7 +663,7 @@ namespace GardaNor
 
             ChangeTheme("light");
             strttolower.BackgroundColor = Color.FromArgb("#ffffff");
-            navigationDrawer.IsOpen = false;
+            listView2.IsVisible = false;
         }
 
         private void Dark_Theme_Clicked(object sender, EventArgs e)
@@ -680,28 +680,58 @@ namespace GardaNor
             SetLogoSource(false);
             ChangeTheme("dark");
             strttolower.BackgroundColor = Color.FromArgb("#414040");
-            navigationDrawer.IsOpen = false;
+            listView2.IsVisible = false;
         }
 
-        private void Ident_Clicked(object sender, EventArgs e)
+        /// <summary>
+        /// Remembers the chosen theme; the login saves it to the settings row.
+        /// </summary>
+        private void ChangeTheme(string theme)
+        {
+            this.theme = theme;
+        }
+
+        private async void Ident_Clicked(object sender, EventArgs e)
         {
             // Resets the login to the first stored identifier, or to "demo" when none was stored.
             login.Text = identCollection.FirstOrDefault().Ident;
             strttolower.Text = identCollection.FirstOrDefault().Ident;
-            navigationDrawer.IsOpen = false;
+            listView2.IsVisible = false;
+            // The district picker is reloaded for the identifier now shown.
+            if (busy_districts.Equals(false))
+            {
+                await Districts();
+            }
         }
 
-        private void Refresh_Clicked(object sender, EventArgs e)
+        private async void Refresh_Clicked(object sender, EventArgs e)
         {
             // Removes every cached coordinate and clears used_address.
             db_coordinates.DeleteAll<Coordinates>();
             used_address = string.Empty;
-            navigationDrawer.IsOpen = false;
+            listView2.IsVisible = false;
+            if (busy_districts.Equals(false))
+            {
+                await Districts();
+            }
         }
 
         private async void Offline_Clicked(object sender, EventArgs e)
         {
-            navigationDrawer.IsOpen = false;
+            listView2.IsVisible = false;
+            string combinedUrl = string.Empty;
+            if (strttolower.Text == "demo" || strttolower.Text == string.Empty)
+            {
+                combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + "AndroidCross.php?";
+            }
+            else
+            {
+                combinedUrl = Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?";
+            }
+            // These preferences give the offline pages their district, endpoint and club identifier.
+            Preferences.Default.Set("district", selected_district);
+            Preferences.Default.Set("address", combinedUrl);
+            Preferences.Default.Set("huntingClubAcrronym", strttolower.Text);
             await Navigation.PushAsync(new Scouting());
         }
         private async void Value_Clicked(object sender, EventArgs e)
@@ -734,12 +764,12 @@ namespace GardaNor
 
             }
 
-            navigationDrawer.IsOpen = false;
+            listView2.IsVisible = false;
         }
 
         private async void About_Clicked(object sender, EventArgs e)
         {
-            navigationDrawer.IsOpen = false;
+            listView2.IsVisible = false;
 
 
 

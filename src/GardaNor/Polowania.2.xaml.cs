@@ -1,5 +1,4 @@
 using Elmevo.Constants;
-using Elmevo.Logic;
 using Elmevo.Models;
 using Elmevo.ViewModel;
 using Microsoft.Maui.Devices;

@@ -1,4 +1,3 @@
-using Elmevo.Helpers;
 using Elmevo.Models;
 using Elmevo.ViewModel;
 using Maui.GoogleMaps;
@@ -21,7 +20,7 @@ namespace GardaNor
             // The camera starts on a wide view at zoom 4 so something is shown while the district
             // data loads; it is moved again once GetDetailedMap answers.
             await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(52.251363, 21.026031), 4, 0, 0)));
-            if (await Permissions.RequestAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
+            if (await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
             {
                 // Location permission was granted
                 map.MapType = Maui.GoogleMaps.MapType.Hybrid;

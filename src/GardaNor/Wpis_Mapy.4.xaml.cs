@@ -1,6 +1,5 @@
 using CommunityToolkit.Maui.Views;
 using Elmevo;
-using Elmevo.Popups;
 using Maui.GoogleMaps;
 using Mopups.Pages;
 
@@ -78,7 +77,7 @@ public partial class Wpis_Mapy : FilterableMap
         border.Content = hoursRow;
         header.Children.Add(border);
 
-        map = new Map
+        map = new Maui.GoogleMaps.Map
         {
             VerticalOptions = LayoutOptions.FillAndExpand
         };

@@ -1,9 +1,4 @@
 using Elmevo;
-using GardaNor.BussinesClasses;
-using GardaNor.BussinesClasses.Shared;
-using GardaNor.Classes;
-using GardaNor.Services;
-using GardaNor.ViewModels;
 using GoogleMaps.Xaml;
 using Maui.GoogleMaps;
 using Mopups.Interfaces;
@@ -13,4 +8,11 @@ namespace GardaNor;
 
 public partial class Wpis_Mapy : FilterableMap
 {
+    // The views InitializeComponent (Wpis_Mapy.4) builds in code.
+    ToolbarItem Menus;
+    TimePicker Hours1, Hours2;
+    Maui.GoogleMaps.Map map;
+    StackLayout stack, menu;
+    Button marker_filter;
+    Picker mapStyle;
 }

@@ -18,7 +18,7 @@ public class PokazKaseResponseTable
     /// from the server.
     /// </summary>
     [JsonIgnore]
-    public Color HeaderColor { get; set; }
+    public System.Drawing.Color HeaderColor { get; set; }
     public string imie_nazwisko { get; set; }
     public string kwota { get; set; }
     public string opis { get; set; }

@@ -1,6 +1,4 @@
 using GardaNor;
-using GardaNor.Data;
-using GardaNor.ViewModel;
 
 namespace Elmevo.Moon
 {

@@ -1,4 +1,3 @@
-using Elmevo.Resources.Languages;
 using Newtonsoft.Json;
 
 namespace Elmevo.ViewModel

@@ -1,5 +1,4 @@
 using GardaNor;
-using static Elmevo.Resources.Languages.AppStrings;
 
 namespace Elmevo.ViewModel
 {

@@ -1,4 +1,3 @@
-using GardaNor.Converters;
 
 namespace Elmevo.ViewModel
 {

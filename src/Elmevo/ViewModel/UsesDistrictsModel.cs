@@ -1,4 +1,3 @@
-using Elmevo.Resources.Languages;
 
 namespace Elmevo.ViewModel
 

@@ -334,7 +334,7 @@ namespace Elmevo.ViewModels
             string base64 = Convert.ToBase64String(bytes);
             return base64;
         }
-        public static  byte[] ReadFully(Stream input)
+        public static  byte[] ReadFully(this Stream input)
         {
             // Copies in 16 KB chunks from the current position until Read returns 0, so it works
             // on streams with no known length.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using Elmevo.Constants;
 using Elmevo.Models;
-using Elmevo.Resources;
 using GardaNor;
 using MauiEx;
 using Microsoft.Maui.Graphics;

@@ -1,5 +1,3 @@
-using Elmevo.Enums;
-using Elmevo.Resources;
 using Elmevo.Services;
 using GardaNor;
 using MauiEx;

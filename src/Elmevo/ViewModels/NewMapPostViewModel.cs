@@ -1,7 +1,5 @@
 using Elmevo.Constants;
-using Elmevo.Enums;
 using Elmevo.Models;
-using Elmevo.Resources;
 using Elmevo.Services;
 using GardaNor;
 using MauiEx;

@@ -1,8 +1,6 @@
 using System;
 using Elmevo.Constants;
-using Elmevo.Enums;
 using Elmevo.Models;
-using Elmevo.Resources;
 using Elmevo.Services;
 using GardaNor;
 using MauiEx;

@@ -1,5 +1,4 @@
 using Elmevo.Constants;
-using Elmevo.LocalStorage;
 using Elmevo.Models;
 using Elmevo.ViewModels;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;

@@ -554,7 +554,7 @@ namespace GardaNor.Views
             {
                 district.Items.Clear();
 
-                string[] items = await App.ApiService.PokazObwody();
+                List<string> items = await App.ApiService.PokazObwody();
 
                 foreach (var item in items)
                 {
@@ -738,7 +738,7 @@ namespace GardaNor.Views
 
                     // In both branches the system location settings screen opens, and the user
                     // turns GPS on or off there. The result of the permission check is not used.
-                    await Permissions.CheckStatusAsync<Permissions.LocationAlways>();
+                    await Microsoft.Maui.ApplicationModel.Permissions.CheckStatusAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationAlways>();
 
                     var intent = new Android.Content.Intent(Android.Provider.Settings.ActionLocationSourceSettings);
                     intent.SetFlags(Android.Content.ActivityFlags.NewTask);
@@ -1239,7 +1239,7 @@ namespace GardaNor.Views
         private async void Mapy_Button_Clicked(object sender, EventArgs e)
         {
             // The map needs "always" location permission; it is requested on every tap.
-            var status = await Permissions.RequestAsync<Permissions.LocationAlways>();
+            var status = await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationAlways>();
             if (status == PermissionStatus.Granted)
                 await Navigation.PushAsync(new Mapa());
             else

@@ -1,4 +1,3 @@
-using GardaNor.Models;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 

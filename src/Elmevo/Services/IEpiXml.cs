@@ -1,0 +1,7 @@
+namespace Elmevo.Services
+{
+    public interface IEpiXml
+    {
+        void SendXml(string path, string xml);
+    }
+}
