@@ -1,0 +1,121 @@
+// Stand-in for the GeolocatorPlugin package: CrossGeolocator, the device's GPS; the Android stand-in sets the device position (gps command).
+using GeolocatorPlugin.Abstractions;
+
+namespace GeolocatorPlugin;
+
+public static class CrossGeolocator
+{
+    static readonly Geolocator current = new();
+
+    public static IGeolocator Current => current;
+
+    // Host hooks: the device is at this position; location services are switched on or off.
+    public static void SetPosition(double latitude, double longitude) => current.SetPosition(new Position(latitude, longitude));
+
+    public static void SetGeolocationEnabled(bool enabled) => current.SetEnabled(enabled);
+}
+
+sealed class Geolocator : IGeolocator
+{
+    readonly object gate = new();
+    readonly List<TaskCompletionSource<Position>> waiting = new();
+    Position last;
+    Position lastReported;
+    double minimumDistance;
+    bool enabled = true;
+
+    public double DesiredAccuracy { get; set; }
+    public bool IsListening { get; private set; }
+    public bool IsGeolocationAvailable => true;
+    public bool IsGeolocationEnabled => enabled;
+
+    public event EventHandler<PositionEventArgs> PositionChanged;
+    public event EventHandler<PositionErrorEventArgs> PositionError;
+
+    public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false)
+    {
+        this.minimumDistance = minimumDistance;
+        IsListening = true;
+        lastReported = null;
+        _ = ReportFirstFix();
+        return Task.FromResult(true);
+    }
+
+    public Task<bool> StopListeningAsync()
+    {
+        IsListening = false;
+        return Task.FromResult(true);
+    }
+
+    public async Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? cancelToken = null, bool includeHeading = false)
+    {
+        if (!enabled)
+            return null;
+        var fix = new TaskCompletionSource<Position>(TaskCreationOptions.RunContinuationsAsynchronously);
+        lock (gate)
+        {
+            if (last != null)
+                return last;
+            waiting.Add(fix);
+        }
+        // No fix yet: wait for one until the timeout or the token ends the wait.
+        var end = Task.Delay(timeout ?? Timeout.InfiniteTimeSpan, cancelToken ?? CancellationToken.None);
+        if (await Task.WhenAny(fix.Task, end) == fix.Task)
+            return fix.Task.Result;
+        lock (gate)
+            waiting.Remove(fix);
+        return null;
+    }
+
+    public Task<Position> GetLastKnownLocationAsync() => Task.FromResult(last);
+
+    internal void SetPosition(Position position)
+    {
+        TaskCompletionSource<Position>[] woken;
+        lock (gate)
+        {
+            last = position;
+            if (!enabled)
+                return;
+            woken = waiting.ToArray();
+            waiting.Clear();
+        }
+        foreach (var fix in woken)
+            fix.TrySetResult(position);
+        // While listening, a fix is reported once the device has moved the minimum distance.
+        if (IsListening && (lastReported == null || DistanceInMetres(lastReported, position) >= minimumDistance))
+            Report(position);
+    }
+
+    internal void SetEnabled(bool value)
+    {
+        enabled = value;
+        if (!value && IsListening)
+            PositionError?.Invoke(this, new PositionErrorEventArgs());
+    }
+
+    // A device that has a fix reports it soon after listening starts.
+    async Task ReportFirstFix()
+    {
+        await Task.Yield();
+        var position = last;
+        if (IsListening && enabled && position != null && lastReported == null)
+            Report(position);
+    }
+
+    void Report(Position position)
+    {
+        lastReported = position;
+        PositionChanged?.Invoke(this, new PositionEventArgs(position));
+    }
+
+    static double DistanceInMetres(Position a, Position b)
+    {
+        const double R = 6371000;
+        double dLat = (b.Latitude - a.Latitude) * Math.PI / 180;
+        double dLon = (b.Longitude - a.Longitude) * Math.PI / 180;
+        double h = Math.Sin(dLat / 2) * Math.Sin(dLat / 2)
+            + Math.Cos(a.Latitude * Math.PI / 180) * Math.Cos(b.Latitude * Math.PI / 180) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+        return 2 * R * Math.Asin(Math.Sqrt(Math.Min(1, h)));
+    }
+}

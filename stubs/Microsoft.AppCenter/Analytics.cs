@@ -1,0 +1,6 @@
+// Stand-in for the Microsoft.AppCenter.Analytics package: the Analytics service type given to AppCenter.Start.
+namespace Microsoft.AppCenter.Analytics;
+
+public static class Analytics
+{
+}

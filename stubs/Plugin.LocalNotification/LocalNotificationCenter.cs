@@ -1,0 +1,119 @@
+// Stand-in for the Plugin.LocalNotification package: LocalNotificationCenter, the notification service and the hooks the Android stand-in uses to show notifications and tap their actions.
+using Plugin.LocalNotification.EventArgs;
+
+namespace Plugin.LocalNotification;
+
+public static class LocalNotificationCenter
+{
+    static readonly NotificationService current = new();
+
+    public static INotificationService Current => current;
+
+    // Host hooks: a notification is posted or removed; the buttons of a notification; the user taps one.
+    public static event Action<NotificationRequest> NotificationShown;
+    public static event Action<NotificationRequest> NotificationCancelled;
+
+    public static IList<NotificationAction> ActionsOf(NotificationRequest request) => current.ActionsOf(request);
+
+    public static void TapAction(NotificationRequest request, int actionId) => current.TapAction(request, actionId);
+
+    public static MauiAppBuilder UseLocalNotification(this MauiAppBuilder builder)
+    {
+        builder.Services.AddSingleton(Current);
+        return builder;
+    }
+
+    internal static void OnShown(NotificationRequest request) => NotificationShown?.Invoke(request);
+
+    internal static void OnCancelled(NotificationRequest request) => NotificationCancelled?.Invoke(request);
+}
+
+public interface INotificationService
+{
+    event NotificationActionTappedEventHandler NotificationActionTapped;
+    Task<bool> Show(NotificationRequest request);
+    bool Cancel(params int[] notificationIdList);
+    void RegisterCategoryList(HashSet<NotificationCategory> categoryList);
+    Task<bool> AreNotificationsEnabled();
+    Task<bool> RequestNotificationPermission();
+}
+
+sealed class NotificationService : INotificationService
+{
+    readonly object gate = new();
+    readonly Dictionary<NotificationCategoryType, NotificationCategory> categories = new();
+    readonly Dictionary<int, NotificationRequest> shown = new();
+    bool permitted;
+
+    public event NotificationActionTappedEventHandler NotificationActionTapped;
+
+    public Task<bool> Show(NotificationRequest request)
+    {
+        // Without the permission the system drops the notification.
+        if (!permitted)
+            return Task.FromResult(false);
+        lock (gate)
+            shown[request.NotificationId] = request;
+        LocalNotificationCenter.OnShown(request);
+        return Task.FromResult(true);
+    }
+
+    public bool Cancel(params int[] notificationIdList)
+    {
+        foreach (int id in notificationIdList)
+        {
+            NotificationRequest request;
+            lock (gate)
+            {
+                if (!shown.Remove(id, out request))
+                    continue;
+            }
+            LocalNotificationCenter.OnCancelled(request);
+        }
+        return true;
+    }
+
+    public void RegisterCategoryList(HashSet<NotificationCategory> categoryList)
+    {
+        lock (gate)
+        {
+            foreach (var category in categoryList)
+                categories[category.CategoryType] = category;
+        }
+    }
+
+    public Task<bool> AreNotificationsEnabled() => Task.FromResult(permitted);
+
+    // The system asks the user once; the answer is kept.
+    public async Task<bool> RequestNotificationPermission()
+    {
+        if (permitted)
+            return true;
+        var page = Application.Current?.Windows.FirstOrDefault()?.Page;
+        if (page == null)
+            return false;
+        permitted = await page.DisplayAlertAsync("Powiadomienia", "Zezwolić aplikacji na wysyłanie powiadomień?", "Zezwól", "Nie zezwalaj");
+        return permitted;
+    }
+
+    public IList<NotificationAction> ActionsOf(NotificationRequest request)
+    {
+        lock (gate)
+        {
+            return categories.TryGetValue(request.CategoryType, out var category) && category.ActionList != null
+                ? category.ActionList.ToList()
+                : new List<NotificationAction>();
+        }
+    }
+
+    public void TapAction(NotificationRequest request, int actionId)
+    {
+        lock (gate)
+        {
+            // A notification that is gone can no longer be tapped.
+            if (!shown.TryGetValue(request.NotificationId, out var current) || current != request)
+                return;
+        }
+        NotificationActionTapped?.Invoke(new NotificationActionEventArgs { Request = request, ActionId = actionId, IsTapped = false, IsDismissed = false });
+    }
+}
