@@ -21,4 +21,19 @@ public partial class Ewidencja
     {
         Navigation.PushAsync(new Wpis_Mapy());
     }
+
+    private void District_SelectedIndexChangedAsync(object sender, EventArgs e)
+    {
+        selected_district = district.SelectedItem.ToString();
+        Hunts_SelectedIndexChangedAsync(sender, e);
+    }
+
+    private async void Hunts_SelectedIndexChangedAsync(object sender, EventArgs e)
+    {
+        // "Wszystkie" loads all hunts of the district, any other entry only the current ones.
+        if (hunts.Items[hunts.SelectedIndex] == "Wszystkie")
+            await GetAsync();
+        else
+            await GetNowAsync();
+    }
 }

@@ -1,0 +1,15 @@
+using Elmevo.Constants;
+using Elmevo.Models;
+using Elmevo.ViewModels;
+
+namespace GardaNor.Views;
+
+public partial class MainenanceDetailPage : ContentPage
+{
+    public MainenanceDetailPage(PlanPracResponseValues model)
+    {
+        InitializeComponent();
+        BindingContext = new MaintenanceDetailViewModel(model);
+        Resources = Settings.SetResources();
+    }
+}
