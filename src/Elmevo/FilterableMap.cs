@@ -1,7 +1,6 @@
 using Maui.GoogleMaps;
 using Mopups.Interfaces;
 using Mopups.Pages;
-using Mopups.Services;
 using GardaNor;
 
 namespace Elmevo;

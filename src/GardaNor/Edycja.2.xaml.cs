@@ -5,7 +5,6 @@ using Elmevo.Views;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using Mopups.Services;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using Mopups.Pages;
-using Mopups.Services;
 using Maui.GoogleMaps;
-using CommunityToolkit.Maui.Core.Extensions;
 using System;
 using System.Linq;
 using Microsoft.Maui;

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using MauiPages.Pages.Basics;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Layouts;
 

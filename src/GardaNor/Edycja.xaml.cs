@@ -6,12 +6,8 @@ using Elmevo.Services;
 using GardaNor;
 using GeolocatorPlugin;
 using GeolocatorPlugin.Abstractions;
-using Mopups.Services;
 using Newtonsoft.Json;
-using SMSC.Class;
-using SMSC.Model;
 using SQLite;
-using TravelMap.Map;
 using IDispatcherTimer = Microsoft.Maui.Dispatching.IDispatcherTimer;
 
 namespace GardaNor;

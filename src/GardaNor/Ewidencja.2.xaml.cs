@@ -1,15 +1,11 @@
 using Elmevo.Constants;
 using Elmevo.db;
-using Elmevo.FastReportJSONService;
-using Elmevo.ReportStructure;
 using Elmevo.Services;
 using Elmevo.ViewModel;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Layouts;
-using Mopups.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ReportService = Elmevo.FastReportJSONService.ReportService;
 using System.ComponentModel;
 using System.Net;
 using System.Text;

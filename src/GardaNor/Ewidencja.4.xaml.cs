@@ -3,10 +3,8 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using Elmevo.Infrastructure;
+using static Elmevo.Services.DateTimeService;
 using Elmevo.ViewModel;
-using Elmevo.PopUps;
-using Mopups.Services;
 using Elmevo.Constants;
 
 namespace GardaNor;

@@ -1,8 +1,7 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Maui.Views;
 using Elmevo.Constants;
 using Elmevo.ViewModel;
-using Elmevo.Utility;
+using static Elmevo.Services.DateTimeService;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Platform;
 using Microsoft.Maui.Storage;

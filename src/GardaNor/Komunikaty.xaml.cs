@@ -3,7 +3,6 @@ using Elmevo.Controls;
 using Elmevo.ViewModel;
 using Elmevo.db;
 using Newtonsoft.Json;
-using CommunityToolkit.Maui.Core;
 
 namespace GardaNor;
 

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core;
 using Elmevo.db;
 using Elmevo.Models;
 using Elmevo.ViewModels;
@@ -8,7 +7,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Storage;
-using Mopups.Services;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,7 @@
 using Android;
 using Android.Gms.Common;
 using Elmevo.db;
-using GardaNor.Abstract;
 using CommunityToolkit.Maui;
-using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
 using Elmevo;
 using Maui.GoogleMaps;
@@ -15,7 +13,6 @@ using Microsoft.Maui.Graphics.Platform;
 using Microsoft.Maui.Platform;
 using Microsoft.VisualBasic;
 using Mopups.Pages;
-using Mopups.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ namespace GardaNor
     using Microsoft.Maui.Controls.Xaml;
     using Microsoft.Maui.Networking;
     using Mopups.Pages;
-    using Mopups.Services;
     using Maui.GoogleMaps;
     using System.Collections.Generic;
     using System.Linq;

@@ -8,7 +8,6 @@ using Microsoft.Maui.Platform;
 using Microsoft.Maui.Storage;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Elmevo.db;
-using static Elmevo.Converters;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Web;

@@ -12,7 +12,6 @@ using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Storage;
-using Mopups.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SQLite;

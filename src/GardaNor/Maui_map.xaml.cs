@@ -1,17 +1,13 @@
 using Elmevo.db;
-using GardaNor.Functions.Monetyzacja;
 using GeolocatorPlugin.Abstractions;
 using Maui.GoogleMaps;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Platform;
 using Mopups.Pages;
-using Mopups.Services;
 using Microsoft.Maui.Controls.Shapes;
-using GardaNor.DataBase;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.ApplicationModel;
 using System.Linq;
-using Elmevo.Functions.Plus;
 
 namespace GardaNor;
 

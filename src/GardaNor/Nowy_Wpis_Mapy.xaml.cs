@@ -1,7 +1,5 @@
-using Mopups.PreBuilt;
 using Elmevo.Controls;
 using Elmevo.db;
-using Elmevo.Extensions;
 using Elmevo.Services;
 using Elmevo.ViewModels;
 using MauiEx;

@@ -1,7 +1,6 @@
 using Elmevo.db;
 using Elmevo.ViewModel;
 using Elmevo.ViewModels;
-using Mopups.Services;
 using Newtonsoft.Json;
 using System.ComponentModel;
 using System.Net;

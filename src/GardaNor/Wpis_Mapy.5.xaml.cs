@@ -1,5 +1,4 @@
 using Elmevo;
-using GoogleMaps.Xaml;
 using Maui.GoogleMaps;
 using Mopups.Interfaces;
 using Newtonsoft.Json;

@@ -8,7 +8,6 @@ using System.Net.Http.Headers;
 using System.Security.Cryptography;
 using System.Text;
 using Android.Provider;
-using CommunityToolkit.Maui.Alerts;
 using Elmevo.db;
 using Elmevo.Models;
 using Elmevo.ViewModel;

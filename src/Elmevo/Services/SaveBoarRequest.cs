@@ -1,7 +1,6 @@
 using Elmevo.Models;
 using Elmevo.ViewModel;
 using Elmevo.ViewModels;
-using Plugin.Geolocator;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using Elmevo.Models;
 using Elmevo.ViewModels;
-using Plugin.Geolocator;
 
 namespace Elmevo.Services
 {

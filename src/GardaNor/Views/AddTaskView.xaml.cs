@@ -1,7 +1,4 @@
 using Elmevo.db;
-using Elmevo.db.DbContext;
-using Elmevo.Utilities;
-using Elmevo.View.Tasks;
 using Elmevo.ViewModels;
 using GardaNor.Controls;
 using MauiEx;

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Alerts;
 
 namespace GardaNor.Views;
 
