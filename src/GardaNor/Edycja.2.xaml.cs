@@ -50,7 +50,7 @@ public partial class Edycja : ContentPage
 
                 // The district is read from preferences here, not from selected_district, so the
                 // two may differ.
-                var nr = await App.ApiService.GetShootNumber(Preferences.Default.Get("district", string.Empty), name.Text, Settings.Address);
+                var nr = await App.ApiService.GetShootNumber(Preferences.Default.Get("district", string.Empty), name.Text, Elmevo.Constants.Settings.Address);
                 
 
                 if (nr != null)
@@ -122,7 +122,7 @@ public partial class Edycja : ContentPage
 
                                 // Shot numbers are matched only when the setting is exactly "1";
                                 // otherwise the shot-number picker is left as New_Animal set it.
-                                if (Settings.OdstrzałyJednoznaczne == "1")
+                                if (Elmevo.Constants.Settings.OdstrzałyJednoznaczne == "1")
                                 {
                                     for (int nr3 = 0; nr3 < _nrOdstrz[id].Items.Count; nr3++)
                                     {
@@ -136,7 +136,7 @@ public partial class Edycja : ContentPage
                             
                             #region POZYSKANIE
 
-                                if (Settings.DodatkoweInfoDziki)
+                                if (Elmevo.Constants.Settings.DodatkoweInfoDziki)
                                 {
                                     // Extra wild-boar fields are shown and filled only for the
                                     // species named "Dzik", and only when the extra-info setting
@@ -156,7 +156,7 @@ public partial class Edycja : ContentPage
                                         _latLbl[id].IsVisible = true;
                                         _wiek[id].IsVisible = _infoDziki[id].IsVisible = _latStack[id].IsVisible = _btns2[id].IsVisible = true;
                                         _lonStack[id].IsVisible = _btns1[id].IsVisible = true;
-                                        if (Settings.SendZipod)
+                                        if (Elmevo.Constants.Settings.SendZipod)
                                             btnZipod[id].IsVisible = true;
 
                                         _plec[id].SelectedItem = m.plec.ToString();

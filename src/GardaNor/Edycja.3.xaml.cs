@@ -231,9 +231,9 @@ public partial class Edycja : ContentPage
         for (int i = 0; i <= _datePickers.Count - 1; i++)
         {
             #region Walikacja dat
-            TimeSpan time2 = _timePickers[i].Time;
+            TimeSpan time2 = _timePickers[i].Time.Value;
 
-            DateTime date2 = _datePickers[i].Date;
+            DateTime date2 = _datePickers[i].Date.Value;
 
             // Only the time of day is added to the picked date. For example, a date at 00:00 with
             // a time of 14:30:15 becomes 14:30:15 on that day.
@@ -241,11 +241,11 @@ public partial class Edycja : ContentPage
             date2 = date2.AddMinutes(time2.Minutes);
             date2 = date2.AddSeconds(time2.Seconds);
 
-            DateTime endDate = data_end.Date;
+            DateTime endDate = data_end.Date.Value;
             // The end limit gets no seconds. With an end of 18:00, a harvest at 18:00:30 is after
             // endDate and is rejected.
-            endDate = endDate.AddHours(Hours2.Time.Hours);
-            endDate = endDate.AddMinutes(Hours2.Time.Minutes);
+            endDate = endDate.AddHours(Hours2.Time.Value.Hours);
+            endDate = endDate.AddMinutes(Hours2.Time.Value.Minutes);
 
             // czy wszystkie daty są poprawne
             if (date2.Ticks < this.StartDate.Ticks || date2.Ticks > endDate.Ticks)

@@ -80,7 +80,7 @@ public partial class Edycja : ContentPage
             // have the same digit layout (date, then time) for the numeric order to match
             // chronological order. For example, 20240501 followed by 0930 gives 202405010930.
             long dateTimeStart = long.Parse(dataStart.Replace("-", "") + hourStart.Replace(":", ""));
-            long dateTimeEnd = long.Parse(data_end.Date.ToString("yyyy.MM.dd").Replace(".", "") + Hours2.Time.ToString().Replace(":", ""));
+            long dateTimeEnd = long.Parse(data_end.Date.Value.ToString("yyyy.MM.dd").Replace(".", "") + Hours2.Time.ToString().Replace(":", ""));
             if (dateTimeEnd < dateTimeStart)
             {
                 data_end.TextColor = Colors.Red;
@@ -124,7 +124,7 @@ public partial class Edycja : ContentPage
             // This uses the same digit layout as the date handler. Both handlers must build the
             // value identically, or they could colour the fields differently.
             long dateTimeStart = long.Parse(dataStart.Replace("-", "") + hourStart.Replace(":", ""));
-            long dateTimeEnd = long.Parse(data_end.Date.ToString("yyyy.MM.dd").Replace(".", "") + Hours2.Time.ToString().Replace(":", ""));
+            long dateTimeEnd = long.Parse(data_end.Date.Value.ToString("yyyy.MM.dd").Replace(".", "") + Hours2.Time.ToString().Replace(":", ""));
             if (dateTimeEnd < dateTimeStart)
             {
                 data_end.TextColor = Colors.Red;

@@ -52,7 +52,7 @@ public partial class Edycja : ContentPage
         var values = new NameValueCollection
         {
             { "method", "ProbaDubletu" },
-            { "str_end_pol", DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.ToString("yyyy-MM-dd")} {godzinaStartowa}")).ToString() },
+            { "str_end_pol", DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.Value.ToString("yyyy-MM-dd")} {godzinaStartowa}")).ToString() },
             { "imie_nazwisko", name.Text },
             { "id_book", idbook.Text }
         };
@@ -81,10 +81,10 @@ public partial class Edycja : ContentPage
         var values2 = new NameValueCollection
         {
             { "method", "ZapiszWynikPolowania" },
-            { "str_end_pol", !zakonczTeraz ? DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.ToString("yyyy-MM-dd")} {godzinaStartowa}")).ToString() : DateTimeService.ConvertToUnixTime(DateTime.Now).ToString() },
+            { "str_end_pol", !zakonczTeraz ? DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.Value.ToString("yyyy-MM-dd")} {godzinaStartowa}")).ToString() : DateTimeService.ConvertToUnixTime(DateTime.Now).ToString() },
             { "str_start_pol", DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDate.Date.ToString("yyyy-MM-dd")} {hourStart}")).ToString() },
             { "start_pol", StartDate.Date.ToString("yyyy-MM-dd") },
-            { "end_pol", !zakonczTeraz ? data_end.Date.ToString("yyyy-MM-dd") : DateTime.Now.ToString("yyyy-MM-dd") },
+            { "end_pol", !zakonczTeraz ? data_end.Date.Value.ToString("yyyy-MM-dd") : DateTime.Now.ToString("yyyy-MM-dd") },
             { "login", login },
             { "nr_obw", selected_district },
             { "ilosc_shot", shoots.Text },
@@ -165,8 +165,8 @@ public partial class Edycja : ContentPage
 
                     values2[$"nr_znacznika{i}"] = _marker[i].Text;
                     values2[$"masa{i}"] = _weight[i].Text;
-                    values2[$"datapozyskania{i}"] = _datePickers[i].Date.ToString("yyyy-MM-dd");
-                    values2[$"godzinapozyskania{i}"] = _timePickers[i].Time.ToString(@"hh\:mm");
+                    values2[$"datapozyskania{i}"] = _datePickers[i].Date.Value.ToString("yyyy-MM-dd");
+                    values2[$"godzinapozyskania{i}"] = _timePickers[i].Time.Value.ToString(@"hh\:mm");
                     //ZIPOD
                     if (Settings.DodatkoweInfoDziki && (_type[i].SelectedItem as Elmevo.db.Animals)?.Name == "Dzik")
                     {
@@ -240,8 +240,8 @@ public partial class Edycja : ContentPage
                                         {
                                             opis = comments.Text,
                                             client_id = Guid.NewGuid().ToString(),
-                                            data = _datePickers[i].Date.ToString("yyyy-MM-dd"),
-                                            godzina = _timePickers[i].Time.ToString(@"hh\:mm"),
+                                            data = _datePickers[i].Date.Value.ToString("yyyy-MM-dd"),
+                                            godzina = _timePickers[i].Time.Value.ToString(@"hh\:mm"),
                                             lat = string.IsNullOrEmpty(_latLbl[i].Text)
                                                 ? 0f
                                                 : float.Parse(_latLbl[i].Text.Replace(',', '.'),

@@ -176,7 +176,7 @@ public partial class Edycja : ContentPage
         {
             idbook.SetBinding(Label.TextProperty, new Binding("Book"));
             name.SetBinding(Label.TextProperty, new Binding("Name"));
-            hunt_ex.SetBinding(Switch.IsToggledProperty, new Binding("Exhunting"));
+            hunt_ex.SetBinding(Microsoft.Maui.Controls.Switch.IsToggledProperty, new Binding("Exhunting"));
             // A failure binding the end hour is swallowed on its own so the remaining bindings
             // still get set.
             try

@@ -19,7 +19,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 	/// </summary>
 	private async void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
 	{
-		if (Settings.TypCzlonka == "Org.kontr.")
+		if (Elmevo.Constants.Settings.TypCzlonka == "Org.kontr.")
 			return;
         var itm = e.Item as EwidencjaModel;
 		string ex = string.Empty;
@@ -118,7 +118,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
 		// When EdycjaWpisu is "1", only entries whose name or login contains the signed-in login
 		// may be edited.
-		if (edycjaWpisu == "1" && !itm.Name.ToLower().Contains(Settings.Login.ToLower()) && !itm.Login.ToLower().Contains(Settings.Login.ToLower())) {
+		if (edycjaWpisu == "1" && !itm.Name.ToLower().Contains(Elmevo.Constants.Settings.Login.ToLower()) && !itm.Login.ToLower().Contains(Elmevo.Constants.Settings.Login.ToLower())) {
             Edit.IsVisible = false;
         }
 

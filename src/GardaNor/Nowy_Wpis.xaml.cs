@@ -55,7 +55,7 @@ public partial class Nowy_Wpis : ContentPage
             HunterNameAutoComplete.ItemsSource = new List<string>();
             _vm.SetLocalProperties();
             await _vm.GetSettings();
-            Resources = Settings.SetResources();
+            Resources = Elmevo.Constants.Settings.SetResources();
             await Start();
 
             // Dispatched so the unfocus runs after the page has finished appearing; called
@@ -278,8 +278,8 @@ public partial class Nowy_Wpis : ContentPage
 
             used.Clear();
 
-            var endData = EndDatePicker.Date.ToString("yyyy-MM-dd");
-            var startData = StartDatePicker.Date.ToString("yyyy-MM-dd");
+            var endData = EndDatePicker.Date.Value.ToString("yyyy-MM-dd");
+            var startData = StartDatePicker.Date.Value.ToString("yyyy-MM-dd");
 
             var endTime = EndTimePicker.Time.ToString().Remove(EndTimePicker.Time.ToString().Length - 3);
             var startTime = StartHourPicker.Time.ToString().Remove(StartHourPicker.Time.ToString().Length - 3);
@@ -564,7 +564,7 @@ public partial class Nowy_Wpis : ContentPage
                 // The next day after the start date. With ToNine set, the end may be no later than
                 // that day, and on that day the hour must not be above 9. For example, "10:00:00"
                 // parses to hour 10 and is rejected, while "09:30" gives 9 and is allowed.
-                var days = (StartDatePicker.Date).AddDays(1);
+                var days = (StartDatePicker.Date.Value).AddDays(1);
 
                 if (_vm.ToNine.Equals("1") && EndDatePicker.Date > days || (_vm.ToNine.Equals("1") && EndDatePicker.Date == days && int.Parse(EndTimePicker.Time.ToString().Substring(0, 2)) > 9))
                 {
@@ -577,10 +577,10 @@ public partial class Nowy_Wpis : ContentPage
                 NameValueCollection nc = new NameValueCollection();
                 nc["method"] = "ZapiszPolowanie";
                 // Times are sent both as Unix seconds and as date and "HH:mm" strings.
-                nc["str_start_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDatePicker.Date.ToString("yyyy-MM-dd")} {_vm.StartTime.ToString()}")).ToString();
-                nc["str_end_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{EndDatePicker.Date.ToString("yyyy-MM-dd")} {_vm.EndTime.ToString()}")).ToString();
-                nc["start_pol"] = StartDatePicker.Date.ToString("yyyy-MM-dd");
-                nc["end_pol"] = EndDatePicker.Date.ToString("yyyy-MM-dd");
+                nc["str_start_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDatePicker.Date.Value.ToString("yyyy-MM-dd")} {_vm.StartTime.ToString()}")).ToString();
+                nc["str_end_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{EndDatePicker.Date.Value.ToString("yyyy-MM-dd")} {_vm.EndTime.ToString()}")).ToString();
+                nc["start_pol"] = StartDatePicker.Date.Value.ToString("yyyy-MM-dd");
+                nc["end_pol"] = EndDatePicker.Date.Value.ToString("yyyy-MM-dd");
                 nc["nr_obw"] = _vm.SelectedDiscrict;
                 nc["nr_low"] = nr_low;
                 nc["info"] = comments.Text;
@@ -653,8 +653,8 @@ public partial class Nowy_Wpis : ContentPage
         /// </summary>
         private async Task ValidateEndDate(bool checkUsed = true)
         {
-            var valueP1 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDatePicker.Date.ToString("yyyy-MM-dd")} {StartHourPicker.Time.ToString()}"));
-            var valueP2 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{EndDatePicker.Date.ToString("yyyy-MM-dd")} {EndTimePicker.Time.ToString()}"));
+            var valueP1 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDatePicker.Date.Value.ToString("yyyy-MM-dd")} {StartHourPicker.Time.ToString()}"));
+            var valueP2 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{EndDatePicker.Date.Value.ToString("yyyy-MM-dd")} {EndTimePicker.Time.ToString()}"));
 
             try
             {
@@ -693,8 +693,8 @@ public partial class Nowy_Wpis : ContentPage
 
                 // The start must be no earlier than the server time and less than one day after
                 // it. The start is also compared with its own date plus 24 hours.
-                var parsedtime = DateTime.ParseExact(StartDatePicker.Date.ToString("dd.MM.yyyy") + " " + StartHourPicker.Time.ToString(), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                var tmptime = DateTime.ParseExact(StartDatePicker.Date.ToString("dd.MM.yyyy HH:mm:ss"), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                var parsedtime = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy") + " " + StartHourPicker.Time.ToString(), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                var tmptime = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy HH:mm:ss"), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 var a_unix = DateTimeService.ConvertToUnixTime(parsedtime);
                 var b_unix = DateTimeService.ConvertToUnixTime(tmptime.AddHours(24));
                 // GetTime returns Unix seconds as a string. A value that does not parse throws out
@@ -749,7 +749,7 @@ public partial class Nowy_Wpis : ContentPage
         private async Task ValidateStartDate(bool checkUsed = true)
         {
 
-            var parsedtime = DateTime.ParseExact(StartDatePicker.Date.ToString("dd.MM.yyyy") + " " + StartHourPicker.Time.ToString(), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            var parsedtime = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy") + " " + StartHourPicker.Time.ToString(), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             var serverdate = DateTimeOffset.FromUnixTimeSeconds(long.Parse(await App.ApiService.GetTime())).UtcDateTime.AddHours(00);
             var serverdatetommorow = serverdate + TimeSpan.FromDays(1);
 
@@ -778,8 +778,8 @@ public partial class Nowy_Wpis : ContentPage
 
             try
             {
-                long valueP1 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDatePicker.Date.ToString("yyyy-MM-dd")} {StartHourPicker.Time.ToString()}"));
-                long valueP2 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{EndDatePicker.Date.ToString("yyyy-MM-dd")} {EndTimePicker.Time.ToString()}"));
+                long valueP1 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDatePicker.Date.Value.ToString("yyyy-MM-dd")} {StartHourPicker.Time.ToString()}"));
+                long valueP2 = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{EndDatePicker.Date.Value.ToString("yyyy-MM-dd")} {EndTimePicker.Time.ToString()}"));
 
                 if (EndTimePicker.Time.ToString() == "00:00:00" || (valueP1 < valueP2 && EndTimePicker.Time >= StartHourPicker.Time) || (valueP2 > valueP1 && EndTimePicker.Time < StartHourPicker.Time))
                 {

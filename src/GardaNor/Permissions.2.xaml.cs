@@ -37,7 +37,7 @@ namespace GardaNor
                             {
                                 // This branch matches on the ground name only; the else branch
                                 // below also requires the sub-location name2 to match.
-                                if (showFull == false || (showFull == true && Constants.Settings.InformujOZajetymLowisku == "1"))
+                                if (showFull == false || (showFull == true && Elmevo.Constants.Settings.InformujOZajetymLowisku == "1"))
                                 {
                                     if (item.nazwa_low == name1 && item.anulowano != "T")
                                     {
@@ -69,7 +69,7 @@ namespace GardaNor
                                     // the added ones, so Ids can skip numbers.
                                     j++;
                                 }
-                                else if (Constants.Settings.InformujOZajetymLowisku == "0")
+                                else if (Elmevo.Constants.Settings.InformujOZajetymLowisku == "0")
                                 {
                                     if (item.nazwa_low == name1 && item.nazwa_low_miejsce == name2 && item.anulowano != "T")
                                     {

@@ -162,14 +162,14 @@ namespace GardaNor
                                     // If the chosen start hour is already past today, both ends
                                     // move to tomorrow, so a start of 06:00 picked at 14:00 is
                                     // read as 06:00 the next day.
-                                    if (Hours1.Time.Hours < DateTime.Now.Hour)
+                                    if (Hours1.Time.Value.Hours < DateTime.Now.Hour)
                                     {
                                         h1 = DateTime.Now.Date.AddDays(1) + Hours1.Time;
                                         h2 = DateTime.Now.Date.AddDays(1) + Hours2.Time;
                                     }
                                     // An end hour before the start hour means the window crosses
                                     // midnight, e.g. 20:00 to 04:00 ends on the following day.
-                                    if (Hours2.Time.Hours < Hours1.Time.Hours)
+                                    if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
                                         h2 = DateTime.Now.Date.AddDays(1) + Hours2.Time;
 
                                     // Start and End are parsed with the current culture, so they
@@ -247,12 +247,12 @@ namespace GardaNor
                                 {
                                     var h1x = DateTime.Now.Date + Hours1.Time;
                                     var h2x = DateTime.Now.Date + Hours2.Time;
-                                    if (Hours1.Time.Hours < DateTime.Now.Hour)
+                                    if (Hours1.Time.Value.Hours < DateTime.Now.Hour)
                                     {
                                         h1x = DateTime.Now.Date.AddDays(1) + Hours1.Time;
                                         h2x = DateTime.Now.Date.AddDays(1) + Hours2.Time;
                                     }
-                                    if (Hours2.Time.Hours < Hours1.Time.Hours)
+                                    if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
                                         h2x = DateTime.Now.Date.AddDays(1) + Hours2.Time;
 
                                     DateTime dty = Convert.ToDateTime(ont.Start);

@@ -380,13 +380,13 @@ public partial class Wpis_Mapy : FilterableMap
                 // method then returns without reloading the map.
                 if (Hours2.Time < Hours1.Time)
                 {
-                    if (Hours1.Time.Hours >= 23)
+                    if (Hours1.Time.Value.Hours >= 23)
                     {
                         Hours2.Time = new TimeSpan(23, 59, 0);
                     }
                     else
                     {
-                        Hours2.Time = Hours1.Time.Add(new TimeSpan(1, 0, 0));
+                        Hours2.Time = Hours1.Time.Value.Add(new TimeSpan(1, 0, 0));
                     }
                     return;
                 }

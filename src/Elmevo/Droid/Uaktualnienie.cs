@@ -8,6 +8,9 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Net;
+using Button = Android.Widget.Button;
+using ProgressBar = Android.Widget.ProgressBar;
+using GardaNor;
 
 namespace Elmevo.Droid
 {

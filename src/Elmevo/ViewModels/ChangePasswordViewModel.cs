@@ -14,7 +14,7 @@ namespace Elmevo.ViewModels
         private string _oldPass;
         private string _newPass;
         private string _repeatPass;
-        private Tab _model;
+        private Elmevo.ViewModel.Tab _model;
 
         public ObservableCollection<string> UsList { get; set; }
         public ObservableCollection<string> PowiatList { get; set; }
@@ -54,7 +54,7 @@ namespace Elmevo.ViewModels
         }
 
 
-        public Tab Model
+        public Elmevo.ViewModel.Tab Model
         {
             get => _model;
             set

@@ -20,7 +20,7 @@ namespace Elmevo.ViewModels
         {
             IsBusy = true;
             MenuItems.Clear();
-            var obserwacje = await App.ApiService.GetObserwacje();
+            var obserwacje = await GardaNor.App.ApiService.GetObserwacje();
             if(obserwacje == null)
             {
                 IsBusy = false;

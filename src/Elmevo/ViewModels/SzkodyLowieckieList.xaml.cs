@@ -33,7 +33,7 @@ namespace Elmevo.ViewModels
             Items = new ObservableCollection<SzkodaModel>();
             // An unset district is passed as an empty string to the API.
             string district = Preferences.Default.Get("district", string.Empty);
-            SzkodaLowieckaResponse response = await App.ApiService.PokazSzkody(district);
+            SzkodaLowieckaResponse response = await GardaNor.App.ApiService.PokazSzkody(district);
             if (response == null)
             {
                 await Application.Current.MainPage.DisplayAlert("Błąd", "Nie można pobrać szkód łowieckich", "OK");

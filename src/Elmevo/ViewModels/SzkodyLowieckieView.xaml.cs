@@ -48,7 +48,7 @@ namespace Elmevo.ViewModels
                 return;
             }
 
-            var result = await App.ApiService.ZapiszSzkode(Model);
+            var result = await GardaNor.App.ApiService.ZapiszSzkode(Model);
             // On failure nothing is shown and the form keeps its contents.
             if (result)
             {

@@ -21,7 +21,7 @@ public partial class AdvertsPage : ContentPage
 
         // The XAML colours use DynamicResource, so they pick up this dictionary even though it is
         // set after InitializeComponent.
-        Resources = Constants.Settings.SetResources();
+        Resources = Elmevo.Constants.Settings.SetResources();
     }
 
     private async void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -30,7 +30,7 @@ public partial class AdvertsPage : ContentPage
 
         // Only an advert whose author id and login both match the current user offers edit and
         // delete; every other advert offers contact options.
-        if (a.id_uzyt == IDUzytkownika && a.user == Login)
+        if (a.id_uzyt == IDUzytkownika && a.user == Elmevo.Constants.Settings.Login)
         {
 
             var action = await DisplayActionSheet("Co chcesz zrobić?", "Anuluj", null, "Edytuj", "Usuń wpis");

@@ -27,8 +27,8 @@ namespace GardaNor.Views
         private IGeolocator locator;
         SQLiteConnection db_settings;
         SQLiteAsyncConnection db_localization;
-        string settings = Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
-        string localization = Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
+        string settings = System.IO.Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
+        string localization = System.IO.Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
         string selected_district = string.Empty;
         string address = string.Empty;
         string rec = string.Empty;
