@@ -1,0 +1,56 @@
+using System.Net;
+using System.Net.Sockets;
+using AndroidStandIn;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GardaNor.Tests;
+
+// One app on the Android stand-in against the server stand-in on a free 127.0.0.1 port, with a fresh data folder.
+public sealed class Harness : IDisposable
+{
+    readonly WebApplication _server;
+
+    public string Url { get; }
+    public string DataFolder { get; }
+
+    public Harness()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Url = "http://127.0.0.1:" + port + "/";
+        _server = Server.StandInServer.Build(new[] { "--urls", Url });
+        _server.StartAsync().GetAwaiter().GetResult();
+        DataFolder = Path.Combine(Path.GetTempPath(), "elmevo-test-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("ELMEVO_SERVER", Url);
+        Environment.SetEnvironmentVariable("ELMEVO_DATA", DataFolder);
+        Start();
+    }
+
+    // Starts the app as the launcher does (again after Stop, on the same data folder).
+    public void Start() => AndroidStandIn.Device.Start(() => new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer), () => new MainActivity());
+
+    public string Screen => AndroidStandIn.Device.Screen;
+
+    public string Send(string command) => AndroidStandIn.Device.Send(command);
+
+    public string WaitFor(string text, int timeoutMs = 15000) => AndroidStandIn.Device.WaitFor(text, timeoutMs);
+
+    public void Dispose()
+    {
+        AndroidStandIn.Device.Stop();
+        _server.StopAsync().GetAwaiter().GetResult();
+        ((IAsyncDisposable)_server).DisposeAsync().AsTask().GetAwaiter().GetResult();
+        try
+        {
+            Directory.Delete(DataFolder, true);
+        }
+        catch (IOException)
+        {
+        }
+    }
+}
