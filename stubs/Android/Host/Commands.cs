@@ -140,7 +140,7 @@ namespace AndroidStandIn
                 ?? throw new CommandError("nie ma pola: " + name);
         }
 
-        static string PlaceholderOf(Element element) => (element as InputView)?.Placeholder ?? (element as Picker)?.Title;
+        static string PlaceholderOf(Element element) => (element as InputView)?.Placeholder ?? (element as Picker)?.Title ?? (element as MauiEx.AutoSuggestBox)?.PlaceholderText;
 
         static void Type(Element element, string text)
         {

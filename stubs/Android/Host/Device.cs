@@ -24,6 +24,7 @@ namespace AndroidStandIn
                 Activities.Reset();
                 Dialogs.Open.Clear();
                 Screens.Reset();
+                Screens.ListenForNotifications();
                 Loop.Send(_ =>
                 {
                     var application = createApplication();

@@ -147,7 +147,7 @@ namespace Android.Gms.Location
         {
             if (!client.IsConnected)
                 throw new InvalidOperationException("GoogleApiClient is not connected");
-            var on = true;
+            var on = GeolocatorPlugin.CrossGeolocator.Current.IsGeolocationEnabled;
             return Task.FromResult(new LocationSettingsResult(new Statuses(on ? CommonStatusCodes.Success : CommonStatusCodes.ResolutionRequired)));
         }
     }
