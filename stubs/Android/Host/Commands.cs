@@ -142,8 +142,25 @@ namespace AndroidStandIn
 
         static string PlaceholderOf(Element element) => (element as InputView)?.Placeholder ?? (element as Picker)?.Title ?? (element as MauiEx.AutoSuggestBox)?.PlaceholderText;
 
+        // Android moves focus only between focusable views (fields, pickers); tapping a button leaves it where it is.
+        static VisualElement _focused;
+
+        internal static void Reset() => _focused = null;
+
+        static void Focus(VisualElement element)
+        {
+            if (_focused == element)
+                return;
+            if (_focused != null)
+                ((IView)_focused).IsFocused = false;
+            _focused = element;
+            if (element != null)
+                ((IView)element).IsFocused = true;
+        }
+
         static void Type(Element element, string text)
         {
+            Focus(element as VisualElement);
             if (TypePackage(element, text))
                 return;
             if (element is not InputView input)
@@ -154,6 +171,19 @@ namespace AndroidStandIn
         }
 
         static void Pick(Element element, string choice)
+        {
+            Focus(element as VisualElement);
+            try
+            {
+                Choose(element, choice);
+            }
+            finally
+            {
+                Focus(null);
+            }
+        }
+
+        static void Choose(Element element, string choice)
         {
             switch (element)
             {

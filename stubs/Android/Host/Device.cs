@@ -25,6 +25,7 @@ namespace AndroidStandIn
                 Dialogs.Open.Clear();
                 Screens.Reset();
                 Screens.ListenForNotifications();
+                Commands.Reset();
                 Loop.Send(_ =>
                 {
                     var application = createApplication();

@@ -123,7 +123,10 @@ namespace AndroidStandIn
             _inner = inner;
         }
 
-        public object GetService(Type serviceType) => serviceType == typeof(IServiceProvider) ? this : _inner.GetService(serviceType);
+        // As MAUI's Android root context does, the UI thread's dispatcher is the app's.
+        public object GetService(Type serviceType) => serviceType == typeof(IServiceProvider) ? this
+            : serviceType == typeof(Microsoft.Maui.Dispatching.IDispatcher) ? Device.Loop.Dispatcher
+            : _inner.GetService(serviceType);
 
         public object GetKeyedService(Type serviceType, object serviceKey)
         {
