@@ -17,8 +17,9 @@ public static class PopupExtensions
         void Appeared(object sender, EventArgs e)
         {
             page.Appearing -= Appeared;
-            if (page.Dispatcher != null)
-                page.Dispatcher.Dispatch(() => _ = page.Navigation.PushModalAsync(host, false));
+            var dispatcher = Dispatcher.GetForCurrentThread();
+            if (dispatcher != null)
+                dispatcher.Dispatch(() => _ = page.Navigation.PushModalAsync(host, false));
             else
                 _ = page.Navigation.PushModalAsync(host, false);
         }

@@ -35,7 +35,7 @@ public class Map : View
             if (cameraMoved || value == null)
                 return;
             CameraPosition = value.Position;
-            Dispatcher?.Dispatch(() => { if (!cameraMoved) CameraIdled?.Invoke(this, new CameraIdledEventArgs()); });
+            Microsoft.Maui.Dispatching.Dispatcher.GetForCurrentThread()?.Dispatch(() => { if (!cameraMoved) CameraIdled?.Invoke(this, new CameraIdledEventArgs()); });
         }
     }
 
