@@ -1,4 +1,3 @@
-using Elmevo.Helpers;
 using Elmevo.Models;
 using Elmevo.ViewModel;
 using Maui.GoogleMaps;
@@ -21,7 +20,7 @@ namespace GardaNor
             // The camera starts on a wide view at zoom 4 so something is shown while the district
             // data loads; it is moved again once GetDetailedMap answers.
             await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(52.251363, 21.026031), 4, 0, 0)));
-            if (await Permissions.RequestAsync<Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
+            if (await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>() == PermissionStatus.Granted)
             {
                 // Location permission was granted
                 map.MapType = Maui.GoogleMaps.MapType.Hybrid;
@@ -163,14 +162,14 @@ namespace GardaNor
                                     // If the chosen start hour is already past today, both ends
                                     // move to tomorrow, so a start of 06:00 picked at 14:00 is
                                     // read as 06:00 the next day.
-                                    if (Hours1.Time.Hours < DateTime.Now.Hour)
+                                    if (Hours1.Time.Value.Hours < DateTime.Now.Hour)
                                     {
                                         h1 = DateTime.Now.Date.AddDays(1) + Hours1.Time;
                                         h2 = DateTime.Now.Date.AddDays(1) + Hours2.Time;
                                     }
                                     // An end hour before the start hour means the window crosses
                                     // midnight, e.g. 20:00 to 04:00 ends on the following day.
-                                    if (Hours2.Time.Hours < Hours1.Time.Hours)
+                                    if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
                                         h2 = DateTime.Now.Date.AddDays(1) + Hours2.Time;
 
                                     // Start and End are parsed with the current culture, so they
@@ -248,12 +247,12 @@ namespace GardaNor
                                 {
                                     var h1x = DateTime.Now.Date + Hours1.Time;
                                     var h2x = DateTime.Now.Date + Hours2.Time;
-                                    if (Hours1.Time.Hours < DateTime.Now.Hour)
+                                    if (Hours1.Time.Value.Hours < DateTime.Now.Hour)
                                     {
                                         h1x = DateTime.Now.Date.AddDays(1) + Hours1.Time;
                                         h2x = DateTime.Now.Date.AddDays(1) + Hours2.Time;
                                     }
-                                    if (Hours2.Time.Hours < Hours1.Time.Hours)
+                                    if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
                                         h2x = DateTime.Now.Date.AddDays(1) + Hours2.Time;
 
                                     DateTime dty = Convert.ToDateTime(ont.Start);
