@@ -1,3 +1,2 @@
 // Stand-in for the servers the app calls: club backend, app portal, APK download, ZIPOD, weather (issue 4).
-var app = WebApplication.CreateBuilder(args).Build();
-app.Run();
+Server.StandInServer.Build(args).Run();
