@@ -32,14 +32,14 @@ public partial class Edycja : ContentPage
     {
         Spinner.IsVisible = true;
         OverlayShadow.IsVisible = true;
-        // This flag stops Save_Clicked from calling SaveEdit(false), so the finish path saves only
-        // through SaveEdit(true) below.
+        // This flag stops Save_Clicked from calling Addrow2Clicked(false), so the finish path saves only
+        // through Addrow2Clicked(true) below.
         finishClicked = true;
         
         // Save_Clicked is async void and is not awaited. It runs until its first await, and then
-        // SaveEdit(true) starts.
+        // Addrow2Clicked(true) starts.
         Save_Clicked(sender, e);
-        await SaveEdit(true);
+        await Addrow2Clicked(true);
     }
 
  
@@ -231,9 +231,9 @@ public partial class Edycja : ContentPage
         for (int i = 0; i <= _datePickers.Count - 1; i++)
         {
             #region Walikacja dat
-            TimeSpan time2 = _timePickers[i].Time;
+            TimeSpan time2 = _timePickers[i].Time.Value;
 
-            DateTime date2 = _datePickers[i].Date;
+            DateTime date2 = _datePickers[i].Date.Value;
 
             // Only the time of day is added to the picked date. For example, a date at 00:00 with
             // a time of 14:30:15 becomes 14:30:15 on that day.
@@ -241,11 +241,11 @@ public partial class Edycja : ContentPage
             date2 = date2.AddMinutes(time2.Minutes);
             date2 = date2.AddSeconds(time2.Seconds);
 
-            DateTime endDate = data_end.Date;
+            DateTime endDate = data_end.Date.Value;
             // The end limit gets no seconds. With an end of 18:00, a harvest at 18:00:30 is after
             // endDate and is rejected.
-            endDate = endDate.AddHours(Hours2.Time.Hours);
-            endDate = endDate.AddMinutes(Hours2.Time.Minutes);
+            endDate = endDate.AddHours(Hours2.Time.Value.Hours);
+            endDate = endDate.AddMinutes(Hours2.Time.Value.Minutes);
 
             // czy wszystkie daty są poprawne
             if (date2.Ticks < this.StartDate.Ticks || date2.Ticks > endDate.Ticks)
@@ -342,7 +342,7 @@ public partial class Edycja : ContentPage
             // When finishClicked is set, a valid form shows no message here and is saved by
             // Finish_Clicked instead.
             if(!finishClicked)
-            await SaveEdit(false);
+            await Addrow2Clicked(false);
         }
         #endregion
 

@@ -2,17 +2,12 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using Elmevo.Constants;
 using Elmevo.db;
-using Elmevo.JSONModel;
 using Elmevo.Services;
 using GardaNor;
 using GeolocatorPlugin;
 using GeolocatorPlugin.Abstractions;
-using Mopups.Services;
 using Newtonsoft.Json;
-using SMSC.Class;
-using SMSC.Model;
 using SQLite;
-using TravelMap.Map;
 using IDispatcherTimer = Microsoft.Maui.Dispatching.IDispatcherTimer;
 
 namespace GardaNor;
@@ -181,7 +176,7 @@ public partial class Edycja : ContentPage
         {
             idbook.SetBinding(Label.TextProperty, new Binding("Book"));
             name.SetBinding(Label.TextProperty, new Binding("Name"));
-            hunt_ex.SetBinding(Switch.IsToggledProperty, new Binding("Exhunting"));
+            hunt_ex.SetBinding(Microsoft.Maui.Controls.Switch.IsToggledProperty, new Binding("Exhunting"));
             // A failure binding the end hour is swallowed on its own so the remaining bindings
             // still get set.
             try
