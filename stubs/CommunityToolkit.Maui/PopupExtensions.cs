@@ -38,5 +38,5 @@ sealed class PopupHostPage : ContentPage
         BackgroundColor = options.PageOverlayColor;
     }
 
-    protected override bool OnBackButtonPressed() => !options.CanBeDismissedByTappingOutsideOfPopup;
+    protected override bool OnBackButtonPressed() => !options.CanBeDismissedByTappingOutsideOfPopup || base.OnBackButtonPressed();
 }

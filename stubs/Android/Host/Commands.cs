@@ -28,8 +28,13 @@ namespace AndroidStandIn
             }
         }
 
+        // While a dialog is open, the page under it takes no touches.
+        static readonly string[] Touches = { "tap", "type", "pick", "toggle", "select", "toolbar", "menu", "mapclick", "maplongclick", "pin", "polygon", "polyline" };
+
         static void Execute(string verb, string rest)
         {
+            if (Dialogs.Top != null && Touches.Contains(verb))
+                throw new CommandError("okno dialogowe czeka na odpowiedź (answer <przycisk> lub back)");
             switch (verb)
             {
                 case "tap":

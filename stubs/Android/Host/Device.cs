@@ -20,6 +20,7 @@ namespace AndroidStandIn
                 Loop = new UiLoop();
                 DispatcherProvider.SetCurrent(new LoopDispatcherProvider());
                 Essentials.Install();
+                DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, AndroidFontSizes>();
                 Gallery.Seed();
                 Activities.Reset();
                 Dialogs.Open.Clear();

@@ -134,12 +134,25 @@ namespace AndroidStandIn
             var toolbar = page?.ToolbarItems.ToList();
             if (toolbar == null || toolbar.Count == 0)
                 return;
-            items.Add(new Item { Line = "Pasek: " + string.Join("  ", toolbar.Select(t => "[" + (t.Text ?? t.IconImageSource?.ToString()) + "]")) });
+            items.Add(new Item { Line = "Pasek: " + string.Join("  ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) && t.IconImageSource != null ? Source(t.IconImageSource) : t.Text) + "]")) });
             foreach (var tool in toolbar)
                 items.Add(new Item { Element = tool, Text = tool.Text, Name = tool.StyleId, Tap = () => ((IMenuItemController)tool).Activate() });
         }
 
-        internal static string NameOf(Element element) => element.StyleId ?? element.AutomationId;
+        static readonly System.Reflection.FieldInfo NamesByElement = typeof(NameScope).GetField("_values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+        // x:Name: XAML sets StyleId; names registered in code are found in the name scopes above the element.
+        internal static string NameOf(Element element)
+        {
+            if (element.StyleId != null)
+                return element.StyleId;
+            for (var scope = element; scope != null; scope = scope.Parent)
+                if (NameScope.GetNameScope(scope) is NameScope names && ((Dictionary<object, string>)NamesByElement.GetValue(names)).TryGetValue(element, out var name))
+                    return name;
+            return element.AutomationId;
+        }
+
+        static string Named(string name, string value) => "[" + (string.IsNullOrEmpty(name) ? "" : name + ": ") + value + "]";
 
         static string Show(string text) => text ?? "";
 
@@ -175,25 +188,25 @@ namespace AndroidStandIn
                         Add("[ " + (name ?? Source(image.Source)) + " ]", null, tapImage);
                     return;
                 case Entry entry:
-                    Add("[" + (name ?? entry.Placeholder) + ": " + (string.IsNullOrEmpty(entry.Text) ? "" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text) + "]", null);
+                    Add(Named(name ?? entry.Placeholder, string.IsNullOrEmpty(entry.Text) ? "" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text));
                     return;
                 case Editor editor:
-                    Add("[" + (name ?? editor.Placeholder) + ": " + Show(editor.Text) + "]", null);
+                    Add(Named(name ?? editor.Placeholder, Show(editor.Text)));
                     return;
                 case SearchBar search:
-                    Add("[" + (name ?? search.Placeholder) + ": " + Show(search.Text) + "]", null);
+                    Add(Named(name ?? search.Placeholder, Show(search.Text)));
                     return;
                 case Picker picker:
-                    Add("[" + (name ?? picker.Title) + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") + " ▾] " + string.Join(" | ", picker.Items), null);
+                    Add(Named(name ?? picker.Title, (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") + " ▾") + " " + string.Join(" | ", picker.Items));
                     return;
                 case DatePicker date:
-                    Add("[" + name + ": " + date.Date?.ToString(string.IsNullOrEmpty(date.Format) ? "d" : date.Format, CultureInfo.CurrentCulture) + "]", null);
+                    Add(Named(name, date.Date?.ToString(string.IsNullOrEmpty(date.Format) ? "d" : date.Format, CultureInfo.CurrentCulture)));
                     return;
                 case TimePicker time:
-                    Add("[" + name + ": " + (time.Time is TimeSpan t ? DateTime.Today.Add(t).ToString(string.IsNullOrEmpty(time.Format) ? "HH:mm" : time.Format, CultureInfo.CurrentCulture) : "") + "]", null);
+                    Add(Named(name, time.Time is TimeSpan t ? DateTime.Today.Add(t).ToString(string.IsNullOrEmpty(time.Format) ? "HH:mm" : time.Format, CultureInfo.CurrentCulture) : ""));
                     return;
                 case Switch toggle:
-                    Add("[" + name + ": " + (toggle.IsToggled ? "wł." : "wył.") + "]", null);
+                    Add(Named(name, toggle.IsToggled ? "wł." : "wył."));
                     return;
                 case CheckBox check:
                     Add("[" + (check.IsChecked ? "x" : " ") + "] " + name, null);
@@ -202,10 +215,10 @@ namespace AndroidStandIn
                     Add("(" + (radio.IsChecked ? "•" : " ") + ") " + radio.Content, radio.Content?.ToString(), () => radio.IsChecked = true);
                     return;
                 case Slider slider:
-                    Add("[" + name + ": " + slider.Value.ToString(CultureInfo.InvariantCulture) + "]", null);
+                    Add(Named(name, slider.Value.ToString(CultureInfo.InvariantCulture)));
                     return;
                 case Stepper stepper:
-                    Add("[" + name + ": " + stepper.Value.ToString(CultureInfo.InvariantCulture) + "]", null);
+                    Add(Named(name, stepper.Value.ToString(CultureInfo.InvariantCulture)));
                     return;
                 case ProgressBar progress:
                     int filled = (int)Math.Round(Math.Clamp(progress.Progress, 0, 1) * 20);
