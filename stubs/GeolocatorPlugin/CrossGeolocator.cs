@@ -13,6 +13,9 @@ public static class CrossGeolocator
     public static void SetPosition(double latitude, double longitude) => current.SetPosition(new Position(latitude, longitude));
 
     public static void SetGeolocationEnabled(bool enabled) => current.SetEnabled(enabled);
+
+    // Host hook: the app starts again on a fresh device (tests): no fix, no listeners.
+    public static void Reset() => current.Reset();
 }
 
 sealed class Geolocator : IGeolocator
@@ -92,6 +95,25 @@ sealed class Geolocator : IGeolocator
         enabled = value;
         if (!value && IsListening)
             PositionError?.Invoke(this, new PositionErrorEventArgs());
+    }
+
+    internal void Reset()
+    {
+        TaskCompletionSource<Position>[] woken;
+        lock (gate)
+        {
+            last = null;
+            woken = waiting.ToArray();
+            waiting.Clear();
+        }
+        foreach (var fix in woken)
+            fix.TrySetResult(null);
+        lastReported = null;
+        IsListening = false;
+        enabled = true;
+        DesiredAccuracy = 0;
+        PositionChanged = null;
+        PositionError = null;
     }
 
     // A device that has a fix reports it soon after listening starts.

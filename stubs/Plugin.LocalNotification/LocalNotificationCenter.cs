@@ -17,6 +17,9 @@ public static class LocalNotificationCenter
 
     public static void TapAction(NotificationRequest request, int actionId) => current.TapAction(request, actionId);
 
+    // Host hook: the app starts again on a fresh device (tests): no notifications, categories, permission or listeners.
+    public static void Reset() => current.Reset();
+
     public static MauiAppBuilder UseLocalNotification(this MauiAppBuilder builder)
     {
         builder.Services.AddSingleton(Current);
@@ -104,6 +107,17 @@ sealed class NotificationService : INotificationService
                 ? category.ActionList.ToList()
                 : new List<NotificationAction>();
         }
+    }
+
+    public void Reset()
+    {
+        lock (gate)
+        {
+            categories.Clear();
+            shown.Clear();
+            permitted = false;
+        }
+        NotificationActionTapped = null;
     }
 
     public void TapAction(NotificationRequest request, int actionId)
