@@ -16,6 +16,8 @@ public static class StandInServer
     public static WebApplication Build(string[] args)
     {
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+        // Only the start ("Now listening on ...") and problems are logged, not every request.
+        builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         var app = builder.Build();
         var dane = new Dane(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 
