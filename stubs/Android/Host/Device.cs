@@ -25,6 +25,9 @@ namespace AndroidStandIn
                 Activities.Reset();
                 Dialogs.Open.Clear();
                 Screens.Reset();
+                // A fresh device: no GPS fix, no notifications.
+                GeolocatorPlugin.CrossGeolocator.Reset();
+                Plugin.LocalNotification.LocalNotificationCenter.Reset();
                 Screens.ListenForNotifications();
                 Commands.Reset();
                 Loop.Send(_ =>
