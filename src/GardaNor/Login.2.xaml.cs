@@ -371,7 +371,7 @@ public partial class Login : ContentPage
             // after this method has returned.
             Refresh_Clicked(sender, e);
         }
-        else if(listView.SelectedItem.ToString() == "Tryb Offline")
+        else if(listView.SelectedItem.ToString() == "Tryb offline")
         {
             Offline_Clicked(sender, e);
         }
@@ -395,5 +395,14 @@ public partial class Login : ContentPage
         }
 
         strttolower.ItemsSource = list;
+    }
+
+    private async void Strttolower_Unfocused(object sender, FocusEventArgs e)
+    {
+        // The district picker is reloaded for the identifier just typed or chosen.
+        if (busy_districts.Equals(false))
+        {
+            await Districts();
+        }
     }
 }

@@ -126,6 +126,7 @@ namespace GardaNor
             Grid.SetColumn(strttolower, 0);
             strttolower.SetDynamicResource(BackgroundColorProperty, "backgroundColor");
             strttolower.Focused += Strttolower_Focused;
+            strttolower.Unfocused += Strttolower_Unfocused;
             strttolower.SetDynamicResource(AutoSuggestBox.TextColorProperty, "textColor");
             controlGrid.Children.Add(strttolower);
 

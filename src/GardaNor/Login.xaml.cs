@@ -646,6 +646,12 @@ namespace GardaNor
 
                 BindableLayout.SetItemsSource(listView2, items);
             }
+
+            // The district picker is filled for the identifier shown (the stored one, or "demo").
+            if (busy_districts.Equals(false))
+            {
+                await Districts();
+            }
         }
 
         private async void Light_Theme_Clicked(object sender, EventArgs e)
@@ -693,8 +699,7 @@ namespace GardaNor
 
         private async void Ident_Clicked(object sender, EventArgs e)
         {
-            // Resets the login to the first stored identifier, or to "demo" when none was stored.
-            login.Text = identCollection.FirstOrDefault().Ident;
+            // Resets the identifier to the first stored one, or to "demo" when none was stored.
             strttolower.Text = identCollection.FirstOrDefault().Ident;
             listView2.IsVisible = false;
             // The district picker is reloaded for the identifier now shown.
@@ -719,6 +724,12 @@ namespace GardaNor
         private async void Offline_Clicked(object sender, EventArgs e)
         {
             listView2.IsVisible = false;
+            // Offline work needs only a login.
+            if (string.IsNullOrEmpty(login.Text))
+            {
+                await DisplayAlert("Logowanie", "Proszę wpisać login.", "OK");
+                return;
+            }
             string combinedUrl = string.Empty;
             if (strttolower.Text == "demo" || strttolower.Text == string.Empty)
             {
