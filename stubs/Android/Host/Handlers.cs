@@ -5,7 +5,13 @@ namespace AndroidStandIn
 {
     sealed class PlainElementHandler : ElementHandler<IElement, object>
     {
-        public PlainElementHandler() : base(new PropertyMapper<IElement, PlainElementHandler>())
+        // Application.Quit(): as on Android, the app's activities finish and the app closes.
+        static readonly CommandMapper<IElement, PlainElementHandler> Commands = new()
+        {
+            ["Terminate"] = (handler, element, args) => Activities.FinishAll(),
+        };
+
+        public PlainElementHandler() : base(new PropertyMapper<IElement, PlainElementHandler>(), Commands)
         {
         }
 
