@@ -31,8 +31,15 @@ public sealed class Harness : IDisposable
         Start();
     }
 
-    // Starts the app as the launcher does (again after Stop, on the same data folder).
-    public void Start() => AndroidStandIn.Device.Start(() => new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer), () => new MainActivity());
+    // Starts the app as the launcher does (again after Stop, on the same data folder). As in a new process, the app's
+    // in-memory session (Elmevo.Constants.Settings, but its outside addresses, which the start sets) begins empty.
+    public void Start()
+    {
+        foreach (var p in typeof(Elmevo.Constants.Settings).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+            if (p.CanWrite && (p.Name == "Address" || !p.Name.EndsWith("Address")))
+                p.SetValue(null, p.PropertyType.IsValueType ? Activator.CreateInstance(p.PropertyType) : null);
+        AndroidStandIn.Device.Start(() => new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer), () => new MainActivity());
+    }
 
     public string Screen => AndroidStandIn.Device.Screen;
 

@@ -56,7 +56,16 @@ namespace AndroidStandIn
         public override void Post(SendOrPostCallback d, object state)
         {
             Interlocked.Increment(ref _pending);
-            if (!_queue.TryAdd((d, state)))
+            bool added = false;
+            try
+            {
+                added = _queue.TryAdd((d, state));
+            }
+            catch (InvalidOperationException)
+            {
+                // The app has stopped: late work (an await's continuation, a timer) is dropped.
+            }
+            if (!added)
                 Interlocked.Decrement(ref _pending);
         }
 
