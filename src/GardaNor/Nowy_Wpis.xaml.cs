@@ -888,12 +888,17 @@ public partial class Nowy_Wpis : ContentPage
                 {
                     StringBuilder shootingnumbers = new StringBuilder();
 
+                    foreach (var my in result)
+                    {
+                        var number = my.nr_odst as string;
+                        shootingnumbers.Append(number + ",");
+                        _vm.ShootingNumbers.Add(number);
+                    }
                     if (ShootingNumberPicker.Items.Count > 1)
                     {
                         try
                         {
-                            _vm.ShootingNumbers.Add(shootingnumbers.ToString());
-                            _vm.ShootingNumbers.Last().Remove(shootingnumbers.Length - 1);
+                            _vm.ShootingNumbers.Add(shootingnumbers.ToString().Remove(shootingnumbers.Length - 1));
                         }
                         catch
                         {

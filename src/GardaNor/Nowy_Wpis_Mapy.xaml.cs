@@ -488,8 +488,12 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         else
         {
             StringBuilder sb = new StringBuilder();
-          
-
+            foreach (var item in obj)
+            {
+                string item_odst = item.nr_odst;
+                sb.Append(item_odst + ",");
+                no.Items.Add(item_odst);
+            }
 
             if (no.Items.Count > 1)
             {

@@ -71,7 +71,7 @@ namespace GardaNor
                                 }
                                 else if (Elmevo.Constants.Settings.InformujOZajetymLowisku == "0")
                                 {
-                                    if (item.nazwa_low == name1 && item.nazwa_low_miejsce == name2 && item.anulowano != "T")
+                                    if (item.nazwa_low == name1 && item.miejsce_pol == name2 && item.anulowano != "T")
                                     {
                                         string startDate = ((string)(item.start_pol + item.godz_start)).Replace("-", "").Replace(":", "");
                                         string endDate = ((string)(item.end_pol + item.godz_end)).Replace("-", "").Replace(":", "");

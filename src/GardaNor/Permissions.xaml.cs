@@ -27,6 +27,7 @@ public partial class Permissions : ContentPage, INotifyPropertyChanged
 	public Permissions(bool showPerm)
 	{
 		InitializeComponent();
+		dataGrid.ItemTemplate = new DataTemplate(new lt().LoadDataTemplate);
 		showFull = showPerm;
 		NavigationPage.SetHasBackButton(this, false);
 		BindingContext = _vm = new PermissionViewModel();

@@ -18,7 +18,7 @@ public partial class Wpis_Mapy : FilterableMap
         get { return marker_filter; }
     }
     
-    private bool busy = false;
+    private bool busy = true;
     public Wpis_Mapy()
 	{
 		InitializeComponent();

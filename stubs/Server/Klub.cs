@@ -367,8 +367,8 @@ public class Klub
     }
 
     /// <summary>
-    /// The "Dublet" answer when, in the given time, the hunter has another entry or the same place
-    /// of the same ground is taken by another entry; null when neither.
+    /// The "Dublet" answer when, in the given time, the hunter has another entry; null when not. A
+    /// place taken by another hunter is shared with their consent (the app's Pozwolenie page).
     /// </summary>
     JsonObject Kolizja(JsonObject w, long start, long koniec)
     {
@@ -376,8 +376,6 @@ public class Klub
         {
             if (S(x, "imie_nazwisko") == S(w, "imie_nazwisko"))
                 return Blad($"Myśliwy ma już wpis w tym czasie: {Opis(x)}.", "Dublet");
-            if (S(x, "nr_obw") == S(w, "nr_obw") && S(x, "nazwa_low") == S(w, "nazwa_low") && S(x, "miejsce_pol") == S(w, "miejsce_pol"))
-                return Blad($"To miejsce jest już zajęte: {Opis(x)}.", "Dublet");
         }
         return null;
     }
@@ -411,7 +409,7 @@ public class Klub
             return kolizja;
         if (S(k["ustawienia"], "BlokujCzasPoPolowaniu") == "1")
         {
-            long pauza = long.Parse(S(k["ustawienia"], "pauza"), Dane.Inv) * 60;
+            long pauza = long.Parse(S(k["ustawienia"], "pauza"), Dane.Inv);
             if (Wpisy.Any(x => Aktywny(x) && S(x, "imie_nazwisko") == S(w, "imie_nazwisko") && S(x, "nr_obw") == S(w, "nr_obw") && S(x, "nazwa_low") == S(w, "nazwa_low")
                 && Koniec(x) <= Start(w) && Start(w) < Koniec(x) + pauza))
                 return Blad("Po zakończeniu polowania w tym łowisku obowiązuje przerwa: ", "Pauza");
