@@ -45,6 +45,8 @@ namespace AndroidStandIn
             if (element is Window window)
             {
                 window.DescendantAdded += (_, e) => AttachPages(e.Element, context);
+                // A web view shown with an address has "loaded" it (the screen prints the address), as the platform reports.
+                window.DescendantAdded += (_, e) => { if (e.Element is WebView web && web.Source is UrlWebViewSource url) Device.Loop.Post(() => ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, url, url.Url, WebNavigationResult.Success))); };
                 AttachPages(window, context);
             }
         }

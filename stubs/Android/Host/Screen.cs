@@ -177,7 +177,7 @@ namespace AndroidStandIn
                         Add(text, text, GestureTap(view));
                     return;
                 case Button button:
-                    Add("[ " + button.Text + " ]" + (button.IsEnabled ? "" : " (nieaktywny)"), button.Text, button.IsEnabled ? button.SendClicked : null);
+                    Add("[ " + button.Text + " ]" + (button.ImageSource != null ? " " + Source(button.ImageSource) : "") + (button.IsEnabled ? "" : " (nieaktywny)"), button.Text, button.IsEnabled ? button.SendClicked : null);
                     return;
                 case ImageButton imageButton:
                     Add("[ " + (name ?? Source(imageButton.Source)) + " ]", null, imageButton.IsEnabled ? imageButton.SendClicked : null);
