@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.Maui.Controls.Shapes;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Layouts;
 
 namespace GardaNor;
@@ -404,5 +405,17 @@ public partial class Edycja : ContentPage
         {
             Children = { scroll, map1, OverlayShadow, Spinner }
         };
+
+        var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+        NameScope.SetNameScope(this, nameScope);
+        nameScope.RegisterName("hunt_ex", hunt_ex);
+        nameScope.RegisterName("cancel", cancel);
+        nameScope.RegisterName("data_end", data_end);
+        nameScope.RegisterName("Hours2", Hours2);
+        nameScope.RegisterName("comments", comments);
+        nameScope.RegisterName("shoots", shoots);
+        nameScope.RegisterName("mail", mail);
+        nameScope.RegisterName("hunterMails", hunterMails);
+        nameScope.RegisterName("mapStyle", mapStyle);
     }
 }

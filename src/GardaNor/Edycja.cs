@@ -374,9 +374,9 @@ namespace GardaNor;
 
 				pozyskanieMiejsce = new Entry { BackgroundColor = theme.Equals("light") ? Color.FromArgb("#ffffff") : Color.FromArgb("#414040"), TextColor = theme.Equals("light") ? Colors.Black : Colors.White, Placeholder = "Miejsce pozyskania", FontSize = 16, PlaceholderColor = theme.Equals("light") ? Colors.Black : Colors.White, IsVisible = false };
 				_placeEntry.Add(pozyskanieMiejsce);
-				pozyskanieWiek = new Entry { WidthRequest = 110, BackgroundColor = theme.Equals("light") ? Color.FromArgb("#ffffff") : Color.FromArgb("#414040"), TextColor = theme.Equals("light") ? Colors.Black : Colors.White, Placeholder = "Wiek w mies.", FontSize = 16, Keyboard = Keyboard.Numeric, PlaceholderColor = theme.Equals("light") ? Colors.Black : Colors.White, IsVisible = false };
+				pozyskanieWiek = new Entry { WidthRequest = 110, BackgroundColor = theme.Equals("light") ? Color.FromArgb("#ffffff") : Color.FromArgb("#414040"), TextColor = theme.Equals("light") ? Colors.Black : Colors.White, Placeholder = "Wiek w mies.", StyleId = "wiek" + (count + 1), FontSize = 16, Keyboard = Keyboard.Numeric, PlaceholderColor = theme.Equals("light") ? Colors.Black : Colors.White, IsVisible = false };
 				_wiek.Add(pozyskanieWiek);
-				pozyskaniePlec = new Picker { WidthRequest = 110, Title = "Płeć dzika", FontSize = 16, TitleColor = theme.Equals("light") ? Colors.Black : Colors.White, TextColor = theme.Equals("light") ? Colors.Black : Colors.White, BackgroundColor = theme.Equals("light") ? Color.FromArgb("#ffffff") : Color.FromArgb("#414040"), ItemsSource = new List<string> { "Samiec", "Samica" }, IsVisible = false };
+				pozyskaniePlec = new Picker { WidthRequest = 110, Title = "Płeć dzika", StyleId = "plec" + (count + 1), FontSize = 16, TitleColor = theme.Equals("light") ? Colors.Black : Colors.White, TextColor = theme.Equals("light") ? Colors.Black : Colors.White, BackgroundColor = theme.Equals("light") ? Color.FromArgb("#ffffff") : Color.FromArgb("#414040"), ItemsSource = new List<string> { "Samiec", "Samica" }, IsVisible = false };
 				pozyskaniePlec.Focused += (a, b) => { pozyskaniePlec.TitleColor = theme.Equals("light") ? Colors.Black : Colors.White; };
 				pozyskaniePlec.Unfocused += (a, b) => { pozyskaniePlec.TitleColor = theme.Equals("light") ? Colors.Black : Colors.White; };
 				_plec.Add(pozyskaniePlec);

@@ -36,4 +36,19 @@ public partial class Ewidencja
         else
             await GetNowAsync();
     }
+
+    private async void Edit_Clicked(object sender, EventArgs e)
+    {
+        await Navigation.PushAsync(new Edycja(edit.StartDate, nrOdstrz) { BindingContext = edit });
+    }
+
+    private void call_Clicked(object sender, EventArgs e)
+    {
+        PhoneDialer.Default.Open(phone);
+    }
+
+    private async void sms_Clicked(object sender, EventArgs e)
+    {
+        await Sms.Default.ComposeAsync(new SmsMessage("", phone));
+    }
 }

@@ -351,6 +351,11 @@ public class Klub
         return r;
     }
 
+    /// <summary>
+    /// The hunter of an edited entry: the app sends the register row's name, "Nazwisko Imię / nr_odst".
+    /// </summary>
+    static string Mysliwy(string imieNazwisko) => imieNazwisko.Split(" / ")[0];
+
     static string Opis(JsonObject w) =>
         $"{S(w, "imie_nazwisko")}, {S(w, "nazwa_low")} {S(w, "miejsce_pol")}, {S(w, "start_pol")} {S(w, "godz_start")[..5]} - {S(w, "end_pol")} {S(w, "godz_end")[..5]}";
 
@@ -429,7 +434,7 @@ public class Klub
         if (w == null)
             return "";
         var proba = (JsonObject)w.DeepClone();
-        proba["imie_nazwisko"] = F("imie_nazwisko");
+        proba["imie_nazwisko"] = Mysliwy(F("imie_nazwisko"));
         return (JsonNode)Kolizja(proba, Start(w), long.Parse(F("str_end_pol"), Dane.Inv)) ?? "";
     }
 
@@ -446,7 +451,7 @@ public class Klub
         foreach (var key in new[] { "ilosc_shot", "info", "smsinfo", "nr_rejestracyjny", "miejscowosc", "marka_pojazdu", "imie_nazwisko", "poprawial",
             "miejsce_pol", "nazwa_low_miejsce", "adres_lowczego", "dewizowe", "anulowano", "powiadom_lowczego" })
             if (f.ContainsKey(key))
-                w[key] = F(key);
+                w[key] = key == "imie_nazwisko" ? Mysliwy(F(key)) : F(key);
 
         string id = S(w, "id_book");
         A("pozyskania").RemoveAll(p => S(p, "id_book") == id);
@@ -516,7 +521,7 @@ public class Klub
 
     JsonNode PokazOdstrzaly()
     {
-        var lista = T("odstrzaly").Where(o => S(o, "nr_obw") == F("nr_obw") && S(o, "imie_nazwisko") == F("imie_nazwisko") && Wazny(o)).ToList();
+        var lista = T("odstrzaly").Where(o => S(o, "nr_obw") == F("nr_obw") && S(o, "imie_nazwisko") == Mysliwy(F("imie_nazwisko")) && Wazny(o)).ToList();
         return lista.Count == 0 ? Blad("Brak ważnego odstrzału.", "Brak") : Ok(lista.Select(o => Wybierz(o, "id_odst", "nr_odst")));
     }
 

@@ -136,7 +136,7 @@ namespace AndroidStandIn
                 return;
             items.Add(new Item { Line = "Pasek: " + string.Join("  ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) && t.IconImageSource != null ? Source(t.IconImageSource) : t.Text) + "]")) });
             foreach (var tool in toolbar)
-                items.Add(new Item { Element = tool, Text = tool.Text, Name = tool.StyleId, Tap = () => ((IMenuItemController)tool).Activate() });
+                items.Add(new Item { Element = tool, Text = string.IsNullOrEmpty(tool.Text) && tool.IconImageSource != null ? Source(tool.IconImageSource) : tool.Text, Name = tool.StyleId, Tap = () => ((IMenuItemController)tool).Activate() });
         }
 
         static readonly System.Reflection.FieldInfo NamesByElement = typeof(NameScope).GetField("_values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
