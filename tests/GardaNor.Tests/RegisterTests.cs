@@ -1,0 +1,212 @@
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace GardaNor.Tests;
+
+// Issue 8: the hunting register (job 11), editing an entry / ending a hunt / recording the harvest and the ZIPOD report (job 12).
+public class RegisterTests
+{
+    static readonly string Today = DateTime.Today.ToString("yyyy-MM-dd");
+
+    // Nowak Piotr's hunt running today (seed entry 1: today 00:00 until tomorrow 12:00).
+    static readonly string Running = "Nowak Piotr / 101/20 | Dąbrowa | Od: " + Today;
+
+    // Logs in through the Login page and gets past the tip popup and the messages to confirm, to the menu.
+    static Harness LogIn(string login, string password, string club = "demo")
+    {
+        var app = new Harness();
+        app.WaitFor("Zaloguj");
+        if (club != "demo")
+            app.Send("type strttolower " + club);
+        app.Send("toolbar Odśwież obwody");
+        app.Send("type login " + login);
+        app.Send("type password " + password);
+        app.Send("tap Zaloguj");
+        var until = DateTime.UtcNow.AddSeconds(30);
+        while (!app.Screen.Contains("[ Ewidencja ]"))
+        {
+            var screen = app.Screen;
+            if (screen.Contains("Wiesz już wszystko"))
+                app.Send("back");
+            else if (screen.Contains("Komunikaty do zatwierdzenia"))
+                app.Send("tap Potwierdź");
+            else
+                Thread.Sleep(100);
+            Assert.True(DateTime.UtcNow < until, "No menu after login:\n" + screen);
+        }
+        return app;
+    }
+
+    // Opens the register and the edit page of the running hunt.
+    static void OpenRunningHunt(Harness app)
+    {
+        app.Send("tap Ewidencja");
+        app.WaitFor(Running);
+        app.Send("select " + Running);
+        app.Send("tap Edytuj");
+        app.WaitFor("[hunterMails:");
+    }
+
+    // A boar row: species, carcass use and weight; the count is fixed to 1 for big game.
+    static void AddBoar(Harness app, int row, string weight)
+    {
+        app.Send("toolbar add25");
+        app.Send($"pick animal{row} Dzik");
+        app.Send("pick Przeznaczenie Punkt skupu");
+        app.Send($"type weight{row} {weight}");
+    }
+
+    static JsonNode Server(Harness app, params (string, string)[] form)
+    {
+        using var http = new HttpClient();
+        var reply = http.PostAsync(app.Url + "AndroidCross.php", new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)))).GetAwaiter().GetResult();
+        return JsonNode.Parse(reply.Content.ReadAsStringAsync().GetAwaiter().GetResult());
+    }
+
+    static int Done(JsonNode list, string species) => int.Parse(list.AsArray().First(r => (string)r["Gatunek"] == species)["Wykonano"].ToString());
+
+    [Fact]
+    public void RegisterListsEntriesFiltersThemAndShowsDetails()
+    {
+        using var app = LogIn("Nowak Piotr", "piotr123");
+        app.Send("tap Ewidencja");
+        var screen = app.WaitFor(Running);
+        Assert.Contains("Kowalski Jan / 101/12 | Olszyny", screen);
+        Assert.Contains("Wiśniewski Adam /  | Pod Lasem", screen);
+
+        screen = app.Send("pick district 102");
+        Assert.Contains("Wiśniewski Adam / 102/03 | Zagórze", screen);
+        Assert.DoesNotContain("Dąbrowa", screen);
+        app.Send("pick district 101");
+        screen = app.Send("pick hunts Aktualne");
+        Assert.Contains(Running, screen);
+        Assert.DoesNotContain("Olszyny", screen);
+
+        screen = app.Send("select " + Running);
+        Assert.Contains("Polowanie na dziki", screen);
+        Assert.Contains("[ Edytuj ]", screen);
+        Assert.Contains("» telefon: 600300400", app.Send("tap Zadzwoń"));
+        Assert.Contains("» SMS do 600300400", app.Send("tap SMS"));
+    }
+
+    [Fact]
+    public void EditEndsTheHuntRecordsTheGameAndReportsTheBoarToZipod()
+    {
+        using var app = LogIn("Nowak Piotr", "piotr123");
+        var plan = Server(app, ("method", "PokazPlan"), ("nr_obw", "101"))["tab"];
+        var permits = Server(app, ("method", "MojeOdstrzaly"), ("login", "Nowak Piotr"))["tab"][0]["Odstrzal"];
+        OpenRunningHunt(app);
+        app.Send("pick data_end " + Today);
+        app.Send("pick Hours2 23:59");
+        app.Send("type shoots 1");
+        AddBoar(app, 1, "70");
+        app.Send("pick plec1 Samiec");
+        app.Send("type wiek1 14");
+        app.Send("gps 50.8229 19.1151");
+        Assert.Contains("[0.00000: 50.82290]", app.Send("tap z GPS"));
+        app.Send("tap Dodaj zdjęcie - Id:0");
+        Assert.Contains("Dodano zdjęcie. Ilość zdjęć: 1", app.Send("answer Dodaj zdjęcie"));
+        app.Send("answer OK");
+        app.Send("toolbar add25");
+        app.Send("pick animal2 Sarna");
+        app.Send("type count2 1");
+
+        Assert.Contains("Czy chcesz wysłać dane do ZIPOD?", app.Send("tap Zapisz"));
+        Assert.Contains("Zapisano poprawnie w systemie ZIPOD", app.Send("answer Tak"));
+        Assert.Contains("Zapisano poprawnie.", app.Send("answer OK"));
+        var screen = app.Send("answer OK");
+        Assert.Contains($"Nowak Piotr / 101/20 | Dąbrowa | Od: {Today} | 00:00 | Do: {Today} | 23:59 | Strzały: 1 | Pozyskano: 2", screen);
+        screen = app.Send("select " + Running);
+        Assert.Contains("Dzik - 1szt.", screen);
+        Assert.Contains("Sarna - 1szt.", screen);
+
+        var boar = Server(app, ("method", "PokazSzczegolyPolowania"), ("id_book", "1"))["tab"][0];
+        Assert.StartsWith("ZIPOD/", (string)boar["zipod"]);
+        Assert.Equal("14", (string)boar["wiek"]);
+        Assert.Equal(Done(plan, "Dzik") + 1, Done(Server(app, ("method", "PokazPlan"), ("nr_obw", "101"))["tab"], "Dzik"));
+        var after = Server(app, ("method", "MojeOdstrzaly"), ("login", "Nowak Piotr"))["tab"][0]["Odstrzal"];
+        Assert.Equal(Done(permits, "Sarna") + 1, Done(after, "Sarna"));
+    }
+
+    [Fact]
+    public void SaveRefusesMoreBigGameThanShotsAndABoarWithoutAge()
+    {
+        using var app = LogIn("Nowak Piotr", "piotr123");
+        OpenRunningHunt(app);
+        app.Send("pick data_end " + Today);
+        app.Send("pick Hours2 23:59");
+        AddBoar(app, 1, "55");
+        Assert.Contains("Ilość strzałów nie może być mniejsza od liczby upolowanej zwierzyny", app.Send("tap Zapisz"));
+        app.Send("answer OK");
+        app.Send("type shoots 1");
+        Assert.Contains("Brak podanego wieku dzika.", app.Send("tap Zapisz"));
+        app.Send("answer OK");
+        Assert.Equal(0, Server(app, ("method", "PokazSzczegolyPolowania"), ("id_book", "1"))["tab"].AsArray().Count);
+    }
+
+    [Fact]
+    public void ZipodNeedsAPhotoAndADeclinedReportSavesWithoutItsId()
+    {
+        using var app = LogIn("Nowak Piotr", "piotr123");
+        OpenRunningHunt(app);
+        app.Send("pick data_end " + Today);
+        app.Send("pick Hours2 23:59");
+        app.Send("type shoots 1");
+        AddBoar(app, 1, "55");
+        app.Send("type wiek1 8");
+        app.Send("tap z mapy");
+        app.Send("mapclick 50.8111 19.1222");
+        Assert.Contains("[0.00000: 19.12220]", app.Send("toolbar ok"));
+        app.Send("tap Zapisz");
+        Assert.Contains("Formularz jest nie poprawnie wypełniony. Dodaj zdjęcia.", app.Send("answer Tak"));
+        app.Send("answer OK");
+        app.Send("tap Zapisz");
+        Assert.Contains("Zapisano poprawnie.", app.Send("answer Nie"));
+        var boar = Server(app, ("method", "PokazSzczegolyPolowania"), ("id_book", "1"))["tab"][0];
+        Assert.Equal("", (string)boar["zipod"]);
+        Assert.Equal("50.8111", (string)boar["lat"]);
+    }
+
+    [Fact]
+    public void FinishEndsTheHuntNowAndItsEndIsThenLocked()
+    {
+        using var app = LogIn("Nowak Piotr", "piotr123");
+        OpenRunningHunt(app);
+        app.Send("tap Zakończ teraz i Zapisz");
+        var screen = app.Send("answer OK");
+        var end = ((string)Server(app, ("method", "PokazEwidencje"), ("nr_obw", "101"))["tab"][0]["godz_end"])[..5];
+        Assert.Contains($"{Running} | 00:00 | Do: {Today} | {end} |", screen);
+        Assert.True(TimeSpan.Parse(end) <= DateTime.Now.TimeOfDay);
+
+        app.Send("select " + Running);
+        app.Send("tap Edytuj");
+        app.WaitFor("[hunterMails:");
+        Assert.Contains("[ Zakończ teraz i Zapisz ] (nieaktywny)", app.Screen);
+        screen = app.Send("pick data_end " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+        Assert.Contains("Polowanie dobiegło końca. Nie można zmienić daty zakończenia.", screen);
+        Assert.Contains("[data_end: " + Today + "]", screen);
+    }
+
+    [Fact]
+    public void EditIsOfferedOnlyForRunningEntriesAndNotToControllers()
+    {
+        using (var app = LogIn("Kowalski Jan", "jan123"))
+        {
+            app.Send("tap Ewidencja");
+            app.WaitFor(Running);
+            var screen = app.Send("select Kowalski Jan / 101/12");
+            Assert.Contains("Dzik - 1szt.", screen);
+            Assert.DoesNotContain("[ Edytuj ]", screen);
+            screen = app.Send("select Wiśniewski Adam /  | Pod Lasem");
+            Assert.Contains("Deszcz", screen);
+            Assert.Contains("[ Zadzwoń ] (nieaktywny)", screen);
+            Assert.DoesNotContain("[ Edytuj ]", screen);
+        }
+        using (var app = LogIn("Kontrola PZŁ", "kontrola1", "darzbor"))
+        {
+            app.Send("tap Ewidencja");
+            app.WaitFor("• 301/2 | Borek");
+            Assert.DoesNotContain("Miejsce:", app.Send("select 301/2"));
+        }
+    }
+}
