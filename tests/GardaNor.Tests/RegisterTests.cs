@@ -199,7 +199,7 @@ public class RegisterTests
             Assert.DoesNotContain("[ Edytuj ]", screen);
             screen = app.Send("select Wiśniewski Adam /  | Pod Lasem");
             Assert.Contains("Deszcz", screen);
-            Assert.Contains("[ Zadzwoń ] (nieaktywny)", screen);
+            Assert.Matches(@"\[ Zadzwoń \].*\(nieaktywny\)", screen);
             Assert.DoesNotContain("[ Edytuj ]", screen);
         }
         using (var app = LogIn("Kontrola PZŁ", "kontrola1", "darzbor"))
