@@ -51,7 +51,8 @@ public class EntryTests
         var start = NextHour;
         app.Send("type comments Na dziki");
         SaveOlszyny(app, "101/12", start, start.AddHours(2));
-        var screen = app.WaitFor("Darz Bór!");
+        app.WaitFor("Darz Bór!");
+        var screen = app.Send("answer OK");
         Assert.Contains("== < Ewidencja ==", screen);
         Assert.Contains(screen.Split('\n'), l => l.Contains("Kowalski Jan / 101/12 | Olszyny") && l.Contains(start.ToString("HH:mm")) && l.Contains("Na dziki"));
     }
@@ -73,7 +74,8 @@ public class EntryTests
         app.Send("pick no 101/12");
         app.Send("type comments Z mapy");
         app.Send("tap Zapisz");
-        screen = app.WaitFor("Darz Bór!");
+        app.WaitFor("Darz Bór!");
+        screen = app.Send("answer OK");
         Assert.Contains("== < Ewidencja ==", screen);
         Assert.Contains(screen.Split('\n'), l => l.Contains("Kowalski Jan / 101/12 | Olszyny") && l.Contains("Z mapy"));
     }
@@ -99,7 +101,8 @@ public class EntryTests
         Assert.Contains("[ShootingNumberPicker: 101/12 ▾]", screen);
         app.Send("pick AnotherInfoPicker Ambona nr 1");
         app.Send("tap Zapisz");
-        screen = app.WaitFor("Darz Bór!");
+        app.WaitFor("Darz Bór!");
+        screen = app.Send("answer OK");
         Assert.Contains("Kowalski Jan / 101/12 | Dąbrowa", screen);
         Assert.Contains(screen.Split('\n'), l => l.Contains("Nowak Piotr / 101/20 | Dąbrowa") && l.Contains("Polowanie na dziki"));
     }
@@ -135,6 +138,7 @@ public class EntryTests
         app.Send("answer OK");
         app.Send("pick EndTimePicker 09:00");
         Assert.Contains("Darz Bór!", app.Send("tap Zapisz"));
+        app.Send("answer OK");
     }
 
     [Fact]
@@ -158,6 +162,7 @@ public class EntryTests
         app.Send("toolbar Nowy_Wpis");
         screen = SaveOlszyny(app, "101/12", start.AddHours(1), start.AddHours(2));
         Assert.Contains("Po zakończeniu polowania w tym łowisku obowiązuje przerwa: 30 minut.", screen);
+        app.Send("answer OK");
     }
 
     [Fact]
@@ -171,6 +176,7 @@ public class EntryTests
         Assert.Contains("Łowisko jest wyłączone z użytku.", app.Send("polygon Bagna"));
         app.Send("answer OK");
         Assert.Contains("Łowisko jest wolne.", app.Send("polygon Zagórze"));
+        app.Send("answer Anuluj");
     }
 
     [Fact]
@@ -199,6 +205,7 @@ public class EntryTests
         app.Send("type no2 301/1");
         app.Send("tap Zapisz");
         app.WaitFor("Darz Bór!");
+        app.Send("answer OK");
 
         AndroidStandIn.Device.Stop();
         app.Start();
@@ -213,7 +220,8 @@ public class EntryTests
         Assert.Contains("== < Nowy wpis z mapy ==", screen);
         app.Send("type no2 301/2");
         app.Send("tap Zapisz");
-        screen = app.WaitFor("Darz Bór!");
+        app.WaitFor("Darz Bór!");
+        screen = app.Send("answer OK");
         Assert.Contains("Zieliński Marek / 301/1 | Borek", screen);
         Assert.Equal(2, screen.Split('\n').Count(l => l.Contains("Lewandowska Anna / 301/2 | Borek")));
     }
