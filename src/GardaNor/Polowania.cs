@@ -1,4 +1,5 @@
 using Microsoft.Maui.Layouts;
+using Microsoft.Maui.Controls.Internals;
 
 [assembly: Microsoft.Maui.Controls.XmlnsPrefix("http://schemas.microsoft.com/dotnet/2021/maui", "maui")]
 [assembly: Microsoft.Maui.Controls.XmlnsPrefix("http://schemas.microsoft.com/winfx/2009/xaml", "x")]
@@ -77,6 +78,25 @@ namespace GardaNor
             listView.SetDynamicResource(VisualElement.BackgroundColorProperty, "backgroundColor");
             listView.ItemTapped += ListView_ItemTapped;
             listView.SetBinding(ListView.ItemsSourceProperty, "polowania");
+            // Each hunt row: its number, date, species, place, head count and notes, the icon on
+            // the right, on the colour GetAsync/SetHuntingIcon chose.
+            listView.ItemTemplate = new DataTemplate(() =>
+            {
+                var lp = new Label { FontSize = 12, TextColor = Colors.Black, VerticalOptions = LayoutOptions.Center, FontAutoScalingEnabled = false };
+                lp.SetBinding(Label.TextProperty, "Lp");
+                var details = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
+                foreach (var field in new[] { "Data2", "Gatunki2", "Miejsce2", "IloscOsobDisplayed", "UwagiDisplayed" })
+                {
+                    var label = new Label { FontSize = 12, TextColor = Colors.Black, FontAutoScalingEnabled = false };
+                    label.SetBinding(Label.TextProperty, field);
+                    details.Children.Add(label);
+                }
+                var icon = new Image { HeightRequest = 30, WidthRequest = 30, VerticalOptions = LayoutOptions.Center };
+                icon.SetBinding(Image.SourceProperty, "HuntingIcon");
+                var row = new StackLayout { Padding = new Thickness(5), Orientation = StackOrientation.Horizontal, Children = { lp, details, icon } };
+                row.SetBinding(VisualElement.BackgroundColorProperty, "RowColor");
+                return new ViewCell { View = row };
+            });
 
             // Loading indicator
             var loadingIndicator = new ActivityIndicator
@@ -522,6 +542,38 @@ namespace GardaNor
             {
                 Children = { listView, Loading_Layout, overlay }
             };
+
+            var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("iloscpsow", iloscpsow);
+            nameScope.RegisterName("iloscnaganiaczy", iloscnaganiaczy);
+            nameScope.RegisterName("rasa1", rasa1);
+            nameScope.RegisterName("przydomek1", przydomek1);
+            nameScope.RegisterName("rasa2", rasa2);
+            nameScope.RegisterName("przydomek2", przydomek2);
+            nameScope.RegisterName("rasa3", rasa3);
+            nameScope.RegisterName("przydomek3", przydomek3);
+            nameScope.RegisterName("rasa4", rasa4);
+            nameScope.RegisterName("przydomek4", przydomek4);
+            nameScope.RegisterName("naganiacz1", naganiacz1);
+            nameScope.RegisterName("naganiacz2", naganiacz2);
+            nameScope.RegisterName("naganiacz3", naganiacz3);
+            nameScope.RegisterName("naganiacz4", naganiacz4);
+            nameScope.RegisterName("gosc", gosc);
+            nameScope.RegisterName("iloscpsowh", iloscpsowh);
+            nameScope.RegisterName("iloscnaganiaczyh", iloscnaganiaczyh);
+            nameScope.RegisterName("rasa1h", rasa1h);
+            nameScope.RegisterName("przydomek1h", przydomek1h);
+            nameScope.RegisterName("rasa2h", rasa2h);
+            nameScope.RegisterName("przydomek2h", przydomek2h);
+            nameScope.RegisterName("rasa3h", rasa3h);
+            nameScope.RegisterName("przydomek3h", przydomek3h);
+            nameScope.RegisterName("rasa4h", rasa4h);
+            nameScope.RegisterName("przydomek4h", przydomek4h);
+            nameScope.RegisterName("naganiacz1h", naganiacz1h);
+            nameScope.RegisterName("naganiacz2h", naganiacz2h);
+            nameScope.RegisterName("naganiacz3h", naganiacz3h);
+            nameScope.RegisterName("naganiacz4h", naganiacz4h);
         }
 
         /// <summary>

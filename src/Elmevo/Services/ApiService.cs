@@ -612,9 +612,8 @@ namespace Elmevo.Services
                     string result = await Application.Current.MainPage.DisplayActionSheet("Wybierz akcję", "Anuluj", "", "Zadzwoń", "SMS");
                     if (result == "Zadzwoń")
                     {
-#if ANDROID
-                        await Launcher.OpenAsync(new Uri("tel:" + telefon));
-#endif
+                        if (DeviceInfo.Platform == DevicePlatform.Android)
+                            await Launcher.OpenAsync(new Uri("tel:" + telefon));
                     }
 
                     else if (result == "SMS" && Sms.Default.IsComposeSupported)

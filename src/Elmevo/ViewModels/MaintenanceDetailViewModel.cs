@@ -16,11 +16,22 @@ namespace Elmevo.ViewModels
         public PlanPracResponseValues Model { get; set; }
 
         /// <summary>
-        /// Plain auto-properties with no change notification, so bindings read them only once;
-        /// GetWorkers sets them after an await, which is later than that read.
+        /// Whether the member is signed up (the page offers withdrawing) or not (it offers signing
+        /// up); GetWorkers sets them after an await, so they notify.
         /// </summary>
-        public bool Signed { get; set; }
-        public bool Unsign { get; set; }
+        private bool _signed;
+        public bool Signed
+        {
+            get => _signed;
+            set { _signed = value; RaisePropertyChanged(nameof(Signed)); }
+        }
+
+        private bool _unsign;
+        public bool Unsign
+        {
+            get => _unsign;
+            set { _unsign = value; RaisePropertyChanged(nameof(Unsign)); }
+        }
 
         public MaintenanceDetailViewModel(PlanPracResponseValues model)
         {

@@ -71,10 +71,8 @@ namespace Elmevo.ViewModels
                         item.BgColor = Color.FromArgb("#F0B2BE");
                     }
 
-                    // Only items still without a colour get the green default; red 0 is treated as
-                    // unset. An unset BgColor that is null would throw here, which the catch
-                    // absorbs.
-                    if (item.BgColor.Red == 0)
+                    // Only items still without a colour get the green default.
+                    if (item.BgColor == null)
                     {
                         item.BgColor = Color.FromArgb("#EDF7F2");
                     }

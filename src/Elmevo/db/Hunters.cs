@@ -9,5 +9,8 @@ namespace Elmevo.db {
             get { return name; }
             set { name = value; }
         }
+
+        // The suggestion lists show the hunter by name.
+        public override string ToString() => Name;
     }
 }
