@@ -102,7 +102,9 @@ public partial class Mapa : FilterableMap
         try
         {
             // Falls back to fixed coordinates when no position is known yet, so the weather
-            // request always has a location.
+            // request always has a location. The locals hide the page's fields, so the fallback
+            // is never shared as the last point.
+            string lat = this.lat, lng = this.lng;
             if (string.IsNullOrEmpty(lat) || string.IsNullOrEmpty(lng))
             {
                 lat = "50.811817";
@@ -112,10 +114,6 @@ public partial class Mapa : FilterableMap
             Elmevo.Weather.Weather contents = await Elmevo.Weather.Core.GetWeather(lat, lng);
             if (contents != null)
             {
-                // Replaces the binding context with the weather object; after this the compass
-                // casts in OnDisappearing fail and are swallowed by their catch.
-                BindingContext = contents;
-
                 temperatura.Text = "Temperatura: " + contents.Temperature;
                 wiatr.Text = "Wiatr: " + contents.Wind;
                 wilgotnosc.Text = "Wilgotność: " + contents.Humidity;

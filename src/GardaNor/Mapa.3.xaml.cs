@@ -190,9 +190,9 @@ public partial class Mapa : FilterableMap
                         // Address carries the path name and Label the point name; the delete
                         // request reads both back from the tapped pin.
                         pin.Address = name;
-                        map.PinClicked += async (sender, e) =>
+                        pin.Clicked += async (sender, e) =>
                         {
-                            var pl = e.Pin;
+                            var pl = (Pin)sender;
                             var ask = await DisplayAlert("Mapa", "Usunąć punkt?", "Tak", "Nie");
                             // The alert returns true for "Tak", whose text form is "True".
                             if (ask.ToString() == "True")

@@ -184,7 +184,7 @@ namespace GardaNor
                 Maui.GoogleMaps.CameraPosition(new Maui.GoogleMaps.Position(
                     double.Parse(lat.Replace(",", "."), CultureInfo.InvariantCulture),
                         double.Parse(lon.Replace(",", "."), CultureInfo.InvariantCulture)),
-                        double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(13)),
+                        double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(14)),
                 0.0,
                 0.0)));
         }

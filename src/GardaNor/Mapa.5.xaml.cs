@@ -881,7 +881,7 @@ namespace GardaNor
 
         /// <summary>
         /// Places a point from typed coordinates. Parse errors and bad picker indexes lead to the
-        /// alert. This pin is not added to poly, so it is not saved.
+        /// alert. The point goes into poly, so "Zapisz" saves it.
         /// </summary>
         private void next_point_Clicked_1(object sender, EventArgs e)
         {
@@ -917,7 +917,7 @@ namespace GardaNor
                     this.lat = lat.ToString().Replace(",", ".");
 
                     map.Pins.Add(mypin);
-
+                    poly.Add(new Elmevo.db.Polylines { Latitude = lat, Longitude = lon, Name = write_name_point1.Text, Type = write_type_point1.Items[write_type_point1.SelectedIndex].ToString() });
 
                     count_points_route = count_points_route + 1;
 

@@ -33,7 +33,7 @@ public partial class Mapa : Elmevo.FilterableMap
         // vertices, so numbering always begins at "Punkt nr. 1".
         points_view.IsVisible = true;
         count_points_route = 1;
-        my_poly.Clear();
+        poly.Clear();
         name_point1.Text = "Punkt nr. " + count_points_route;
         write_name_point1.Text = "Punkt nr. " + count_points_route;
     }
@@ -311,10 +311,10 @@ public partial class Mapa : Elmevo.FilterableMap
     void Add_PathBtnClicked(object sender, EventArgs e)
     {
         route_view.IsVisible = true;
-        // Uses the same counter and my_poly buffer as adding points, so starting either one
+        // Uses the same counter and poly buffer as adding points, so starting either one
         // discards the other's progress.
         count_points_route = 1;
-        my_poly.Clear();
+        poly.Clear();
         name_point.Text = "Punkt nr. " + count_points_route;
         write_name_point.Text = "Punkt nr. " + count_points_route;
     }
@@ -372,8 +372,9 @@ public partial class Mapa : Elmevo.FilterableMap
                     nazwa_fazy.Text = "Ósma faza";
                 }
 
-                // The fallback is written into the lat and lng fields themselves, so a later share
-                // sends these coordinates as if they were the last location.
+                // The fallback goes into locals that hide the lat and lng fields, so a later share
+                // never sends these coordinates as if they were the last location.
+                string lat = this.lat, lng = this.lng;
                 if (string.IsNullOrEmpty(lat) || string.IsNullOrEmpty(lng))
                 {
                     lat = "50.811817";
@@ -385,10 +386,6 @@ public partial class Mapa : Elmevo.FilterableMap
                 Weather weatherdata = await Core.GetWeather(lat, lng);
                 if (weatherdata != null)
                 {
-                    // The weather object also becomes the page's binding context for any XAML
-                    // bindings.
-                    this.BindingContext = weatherdata;
-                    
                     temperatura.Text = "Temperatura: " + weatherdata.Temperature;
                     wiatr.Text = "Wiatr: " + weatherdata.Wind;
                     wilgotnosc.Text = "Wilgotność: " + weatherdata.Humidity;

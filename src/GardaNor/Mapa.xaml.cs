@@ -387,6 +387,10 @@ namespace GardaNor
             lat = e.Position.Latitude.ToString().Replace(",", ".");
             lng = e.Position.Longitude.ToString().Replace(",", ".");
 
+            // The ground the position first lies in is the one whose exit is watched.
+            if (CurrentPolygon == null)
+                CurrentPolygon = map.Polygons.FirstOrDefault(x => isInside(x.Positions.Select(q => new Point(q.Longitude * 1000000, q.Latitude * 1000000)).ToArray(), x.Positions.Count, new Point(e.Position.Longitude * 1000000, e.Position.Latitude * 1000000)))?.Tag.ToString();
+
             // The raw position and the text copies are stored before this return, so they stay
             // current even when no district polygon is chosen.
             if (CurrentPolygon == null)

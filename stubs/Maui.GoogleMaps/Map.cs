@@ -53,8 +53,12 @@ public class Map : View
 
     void SetCamera(CameraUpdate cameraUpdate)
     {
+        var was = CameraPosition;
         cameraMoved = true;
         CameraPosition = cameraUpdate.Position;
+        // The camera reports idle when a move ends; an update to where it already is moves nothing.
+        if (was.Target.Equals(CameraPosition.Target) && was.Zoom == CameraPosition.Zoom && was.Bearing == CameraPosition.Bearing && was.Tilt == CameraPosition.Tilt)
+            return;
         CameraIdled?.Invoke(this, new CameraIdledEventArgs());
     }
 

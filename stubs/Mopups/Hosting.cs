@@ -1,4 +1,4 @@
-// Stand-in for the Mopups package: ConfigureMopups and the popup navigation on the window's modal stack.
+// Stand-in for the Mopups package: ConfigureMopups and the popup navigation, a stack of popups over the window's page.
 using Mopups.Interfaces;
 using Mopups.Pages;
 
@@ -15,20 +15,32 @@ public static class AppHostBuilderExtensions
     }
 }
 
-// Popups are modal pages of the current window; the top modal page is the top popup.
+// Popups lie over the window's page, as Mopups adds them to the Android decor view: the page under them
+// neither disappears nor reappears. The Android stand-in shows the top of PopupStack over the page.
 sealed class PopupNavigation : IPopupNavigation
 {
-    static INavigation Navigation =>
-        Application.Current?.Windows.FirstOrDefault()?.Page?.Navigation
-        ?? throw new InvalidOperationException("No window page to show a popup on");
+    readonly List<PopupPage> stack = new();
 
-    public Task PushAsync(PopupPage page) => Navigation.PushModalAsync(page, false);
+    public IReadOnlyList<PopupPage> PopupStack => stack;
 
-    public Task PopAsync()
+    public Task PushAsync(PopupPage page) => MainThread.IsMainThread ? Push(page) : MainThread.InvokeOnMainThreadAsync(() => Push(page));
+
+    public Task PopAsync() => MainThread.IsMainThread ? Pop() : MainThread.InvokeOnMainThreadAsync(Pop);
+
+    Task Push(PopupPage page)
     {
-        var navigation = Navigation;
-        if (navigation.ModalStack.LastOrDefault() is not PopupPage)
+        stack.Add(page);
+        page.SendAppearing();
+        return Task.CompletedTask;
+    }
+
+    Task Pop()
+    {
+        if (stack.Count == 0)
             throw new InvalidOperationException("No Page in PopupStack");
-        return navigation.PopModalAsync(false);
+        var page = stack[^1];
+        stack.RemoveAt(stack.Count - 1);
+        page.SendDisappearing();
+        return Task.CompletedTask;
     }
 }

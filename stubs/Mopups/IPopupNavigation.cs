@@ -5,6 +5,7 @@ namespace Mopups.Interfaces;
 
 public interface IPopupNavigation
 {
+    IReadOnlyList<PopupPage> PopupStack { get; }
     Task PushAsync(PopupPage page);
     Task PopAsync();
 }

@@ -6,6 +6,8 @@ using Android.Views;
 using Android.Widget;
 
 using Microsoft.Maui.ApplicationModel;
+
+[assembly: Microsoft.Maui.Controls.Dependency(typeof(Elmevo.Droid.WakeScreenService))]
 namespace Elmevo.Droid
 {
     public class WakeScreenService : IScreenInterface

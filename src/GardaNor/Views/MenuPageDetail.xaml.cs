@@ -55,6 +55,7 @@ namespace GardaNor.Views
         double temp_lon;
         double temp_lat2;
         double temp_lon2;
+        static MenuPageDetail listening;
         public MenuPageDetail()
         {
             BindingContext = this;
@@ -160,6 +161,10 @@ namespace GardaNor.Views
             db_localization = new SQLiteAsyncConnection(localization);
             wb = new WebClient();
             locator = CrossGeolocator.Current;
+            // Only the newest menu page records and syncs; the one it replaces stops.
+            if (listening != null)
+                locator.PositionChanged -= listening.Locator_PositionChanged;
+            listening = this;
             locator.PositionChanged += Locator_PositionChanged;
             locator.PositionError += Locator_PositionErrorAsync;
             // Listens for fixes every 1 second but reports a change only after 30 m of movement,
@@ -580,9 +585,9 @@ namespace GardaNor.Views
         private void Sync()
         {
             // Each pass runs on a new thread and, in finally, schedules the next one 5 seconds
-            // after it ends. This keeps the queue draining for as long as the process lives,
-            // whether or not an error was thrown. Sending works only while the device reports
-            // Internet access.
+            // after it ends. This keeps the queue draining for as long as this page is the newest
+            // menu page, whether or not an error was thrown. Sending works only while the device
+            // reports Internet access.
             new Thread(async () =>
             {
                 try
@@ -679,7 +684,8 @@ namespace GardaNor.Views
                 {
                     await Task.Delay(5000);
 
-                    Sync();
+                    if (listening == this)
+                        Sync();
                 }
             }).Start();
         }
@@ -864,10 +870,10 @@ namespace GardaNor.Views
                 // culture: "25.5" means 25.5 m on any device locale.
                 if ((distance(temp_lat, temp_lon, point1, point2, 'K') * 1000) > double.Parse(distances, CultureInfo.InvariantCulture))
                 {
-                    // After a point is sent or queued, the reference point resets to 0,0. The next
-                    // distance check therefore measures from 0,0, not from this point.
-                    temp_lat = 0;
-                    temp_lon = 0;
+                    // After a point is sent or queued, it becomes the reference point, so the next
+                    // distance check measures from this point.
+                    temp_lat = point1;
+                    temp_lon = point2;
 
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {

@@ -3,6 +3,6 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static class Platform
     {
-        public static Android.App.Activity CurrentActivity => AndroidStandIn.Activities.Current;
+        public static Android.App.Activity CurrentActivity => AndroidStandIn.Activities.Tracked;
     }
 }

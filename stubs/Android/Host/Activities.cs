@@ -12,6 +12,9 @@ namespace AndroidStandIn
 
         public static Activity Current => Stack.Count > 0 ? Stack[^1] : null;
 
+        // The activity last created, resumed or paused, as MAUI's Platform.CurrentActivity tracks it (kept while it stops and finishes).
+        public static Activity Tracked { get; internal set; }
+
         internal static Application Application { get; set; }
 
         internal static bool Resumed { get; private set; }
@@ -29,6 +32,7 @@ namespace AndroidStandIn
             Stack.Clear();
             lock (Reported) Reported.Clear();
             Application = null;
+            Tracked = null;
             Resumed = false;
             Closed = false;
         }

@@ -76,6 +76,8 @@ namespace AndroidStandIn
                 case "back":
                     if (Dialogs.Top != null)
                         Dialogs.Top.Dismiss();
+                    else if (Popups.Top != null)
+                        Popups.Back();
                     else
                         Activities.Current?.BackPressed();
                     return;

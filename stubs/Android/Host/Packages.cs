@@ -1,4 +1,4 @@
-// Stand-in for what the package stand-ins show on the Android screen (maps, AutoSuggestBox, notifications) and the commands that reach them and the GPS.
+// Stand-in for what the package stand-ins show on the Android screen (maps, AutoSuggestBox, notifications, popups) and the commands that reach them and the GPS.
 using System.Globalization;
 using GeolocatorPlugin;
 using Maui.GoogleMaps;
@@ -137,6 +137,23 @@ namespace AndroidStandIn
                 return false;
             box.TypeText(text);
             return true;
+        }
+    }
+}
+
+namespace AndroidStandIn
+{
+    // Mopups' popups over the window's page: the screen shows the top one; back closes it unless it keeps itself.
+    static class Popups
+    {
+        static Mopups.Interfaces.IPopupNavigation Navigation => DependencyService.Get<Mopups.Interfaces.IPopupNavigation>();
+
+        internal static Page Top => Navigation?.PopupStack.LastOrDefault();
+
+        internal static void Back()
+        {
+            if (!Top.SendBackButtonPressed())
+                Navigation.PopAsync();
         }
     }
 }

@@ -60,7 +60,7 @@ namespace AndroidStandIn
             var activity = Activities.Current;
             if (activity is Microsoft.Maui.MauiAppCompatActivity { MauiWindow: Window window })
             {
-                var page = window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
+                var page = Popups.Top ?? window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
                 AddPage(items, page, true);
             }
             else if (activity != null)

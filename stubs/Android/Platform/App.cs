@@ -84,14 +84,14 @@ namespace Android.App
         {
         }
 
-        internal void PerformCreate(Android.OS.Bundle state) => OnCreate(state);
+        internal void PerformCreate(Android.OS.Bundle state) { Activities.Tracked = this; OnCreate(state); }
         internal virtual void PerformPostCreate()
         {
         }
         internal void PerformStart() => OnStart();
         internal void PerformRestart() => OnRestart();
-        internal void PerformResume() => OnResume();
-        internal void PerformPause() => OnPause();
+        internal void PerformResume() { Activities.Tracked = this; OnResume(); }
+        internal void PerformPause() { Activities.Tracked = this; OnPause(); }
         internal void PerformStop() => OnStop();
         internal void PerformDestroy() => OnDestroy();
 

@@ -23,6 +23,8 @@ namespace Microsoft.Maui
 
         public override void OnCreate()
         {
+            // The compatibility layouts (Compatibility.RelativeLayout) work once the host switches them on, as UseMauiCompatibility() does.
+            typeof(Microsoft.Maui.Controls.Application).Assembly.GetType("Microsoft.Maui.Controls.Hosting.CompatibilityCheck").GetMethod("UseCompatibility", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).Invoke(null, null);
             var mauiApp = CreateMauiApp();
             // The dialogs reach the window through keyed services; the stand-in's provider answers those keys.
             Services = new StandInServices(mauiApp.Services);
