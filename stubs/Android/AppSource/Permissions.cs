@@ -1,21 +1,25 @@
-// Stand-in for Microsoft.Maui.ApplicationModel.Permissions on Android (net10.0's throws, with no setter); compiled into the app (CS0436). The stand-in's user grants every permission.
+// Stand-in for Microsoft.Maui.ApplicationModel.Permissions on Android (net10.0's throws, with no setter); compiled into the app (CS0436). Granted unless the user switched the group off in the app's settings (`permission <group> off`).
 namespace Microsoft.Maui.ApplicationModel
 {
     public static class Permissions
     {
         public abstract class BasePermission
         {
-            public virtual Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(PermissionStatus.Granted);
+            internal virtual string Group => null;
 
-            public virtual Task<PermissionStatus> RequestAsync() => Task.FromResult(PermissionStatus.Granted);
+            public virtual Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(AndroidStandIn.AppPermissions.Granted(Group) ? PermissionStatus.Granted : PermissionStatus.Denied);
+
+            public virtual Task<PermissionStatus> RequestAsync() => CheckStatusAsync();
         }
 
         public class LocationWhenInUse : BasePermission
         {
+            internal override string Group => "location";
         }
 
         public class LocationAlways : BasePermission
         {
+            internal override string Group => "location";
         }
 
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() => new TPermission().CheckStatusAsync();

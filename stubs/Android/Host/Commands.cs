@@ -90,6 +90,12 @@ namespace AndroidStandIn
                         throw new CommandError("accel <x> <y> <z>");
                     Essentials.Accelerometer.Read(xyz[0], xyz[1], xyz[2]);
                     return;
+                case "permission":
+                    var (group, state) = Split(rest);
+                    if (state != "on" && state != "off")
+                        throw new CommandError("permission <grupa> on|off");
+                    AppPermissions.Set(group, state == "on");
+                    return;
                 case "online":
                     Essentials.Connectivity.Set(true);
                     return;

@@ -27,6 +27,7 @@ namespace AndroidStandIn
                 Screens.Reset();
                 // A fresh device: no GPS fix, no notifications.
                 GeolocatorPlugin.CrossGeolocator.Reset();
+                AppPermissions.Reset();
                 Plugin.LocalNotification.LocalNotificationCenter.Reset();
                 Screens.ListenForNotifications();
                 Commands.Reset();
