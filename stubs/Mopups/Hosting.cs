@@ -1,4 +1,4 @@
-// Stand-in for the Mopups package: ConfigureMopups and the popup navigation on the window's modal stack.
+// Stand-in for the Mopups package: ConfigureMopups and the popup navigation, a stack of popups over the window's page.
 using Mopups.Interfaces;
 using Mopups.Pages;
 
@@ -15,42 +15,32 @@ public static class AppHostBuilderExtensions
     }
 }
 
-// Popups are modal pages of the current window; the top modal page is the top popup. As with Mopups'
-// overlay, the page below stays shown: it gets no Disappearing on a push nor Appearing on a pop.
+// Popups lie over the window's page, as Mopups adds them to the Android decor view: the page under them
+// neither disappears nor reappears. The Android stand-in shows the top of PopupStack over the page.
 sealed class PopupNavigation : IPopupNavigation
 {
-    static readonly System.Reflection.FieldInfo HasAppeared =
-        typeof(Page).GetField("_hasAppeared", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+    readonly List<PopupPage> stack = new();
 
-    static INavigation Navigation =>
-        Application.Current?.Windows.FirstOrDefault()?.Page?.Navigation
-        ?? throw new InvalidOperationException("No window page to show a popup on");
+    public IReadOnlyList<PopupPage> PopupStack => stack;
 
-    // The page under the popup (the top non-popup modal page, else the window's page) counts as not
-    // shown while a popup is pushed and as shown while one is popped, so MAUI's Disappearing and
-    // Appearing calls stop at it and do not reach the pages it holds.
-    static async Task Keeping(INavigation navigation, bool shown, Func<Task> change)
+    public Task PushAsync(PopupPage page) => MainThread.IsMainThread ? Push(page) : MainThread.InvokeOnMainThreadAsync(() => Push(page));
+
+    public Task PopAsync() => MainThread.IsMainThread ? Pop() : MainThread.InvokeOnMainThreadAsync(Pop);
+
+    Task Push(PopupPage page)
     {
-        var below = navigation.ModalStack.LastOrDefault(p => p is not PopupPage) ?? Application.Current.Windows[0].Page;
-        bool was = (bool)HasAppeared.GetValue(below);
-        HasAppeared.SetValue(below, shown);
-        try
-        {
-            await change();
-        }
-        finally
-        {
-            HasAppeared.SetValue(below, was);
-        }
+        stack.Add(page);
+        page.SendAppearing();
+        return Task.CompletedTask;
     }
 
-    public Task PushAsync(PopupPage page) => Keeping(Navigation, false, () => Navigation.PushModalAsync(page, false));
-
-    public Task PopAsync()
+    Task Pop()
     {
-        var navigation = Navigation;
-        if (navigation.ModalStack.LastOrDefault() is not PopupPage)
+        if (stack.Count == 0)
             throw new InvalidOperationException("No Page in PopupStack");
-        return Keeping(navigation, true, () => navigation.PopModalAsync(false));
+        var page = stack[^1];
+        stack.RemoveAt(stack.Count - 1);
+        page.SendDisappearing();
+        return Task.CompletedTask;
     }
 }
