@@ -56,8 +56,16 @@ namespace AndroidStandIn
         public override void Post(SendOrPostCallback d, object state)
         {
             Interlocked.Increment(ref _pending);
-            if (!_queue.TryAdd((d, state)))
+            try
+            {
+                if (!_queue.TryAdd((d, state)))
+                    Interlocked.Decrement(ref _pending);
+            }
+            catch (InvalidOperationException)
+            {
+                // A stopped looper drops what is posted to it (a timer's late tick), as Android's does after quit.
                 Interlocked.Decrement(ref _pending);
+            }
         }
 
         public void Post(Action action) => Post(_ => action(), null);
