@@ -351,6 +351,11 @@ public class Klub
         return r;
     }
 
+    /// <summary>
+    /// The hunter of an edited entry: the app sends the register row's name, "Nazwisko Imię / nr_odst".
+    /// </summary>
+    static string Mysliwy(string imieNazwisko) => imieNazwisko.Split(" / ")[0];
+
     static string Opis(JsonObject w) =>
         $"{S(w, "imie_nazwisko")}, {S(w, "nazwa_low")} {S(w, "miejsce_pol")}, {S(w, "start_pol")} {S(w, "godz_start")[..5]} - {S(w, "end_pol")} {S(w, "godz_end")[..5]}";
 
@@ -367,8 +372,8 @@ public class Klub
     }
 
     /// <summary>
-    /// The "Dublet" answer when, in the given time, the hunter has another entry or the same place
-    /// of the same ground is taken by another entry; null when neither.
+    /// The "Dublet" answer when, in the given time, the hunter has another entry; null when not. A
+    /// place taken by another hunter is shared with their consent (the app's Pozwolenie page).
     /// </summary>
     JsonObject Kolizja(JsonObject w, long start, long koniec)
     {
@@ -376,8 +381,6 @@ public class Klub
         {
             if (S(x, "imie_nazwisko") == S(w, "imie_nazwisko"))
                 return Blad($"Myśliwy ma już wpis w tym czasie: {Opis(x)}.", "Dublet");
-            if (S(x, "nr_obw") == S(w, "nr_obw") && S(x, "nazwa_low") == S(w, "nazwa_low") && S(x, "miejsce_pol") == S(w, "miejsce_pol"))
-                return Blad($"To miejsce jest już zajęte: {Opis(x)}.", "Dublet");
         }
         return null;
     }
@@ -411,7 +414,7 @@ public class Klub
             return kolizja;
         if (S(k["ustawienia"], "BlokujCzasPoPolowaniu") == "1")
         {
-            long pauza = long.Parse(S(k["ustawienia"], "pauza"), Dane.Inv) * 60;
+            long pauza = long.Parse(S(k["ustawienia"], "pauza"), Dane.Inv);
             if (Wpisy.Any(x => Aktywny(x) && S(x, "imie_nazwisko") == S(w, "imie_nazwisko") && S(x, "nr_obw") == S(w, "nr_obw") && S(x, "nazwa_low") == S(w, "nazwa_low")
                 && Koniec(x) <= Start(w) && Start(w) < Koniec(x) + pauza))
                 return Blad("Po zakończeniu polowania w tym łowisku obowiązuje przerwa: ", "Pauza");
@@ -429,7 +432,7 @@ public class Klub
         if (w == null)
             return "";
         var proba = (JsonObject)w.DeepClone();
-        proba["imie_nazwisko"] = F("imie_nazwisko");
+        proba["imie_nazwisko"] = Mysliwy(F("imie_nazwisko"));
         return (JsonNode)Kolizja(proba, Start(w), long.Parse(F("str_end_pol"), Dane.Inv)) ?? "";
     }
 
@@ -446,7 +449,7 @@ public class Klub
         foreach (var key in new[] { "ilosc_shot", "info", "smsinfo", "nr_rejestracyjny", "miejscowosc", "marka_pojazdu", "imie_nazwisko", "poprawial",
             "miejsce_pol", "nazwa_low_miejsce", "adres_lowczego", "dewizowe", "anulowano", "powiadom_lowczego" })
             if (f.ContainsKey(key))
-                w[key] = F(key);
+                w[key] = key == "imie_nazwisko" ? Mysliwy(F(key)) : F(key);
 
         string id = S(w, "id_book");
         A("pozyskania").RemoveAll(p => S(p, "id_book") == id);
@@ -516,7 +519,7 @@ public class Klub
 
     JsonNode PokazOdstrzaly()
     {
-        var lista = T("odstrzaly").Where(o => S(o, "nr_obw") == F("nr_obw") && S(o, "imie_nazwisko") == F("imie_nazwisko") && Wazny(o)).ToList();
+        var lista = T("odstrzaly").Where(o => S(o, "nr_obw") == F("nr_obw") && S(o, "imie_nazwisko") == Mysliwy(F("imie_nazwisko")) && Wazny(o)).ToList();
         return lista.Count == 0 ? Blad("Brak ważnego odstrzału.", "Brak") : Ok(lista.Select(o => Wybierz(o, "id_odst", "nr_odst")));
     }
 

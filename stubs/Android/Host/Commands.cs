@@ -76,6 +76,8 @@ namespace AndroidStandIn
                 case "back":
                     if (Dialogs.Top != null)
                         Dialogs.Top.Dismiss();
+                    else if (Popups.Top != null)
+                        Popups.Back();
                     else
                         Activities.Current?.BackPressed();
                     return;
@@ -87,6 +89,12 @@ namespace AndroidStandIn
                     if (xyz.Length != 3)
                         throw new CommandError("accel <x> <y> <z>");
                     Essentials.Accelerometer.Read(xyz[0], xyz[1], xyz[2]);
+                    return;
+                case "permission":
+                    var (group, state) = Split(rest);
+                    if (state != "on" && state != "off")
+                        throw new CommandError("permission <grupa> on|off");
+                    AppPermissions.Set(group, state == "on");
                     return;
                 case "online":
                     Essentials.Connectivity.Set(true);

@@ -56,17 +56,16 @@ namespace AndroidStandIn
         public override void Post(SendOrPostCallback d, object state)
         {
             Interlocked.Increment(ref _pending);
-            bool added = false;
             try
             {
-                added = _queue.TryAdd((d, state));
+                if (!_queue.TryAdd((d, state)))
+                    Interlocked.Decrement(ref _pending);
             }
             catch (InvalidOperationException)
             {
-                // The app has stopped: late work (an await's continuation, a timer) is dropped.
-            }
-            if (!added)
+                // A stopped looper drops what is posted to it (a timer's late tick), as Android's does after quit.
                 Interlocked.Decrement(ref _pending);
+            }
         }
 
         public void Post(Action action) => Post(_ => action(), null);

@@ -60,7 +60,7 @@ namespace AndroidStandIn
             var activity = Activities.Current;
             if (activity is Microsoft.Maui.MauiAppCompatActivity { MauiWindow: Window window })
             {
-                var page = window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
+                var page = Popups.Top ?? window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
                 AddPage(items, page, true);
             }
             else if (activity != null)
@@ -136,7 +136,6 @@ namespace AndroidStandIn
                 return;
             items.Add(new Item { Line = "Pasek: " + string.Join("  ", toolbar.Select(t => "[" + (string.IsNullOrEmpty(t.Text) && t.IconImageSource != null ? Source(t.IconImageSource) : t.Text) + "]")) });
             foreach (var tool in toolbar)
-                // An item with only an icon is tapped by the icon's name, as the line shows it.
                 items.Add(new Item { Element = tool, Text = string.IsNullOrEmpty(tool.Text) && tool.IconImageSource != null ? Source(tool.IconImageSource) : tool.Text, Name = tool.StyleId, Tap = () => ((IMenuItemController)tool).Activate() });
         }
 
@@ -178,7 +177,7 @@ namespace AndroidStandIn
                         Add(text, text, GestureTap(view));
                     return;
                 case Button button:
-                    Add("[ " + button.Text + " ]" + (button.IsEnabled ? "" : " (nieaktywny)"), button.Text, button.IsEnabled ? button.SendClicked : null);
+                    Add("[ " + button.Text + " ]" + (button.ImageSource != null ? " " + Source(button.ImageSource) : "") + (button.IsEnabled ? "" : " (nieaktywny)"), button.Text, button.IsEnabled ? button.SendClicked : null);
                     return;
                 case ImageButton imageButton:
                     Add("[ " + (name ?? Source(imageButton.Source)) + " ]", null, imageButton.IsEnabled ? imageButton.SendClicked : null);
