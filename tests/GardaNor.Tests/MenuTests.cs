@@ -36,7 +36,7 @@ public class MenuTests
             Assert.Contains(page, app.Send("menu " + item));
 
         foreach (var (tile, page) in new[] { ("Nowy wpis", "== < Nowy wpis =="), ("Wpis z mapy", "== < Nowy wpis - Obwód 102 =="), ("Ewidencja", "== < Ewidencja =="),
-            ("Komunikaty", "== < Komunikaty obwodu: 102 =="), ("Wykonanie planu", "== < Wykonanie Planu Obw. 102 =="), ("Konfiguracja", "== < Informacje finansowe =="),
+            ("Komunikaty", "== < Komunikaty obwodu: 102 =="), ("Wykonanie planu", "== < Wykonanie Planu Obw. 102 =="), ("Mapy", "== < Navi =="), ("Konfiguracja", "== < Informacje finansowe =="),
             (Winter ? "Zbiorówki" : "Prace gosp.", Winter ? "== < Zbiorówki ==" : "== < Rejestr prac gospodarczych ==") })
         {
             var screen = app.Send("tap " + tile);
