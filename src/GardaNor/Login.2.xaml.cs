@@ -25,6 +25,8 @@ public partial class Login : ContentPage
 	private async System.Threading.Tasks.Task Districts()
 	{
 		busy_districts = true;
+		// The identifier the picker is loaded for: leaving the identifier box unchanged does not reload it.
+		districts_ident = strttolower.Text;
         district.IsEnabled = false;
 		try
 		{
@@ -399,8 +401,8 @@ public partial class Login : ContentPage
 
     private async void Strttolower_Unfocused(object sender, FocusEventArgs e)
     {
-        // The district picker is reloaded for the identifier just typed or chosen.
-        if (busy_districts.Equals(false))
+        // The district picker is reloaded for an identifier just typed or chosen.
+        if (busy_districts.Equals(false) && strttolower.Text != districts_ident)
         {
             await Districts();
         }
