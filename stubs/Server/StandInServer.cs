@@ -24,6 +24,9 @@ public static class StandInServer
         // Club backend: the club "demo" at the root, any other under its identifier.
         app.MapPost("/AndroidCross.php", (Delegate)((HttpContext c) => Backend(c, dane, "demo")));
         app.MapPost("/{club}/AndroidCross.php", (HttpContext c, string club) => Backend(c, dane, club));
+        // A resolution's attachment, which the app opens in the browser at the club's address.
+        app.MapGet("/AndroidCross.php", (Delegate)((string method, string id) => Zalacznik(dane, "demo", method, id)));
+        app.MapGet("/{club}/AndroidCross.php", (string club, string method, string id) => Zalacznik(dane, club, method, id));
 
         // App portal: the app versions, and the images the app loads from it.
         app.MapGet("/welcome/komunikat/{club?}", () => Odpowiedz(new JsonObject { ["wersje"] = Zablokuj(dane, () => dane.Root["wersje"].DeepClone()) }));
@@ -99,6 +102,14 @@ public static class StandInServer
             return Odpowiedz(new JsonObject { ["cod"] = "400", ["message"] = "wrong latitude or longitude" }, 400);
         return Odpowiedz(Zablokuj(dane, () => odpowiedz(dane.Root["pogoda"].AsArray().Cast<JsonObject>()
             .OrderBy(s => Math.Pow((double)s["lat"] - la, 2) + Math.Pow((double)s["lon"] - lo, 2)).First())));
+    }
+
+    static IResult Zalacznik(Dane dane, string club, string method, string id)
+    {
+        if (method != "PobierzZalacznikUchwaly")
+            return Results.BadRequest();
+        var z = Zablokuj(dane, () => dane.Kolo(club)?["zalaczniki"]?.AsArray().FirstOrDefault(x => x["id"]?.ToString() == id)?.DeepClone());
+        return z == null ? Results.NotFound() : Results.Bytes(Convert.FromBase64String(z["plik"].ToString()), "application/pdf");
     }
 
     /// <summary>

@@ -14,6 +14,7 @@ namespace Elmevo.ViewModels
 
         public Command AddEntity => new Command(async () =>
         {
+            await (Application.Current.MainPage as FlyoutPage).Detail.Navigation.PushAsync(new GardaNor.Views.SzkodyLowieckieView());
         });
 
         public SzkodaLowieckaListViewModel()

@@ -19,4 +19,9 @@ public partial class Obserwacje : ContentPage
         base.OnAppearing();
         await _vm.Init();
     }
+
+    private async void Dodaj_Clicked(object sender, EventArgs e)
+    {
+        await Navigation.PushAsync(new NowaObserwacjaPage());
+    }
 }

@@ -186,6 +186,9 @@ namespace AndroidStandIn
                     var tapImage = GestureTap(view);
                     if (tapImage != null)
                         Add("[ " + (name ?? Source(image.Source)) + " ]", null, tapImage);
+                    // A picture loaded from an address (an advert's photo) shows that address.
+                    else if (image.Source is UriImageSource { Uri: not null } picture)
+                        Add("(obraz: " + picture.Uri + ")");
                     return;
                 case Entry entry:
                     Add(Named(name ?? entry.Placeholder, string.IsNullOrEmpty(entry.Text) ? "" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text));
