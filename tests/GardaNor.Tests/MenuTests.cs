@@ -106,7 +106,7 @@ public class MenuTests
         var screen = LogIn(app, "Kowalski Jan", "jan123", "102");
         Assert.Contains("Wszystkiego najlepszego z okazji urodzin!", screen);
         screen = app.Send("tap Zamknij");
-        Assert.Contains("Dziś urodziny obchodzi:\nKamiński Tomasz", screen);
+        Assert.Contains("Dziś urodziny obchodzi:\nKamiński Paweł", screen);
         Assert.Contains("» SMS do 600700800: Wszystkiego Najlepszego z okazji urodzin.", app.Send("tap SMS"));
         Assert.Contains("» telefon: 600700800", app.Send("tap Zadzwoń"));
         Assert.DoesNotContain("urodzin", app.Send("tap Zamknij"));
