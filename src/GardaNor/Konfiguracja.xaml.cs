@@ -57,6 +57,8 @@ public partial class Konfiguracja : ContentPage
 		else
 		{
 			accidentDetectionSwitch.IsToggled = true;
+			// Kept for Save, which otherwise stops detection that was on before the page opened.
+			accidentDetectionPhoneNumber = AccidentDetectionViewModel.AlarmPhoneNumber;
 			SetAccidentDetectionAlarmPhoneNumber(AccidentDetectionViewModel.AlarmPhoneNumber);
 		}
 
@@ -234,6 +236,10 @@ public partial class Konfiguracja : ContentPage
                     WPIS_NEW = q.WPIS_NEW,
                     WPIS_OLD = q.WPIS_OLD,
                     ShowFinancialInfo = q.ShowFinancialInfo,
+                    REGULATIONS = q.REGULATIONS,
+                    LAST_DISTRICT = q.LAST_DISTRICT,
+                    SMS = q.SMS,
+                    BlokujCzasPoPolowaniu = q.BlokujCzasPoPolowaniu,
                     
                     CONFIGURATION_GROUP = group_name.Text
                 };
