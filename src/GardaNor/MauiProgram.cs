@@ -14,6 +14,9 @@ namespace GardaNor
                 .UseMauiApp<App>()
                 .UseSharedMauiApp();
 
+            // The accident notification's buttons (OK, WYŁĄCZ) are answered here.
+            Plugin.LocalNotification.LocalNotificationCenter.Current.NotificationActionTapped += Elmevo.Utils.LocalNotificationHelper.OnNotificationActionTapped;
+
             return builder.Build();
         }
     }

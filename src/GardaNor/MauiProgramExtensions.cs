@@ -1,4 +1,6 @@
 using Plugin.LocalNotification;
+using Plugin.LocalNotification.AndroidOption;
+using Elmevo.Utils;
 using CommunityToolkit.Maui;
 using Mopups.Hosting;
 #if ANDROID
@@ -15,7 +17,11 @@ namespace GardaNor
             builder
                 .ConfigureMopups()
                 .UseMauiCommunityToolkit()
-                .UseLocalNotification()
+                .UseLocalNotification(config => config.AddAndroid(android => android.AddChannel(new NotificationChannelRequest
+                {
+                    Id = LocalNotificationHelper.DEFAULT_CHANNEL_ID,
+                    Name = "Elmevo"
+                })))
                 .ConfigureMauiHandlers(
                     handlers =>
                     {

@@ -1,4 +1,5 @@
 // Stand-in for the Plugin.LocalNotification package: LocalNotificationCenter, the notification service and the hooks the Android stand-in uses to show notifications and tap their actions.
+using Plugin.LocalNotification.AndroidOption;
 using Plugin.LocalNotification.EventArgs;
 
 namespace Plugin.LocalNotification;
@@ -26,6 +27,13 @@ public static class LocalNotificationCenter
         return builder;
     }
 
+    // The app's own channels are created as the app starts (Android 8+ posts a notification only to an existing channel).
+    public static MauiAppBuilder UseLocalNotification(this MauiAppBuilder builder, Action<ILocalNotificationBuilder> configureDelegate)
+    {
+        configureDelegate(new LocalNotificationBuilder(current));
+        return builder.UseLocalNotification();
+    }
+
     internal static void OnShown(NotificationRequest request) => NotificationShown?.Invoke(request);
 
     internal static void OnCancelled(NotificationRequest request) => NotificationCancelled?.Invoke(request);
@@ -46,6 +54,7 @@ sealed class NotificationService : INotificationService
     readonly object gate = new();
     readonly Dictionary<NotificationCategoryType, NotificationCategory> categories = new();
     readonly Dictionary<int, NotificationRequest> shown = new();
+    readonly HashSet<string> channels = new();
     bool permitted;
 
     public event NotificationActionTappedEventHandler NotificationActionTapped;
@@ -56,7 +65,12 @@ sealed class NotificationService : INotificationService
         if (!permitted)
             return Task.FromResult(false);
         lock (gate)
+        {
+            // No channel named: the plugin's own general channel; a named one must have been created.
+            if (!string.IsNullOrEmpty(request.Android.ChannelId) && !channels.Contains(request.Android.ChannelId))
+                return Task.FromResult(false);
             shown[request.NotificationId] = request;
+        }
         LocalNotificationCenter.OnShown(request);
         return Task.FromResult(true);
     }
@@ -87,6 +101,12 @@ sealed class NotificationService : INotificationService
 
     public Task<bool> AreNotificationsEnabled() => Task.FromResult(permitted);
 
+    public void CreateChannel(NotificationChannelRequest request)
+    {
+        lock (gate)
+            channels.Add(request.Id);
+    }
+
     // The system asks the user once; the answer is kept.
     public async Task<bool> RequestNotificationPermission()
     {
@@ -115,6 +135,7 @@ sealed class NotificationService : INotificationService
         {
             categories.Clear();
             shown.Clear();
+            channels.Clear();
             permitted = false;
         }
         NotificationActionTapped = null;
@@ -129,5 +150,29 @@ sealed class NotificationService : INotificationService
                 return;
         }
         NotificationActionTapped?.Invoke(new NotificationActionEventArgs { Request = request, ActionId = actionId, IsTapped = false, IsDismissed = false });
+    }
+}
+
+public interface ILocalNotificationBuilder
+{
+    ILocalNotificationBuilder AddAndroid(Action<IAndroidLocalNotificationBuilder> android);
+}
+
+sealed class LocalNotificationBuilder : ILocalNotificationBuilder, IAndroidLocalNotificationBuilder
+{
+    readonly NotificationService service;
+
+    public LocalNotificationBuilder(NotificationService service) => this.service = service;
+
+    public ILocalNotificationBuilder AddAndroid(Action<IAndroidLocalNotificationBuilder> android)
+    {
+        android(this);
+        return this;
+    }
+
+    public IAndroidLocalNotificationBuilder AddChannel(NotificationChannelRequest channelRequest)
+    {
+        service.CreateChannel(channelRequest);
+        return this;
     }
 }

@@ -963,6 +963,8 @@ public class Klub
             ["lon"] = F("lon"),
             ["czas"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", Dane.Inv)
         });
+        // The backend texts the alarm phone; the stand-in prints that SMS.
+        Console.WriteLine($"{DateTime.Now:HH:mm:ss} ZglosWypadek: SMS do {F("telefon")}: {F("login")} - możliwy wypadek, ostatnie położenie {F("lat")}, {F("lon")}");
         return OkInfo("Zgłoszenie wypadku przyjęte.");
     }
 
