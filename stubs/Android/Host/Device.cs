@@ -7,6 +7,7 @@ namespace AndroidStandIn
     {
         static readonly object Gate = new();
         static readonly TimeSpan IdleTimeout = TimeSpan.FromSeconds(15);
+        static readonly TimeSpan QuietTimeout = TimeSpan.FromMilliseconds(800);
 
         internal static UiLoop Loop { get; private set; }
 
@@ -18,6 +19,7 @@ namespace AndroidStandIn
                     Stop();
                 DataFolder.Choose();
                 Loop = new UiLoop();
+                HttpRequests.Listen();
                 DispatcherProvider.SetCurrent(new LoopDispatcherProvider());
                 Essentials.Install();
                 DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, AndroidFontSizes>();
@@ -131,7 +133,8 @@ namespace AndroidStandIn
             }
         }
 
-        // Until nothing is queued or running and no event handler is still awaiting, or a dialog waits for the user.
+        // Until nothing is queued or running and no event handler is still awaiting, or a dialog waits for the user,
+        // or nothing has run for a while with no HTTP request under way (a handler awaiting only a timer).
         static void WaitIdle()
         {
             var until = DateTime.UtcNow + IdleTimeout;
@@ -143,6 +146,8 @@ namespace AndroidStandIn
                     if (Loop.QueueEmpty && (Loop.Idle || Dialogs.Open.Count > 0))
                         break;
                 }
+                if (Loop.QuietFor > QuietTimeout && HttpRequests.Active == 0)
+                    break;
                 Thread.Sleep(10);
             }
             if (Activities.Closed)

@@ -1,5 +1,6 @@
 // Stand-in for Android's main looper: one UI thread that runs posted work through its own SynchronizationContext, with MAUI's dispatcher and timers on it.
 using System.Collections.Concurrent;
+using System.Diagnostics.Metrics;
 using System.Runtime.ExceptionServices;
 using Microsoft.Maui.Dispatching;
 
@@ -11,6 +12,7 @@ namespace AndroidStandIn
         readonly Thread _thread;
         int _pending;
         int _asyncVoid;
+        long _lastRun = Environment.TickCount64;
 
         public UiLoop()
         {
@@ -30,6 +32,9 @@ namespace AndroidStandIn
         public bool Idle => QueueEmpty && Volatile.Read(ref _asyncVoid) == 0;
         public bool Stopped => _queue.IsAddingCompleted;
 
+        // Nothing queued and nothing run for this long (an event handler may still await a timer, e.g. a retry loop).
+        public TimeSpan QuietFor => QueueEmpty ? TimeSpan.FromMilliseconds(Environment.TickCount64 - Volatile.Read(ref _lastRun)) : TimeSpan.Zero;
+
         void Run()
         {
             SetSynchronizationContext(this);
@@ -48,6 +53,7 @@ namespace AndroidStandIn
                 }
                 finally
                 {
+                    Volatile.Write(ref _lastRun, Environment.TickCount64);
                     Interlocked.Decrement(ref _pending);
                 }
             }
@@ -119,6 +125,31 @@ namespace AndroidStandIn
         public override SynchronizationContext CreateCopy() => this;
 
         public void Stop() => _queue.CompleteAdding();
+    }
+
+    // HTTP requests still under way (the app's own, from HttpClient and WebClient), from .NET's http.client.active_requests.
+    static class HttpRequests
+    {
+        static long _active;
+        static MeterListener _listener;
+
+        public static long Active => Interlocked.Read(ref _active);
+
+        public static void Listen()
+        {
+            if (_listener != null)
+                return;
+            _listener = new MeterListener
+            {
+                InstrumentPublished = (instrument, listener) =>
+                {
+                    if (instrument.Meter.Name == "System.Net.Http" && instrument.Name == "http.client.active_requests")
+                        listener.EnableMeasurementEvents(instrument);
+                }
+            };
+            _listener.SetMeasurementEventCallback<long>((_, value, _, _) => Interlocked.Add(ref _active, value));
+            _listener.Start();
+        }
     }
 
     sealed class LoopDispatcher : IDispatcher
