@@ -174,6 +174,23 @@ namespace AndroidStandIn
         static void Type(Element element, string text)
         {
             Focus(element as VisualElement);
+            // The keys come after the tap that focused the field: what its focus handler dispatched (a field cleared on
+            // focus) runs first, as on a device.
+            Device.Loop.Post(() =>
+            {
+                try
+                {
+                    TypeKeys(element, text);
+                }
+                catch (CommandError e)
+                {
+                    Activities.Report("? " + e.Message);
+                }
+            });
+        }
+
+        static void TypeKeys(Element element, string text)
+        {
             if (TypePackage(element, text))
                 return;
             if (element is not InputView input)
