@@ -8,31 +8,13 @@ namespace GardaNor.Tests;
 // helping hand (job 25).
 public class ClubActivityTests
 {
-    // Logs Kowalski Jan (board) in to district 101, its messages read earlier, and waits for the menu (the tip popup closed).
-    static string LogIn(Harness app)
-    {
-        using (var http = new HttpClient())
-            foreach (var id in new[] { "1", "2" })
-                http.PostAsync(app.Url + "AndroidCross.php", new FormUrlEncodedContent(new Dictionary<string, string>
-                    { ["method"] = "ZapiszPotwierdzeniePrzeczytania", ["id_info"] = id, ["login"] = "Kowalski Jan" })).Result.EnsureSuccessStatusCode();
-        app.WaitFor("Zaloguj");
-        app.Send("toolbar Odśwież obwody");
-        app.Send("pick district 101");
-        app.Send("type login Kowalski Jan");
-        app.Send("type password jan123");
-        app.Send("tap Zaloguj");
-        app.WaitFor("Wiesz już wszystko");
-        app.Send("back");
-        return app.WaitFor("== Menu ==");
-    }
-
     static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
 
     [Fact]
     public void CollectiveHuntSignUpWithDogsGuestAndWithdrawalMoveTheCount()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "101");
 
         app.Send("tap Zbiorówki");
         var screen = app.WaitFor("• 3 |");
@@ -70,7 +52,7 @@ public class ClubActivityTests
     public void CollectiveHuntRefusesPastClosedAndNamelessGuestAndDistrictWithoutHuntsGoesBack()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "101");
 
         app.Send("tap Zbiorówki");
         app.WaitFor("• 3 |");
@@ -106,7 +88,7 @@ public class ClubActivityTests
     public void EconomicWorkListsMyWorksAndTakesAWorkForAChosenHunter()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "101");
 
         app.Send("menu Prace gospodarcze");
         var screen = app.WaitFor("• 2 |");
@@ -139,7 +121,7 @@ public class ClubActivityTests
     public void PlannedWorkSignUpWithRemarksAndWithdrawalEachOfferedOnlyWhenTheyApply()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "101");
 
         app.Send("menu Prace gospodarcze");
         app.Send("toolbar Plan prac");
@@ -171,7 +153,7 @@ public class ClubActivityTests
     public void WorkFormsRefuseEmptyFieldsPastAndFullWorks()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "101");
 
         app.Send("menu Prace gospodarcze");
         app.Send("toolbar Dodaj pracę");
@@ -195,7 +177,7 @@ public class ClubActivityTests
     public void HuntingSeasonsListEverySpeciesTintedByWhetherItIsOpenToday()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "101");
 
         var screen = app.Send("menu Okresy polowań");
         Assert.Contains("== Okresy polowań ==\nJeleń szlachetny\nbyki\nod: 21.08 \ndo: 28.02\nłanie\nod: 01.10 \ndo: 15.01\ncielęta\nod: 01.10 \ndo: 28.02\n", screen);
@@ -227,7 +209,7 @@ public class ClubActivityTests
     public void HelpingHandListsHelpersContactsThemAndSavesAndRemovesMyOffer()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "101");
 
         app.Send("menu Pomocna dłoń");
         var screen = app.WaitFor("• Wiśniewski Adam");

@@ -5,22 +5,6 @@ namespace GardaNor.Tests;
 // Issue 9: club messages (job 13), hunting-plan execution (job 14), financial information (job 19).
 public class ClubInfoTests
 {
-    // Logs in from the start screen and waits for the menu (the one-time tip popup closed).
-    static string LogIn(Harness app, string login, string password, string district, string club = null)
-    {
-        app.WaitFor("Zaloguj");
-        if (club != null)
-            app.Send("type strttolower " + club);
-        app.Send("toolbar Odśwież obwody");
-        app.Send("pick district " + district);
-        app.Send("type login " + login);
-        app.Send("type password " + password);
-        app.Send("tap Zaloguj");
-        app.WaitFor("Wiesz już wszystko");
-        app.Send("back");
-        return app.WaitFor("== Menu ==");
-    }
-
     // What another device (or the member earlier) sends to the club backend.
     static void Post(Harness app, params (string, string)[] fields)
     {
@@ -42,7 +26,7 @@ public class ClubInfoTests
     public void MessagesOfTheDistrictAreNumberedWithTheirLinks()
     {
         using var app = new Harness();
-        var menu = LogIn(app, "Kowalski Jan", "jan123", "102");
+        var menu = app.LogIn("Kowalski Jan", "jan123", "102");
         Assert.Contains("[ Komunikaty ] komunikaty_1.png", menu);
 
         var screen = app.Send("tap Komunikaty");
@@ -66,7 +50,7 @@ public class ClubInfoTests
     public void ExpiredMessagesAreNotShownNorMarked()
     {
         using var app = new Harness();
-        var menu = LogIn(app, "Wiśniewski Adam", "adam123", "210s");
+        var menu = app.LogIn("Wiśniewski Adam", "adam123", "210s");
         Assert.Contains("[ Komunikaty ]\n", menu);
 
         app.Send("tap Komunikaty");
@@ -80,7 +64,7 @@ public class ClubInfoTests
     public void PlanShowsPlannedDoneAndLeftAndFollowsRecordedGame()
     {
         using var app = new Harness();
-        LogIn(app, "Wiśniewski Adam", "adam123", "102");
+        app.LogIn("Wiśniewski Adam", "adam123", "102");
 
         app.Send("tap Wykonanie planu");
         var screen = app.WaitFor("Sarna\n6\n");
@@ -103,7 +87,7 @@ public class ClubInfoTests
         // Read earlier, so no message waits for confirmation in district 101.
         foreach (var id in new[] { "1", "2" })
             Post(app, ("method", "ZapiszPotwierdzeniePrzeczytania"), ("id_info", id), ("login", "Nowak Piotr"));
-        LogIn(app, "Nowak Piotr", "piotr123", "101");
+        app.LogIn("Nowak Piotr", "piotr123", "101");
 
         app.Send("tap Wykonanie planu");
         var screen = app.WaitFor("Zwierzyna gruba RAZEM\n36\n");
@@ -120,7 +104,7 @@ public class ClubInfoTests
     public void DistrictWithoutPlanSaysSoAndClubWithoutFinancesDisablesTheirTile()
     {
         using var app = new Harness();
-        var menu = LogIn(app, "Zieliński Marek", "marek123", "302", "darzbor");
+        var menu = app.LogIn("Zieliński Marek", "marek123", "302", "darzbor");
         Assert.Contains("[ Konfiguracja ] (nieaktywny)", menu);
 
         app.Send("tap Wykonanie planu");
@@ -133,7 +117,7 @@ public class ClubInfoTests
     public void FinancialInfoShowsBalanceCashDocumentsSettlementsAndClubAccount()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123", "102");
+        app.LogIn("Kowalski Jan", "jan123", "102");
 
         app.Send("tap Konfiguracja");
         var screen = app.WaitFor("Wartość zwrotu:");
@@ -150,7 +134,7 @@ public class ClubInfoTests
     public void FinancialInfoOfMemberWithoutEntriesSaysTheAccountIsZero()
     {
         using var app = new Harness();
-        LogIn(app, "Wiśniewski Adam", "adam123", "102");
+        app.LogIn("Wiśniewski Adam", "adam123", "102");
 
         app.Send("tap Konfiguracja");
         app.WaitFor("Twoje konto jest zerowe.");

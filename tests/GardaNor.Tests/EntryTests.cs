@@ -5,21 +5,6 @@ namespace GardaNor.Tests;
 // Issue 7: new entry by form (job 8), on the map (job 9), consent for an occupied ground (job 10).
 public class EntryTests
 {
-    // Logs in and closes the tip popup and the messages to confirm, ending on the tile menu.
-    static void LogIn(Harness app, string login, string password, string club = null)
-    {
-        app.WaitFor("Zaloguj");
-        if (club != null)
-            app.Send("type strttolower " + club);
-        app.Send("toolbar Odśwież obwody");
-        app.Send("type login " + login);
-        app.Send("type password " + password);
-        var screen = app.Send("tap Zaloguj");
-        for (int i = 0; i < 10 && !screen.Contains("[ Wpis z mapy ]"); i++)
-            screen = app.Send(screen.Contains("Komunikaty do zatwierdzenia") ? "tap Potwierdź" : "back");
-        Assert.Contains("[ Wpis z mapy ]", screen);
-    }
-
     // The next whole hour, within the 24 hours the form accepts for a start.
     static DateTime NextHour => DateTime.Today.AddHours(DateTime.Now.Hour + 1);
 
@@ -45,7 +30,7 @@ public class EntryTests
     public void FormEntryIsSavedAndShownInRegister()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         app.Send("tap Nowy wpis");
         app.WaitFor("[ShootingNumberPicker:  ▾] 101/12 | 101/15 | 101/12,101/15");
         var start = NextHour;
@@ -61,7 +46,7 @@ public class EntryTests
     public void MapEntryOnFreeGroundIsSavedAndShownInRegister()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         var screen = app.Send("tap Wpis z mapy");
         Assert.Contains("pinezka: Dąbrowa : Ambona nr 1 (50.8205, 19.118) Zajęte przez: Nowak Piotr", screen);
         Assert.Contains("pinezka: Olszyny : Lizawka (50.807, 19.129) Wolne", screen);
@@ -84,7 +69,7 @@ public class EntryTests
     public void OccupiedGroundNeedsConsentThenRegisterListsBoth()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         app.Send("tap Nowy wpis");
         app.Send("pick ShootingNumberPicker 101/12");
         var start = NextHour;
@@ -111,7 +96,7 @@ public class EntryTests
     public void ConsentRefusedGoesBackToFormWithoutTheGround()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         app.Send("tap Nowy wpis");
         Assert.Contains("== Pozwolenie ==", app.Send("pick HuntingNamePicker Dąbrowa"));
         var screen = app.Send("tap Brak zgody");
@@ -123,7 +108,7 @@ public class EntryTests
     public void FormRefusesEmptyRequiredFieldAndEndAfterNineWhenSet()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         app.Send("tap Nowy wpis");
         app.Send("pick ShootingNumberPicker 101/12");
         Assert.Contains("Nie wszystkie wymagane pola zostały uzupełnione poprawnie.", app.Send("tap Zapisz"));
@@ -145,7 +130,7 @@ public class EntryTests
     public void FormShowsDubletForOtherHuntersEntryAndPauzaInMinutes()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         app.Send("tap Nowy wpis");
         var start = NextHour;
         // Another hunter picked: his own permits, and his booking of the seed in the same hours.
@@ -169,7 +154,7 @@ public class EntryTests
     public void MapRefusesGroundOutOfUse()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         app.Send("pick district 102");
         var screen = app.Send("tap Wpis z mapy");
         Assert.Contains("obszar: Bagna | Całe łowisko | łowisko wyłączone.", screen);
@@ -183,7 +168,7 @@ public class EntryTests
     public void MapFilterHidesMarkersOfUncheckedCategory()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123");
+        app.LogIn("Kowalski Jan", "jan123");
         app.Send("tap Wpis z mapy");
         var screen = app.Send("tap Filtry");
         Assert.Contains("[x]  | Paśniki", screen);
@@ -198,7 +183,7 @@ public class EntryTests
     public void SecondMemberOnSamePlaceByMapGetsConsentThenRegisterListsBoth()
     {
         using var app = new Harness();
-        LogIn(app, "Zieliński Marek", "marek123", "darzbor");
+        app.LogIn("Zieliński Marek", "marek123", club: "darzbor");
         app.Send("tap Wpis z mapy");
         app.Send("pin Borek : Ambona A");
         app.Send("answer Dodaj");
@@ -209,7 +194,7 @@ public class EntryTests
 
         AndroidStandIn.Device.Stop();
         app.Start();
-        LogIn(app, "Lewandowska Anna", "anna123", "darzbor");
+        app.LogIn("Lewandowska Anna", "anna123", club: "darzbor");
         var screen = app.Send("tap Wpis z mapy");
         Assert.Contains("pinezka: Borek : Ambona A (52.23, 21.012) Zajęte przez: Zieliński Marek", screen);
         screen = app.Send("pin Borek : Ambona A");

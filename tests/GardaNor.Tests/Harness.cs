@@ -47,6 +47,35 @@ public sealed class Harness : IDisposable
 
     public string WaitFor(string text, int timeoutMs = 15000) => AndroidStandIn.Device.WaitFor(text, timeoutMs);
 
+    // Logs in through the Login page (the club identifier and the district typed or picked only when given), past the
+    // one-time tip popup and the messages to confirm, to the menu; returns the menu screen.
+    public string LogIn(string login, string password, string district = null, string club = null)
+    {
+        WaitFor("Zaloguj");
+        if (club != null)
+            Send("type strttolower " + club);
+        Send("type login " + login);
+        Send("type password " + password);
+        if (district != null)
+            Send("pick district " + district);
+        var screen = Send("tap Zaloguj");
+        var until = DateTime.UtcNow.AddSeconds(30);
+        while (!screen.Contains("[ Ewidencja ]"))
+        {
+            Assert.True(DateTime.UtcNow < until, "No menu after login:\n" + screen);
+            if (screen.Contains("Wiesz już wszystko"))
+                screen = Send("back");
+            else if (screen.Contains("Komunikaty do zatwierdzenia"))
+                screen = Send("tap Potwierdź");
+            else
+            {
+                Thread.Sleep(100);
+                screen = Screen;
+            }
+        }
+        return screen;
+    }
+
     public void Dispose()
     {
         AndroidStandIn.Device.Stop();

@@ -6,23 +6,6 @@ namespace GardaNor.Tests;
 // Issue 10: the map page, points and paths, group positions, route recording, marker filters, compass, weather and moon.
 public class MapTests
 {
-    // Logs in (the district list is refreshed first) and confirms the must-read messages, up to the menu tiles.
-    static Harness LogIn(string login = "Wiśniewski Adam", string password = "adam123")
-    {
-        var app = new Harness();
-        app.WaitFor("Zaloguj");
-        app.Send("toolbar Odśwież obwody");
-        app.Send("type login " + login);
-        app.Send("type password " + password);
-        app.Send("tap Zaloguj");
-        app.WaitFor("Wiesz już wszystko");
-        var screen = app.Send("back");
-        for (int i = 0; i < 5 && screen.Contains("[ Potwierdź ]"); i++)
-            screen = app.Send("tap Potwierdź");
-        app.WaitFor("[ Mapy ]");
-        return app;
-    }
-
     // Konfiguracja as the user fills it: the toggles named are switched on, then "Zapisz".
     static void Configure(Harness app, string group, params string[] toggles)
     {
@@ -50,7 +33,8 @@ public class MapTests
     [Fact]
     public void MapShowsTheDistrictKeepsTheScreenOnAndWarnsOnLeavingTheGround()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         var screen = app.Send("tap Mapy");
         Assert.Contains("pinezka: Dąbrowa : Ambona nr 1 (50.8205, 19.118) Obwód 101", screen);
         Assert.Contains("pinezka: Olszyny : Lizawka", screen);
@@ -74,7 +58,8 @@ public class MapTests
     [Fact]
     public void PointsAndPathsAreSavedShownAgainAndDeleted()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         app.Send("tap Mapy");
         app.Send("toolbar Dodaj punkty");
         app.Send("type ident_point1 GRUPA1");
@@ -128,7 +113,8 @@ public class MapTests
     [Fact]
     public void PublicPointsOfAnIdentifierOfferOnlySharedSetsAndCentreOnThem()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         app.Send("tap Mapy");
         app.Send("toolbar Pokaż publiczne punkty/ścieżki");
         app.Send("type ident GRUPA1");
@@ -143,7 +129,8 @@ public class MapTests
     [Fact]
     public void GroupPositionsShowRefreshAndTheLastPointIsShared()
     {
-        using var app = LogIn("Kowalski Jan", "jan123");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123");
         Configure(app, "GRUPA1");
         app.Send("tap Mapy");
         var screen = app.Send("toolbar Pokaż pozycję grupy");
@@ -162,7 +149,8 @@ public class MapTests
     [Fact]
     public void RecordedRouteAndSharedPositionReachTheServerAlsoAfterOfflineFixes()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         Configure(app, "GRUPA1", "line", "you");
         app.Send("toolbar rec_stop");
         app.Send("type gps_ident GRUPA1");
@@ -190,7 +178,8 @@ public class MapTests
     [Fact]
     public void MarkerFiltersHideAndShowACategoryOnBothMaps()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         app.Send("tap Mapy");
         var screen = app.Send("tap Filtry");
         Assert.Contains("[x]  | Ambony", screen);
@@ -217,7 +206,8 @@ public class MapTests
     [Fact]
     public void CompassShowsTheHeadingAlsoAfterTheMapIsOpenedAgain()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         Configure(app, "", "compass");
         Assert.Contains("0°", app.Send("tap Mapy"));
         Assert.Contains("45°", app.Send("compass 45"));
@@ -230,7 +220,8 @@ public class MapTests
     [Fact]
     public void WeatherPanelShowsTheNearestStationAndTheMoon()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         app.Send("tap Mapy");
         app.Send("gps 52.2300 21.0100");
         var screen = app.Send("toolbar Pokaż pogodę");
@@ -256,7 +247,8 @@ public class MapTests
     [Fact]
     public void MistakesAreAnsweredWithTheirMessages()
     {
-        using var app = LogIn();
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
         app.Send("permission location off");
         Assert.Contains("Musisz nadać pozwolenia do lokalizacji aby przejść do mapy.", app.Send("tap Mapy"));
         app.Send("answer OK");

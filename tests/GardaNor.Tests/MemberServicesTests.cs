@@ -8,33 +8,6 @@ public class MemberServicesTests
 {
     static readonly string Today = DateTime.Today.ToString("yyyy-MM-dd");
 
-    // Logs in through the Login page, past the tip popup and the messages to confirm, to the menu.
-    static Harness LogIn(string login, string password, string district, string club = "demo")
-    {
-        var app = new Harness();
-        app.WaitFor("Zaloguj");
-        if (club != "demo")
-            app.Send("type strttolower " + club);
-        app.Send("toolbar Odśwież obwody");
-        app.Send("pick district " + district);
-        app.Send("type login " + login);
-        app.Send("type password " + password);
-        app.Send("tap Zaloguj");
-        var until = DateTime.UtcNow.AddSeconds(30);
-        while (!app.Screen.Contains("[ Ewidencja ]"))
-        {
-            var screen = app.Screen;
-            if (screen.Contains("Wiesz już wszystko"))
-                app.Send("back");
-            else if (screen.Contains("Komunikaty do zatwierdzenia"))
-                app.Send("tap Potwierdź");
-            else
-                Thread.Sleep(100);
-            Assert.True(DateTime.UtcNow < until, "No menu after login:\n" + screen);
-        }
-        return app;
-    }
-
     static HttpResponseMessage Get(string url)
     {
         using var http = new HttpClient();
@@ -44,7 +17,8 @@ public class MemberServicesTests
     [Fact]
     public void AdvertsFilterContactAndDeleteOwn()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "102");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("menu Kupię/Sprzedam");
         var screen = app.WaitFor("• Lornetka 8x56");
         Assert.Contains("• Szczenięta jamnika szorstkowłosego | (obraz: https://images.example/img/nophoto.png) | Rodowodowe, po użytkowych rodzicach. | Cena: 2500 | Województwo: mazowieckie", screen);
@@ -79,7 +53,8 @@ public class MemberServicesTests
     [Fact]
     public void AdvertAddedWithPhotoThenEdited()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "102");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("menu Kupię/Sprzedam");
         app.WaitFor("• Lornetka 8x56");
         app.Send("tap DODAJ OGŁOSZENIE");
@@ -126,7 +101,8 @@ public class MemberServicesTests
     [Fact]
     public void MyPermitsCountTheGameRecordedInTheRegister()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "102");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "102");
         // The harvest of his entry 2 is recorded again, now with a roe deer on permit 101/12.
         using (var http = new HttpClient())
         {
@@ -150,7 +126,8 @@ public class MemberServicesTests
     [Fact]
     public void BoardMemberWithoutPermitIsToldSo()
     {
-        using var app = LogIn("Dąbrowski Tomasz", "tomasz123", "102");
+        using var app = new Harness();
+        app.LogIn("Dąbrowski Tomasz", "tomasz123", "102");
         app.Send("menu Moje odstrzały");
         app.WaitFor("Brak ważnych odstrzałów!");
         app.Send("answer OK");
@@ -160,7 +137,8 @@ public class MemberServicesTests
     [Fact]
     public void ObservationOfTwoSpeciesIsSavedAndListed()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "101");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "101");
         app.Send("menu Obserwacje");
         app.WaitFor("• 2. | ");
         app.Send("toolbar Dodaj obserwację");
@@ -192,7 +170,8 @@ public class MemberServicesTests
     [Fact]
     public void ObservationFormWantsSpeciesCountAndGround()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "102");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("menu Obserwacje");
         app.WaitFor("== Obserwacje ==");
         app.Send("toolbar Dodaj obserwację");
@@ -215,7 +194,8 @@ public class MemberServicesTests
     [Fact]
     public void ProfileSavedAndPasswordChangedForTheNextLogin()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "102");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("menu Edytuj profil");
         app.WaitFor("[telefon: 600100200]");
         app.Send("type telefon 600999888");
@@ -251,7 +231,8 @@ public class MemberServicesTests
     [Fact]
     public void WrongOldPasswordKeepsThePage()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123", "102");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123", "102");
         app.Send("menu Edytuj profil");
         app.WaitFor("[imie_nazwisko: Nowak Piotr]");
         app.Send("type OldPass piotr999");
@@ -264,7 +245,8 @@ public class MemberServicesTests
     [Fact]
     public void ResolutionAttachmentsOpenAtTheServersAddress()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123", "102");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123", "102");
         app.Send("menu Uchwały");
         var screen = app.WaitFor("• " + DateTime.Today.AddDays(-120).ToString("yyyy-MM-dd"));
         Assert.Contains("• " + DateTime.Today.AddDays(-60).ToString("yyyy-MM-dd") + " | Zasady wpisów do książki ewidencji | Wpis do książki ewidencji jest obowiązkowy przed wyjściem na polowanie.\n"
@@ -285,7 +267,8 @@ public class MemberServicesTests
     [Fact]
     public void DamageReportedFromTheListIsListed()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "101");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "101");
         app.Send("menu Szkody łowieckie");
         app.WaitFor("• Działka 112/3, Kamyk");
         app.Send("toolbar Dodaj szkodę");
@@ -309,7 +292,8 @@ public class MemberServicesTests
     [Fact]
     public void DamageFormChecksPlaceNameAndDate()
     {
-        using var app = LogIn("Kowalski Jan", "jan123", "101");
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "101");
         app.Send("menu Szkody łowieckie");
         app.WaitFor("• Działka 112/3, Kamyk");
         app.Send("toolbar Dodaj szkodę");
@@ -329,7 +313,8 @@ public class MemberServicesTests
     [Fact]
     public void ClubWithoutDamageAddingNorAttachments()
     {
-        using var app = LogIn("Zieliński Marek", "marek123", "301", "darzbor");
+        using var app = new Harness();
+        app.LogIn("Zieliński Marek", "marek123", "301", "darzbor");
         app.Send("menu Szkody łowieckie");
         var screen = app.WaitFor("== Szkody łowieckie ==");
         Assert.DoesNotContain("Dodaj szkodę", screen);
@@ -341,7 +326,8 @@ public class MemberServicesTests
     [Fact]
     public void ZipodLinkOpensTheConfiguredAddress()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123", "102");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123", "102");
         var screen = app.Send("menu Zgłoś dzika do WET-u");
         Assert.Contains("» otwiera: " + app.Url + "\n", screen);
         Assert.Contains("== Menu ==", screen);

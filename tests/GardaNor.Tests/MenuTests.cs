@@ -5,29 +5,13 @@ namespace GardaNor.Tests;
 // Issue 6: the main menu (jobs.md §0 and jobs 7, 34, 35, 36, 37).
 public class MenuTests
 {
-    // Logs in from the start screen; the one-time tip is closed when it shows.
-    static string LogIn(Harness app, string login, string password, string district, string club = null)
-    {
-        app.WaitFor("Zaloguj");
-        if (club != null)
-            app.Send("type strttolower " + club);
-        app.Send("type login " + login);
-        app.Send("type password " + password);
-        app.Send("pick district " + district);
-        var screen = app.Send("tap Zaloguj");
-        if (screen.Contains("Wiesz już wszystko"))
-            screen = app.Send("back");
-        Assert.Contains("== Menu ==", screen);
-        return screen;
-    }
-
     static bool Winter => DateTime.Now.Month > 7 || DateTime.Now.Month < 3;
 
     [Fact]
     public void EveryFlyoutItemAndTileOpensItsPage()
     {
         using var app = new Harness();
-        var menu = LogIn(app, "Kowalski Jan", "jan123", "102");
+        var menu = app.LogIn("Kowalski Jan", "jan123", "102");
         Assert.Contains("≡ Menu: Elmevo | Menu | Konfiguracja | " + (Winter ? "Prace gospodarcze" : "Zbiorówki") + " | Okresy polowań | Szkody łowieckie | Pomocna dłoń | Kupię/Sprzedam | Moje odstrzały | Obserwacje | Edytuj profil | Zgłoś dzika do WET-u | Uchwały | Wyloguj", menu);
         foreach (var (item, page) in new[] { ("Konfiguracja", "== Konfiguracja =="), (Winter ? "Prace gospodarcze" : "Zbiorówki", Winter ? "== Rejestr prac gospodarczych ==" : "== Zbiorówki =="),
             ("Okresy polowań", "== Okresy polowań =="), ("Szkody łowieckie", "== Szkody łowieckie =="), ("Pomocna dłoń", "== Pomocna dłoń =="),
@@ -52,12 +36,12 @@ public class MenuTests
     public void MenuFollowsMemberTypeAndClubFlags()
     {
         using var app = new Harness();
-        var menu = LogIn(app, "Nowak Piotr", "piotr123", "102");
+        var menu = app.LogIn("Nowak Piotr", "piotr123", "102");
         Assert.Contains("≡ Menu: Elmevo | Menu | Konfiguracja | " + (Winter ? "" : "Zbiorówki | ") + "Okresy polowań | Pomocna dłoń | Kupię/Sprzedam | Obserwacje | Edytuj profil | Zgłoś dzika do WET-u | Uchwały | Wyloguj", menu);
         Assert.Contains("[ Konfiguracja ]\n", menu);
 
         app.Send("menu Wyloguj");
-        menu = LogIn(app, "Zieliński Marek", "marek123", "302", "darzbor");
+        menu = app.LogIn("Zieliński Marek", "marek123", "302", "darzbor");
         Assert.Contains("| Kupię/Sprzedam | Obserwacje |", menu);
         Assert.Contains("[ Konfiguracja ] (nieaktywny)", menu);
         Assert.DoesNotContain("adImage", menu);
@@ -67,7 +51,7 @@ public class MenuTests
     public void ChoosingADistrictAsksToConfirmItsMessagesOneByOne()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123", "102");
+        app.LogIn("Kowalski Jan", "jan123", "102");
         var screen = app.Send("pick district 101");
         Assert.Contains("== < Komunikaty do zatwierdzenia ==", screen);
         Assert.Contains("[Tytul: Komunikat nr. 1 ▾] Komunikat nr. 1 | Komunikat nr. 2", screen);
@@ -87,7 +71,7 @@ public class MenuTests
     public void ATileNeedingADistrictWithNoneChosenSaysBrakObwodu()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123", "102");
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("menu Wyloguj");
         // Offline, with another club's identifier: its district is not among those of the club logged in to.
         app.Send("type strttolower darzbor");
@@ -103,7 +87,7 @@ public class MenuTests
     public void BirthdaysShowOneAfterAnotherWithSmsAndCall()
     {
         using var app = new Harness();
-        var screen = LogIn(app, "Kowalski Jan", "jan123", "102");
+        var screen = app.LogIn("Kowalski Jan", "jan123", "102");
         Assert.Contains("Wszystkiego najlepszego z okazji urodzin!", screen);
         screen = app.Send("tap Zamknij");
         Assert.Contains("Dziś urodziny obchodzi:\nKamiński Paweł", screen);
@@ -116,7 +100,7 @@ public class MenuTests
     public void BirthdaysGreetOthersAndStopWhenSwitchedOff()
     {
         using var app = new Harness();
-        var screen = LogIn(app, "Nowak Piotr", "piotr123", "102");
+        var screen = app.LogIn("Nowak Piotr", "piotr123", "102");
         Assert.Contains("Dziś urodziny obchodzi:\nKowalski Jan", screen);
         Assert.DoesNotContain("Wszystkiego najlepszego z okazji urodzin!", screen);
         app.Send("menu Konfiguracja");
@@ -130,7 +114,7 @@ public class MenuTests
     public void SponsorAdsRotateOpenTheirLinkAndCanBeSwitchedOff()
     {
         using var app = new Harness();
-        LogIn(app, "Nowak Piotr", "piotr123", "102");
+        app.LogIn("Nowak Piotr", "piotr123", "102");
         Assert.Contains("» otwiera: " + app.Url + "welcome/komunikat/demo", app.Send("tap adImage"));
         // The next ad comes after the 5-second rotation.
         var until = DateTime.UtcNow.AddSeconds(30);
@@ -170,7 +154,7 @@ public class MenuTests
     public void LogOutReturnsToLoginOrQuitsClearingTheFlags()
     {
         using var app = new Harness();
-        LogIn(app, "Kowalski Jan", "jan123", "102");
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("offline");
         Assert.Contains("Brak internetu", app.Send("menu Wyloguj"));
         app.Send("answer OK");

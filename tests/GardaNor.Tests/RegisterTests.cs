@@ -11,32 +11,6 @@ public class RegisterTests
     // Nowak Piotr's hunt running today (seed entry 1: today 00:00 until tomorrow 12:00).
     static readonly string Running = "Nowak Piotr / 101/20 | Dąbrowa | Od: " + Today;
 
-    // Logs in through the Login page and gets past the tip popup and the messages to confirm, to the menu.
-    static Harness LogIn(string login, string password, string club = "demo")
-    {
-        var app = new Harness();
-        app.WaitFor("Zaloguj");
-        if (club != "demo")
-            app.Send("type strttolower " + club);
-        app.Send("toolbar Odśwież obwody");
-        app.Send("type login " + login);
-        app.Send("type password " + password);
-        app.Send("tap Zaloguj");
-        var until = DateTime.UtcNow.AddSeconds(30);
-        while (!app.Screen.Contains("[ Ewidencja ]"))
-        {
-            var screen = app.Screen;
-            if (screen.Contains("Wiesz już wszystko"))
-                app.Send("back");
-            else if (screen.Contains("Komunikaty do zatwierdzenia"))
-                app.Send("tap Potwierdź");
-            else
-                Thread.Sleep(100);
-            Assert.True(DateTime.UtcNow < until, "No menu after login:\n" + screen);
-        }
-        return app;
-    }
-
     // Opens the register and the edit page of the running hunt.
     static void OpenRunningHunt(Harness app)
     {
@@ -68,7 +42,8 @@ public class RegisterTests
     [Fact]
     public void RegisterListsEntriesFiltersThemAndShowsDetails()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123");
         app.Send("tap Ewidencja");
         var screen = app.WaitFor(Running);
         Assert.Contains("Kowalski Jan / 101/12 | Olszyny", screen);
@@ -92,7 +67,8 @@ public class RegisterTests
     [Fact]
     public void EditEndsTheHuntRecordsTheGameAndReportsTheBoarToZipod()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123");
         var plan = Server(app, ("method", "PokazPlan"), ("nr_obw", "101"))["tab"];
         var permits = Server(app, ("method", "MojeOdstrzaly"), ("login", "Nowak Piotr"))["tab"][0]["Odstrzal"];
         OpenRunningHunt(app);
@@ -131,7 +107,8 @@ public class RegisterTests
     [Fact]
     public void SaveRefusesMoreBigGameThanShotsAndABoarWithoutAge()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123");
         OpenRunningHunt(app);
         app.Send("pick data_end " + Today);
         app.Send("pick Hours2 23:59");
@@ -147,7 +124,8 @@ public class RegisterTests
     [Fact]
     public void ZipodNeedsAPhotoAndADeclinedReportSavesWithoutItsId()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123");
         OpenRunningHunt(app);
         app.Send("pick data_end " + Today);
         app.Send("pick Hours2 23:59");
@@ -170,7 +148,8 @@ public class RegisterTests
     [Fact]
     public void FinishEndsTheHuntNowAndItsEndIsThenLocked()
     {
-        using var app = LogIn("Nowak Piotr", "piotr123");
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123");
         OpenRunningHunt(app);
         app.Send("tap Zakończ teraz i Zapisz");
         var screen = app.Send("answer OK");
@@ -190,8 +169,9 @@ public class RegisterTests
     [Fact]
     public void EditIsOfferedOnlyForRunningEntriesAndNotToControllers()
     {
-        using (var app = LogIn("Kowalski Jan", "jan123"))
+        using (var app = new Harness())
         {
+            app.LogIn("Kowalski Jan", "jan123");
             app.Send("tap Ewidencja");
             app.WaitFor(Running);
             var screen = app.Send("select Kowalski Jan / 101/12");
@@ -202,8 +182,9 @@ public class RegisterTests
             Assert.Matches(@"\[ Zadzwoń \].*\(nieaktywny\)", screen);
             Assert.DoesNotContain("[ Edytuj ]", screen);
         }
-        using (var app = LogIn("Kontrola PZŁ", "kontrola1", "darzbor"))
+        using (var app = new Harness())
         {
+            app.LogIn("Kontrola PZŁ", "kontrola1", club: "darzbor");
             app.Send("tap Ewidencja");
             app.WaitFor("• 301/2 | Borek");
             Assert.DoesNotContain("Miejsce:", app.Send("select 301/2"));

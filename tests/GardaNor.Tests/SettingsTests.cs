@@ -10,20 +10,6 @@ namespace GardaNor.Tests;
 // the Jager XML writers (job 46).
 public class SettingsTests
 {
-    // Logs in from the start screen in district 102 and waits for the menu (the one-time tip closed).
-    static string LogIn(Harness app, string login = "Kowalski Jan", string password = "jan123")
-    {
-        app.WaitFor("Zaloguj");
-        app.Send("toolbar Odśwież obwody");
-        app.Send("pick district 102");
-        app.Send("type login " + login);
-        app.Send("type password " + password);
-        app.Send("tap Zaloguj");
-        app.WaitFor("Wiesz już wszystko");
-        app.Send("back");
-        return app.WaitFor("[ Mapy ]");
-    }
-
     static string Save(Harness app)
     {
         app.Send("tap Zapisz");
@@ -58,7 +44,7 @@ public class SettingsTests
     public void SettingsAreSavedShownAgainAndFollowedByTheMapAndTheServer()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("menu Konfiguracja");
         app.Send("pick type Naganiacz");
         app.Send("type group_name Grupa 7");
@@ -93,7 +79,7 @@ public class SettingsTests
     public void SavingKeepsTheLastDistrictAndAccidentDetection()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "102");
         EnableAccidentDetection(app);
         app.Send("menu Konfiguracja");
         app.Send("toggle compass");
@@ -112,7 +98,7 @@ public class SettingsTests
     public void CancellingThePromptOrRefusingNotificationsTurnsDetectionOff()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "102");
         app.Send("menu Konfiguracja");
         app.Send("toggle accidentDetectionSwitch");
         app.WaitFor("Podaj telefon alarmowy");
@@ -133,7 +119,7 @@ public class SettingsTests
     public void AccidentPromptComesOnlyAfterStillnessAsDialogOrNotification()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "102");
         EnableAccidentDetection(app);
         Assert.Equal("yes", AccidentState);
 
@@ -165,7 +151,7 @@ public class SettingsTests
     public void NotificationOkKeepsWatchingAndTheNextLoginRearmsAfterWylaczCzuwanie()
     {
         using var app = new Harness();
-        LogIn(app);
+        app.LogIn("Kowalski Jan", "jan123", "102");
         EnableAccidentDetection(app);
         app.Send("sleep");
         TimerRunsOut(Timer);
@@ -183,12 +169,7 @@ public class SettingsTests
         Assert.Contains("[accidentDetectionSwitch: wł.]", app.Send("menu Konfiguracja"));
 
         app.Send("menu Wyloguj");
-        app.WaitFor("[ Zaloguj ]");
-        app.Send("toolbar Odśwież obwody");
-        app.Send("pick district 102");
-        app.Send("type password jan123");
-        app.Send("tap Zaloguj");
-        app.WaitFor("[ Mapy ]");
+        app.LogIn("Kowalski Jan", "jan123", "102");
         Assert.Equal("yes", AccidentState);
     }
 
