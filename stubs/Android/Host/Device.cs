@@ -134,19 +134,23 @@ namespace AndroidStandIn
         }
 
         // Until nothing is queued or running and no event handler is still awaiting, or a dialog waits for the user,
-        // or nothing has run for a while with no HTTP request under way (a handler awaiting only a timer).
+        // or for a while nothing has run, no HTTP request has been under way and no background work has waited to run (a
+        // handler awaiting only a timer).
         static void WaitIdle()
         {
             var until = DateTime.UtcNow + IdleTimeout;
+            var poolQueued = Environment.TickCount64;
             while (DateTime.UtcNow < until && !Loop.Stopped)
             {
+                if (ThreadPool.PendingWorkItemCount > 0)
+                    poolQueued = Environment.TickCount64;
                 if (Loop.QueueEmpty && (Loop.Idle || Dialogs.Open.Count > 0))
                 {
                     Thread.Sleep(50);
                     if (Loop.QueueEmpty && (Loop.Idle || Dialogs.Open.Count > 0))
                         break;
                 }
-                if (Loop.QuietFor > QuietTimeout && HttpRequests.Active == 0)
+                if (Loop.QuietFor > QuietTimeout && HttpRequests.QuietFor > QuietTimeout && Environment.TickCount64 - poolQueued > QuietTimeout.TotalMilliseconds)
                     break;
                 Thread.Sleep(10);
             }

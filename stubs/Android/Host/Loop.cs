@@ -131,9 +131,13 @@ namespace AndroidStandIn
     static class HttpRequests
     {
         static long _active;
+        static long _lastEnded = Environment.TickCount64;
         static MeterListener _listener;
 
         public static long Active => Interlocked.Read(ref _active);
+
+        // None under way for this long (the app's continuation of the last one may not be posted yet).
+        public static TimeSpan QuietFor => Active == 0 ? TimeSpan.FromMilliseconds(Environment.TickCount64 - Interlocked.Read(ref _lastEnded)) : TimeSpan.Zero;
 
         public static void Listen()
         {
@@ -147,7 +151,12 @@ namespace AndroidStandIn
                         listener.EnableMeasurementEvents(instrument);
                 }
             };
-            _listener.SetMeasurementEventCallback<long>((_, value, _, _) => Interlocked.Add(ref _active, value));
+            _listener.SetMeasurementEventCallback<long>((_, value, _, _) =>
+            {
+                Interlocked.Add(ref _active, value);
+                if (value < 0)
+                    Interlocked.Exchange(ref _lastEnded, Environment.TickCount64);
+            });
             _listener.Start();
         }
     }
