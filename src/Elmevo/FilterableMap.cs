@@ -83,6 +83,8 @@ public abstract class FilterableMap : ContentPage
         string categoryKey = string.IsNullOrEmpty(categoryString) ? MARKER_PIN_CATEGORY_OTHER : categoryString;
         if (markerCategoryToPinsMap.ContainsKey(categoryKey))
         {
+            // A pin added again (the district shown again) follows its category's filter.
+            pin.IsVisible = markerCategoryToPinsMap[categoryKey].Item1;
             markerCategoryToPinsMap[categoryKey].Item2.Add(new WeakReference<Pin>(pin));
         }
         else

@@ -28,18 +28,18 @@ public partial class Edycja : ContentPage
         animals_count++;
     }
 
-    private async void Finish_Clicked(object sender, EventArgs e)
+    private void Finish_Clicked(object sender, EventArgs e)
     {
         Spinner.IsVisible = true;
         OverlayShadow.IsVisible = true;
-        // This flag stops Save_Clicked from calling Addrow2Clicked(false), so the finish path saves only
-        // through Addrow2Clicked(true) below.
+        // This flag makes Save_Clicked save a valid form through Addrow2Clicked(true), so the
+        // finish path saves only when the checks pass.
         finishClicked = true;
         
-        // Save_Clicked is async void and is not awaited. It runs until its first await, and then
-        // Addrow2Clicked(true) starts.
+        // Save_Clicked is async void and is not awaited. Its checks run before its first await, so
+        // the flag is read before it is cleared for a later plain save.
         Save_Clicked(sender, e);
-        await Addrow2Clicked(true);
+        finishClicked = false;
     }
 
  
@@ -339,10 +339,8 @@ public partial class Edycja : ContentPage
         }
         else
         {
-            // When finishClicked is set, a valid form shows no message here and is saved by
-            // Finish_Clicked instead.
-            if(!finishClicked)
-            await Addrow2Clicked(false);
+            // When finishClicked is set, a valid form is saved and the hunt ended now.
+            await Addrow2Clicked(finishClicked);
         }
         #endregion
 

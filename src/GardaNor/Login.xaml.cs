@@ -648,8 +648,9 @@ namespace GardaNor
                 BindableLayout.SetItemsSource(listView2, items);
             }
 
-            // The district picker is filled for the identifier shown (the stored one, or "demo").
-            if (busy_districts.Equals(false))
+            // The district picker is filled for the identifier shown (the stored one, or "demo"),
+            // unless it was already loaded for it.
+            if (busy_districts.Equals(false) && strttolower.Text != districts_ident)
             {
                 await Districts();
             }

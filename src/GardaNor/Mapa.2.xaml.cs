@@ -161,8 +161,10 @@ public partial class Mapa : FilterableMap
         {
         }
 
+        // Only listening that the map started is stopped; the menu page's recording goes on.
         // Not awaited, so the page may finish disappearing before location listening has stopped.
-        locator.StopListeningAsync();
+        if (locatorStarted)
+            locator.StopListeningAsync();
     }
 
     private async Task Groups()

@@ -684,9 +684,9 @@ namespace GardaNor
                         }
                     }
                 }
-                // The label comes from name_point (the touch field), while the numbering below
-                // updates write_name_point.
-                ypin.Label = name_point.Text;
+                // The label comes from write_name_point (the typed form's field), which the numbering
+                // below updates.
+                ypin.Label = write_name_point.Text;
                 lng = lon.ToString().Replace(",", ".");
                 this.lat = lat.ToString().Replace(",", ".");
 
@@ -696,7 +696,7 @@ namespace GardaNor
                 {
                     Latitude = lat,
                     Longitude = lon,
-                    Name = name_point.Text,
+                    Name = write_name_point.Text,
                     Type = write_type_point.Items[write_type_point.SelectedIndex].ToString()
 
                 };

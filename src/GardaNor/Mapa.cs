@@ -21,6 +21,8 @@ public partial class Mapa : Elmevo.FilterableMap
     SQLiteConnection db_settings;
     SQLiteAsyncConnection db_localization;
     IGeolocator locator;
+    // Set when the map started the shared listener itself (the menu page may already listen).
+    bool locatorStarted;
     double locator1, locator2;
     double compassValue;
     bool _vibrated = false;
@@ -127,5 +129,12 @@ public partial class Mapa : Elmevo.FilterableMap
             }
         }
         catch { }
+
+        // The camera moves to the district, as on the entry map.
+        var jsonResult = await App.ApiService.GetDetailedMap(selected_district, address);
+        if (jsonResult != null)
+        {
+            await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Maui.GoogleMaps.Position(double.Parse(jsonResult.Lat, System.Globalization.CultureInfo.InvariantCulture), double.Parse(jsonResult.Lon, System.Globalization.CultureInfo.InvariantCulture)), double.Parse(jsonResult.PowiekszenieMapy), 0, 0)));
+        }
     }
 }

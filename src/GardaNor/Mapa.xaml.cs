@@ -135,6 +135,7 @@ namespace GardaNor
                 // listening begins.
                 locator.DesiredAccuracy = 3;
                 locator.PositionChanged += Locator_PositionChanged1;
+                locatorStarted = !locator.IsListening;
                 locator.StartListeningAsync(TimeSpan.FromSeconds(1), 3);
 
                 if (Preferences.Default.ContainsKey("district"))

@@ -37,6 +37,9 @@ sealed class Geolocator : IGeolocator
 
     public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance, bool includeHeading = false)
     {
+        // As on a device, a second start while listening is refused and changes nothing.
+        if (IsListening)
+            return Task.FromException<bool>(new InvalidOperationException("This Geolocator is already listening"));
         this.minimumDistance = minimumDistance;
         IsListening = true;
         lastReported = null;

@@ -67,17 +67,17 @@ public class ClubInfoTests
         app.LogIn("Wiśniewski Adam", "adam123", "102");
 
         app.Send("tap Wykonanie planu");
-        var screen = app.WaitFor("Sarna\n6\n");
+        var screen = app.WaitFor("Sarna Koza\n6\n");
         Assert.Contains("== < Wykonanie Planu Obw. 102 ==", screen);
         Assert.Contains("Dzik\n10\n0\n10\n", screen);
-        Assert.Contains("Sarna\n6\n0\n6\n", screen);
+        Assert.Contains("Sarna Koza\n6\n0\n6\n", screen);
 
         RecordGame(app, "5", "102", "Dzik", "2");
         app.Send("back");
         app.WaitFor("== Menu ==");
         app.Send("tap Wykonanie planu");
         screen = app.WaitFor("Dzik\n10\n2\n8\n");
-        Assert.Contains("Sarna\n6\n0\n6\n", screen);
+        Assert.Contains("Sarna Koza\n6\n0\n6\n", screen);
     }
 
     [Fact]

@@ -14,13 +14,15 @@ public class LoginTests
     }
 
     [Fact]
-    public void LogInOpensTheMenuAndARestartBringsBackLoginPasswordThemeAndDistrict()
+    public void LogInOpensTheMenuAndARestartBringsBackLoginPasswordAndDistrict()
     {
         using var app = new Harness();
         Fill(app, "Kowalski Jan", "jan123");
         app.Send("pick district 102");
         app.Send("toggle rememberMe");
-        app.Send("toolbar Ciemna kompozycja");
+        // The page coming back (here from the regulations) keeps the district picked.
+        app.Send("toolbar Regulamin");
+        Assert.Contains("[district: 102 ▾]", app.Send("back"));
         app.Send("tap Zaloguj");
         app.WaitFor("Wiesz już wszystko");
         var menu = app.Send("back");
@@ -33,9 +35,6 @@ public class LoginTests
         Assert.Contains("[login: Kowalski Jan]", screen);
         Assert.Contains("[password: ******]", screen);
         Assert.Contains("[rememberMe: wł.]", screen);
-        // The text screen shows no colours: the restored theme is read from the page itself.
-        var login = (Login)((Microsoft.Maui.Controls.NavigationPage)Microsoft.Maui.Controls.Application.Current.Windows[0].Page).CurrentPage;
-        Assert.Equal(Color.FromArgb("#414040"), login.Resources["backgroundColor"]);
     }
 
     [Fact]
@@ -137,6 +136,7 @@ public class LoginTests
         app.Send("back");
         app.Start();
         app.WaitFor("[login: Nowak Piotr]");
+        // The text screen shows no colours: the restored theme is read from the page itself.
         var login = (Login)((Microsoft.Maui.Controls.NavigationPage)Microsoft.Maui.Controls.Application.Current.Windows[0].Page).CurrentPage;
         Assert.Equal(Color.FromArgb("#ffffff"), login.Resources["backgroundColor"]);
 

@@ -36,6 +36,7 @@ public class MapTests
         using var app = new Harness();
         app.LogIn("Wiśniewski Adam", "adam123");
         var screen = app.Send("tap Mapy");
+        Assert.Contains("[mapa: Hybrid, środek 50.8118, 19.1203, zoom 13]", screen);
         Assert.Contains("pinezka: Dąbrowa : Ambona nr 1 (50.8205, 19.118) Obwód 101", screen);
         Assert.Contains("pinezka: Olszyny : Lizawka", screen);
         Assert.Contains("obszar: Pod Lasem : Uprawy", screen);
@@ -88,11 +89,24 @@ public class MapTests
         app.Send("maplongclick 50.8110 19.1110");
         Assert.Contains("Ścieżkę zapisano poprawnie.", app.Send("tap Zapisz"));
         app.Send("answer OK");
+        // A path typed by coordinates keeps the typed point name.
+        app.Send("toolbar Rysuj ścieżkę");
+        app.Send("type ident_point GRUPA1");
+        app.Send("type name_route Do paśnika");
+        app.Send("toggle write");
+        app.Send("tap Dalej");
+        app.Send("type write_name_point Start");
+        app.Send("type latitude_point_route 50.8120");
+        app.Send("type longitude_point_route 19.1120");
+        app.Send("tap Dodaj punkt");
+        Assert.Contains("Ścieżkę zapisano poprawnie.", app.Send("tap Zapisz"));
+        app.Send("answer OK");
 
         // The next visit loads them from the server.
         app.Send("back");
         app.Send("tap Mapy");
         Assert.Contains("Tropy | Na ambonę", app.Send("toolbar Pokaż moje punkty/ścieżki"));
+        Assert.Contains("pinezka: Start (50.812, 19.112) Do paśnika", app.Send("pick my_points_picker Do paśnika"));
         var screen = app.Send("pick my_points_picker Tropy");
         Assert.Contains("pinezka: Dzik (50.819, 19.119) Tropy", screen);
         Assert.Contains("pinezka: Lis (50.82, 19.12) Tropy", screen);
@@ -157,7 +171,10 @@ public class MapTests
         app.Send("type gps_name_route Obchód");
         app.Send("tap Zapisz");
         app.Send("gps 50.8100 19.1100");
+        // Visiting the map leaves the recording on.
+        app.Send("tap Mapy");
         app.Send("gps 50.8110 19.1110");
+        app.Send("back");
         app.Send("offline");
         app.Send("gps 50.8120 19.1120");
         app.Send("online");
@@ -189,6 +206,11 @@ public class MapTests
         Assert.DoesNotContain("Ambona", screen);
         Assert.Contains("pinezka: Dąbrowa : Paśnik przy dębie", screen);
         Assert.DoesNotContain("Zwyżka", screen);
+        // The district shown again follows the filter.
+        app.Send("toolbar Schowaj obwód");
+        screen = app.Send("toolbar Pokaż obwód");
+        Assert.DoesNotContain("Ambona", screen);
+        Assert.Contains("pinezka: Dąbrowa : Paśnik przy dębie", screen);
         app.Send("tap Filtry");
         app.Send("select Ambony");
         Assert.Contains("pinezka: Pod Lasem : Zwyżka", app.Send("tap OK"));

@@ -109,7 +109,7 @@ public class MemberServicesTests
             var form = new Dictionary<string, string>
             {
                 ["method"] = "ZapiszWynikPolowania", ["id_book"] = "2", ["nr_obw"] = "101", ["start_pol"] = Today, ["godz_start"] = "05:00", ["end_pol"] = Today,
-                ["godz_end"] = "09:00", ["anulowano"] = "N", ["animals0"] = "Dzik", ["ilosc0"] = "1", ["nr_odst0"] = "101/12", ["animals1"] = "Sarna", ["ilosc1"] = "1",
+                ["godz_end"] = "09:00", ["anulowano"] = "N", ["animals0"] = "Dzik", ["ilosc0"] = "1", ["nr_odst0"] = "101/12", ["animals1"] = "Sarna Koza", ["ilosc1"] = "1",
                 ["nr_odst1"] = "101/12", ["przeznaczenie0"] = "Punkt skupu", ["przeznaczenie1"] = "Użytek własny", ["datapozyskania0"] = Today, ["datapozyskania1"] = Today
             };
             Assert.Contains("\"OK\"", http.PostAsync(app.Url + "AndroidCross.php", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
@@ -117,7 +117,7 @@ public class MemberServicesTests
         app.Send("menu Moje odstrzały");
         var screen = app.WaitFor("• Odstrzał nr: 101/15");
         Assert.Contains("• Odstrzał nr: 101/12 | Obwód: 101 | Wydano: " + DateTime.Today.AddDays(-60).ToString("yyyy-MM-dd") + " | Ważny do: "
-            + DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") + " | Przedłużenie: Nie przedłużano | Dzik | 3 szt | 1 szt | 2 szt | Sarna | 1 szt | 1 szt | 0 szt", screen);
+            + DateTime.Today.AddDays(30).ToString("yyyy-MM-dd") + " | Przedłużenie: Nie przedłużano | Dzik | 3 szt | 1 szt | 2 szt | Sarna Koza | 1 szt | 1 szt | 0 szt", screen);
         Assert.Contains("• Odstrzał nr: 101/15 | Obwód: 101 | Wydano: " + DateTime.Today.AddDays(-90).ToString("yyyy-MM-dd") + " | Ważny do: "
             + DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd") + " | Przedłużenie: " + DateTime.Today.AddDays(20).ToString("yyyy-MM-dd") + " | Lis | 2 szt | 0 szt | 2 szt", screen);
         Assert.DoesNotContain("101/07", screen);

@@ -84,24 +84,31 @@ public class RegisterTests
         Assert.Contains("Dodano zdjęcie. Ilość zdjęć: 1", app.Send("answer Dodaj zdjęcie"));
         app.Send("answer OK");
         app.Send("toolbar add25");
-        app.Send("pick animal2 Sarna");
-        app.Send("type count2 1");
+        app.Send("pick animal2 Sarna Koza");
+        app.Send("pick animal2 Użytek własny");
+        app.Send("type weight2 18");
+        // The roe deer is big game: one shot is too few for it and the boar.
+        Assert.Contains("Ilość strzałów nie może być mniejsza od liczby upolowanej zwierzyny", app.Send("tap Zapisz"));
+        app.Send("answer OK");
+        app.Send("type shoots 2");
 
         Assert.Contains("Czy chcesz wysłać dane do ZIPOD?", app.Send("tap Zapisz"));
         Assert.Contains("Zapisano poprawnie w systemie ZIPOD", app.Send("answer Tak"));
         Assert.Contains("Zapisano poprawnie.", app.Send("answer OK"));
         var screen = app.Send("answer OK");
-        Assert.Contains($"Nowak Piotr / 101/20 | Dąbrowa | Od: {Today} | 00:00 | Do: {Today} | 23:59 | Strzały: 1 | Pozyskano: 2", screen);
+        Assert.Contains($"Nowak Piotr / 101/20 | Dąbrowa | Od: {Today} | 00:00 | Do: {Today} | 23:59 | Strzały: 2 | Pozyskano: 2", screen);
         screen = app.Send("select " + Running);
         Assert.Contains("Dzik - 1szt.", screen);
-        Assert.Contains("Sarna - 1szt.", screen);
+        Assert.Contains("Sarna Koza - 1szt.", screen);
 
         var boar = Server(app, ("method", "PokazSzczegolyPolowania"), ("id_book", "1"))["tab"][0];
         Assert.StartsWith("ZIPOD/", (string)boar["zipod"]);
         Assert.Equal("14", (string)boar["wiek"]);
-        Assert.Equal(Done(plan, "Dzik") + 1, Done(Server(app, ("method", "PokazPlan"), ("nr_obw", "101"))["tab"], "Dzik"));
+        var planAfter = Server(app, ("method", "PokazPlan"), ("nr_obw", "101"))["tab"];
+        Assert.Equal(Done(plan, "Dzik") + 1, Done(planAfter, "Dzik"));
+        Assert.Equal(Done(plan, "Sarna Koza") + 1, Done(planAfter, "Sarna Koza"));
         var after = Server(app, ("method", "MojeOdstrzaly"), ("login", "Nowak Piotr"))["tab"][0]["Odstrzal"];
-        Assert.Equal(Done(permits, "Sarna") + 1, Done(after, "Sarna"));
+        Assert.Equal(Done(permits, "Sarna Koza") + 1, Done(after, "Sarna Koza"));
     }
 
     [Fact]
@@ -115,6 +122,9 @@ public class RegisterTests
         AddBoar(app, 1, "55");
         Assert.Contains("Ilość strzałów nie może być mniejsza od liczby upolowanej zwierzyny", app.Send("tap Zapisz"));
         app.Send("answer OK");
+        // Finishing now saves nothing either while a check fails.
+        Assert.Contains("Ilość strzałów nie może być mniejsza od liczby upolowanej zwierzyny", app.Send("tap Zakończ teraz i Zapisz"));
+        Assert.DoesNotContain("ZIPOD", app.Send("answer OK"));
         app.Send("type shoots 1");
         Assert.Contains("Brak podanego wieku dzika.", app.Send("tap Zapisz"));
         app.Send("answer OK");

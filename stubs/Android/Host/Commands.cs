@@ -46,7 +46,8 @@ namespace AndroidStandIn
                     return;
                 case "pick":
                     var (pickerName, choice) = Split(rest);
-                    Pick(Named(pickerName), choice);
+                    // Of views under one name (a game row's species and use pickers), the picker that offers the choice.
+                    Pick(Named(pickerName, e => e is Picker p && p.Items.Any(i => string.Equals(i?.Trim(), choice.Trim(), StringComparison.OrdinalIgnoreCase))), choice);
                     return;
                 case "toggle":
                     switch (Named(rest))
@@ -142,15 +143,15 @@ namespace AndroidStandIn
         static double Number(string text) => double.TryParse(text.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var value) ? value : throw new CommandError("to nie liczba: " + text);
 
         // By x:Name (the page's name scope), then by StyleId/AutomationId/placeholder among the views on the screen.
-        static Element Named(string name)
+        static Element Named(string name, Func<Element, bool> preferred = null)
         {
             var items = Screens.Items();
             foreach (var page in items.Select(i => i.Element).OfType<Page>().Distinct())
                 if (Microsoft.Maui.Controls.Internals.NameScope.GetNameScope(page)?.FindByName(name) is Element found && items.Any(i => i.Element == found))
                     return found;
-            return items.SelectMany(i => i.Row ? i.Parts : new List<Item> { i })
-                .FirstOrDefault(i => i.Element != null && (string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase) || PlaceholderOf(i.Element) == name))?.Element
-                ?? throw new CommandError("nie ma pola: " + name);
+            var named = items.SelectMany(i => i.Row ? i.Parts : new List<Item> { i })
+                .Where(i => i.Element != null && (string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase) || PlaceholderOf(i.Element) == name)).Select(i => i.Element).ToList();
+            return named.FirstOrDefault(e => preferred?.Invoke(e) == true) ?? named.FirstOrDefault() ?? throw new CommandError("nie ma pola: " + name);
         }
 
         static string PlaceholderOf(Element element) => (element as InputView)?.Placeholder ?? (element as Picker)?.Title ?? (element as MauiEx.AutoSuggestBox)?.PlaceholderText;
