@@ -9,10 +9,8 @@ public static class CrossGeolocator
 
     public static IGeolocator Current => current;
 
-    // Host hooks: the device is at this position; location services are switched on or off.
+    // Host hook: the device is at this position.
     public static void SetPosition(double latitude, double longitude) => current.SetPosition(new Position(latitude, longitude));
-
-    public static void SetGeolocationEnabled(bool enabled) => current.SetEnabled(enabled);
 
     // Host hook: the app starts again on a fresh device (tests): no fix, no listeners.
     public static void Reset() => current.Reset();
@@ -25,12 +23,11 @@ sealed class Geolocator : IGeolocator
     Position last;
     Position lastReported;
     double minimumDistance;
-    bool enabled = true;
 
     public double DesiredAccuracy { get; set; }
     public bool IsListening { get; private set; }
     public bool IsGeolocationAvailable => true;
-    public bool IsGeolocationEnabled => enabled;
+    public bool IsGeolocationEnabled => true;
 
     public event EventHandler<PositionEventArgs> PositionChanged;
     public event EventHandler<PositionErrorEventArgs> PositionError;
@@ -55,8 +52,6 @@ sealed class Geolocator : IGeolocator
 
     public async Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? cancelToken = null, bool includeHeading = false)
     {
-        if (!enabled)
-            return null;
         var fix = new TaskCompletionSource<Position>(TaskCreationOptions.RunContinuationsAsynchronously);
         lock (gate)
         {
@@ -81,8 +76,6 @@ sealed class Geolocator : IGeolocator
         lock (gate)
         {
             last = position;
-            if (!enabled)
-                return;
             woken = waiting.ToArray();
             waiting.Clear();
         }
@@ -91,13 +84,6 @@ sealed class Geolocator : IGeolocator
         // While listening, a fix is reported once the device has moved the minimum distance.
         if (IsListening && (lastReported == null || DistanceInMetres(lastReported, position) >= minimumDistance))
             Report(position);
-    }
-
-    internal void SetEnabled(bool value)
-    {
-        enabled = value;
-        if (!value && IsListening)
-            PositionError?.Invoke(this, new PositionErrorEventArgs());
     }
 
     internal void Reset()
@@ -113,7 +99,6 @@ sealed class Geolocator : IGeolocator
             fix.TrySetResult(null);
         lastReported = null;
         IsListening = false;
-        enabled = true;
         DesiredAccuracy = 0;
         PositionChanged = null;
         PositionError = null;
@@ -124,7 +109,7 @@ sealed class Geolocator : IGeolocator
     {
         await Task.Yield();
         var position = last;
-        if (IsListening && enabled && position != null && lastReported == null)
+        if (IsListening && position != null && lastReported == null)
             Report(position);
     }
 

@@ -249,7 +249,6 @@ namespace AndroidStandIn
         {
             FlyoutPage flyout => new[] { flyout },
             NavigationPage navigation => Flyouts(navigation.CurrentPage),
-            TabbedPage tabbed => Flyouts(tabbed.CurrentPage),
             _ => Enumerable.Empty<FlyoutPage>(),
         };
     }

@@ -45,7 +45,6 @@ namespace AndroidStandIn
             Set(typeof(Sms), "SetDefault", new StandInSms());
             Set(typeof(PhoneDialer), "SetDefault", new StandInPhoneDialer());
             Set(typeof(Email), "SetDefault", new StandInEmail());
-            Set(typeof(Map), "SetDefault", new StandInMap());
             Set(typeof(Microsoft.Maui.Devices.Sensors.Accelerometer), "SetDefault", Accelerometer);
             Set(typeof(Microsoft.Maui.Devices.Sensors.Compass), "SetDefault", Compass);
             Set(typeof(Vibration), "SetDefault", new StandInVibration());
@@ -253,33 +252,6 @@ namespace AndroidStandIn
         {
             Activities.Report("e-mail do " + string.Join(", ", message?.To ?? new List<string>()) + ": " + message?.Subject + "\n" + message?.Body);
             return Task.CompletedTask;
-        }
-    }
-
-    sealed class StandInMap : IMap
-    {
-        public Task OpenAsync(double latitude, double longitude, MapLaunchOptions options)
-        {
-            Activities.Report(string.Format(CultureInfo.InvariantCulture, "mapa: {0}, {1} {2}", latitude, longitude, options?.Name));
-            return Task.CompletedTask;
-        }
-
-        public Task OpenAsync(Placemark placemark, MapLaunchOptions options)
-        {
-            Activities.Report("mapa: " + placemark + " " + options?.Name);
-            return Task.CompletedTask;
-        }
-
-        public async Task<bool> TryOpenAsync(double latitude, double longitude, MapLaunchOptions options)
-        {
-            await OpenAsync(latitude, longitude, options);
-            return true;
-        }
-
-        public async Task<bool> TryOpenAsync(Placemark placemark, MapLaunchOptions options)
-        {
-            await OpenAsync(placemark, options);
-            return true;
         }
     }
 

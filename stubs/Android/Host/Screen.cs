@@ -114,10 +114,6 @@ namespace AndroidStandIn
                         items.AddRange(menu);
                     AddPage(items, flyout.Detail, true);
                     return;
-                case TabbedPage tabbed:
-                    items.Add(new Item { Element = tabbed, Line = "Zakładki: " + string.Join(" | ", tabbed.Children.Select(c => c == tabbed.CurrentPage ? "*" + c.Title + "*" : c.Title)) });
-                    AddPage(items, tabbed.CurrentPage, false);
-                    return;
             }
             if (withTitle && !string.IsNullOrEmpty(page.Title))
                 items.Add(new Item { Element = page, Line = "== " + page.Title + " ==" });
@@ -179,9 +175,6 @@ namespace AndroidStandIn
                 case Button button:
                     Add("[ " + button.Text + " ]" + (button.ImageSource != null ? " " + Source(button.ImageSource) : "") + (button.IsEnabled ? "" : " (nieaktywny)"), button.Text, button.IsEnabled ? button.SendClicked : null);
                     return;
-                case ImageButton imageButton:
-                    Add("[ " + (name ?? Source(imageButton.Source)) + " ]", null, imageButton.IsEnabled ? imageButton.SendClicked : null);
-                    return;
                 case Image image:
                     var tapImage = GestureTap(view);
                     if (tapImage != null)
@@ -195,9 +188,6 @@ namespace AndroidStandIn
                     return;
                 case Editor editor:
                     Add(Named(name ?? editor.Placeholder, Show(editor.Text)));
-                    return;
-                case SearchBar search:
-                    Add(Named(name ?? search.Placeholder, Show(search.Text)));
                     return;
                 case Picker picker:
                     Add(Named(name ?? picker.Title, (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "") + " ▾") + " " + string.Join(" | ", picker.Items));
@@ -213,19 +203,6 @@ namespace AndroidStandIn
                     return;
                 case CheckBox check:
                     Add("[" + (check.IsChecked ? "x" : " ") + "] " + name, null);
-                    return;
-                case RadioButton radio:
-                    Add("(" + (radio.IsChecked ? "•" : " ") + ") " + radio.Content, radio.Content?.ToString(), () => radio.IsChecked = true);
-                    return;
-                case Slider slider:
-                    Add(Named(name, slider.Value.ToString(CultureInfo.InvariantCulture)));
-                    return;
-                case Stepper stepper:
-                    Add(Named(name, stepper.Value.ToString(CultureInfo.InvariantCulture)));
-                    return;
-                case ProgressBar progress:
-                    int filled = (int)Math.Round(Math.Clamp(progress.Progress, 0, 1) * 20);
-                    Add("[" + new string('#', filled) + new string('.', 20 - filled) + "] " + (int)(progress.Progress * 100) + "%");
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -306,11 +283,6 @@ namespace AndroidStandIn
                 var parts = new List<Item>();
                 switch (cell)
                 {
-                    case TextCell textCell:
-                        parts.Add(new Item { Element = cell, Text = textCell.Text, Line = textCell.Text });
-                        if (!string.IsNullOrEmpty(textCell.Detail))
-                            parts.Add(new Item { Element = cell, Text = textCell.Detail, Line = textCell.Detail });
-                        break;
                     case ViewCell viewCell:
                         AddView(parts, viewCell.View);
                         break;
@@ -318,21 +290,13 @@ namespace AndroidStandIn
                 int row = index;
                 AddRow(items, list, parts, () => list.NotifyRowTapped(row, cell));
             }
-            if (list.Footer is View footer)
-                AddView(items, footer);
         }
 
         static void AddItemsView(List<Item> items, ItemsView itemsView)
         {
             var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             if (source.Count == 0)
-            {
-                if (itemsView.EmptyView is View empty)
-                    AddView(items, empty);
-                else if (itemsView.EmptyView != null)
-                    items.Add(new Item { Element = itemsView, Line = itemsView.EmptyView.ToString() });
                 return;
-            }
             var views = ItemViews.GetOrCreateValue(itemsView);
             foreach (var stale in views.Keys.Where(k => !source.Contains(k)).ToList())
                 views.Remove(stale);
@@ -345,8 +309,7 @@ namespace AndroidStandIn
                 {
                     if (!views.TryGetValue(item, out var view))
                     {
-                        var template = itemsView.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, itemsView) : itemsView.ItemTemplate;
-                        view = (View)template.CreateContent();
+                        view = (View)itemsView.ItemTemplate.CreateContent();
                         view.BindingContext = item;
                         itemsView.AddLogicalChild(view);
                         views[item] = view;

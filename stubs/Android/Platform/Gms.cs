@@ -9,12 +9,9 @@ namespace Android.Gms.Common.Apis
 
     public class Api
     {
-        internal Api(string name)
+        internal Api()
         {
-            Name = name;
         }
-
-        internal string Name { get; }
     }
 
     public class Statuses
@@ -35,32 +32,19 @@ namespace Android.Gms.Common.Apis
 
     public class GoogleApiClient
     {
-        readonly List<Api> _apis;
-
-        GoogleApiClient(List<Api> apis)
-        {
-            _apis = apis;
-        }
-
         public bool IsConnected { get; private set; }
 
         public void Connect() => IsConnected = true;
 
         public class Builder
         {
-            readonly List<Api> _apis = new List<Api>();
-
             public Builder(Android.Content.Context context)
             {
             }
 
-            public Builder AddApi(Api api)
-            {
-                _apis.Add(api);
-                return this;
-            }
+            public Builder AddApi(Api api) => this;
 
-            public GoogleApiClient Build() => new GoogleApiClient(_apis);
+            public GoogleApiClient Build() => new GoogleApiClient();
         }
     }
 }
@@ -73,60 +57,24 @@ namespace Android.Gms.Location
     {
         public const int PriorityHighAccuracy = 100;
 
-        public int Priority { get; private set; }
-        public long Interval { get; private set; }
-        public long FastestInterval { get; private set; }
-
         public static LocationRequest Create() => new LocationRequest();
 
-        public LocationRequest SetPriority(int priority)
-        {
-            Priority = priority;
-            return this;
-        }
+        public LocationRequest SetPriority(int priority) => this;
 
-        public LocationRequest SetInterval(long millis)
-        {
-            Interval = millis;
-            return this;
-        }
+        public LocationRequest SetInterval(long millis) => this;
 
-        public LocationRequest SetFastestInterval(long millis)
-        {
-            FastestInterval = millis;
-            return this;
-        }
+        public LocationRequest SetFastestInterval(long millis) => this;
     }
 
     public class LocationSettingsRequest
     {
-        internal LocationSettingsRequest(List<LocationRequest> requests, bool alwaysShow)
-        {
-            Requests = requests;
-            AlwaysShow = alwaysShow;
-        }
-
-        internal List<LocationRequest> Requests { get; }
-        internal bool AlwaysShow { get; }
-
         public class Builder
         {
-            readonly List<LocationRequest> _requests = new List<LocationRequest>();
-            bool _alwaysShow;
+            public Builder AddLocationRequest(LocationRequest request) => this;
 
-            public Builder AddLocationRequest(LocationRequest request)
-            {
-                _requests.Add(request);
-                return this;
-            }
+            public Builder SetAlwaysShow(bool show) => this;
 
-            public Builder SetAlwaysShow(bool show)
-            {
-                _alwaysShow = show;
-                return this;
-            }
-
-            public LocationSettingsRequest Build() => new LocationSettingsRequest(_requests, _alwaysShow);
+            public LocationSettingsRequest Build() => new LocationSettingsRequest();
         }
     }
 
@@ -154,7 +102,7 @@ namespace Android.Gms.Location
 
     public static class LocationServices
     {
-        public static Api API { get; } = new Api("LocationServices.API");
+        public static Api API { get; } = new Api();
 
         public static SettingsApi SettingsApi { get; } = new SettingsApi();
     }
