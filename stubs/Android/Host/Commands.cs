@@ -47,7 +47,7 @@ namespace AndroidStandIn
                 case "pick":
                     var (pickerName, choice) = Split(rest);
                     // Of views under one name (a game row's species and use pickers), the picker that offers the choice.
-                    Pick(Named(pickerName, e => e is Picker p && p.Items.Any(i => string.Equals(i?.Trim(), choice.Trim(), StringComparison.OrdinalIgnoreCase))), choice);
+                    Pick(Named(pickerName, e => e is Picker p && ItemIndex(p, choice) >= 0), choice);
                     return;
                 case "toggle":
                     switch (Named(rest))
@@ -214,12 +214,15 @@ namespace AndroidStandIn
             }
         }
 
+        // The picker's item that reads as the choice (case and outer spaces aside), or -1.
+        static int ItemIndex(Picker picker, string choice) => picker.Items.ToList().FindIndex(i => string.Equals(i?.Trim(), choice.Trim(), StringComparison.OrdinalIgnoreCase));
+
         static void Choose(Element element, string choice)
         {
             switch (element)
             {
                 case Picker picker:
-                    int index = picker.Items.ToList().FindIndex(i => string.Equals(i?.Trim(), choice.Trim(), StringComparison.OrdinalIgnoreCase));
+                    int index = ItemIndex(picker, choice);
                     if (index < 0)
                         throw new CommandError("nie ma pozycji \"" + choice + "\" w " + Screens.NameOf(element));
                     picker.SelectedIndex = index;
