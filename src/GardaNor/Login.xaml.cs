@@ -526,7 +526,7 @@ namespace GardaNor
         }
 
         private bool busy_districts = false;
-        private string districts_ident = string.Empty;
+        private string districts_ident;
 
         private void District_SelectedIndexChanged(object sender, EventArgs e)
         {

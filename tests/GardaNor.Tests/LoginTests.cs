@@ -90,6 +90,10 @@ public class LoginTests
         Assert.Contains("[strttolower: demo]", screen);
         Assert.Contains("[district: 101 ▾] 101 | 102 | 210s", screen);
         Assert.Contains("[login: Zieliński Marek]", screen);
+
+        // An empty identifier is the demo club: the Login page shown after logging out loads its districts.
+        app.LogIn("Nowak Piotr", "piotr123", "210s", "");
+        Assert.Contains("[district: 210s ▾] 101 | 102 | 210s", app.Send("menu Wyloguj"));
     }
 
     [Fact]
