@@ -98,6 +98,8 @@ public class EntryTests
         using var app = new Harness();
         app.LogIn("Kowalski Jan", "jan123");
         app.Send("tap Nowy wpis");
+        // The form's own end wraps to an earlier time from 20:00 on, so the window is set.
+        Window(app, NextHour, NextHour.AddHours(2));
         Assert.Contains("== Pozwolenie ==", app.Send("pick HuntingNamePicker Dąbrowa"));
         var screen = app.Send("tap Brak zgody");
         Assert.Contains("== < Nowy wpis ==", screen);
