@@ -94,6 +94,7 @@ public class LoginTests
         // An empty identifier is the demo club: the Login page shown after logging out loads its districts.
         app.LogIn("Nowak Piotr", "piotr123", "210s", "");
         Assert.Contains("[district: 210s ▾] 101 | 102 | 210s", app.Send("menu Wyloguj"));
+        app.LogIn("Nowak Piotr", "piotr123");
     }
 
     [Fact]
