@@ -360,12 +360,12 @@ public class Klub
         $"{S(w, "imie_nazwisko")}, {S(w, "nazwa_low")} {S(w, "miejsce_pol")}, {S(w, "start_pol")} {S(w, "godz_start")[..5]} - {S(w, "end_pol")} {S(w, "godz_end")[..5]}";
 
     /// <summary>
-    /// Sets a start or end of an entry from the form: the seconds count when sent, else the date
+    /// Sets a start or end of an entry: the time given, else from the form the seconds count when sent, else the date
     /// and hour; all three stored forms are written from the one time.
     /// </summary>
-    void UstawCzas(JsonObject w, string ktory)
+    void UstawCzas(JsonObject w, string ktory, DateTime? czas = null)
     {
-        DateTime t = long.TryParse(F($"str_{ktory}_pol"), NumberStyles.Integer, Dane.Inv, out var s) ? Dane.ZSekund(s) : Dane.Czas(F($"{ktory}_pol"), F($"godz_{ktory}"));
+        DateTime t = czas ?? (long.TryParse(F($"str_{ktory}_pol"), NumberStyles.Integer, Dane.Inv, out var s) ? Dane.ZSekund(s) : Dane.Czas(F($"{ktory}_pol"), F($"godz_{ktory}")));
         w[$"{ktory}_pol"] = t.ToString("yyyy-MM-dd", Dane.Inv);
         w[$"godz_{ktory}"] = t.ToString("HH:mm:ss", Dane.Inv);
         w[$"str_{ktory}_pol"] = Dane.Sekundy(t);
@@ -399,6 +399,9 @@ public class Klub
         w["nazwa_low"] = lowisko != null ? S(lowisko, "nazwa_low") : F("nazwa_low_miejsce");
         UstawCzas(w, "start");
         UstawCzas(w, "end");
+        // An end at 00:00 not later than the start is the midnight that ends the start's day.
+        if (Koniec(w) <= Start(w) && S(w, "godz_end") == "00:00:00")
+            UstawCzas(w, "end", Dane.ZSekund(Start(w)).Date.AddDays(1));
         w["anulowano"] = "N";
         w["ilosc_shot"] = "";
         foreach (var key in new[] { "smsinfo", "poprawial", "adres_lowczego" })
