@@ -47,6 +47,9 @@ public sealed class Harness : IDisposable
 
     public string WaitFor(string text, int timeoutMs = 15000) => AndroidStandIn.Device.WaitFor(text, timeoutMs);
 
+    // The server goes away, as on a network loss: every later request fails.
+    public void StopServer() => _server.StopAsync().GetAwaiter().GetResult();
+
     // Logs in through the Login page (the club identifier and the district typed or picked only when given), past the
     // one-time tip popup and the messages to confirm, to the menu; returns the menu screen.
     public string LogIn(string login, string password, string district = null, string club = null)

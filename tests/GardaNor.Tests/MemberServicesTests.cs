@@ -48,6 +48,11 @@ public class MemberServicesTests
         Assert.Contains("[ Edytuj ]  [ Usuń wpis ]", app.Send("select Lornetka 8x56"));
         Assert.Contains("Usunięto wpis!", app.Send("answer Usuń wpis"));
         Assert.Contains("Brak ogłoszeń!", app.Send("answer OK"));
+
+        // With the server gone, a search by voivodeship finds nothing.
+        app.Send("answer OK");
+        app.StopServer();
+        Assert.Contains("Brak ogłoszeń!", app.Send("pick Województwo mazowieckie"));
     }
 
     [Fact]
@@ -86,16 +91,24 @@ public class MemberServicesTests
 
         app.Send("select Luneta 3-12x56");
         app.Send("answer Edytuj");
-        screen = app.WaitFor("ZAPISZ OGŁOSZENIE");
+        screen = app.WaitFor("[Kategoria: Optyka ▾]");
         Assert.Contains("[Tytul: Luneta 3-12x56]", screen);
         Assert.Contains("[Cena: 2100]", screen);
+        Assert.Contains("[Wojewodztwo: śląskie ▾]", screen);
         Assert.Contains("(obraz: " + photo + ")", screen);
-        app.Send("pick Kategoria Optyka");
         app.Send("type Cena 1900");
         app.Send("tap ZAPISZ OGŁOSZENIE");
         app.WaitFor("Zapisano poprawnie!");
         app.Send("answer OK");
         Assert.Contains("• Luneta 3-12x56 | (obraz: " + photo + ") | Z podświetlanym krzyżem | Cena: 1900", app.WaitFor("Cena: 1900"));
+
+        // With the server gone, a save says it failed.
+        app.Send("select Luneta 3-12x56");
+        app.Send("answer Edytuj");
+        app.WaitFor("[Kategoria: Optyka ▾]");
+        app.StopServer();
+        app.Send("tap ZAPISZ OGŁOSZENIE");
+        app.WaitFor("Błąd podczas dodawania ogłoszenia");
     }
 
     [Fact]

@@ -178,10 +178,19 @@ public class SettingsTests
     {
         using var app = new Harness();
         app.WaitFor("Zaloguj");
+        // A download that fails offers to download again, not to install.
+        var server = Elmevo.Constants.Settings.UpdateAddress;
+        Elmevo.Constants.Settings.UpdateAddress = server + "brak/";
         MainThread.InvokeOnMainThreadAsync(() => DependencyService.Get<Elmevo.IAndroid>().Uaktualnienie()).Wait();
+        Assert.DoesNotContain("Zainstaluj nową wersję", app.WaitFor("Błąd pobierania"));
+        Elmevo.Constants.Settings.UpdateAddress = server;
+        app.Send("tap Pobierz ponownie");
         var screen = app.WaitFor("Zainstaluj nową wersję");
         Assert.Contains("Pobieranie: 100%", screen);
-        Assert.Contains("» otwiera:", app.Send("tap Zainstaluj nową wersję"));
+        Assert.Contains("» otwiera: android.intent.action.VIEW content://com.elmevo.fileprovider/Elmevo/Nowa_AplikacjaElmevo.apk", app.Send("tap Zainstaluj nową wersję"));
+        // Back from the installer, it is not opened again by itself.
+        app.Send("sleep");
+        Assert.DoesNotContain("» otwiera:", app.Send("resume"));
 
         app.Send("back");
         Assert.Contains("(aplikacja zamknięta)", app.Send("back"));

@@ -20,6 +20,7 @@ namespace Elmevo.Droid
         ProgressBar _progressBar;
         Button button;
         TextView procenty;
+        WebClient webClient;
         protected override void OnCreate(Bundle savedInstanceState)
         {
             this.ActionBar.Hide();
@@ -35,7 +36,9 @@ namespace Elmevo.Droid
         {
             base.OnStart();
 
-            StartDownloadHandler(this, null);
+            // A return from the installer leaves the downloaded file to the install button.
+            if (button.Text != "Zainstaluj nową wersję")
+                StartDownloadHandler(this, null);
         }
 
         private void StartDownloadHandler(object sender, EventArgs e)
@@ -61,17 +64,19 @@ namespace Elmevo.Droid
             {
                 Intent intent = new Intent(Intent.ActionView);
 
-                intent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(file.Path)),
+                // Android 7 and later refuse a file:// Uri handed to another app; the installer gets
+                // a content:// Uri from the app's FileProvider with a read grant.
+                intent.SetDataAndType(AndroidX.Core.Content.FileProvider.GetUriForFile(this, PackageName + ".fileprovider", file),
                     "application/vnd.android.package-archive");
-                intent.AddFlags(ActivityFlags.NewTask);
+                intent.AddFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
                 StartActivity(intent);
             }
-            else
+            else if (webClient == null)
             {
                 procenty.Visibility = ViewStates.Visible;
                 if (file.Exists()) file.Delete();
                 var uri = new System.Uri(Elmevo.Constants.Settings.UpdateAddress + "pobierzAPK.php");
-                var webClient = new WebClient();
+                webClient = new WebClient();
                 webClient.DownloadFileCompleted += Completed;
                 webClient.DownloadProgressChanged += ProgressChanged;
                 webClient.DownloadFileAsync(uri, file.Path);
@@ -86,6 +91,14 @@ namespace Elmevo.Droid
 
         private void Completed(object sender, AsyncCompletedEventArgs e)
         {
+            webClient = null;
+            if (e.Error != null || e.Cancelled)
+            {
+                // The button keeps its text "Pobierz ponownie" and downloads again.
+                procenty.Text = "Błąd pobierania";
+                button.Visibility = ViewStates.Visible;
+                return;
+            }
             button.Text = "Zainstaluj nową wersję";
             button.Visibility = ViewStates.Visible;
         }

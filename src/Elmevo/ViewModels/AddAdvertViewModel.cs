@@ -27,6 +27,7 @@ namespace Elmevo.ViewModels
         private ImageSource _chosenImage;
         private bool _isEditing;
         private bool _isBusy;
+        private AdvertsTab _tab;
         #endregion
 
         #region public bindable properties
@@ -121,6 +122,7 @@ namespace Elmevo.ViewModels
         public AddAdvertViewModel(AdvertsTab tab)
         {
             _isEditing = true;
+            _tab = tab;
             AddModel = new AddAdvertPostModel()
             {
                 WazneDo = DateTime.ParseExact(tab.max_data.Split(':')[1]," yyyy-MM-dd",System.Globalization.CultureInfo.CurrentCulture),
@@ -129,7 +131,7 @@ namespace Elmevo.ViewModels
                 Opis = tab.opis,
                 Telefon = tab.telefon,
                 TytulOgloszenia = tab.tytul,
-                Woj = tab.wojewodztwo.Split(':')[1],
+                Woj = tab.wojewodztwo.Split(':')[1].Trim(),
                 Zdjecie = tab.zdjecie,
                 IdOgloszenia = tab.id_ogloszenia,
             };
@@ -184,8 +186,8 @@ namespace Elmevo.ViewModels
                                 var response = await App.ApiService.AddAdvert(AddModel, SelectedType.ToString() == "Sprzedam" ? "1" : "2",
                                      SelectedRange.ToString() == "Ogólnopolski" ? "1" : "2", (SelectedCategory as CategoryTab).NazwaKategorii);
                                 // Success is detected only by the text "popraw" in the reply; a
-                                // null reply or ret gives a null bool, which the if cannot use.
-                                if (response?.ret?.ToString().Contains("popraw"))
+                                // null reply or ret is a failure.
+                                if (response?.ret?.ToString().Contains("popraw") == true)
                                 {
                                     await Application.Current.MainPage.DisplayAlert("Sukces", "Zapisano poprawnie!", "OK");
                                     (Application.Current.MainPage as FlyoutPage).Detail = new NavigationPage(new AdvertsPage())
@@ -205,7 +207,7 @@ namespace Elmevo.ViewModels
                                 // the server which advert to change.
                                 var response = await App.ApiService.EdytujOgloszenie(AddModel, SelectedType.ToString() == "Sprzedam" ? "1" : "2",
                                     SelectedRange.ToString() == "Ogólnopolski" ? "1" : "2", (SelectedCategory as CategoryTab).NazwaKategorii);
-                                if (response?.ret?.ToString().Contains("popraw"))
+                                if (response?.ret?.ToString().Contains("popraw") == true)
                                 {
                                     await Application.Current.MainPage.DisplayAlert("Sukces", "Zapisano poprawnie!", "OK");
                                     (Application.Current.MainPage as FlyoutPage).Detail = new NavigationPage(new AdvertsPage())
@@ -308,12 +310,13 @@ namespace Elmevo.ViewModels
                 return;
             }
             Categories = categories.tab.ToList();
-            // Throws if the server returns an empty list.
-            SelectedCategory = Categories.First();
+            // Throws if the server returns an empty list. An edited advert keeps its own category,
+            // range ("2" = Lokalny) and type ("2" = Kupię).
+            SelectedCategory = Categories.FirstOrDefault(c => c.NazwaKategorii == _tab?.kategoria) ?? Categories.First();
             // These strings must match the picker items exactly, since the Send command compares
             // them to pick the codes sent to the server.
-            SelectedRange = "Ogólnopolski";
-            SelectedType = "Sprzedam";
+            SelectedRange = _tab?.zasieg == "2" ? "Lokalny" : "Ogólnopolski";
+            SelectedType = _tab?.typ_ogloszenia == "2" ? "Kupię" : "Sprzedam";
             IsBusyAdvert = false;
         }
     }

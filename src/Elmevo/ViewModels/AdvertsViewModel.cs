@@ -68,7 +68,7 @@ namespace Elmevo.ViewModels
                             var res = await App.ApiService.RemoveAd(item.id_ogloszenia);
                             // Success is detected only by the response text containing "popraw"; a
                             // null response or any other text shows the error alert.
-                            if (res?.tab?.ToString().Contains("popraw"))
+                            if (res?.tab?.ToString().Contains("popraw") == true)
                             {
                                 await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Sukces", "Usunięto wpis!", "OK");
                             }
@@ -230,8 +230,9 @@ namespace Elmevo.ViewModels
                                                               Preferences.Default.Get("district", string.Empty));
 
                     // The voivodeship is filtered on the client, by exact string match against the
-                    // raw wojewodztwo value before AddAdverts adds its prefix.
-                    if (SelectedVoivo is not null && SelectedVoivo.ToString() != "Wszystkie")
+                    // raw wojewodztwo value before AddAdverts adds its prefix. A failed search
+                    // (null) goes to AddAdverts as it is.
+                    if (res is not null && SelectedVoivo is not null && SelectedVoivo.ToString() != "Wszystkie")
                         res.tab = (res.tab.Where(q => q.wojewodztwo == this.SelectedVoivo?.ToString())).ToArray();
 
                     await AddAdverts(res);

@@ -38,13 +38,13 @@ namespace Elmevo.ViewModels
         }
 
         /// <summary>
-        /// async void; a response with a null tab throws at the foreach and is not caught.
+        /// async void; a response with no job list shows "Brak planu prac" like no response.
         /// </summary>
         public async void LoadPlan()
         {
             Prace.Clear();
             var response = await App.ApiService.PokazPlanPrac(selectedDistrict);
-            if (response == null)
+            if (response?.tab == null)
             {
                 NoMaintenance = true;
                 return;
@@ -64,9 +64,8 @@ namespace Elmevo.ViewModels
                     // DataPracy must be "yyyy-MM-dd"; other formats throw and are caught, so the
                     // item is still added without its date colour.
                     var checkDate = new DateTime(int.Parse(dataOds[0]), int.Parse(dataOds[1]), int.Parse(dataOds[2]));
-                    // Compares midnight with the current time, so today's job counts as past once
-                    // the day has started.
-                    if (checkDate.Date < DateTime.Now)
+                    // Compares with today's date, so today's job is not past yet.
+                    if (checkDate.Date < DateTime.Today)
                     {
                         item.BgColor = Color.FromArgb("#F0B2BE");
                     }

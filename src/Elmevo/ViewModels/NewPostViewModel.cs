@@ -199,11 +199,10 @@ namespace Elmevo.ViewModels
             IsHuntingNamePickerVisible = OldPost == "1";
             IsHuntingNameEntryVisible = OldPost != "1";
             IsAlertBorderGuardsVisible = Guards == "1";
-            // If the surname request fails, both hunter name controls stay hidden and neither gets
-            // text.
+            // The hunter name controls are set before the surname request, so a failed request leaves
+            // them shown, with no names to suggest.
             try
             {
-                HunterNameAutoDataSource = await App.ApiService.GetSurnames(Address);
                 // A stored "log" value takes priority over the configured login name.
                 HunterNameAutoText = Log != string.Empty ? Log : Login;
                 // A flag value of "1" locks the name to the combo box; any other value shows the
@@ -212,6 +211,7 @@ namespace Elmevo.ViewModels
 
                 HunterComboText = Log != string.Empty ? Log : Login;
                 IsHunterNameComboVisible = IsSurnameEditable == "1";
+                HunterNameAutoDataSource = await App.ApiService.GetSurnames(Address);
             }
             catch { }
         }

@@ -118,8 +118,9 @@ public class NowaObserwacjaViewModel : BaseViewModel
         
 
         // One request per species entry; they share remarks, place and date. If one fails, the
-        // earlier entries are already saved and the loop stops.
-        foreach (ObserwacjaGatunku item in Gatunki)
+        // loop stops, and the entries already saved are gone from the list, so a retry sends
+        // only the rest.
+        foreach (ObserwacjaGatunku item in Gatunki.ToList())
         {
             var dane = new ObserwacjaRequestModel()
             {
@@ -138,6 +139,7 @@ public class NowaObserwacjaViewModel : BaseViewModel
                 await Application.Current.MainPage.DisplayAlert("Błąd", "Błąd podczas komunikacji z serwerem. Spróbuj ponownie", "OK");
                 return;
             }
+            Gatunki.Remove(item);
         }
 
         IsBusy = false;

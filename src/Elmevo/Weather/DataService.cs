@@ -11,9 +11,9 @@ namespace Elmevo.Weather
         //HTTP Client method GET header
         public static async Task<JContainer> getDataFromService(string queryString)
         {
-            // A new client is created on every call. A non-success status is not checked, so an
-            // error body is still parsed.
-            HttpClient client = new HttpClient();
+            // A new client is created on every call and disposed with its connection. A non-success
+            // status is not checked, so an error body is still parsed.
+            using HttpClient client = new HttpClient();
             var response = await client.GetAsync(queryString);
 
             dynamic data = null;

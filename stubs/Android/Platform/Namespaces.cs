@@ -1,7 +1,6 @@
-// Stand-in for Android namespaces that the app's files import but take nothing from (Android.Locations, Android.Webkit, Android.Gms.Common, AndroidX.Core.*, Xamarin.Android.Net).
+// Stand-in for Android namespaces that the app's files import but take nothing from (Android.Locations, Android.Webkit, Android.Gms.Common, AndroidX.Core.App, Xamarin.Android.Net).
 namespace Android.Locations { class NamespaceMarker { } }
 namespace Android.Webkit { class NamespaceMarker { } }
 namespace Android.Gms.Common { class NamespaceMarker { } }
 namespace AndroidX.Core.App { class NamespaceMarker { } }
-namespace AndroidX.Core.Content { class NamespaceMarker { } }
 namespace Xamarin.Android.Net { class NamespaceMarker { } }

@@ -1,4 +1,4 @@
-// Stand-in for Android.OS, Android.Runtime and Android.Net (Mono.Android): Bundle, external storage under the data folder, JNI ownership, file Uri.
+// Stand-in for Android.OS, Android.Runtime and Android.Net (Mono.Android): Bundle, external storage under the data folder, JNI ownership, Uri.
 namespace Android.OS
 {
     public class Bundle
@@ -43,7 +43,7 @@ namespace Android.Net
             _text = text;
         }
 
-        public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.Path);
+        public static Uri Parse(string uriString) => new Uri(uriString);
 
         public override string ToString() => _text;
     }
