@@ -17,9 +17,9 @@ public partial class HuntingDateItem2Control : ContentView
     }
 
     /// <summary>
-    /// Row tint rule (1 = range open today, 2 = closed, 0 = not yet evaluated): green if either
-    /// range is open or the two flags differ, red only when both flags are equal and not 1, which
-    /// includes both still 0.
+    /// Row tint rule (1 = range open today or all year, 2 = closed or no season, 0 = not yet
+    /// evaluated): green if either range is open or the two flags differ, red only when both flags
+    /// are equal and not 1, which includes both still 0.
     /// </summary>
     private void CheckDates()
     {
@@ -143,8 +143,8 @@ public partial class HuntingDateItem2Control : ContentView
         {
             _date = value;
             // Any value resets text colours and the row background before the range is evaluated.
-            // A later Date assignment therefore overwrites a tint already computed from Date2, and
-            // the "cały" branch below does not recompute it.
+            // A later Date assignment therefore overwrites a tint already computed from Date2 until
+            // the branch below recomputes it.
             TextColorValue = "s";
             BgColor = "s";
             // Exact marker for "no season": red icon and red cells.
@@ -155,6 +155,7 @@ public partial class HuntingDateItem2Control : ContentView
                 dateLbl.BackgroundColor =
                     img.BackgroundColor =
                         desc1.BackgroundColor = Color.FromArgb("#F6D8D8");
+                Barwa1 = 2;
                 CheckDates();
             }
             else if (value.Contains("cały"))
@@ -164,6 +165,8 @@ public partial class HuntingDateItem2Control : ContentView
                 dateLbl.BackgroundColor =
                     img.BackgroundColor =
                         desc1.BackgroundColor = Color.FromArgb("#CDF7CD");
+                Barwa1 = 1;
+                CheckDates();
             }
             else
             {
@@ -207,10 +210,10 @@ public partial class HuntingDateItem2Control : ContentView
                     year2 = DateTime.Now.Year;
                 }
 
-                // DateTime throws if the day does not exist in the inferred year, e.g. 29.02 in a
-                // non-leap year.
-                var firstDate = new DateTime(year1, month1, day1);
-                var secondDate = new DateTime(year2, month2, day2);
+                // A day the inferred year lacks, e.g. 29.02 in a non-leap year, becomes the month's
+                // last day.
+                var firstDate = new DateTime(year1, month1, Math.Min(day1, DateTime.DaysInMonth(year1, month1)));
+                var secondDate = new DateTime(year2, month2, Math.Min(day2, DateTime.DaysInMonth(year2, month2)));
 
                 // Both ends are inclusive.
                 if (firstDate <= _currentDate && _currentDate <= secondDate)
@@ -242,6 +245,7 @@ public partial class HuntingDateItem2Control : ContentView
                 dateLbl2.BackgroundColor =
                     img2.BackgroundColor =
                         desc2.BackgroundColor = Color.FromArgb("#F6D8D8");
+                Barwa2 = 2;
                 CheckDates();
             }
             else if (value.Contains("cały"))
@@ -251,6 +255,7 @@ public partial class HuntingDateItem2Control : ContentView
                 dateLbl2.BackgroundColor =
                     img2.BackgroundColor =
                         desc2.BackgroundColor = Color.FromArgb("#CDF7CD");
+                Barwa2 = 1;
                 CheckDates();
             }
             else
@@ -290,8 +295,8 @@ public partial class HuntingDateItem2Control : ContentView
                     year2 = DateTime.Now.Year;
                 }
 
-                var firstDate = new DateTime(year1, month1, day1);
-                var secondDate = new DateTime(year2, month2, day2);
+                var firstDate = new DateTime(year1, month1, Math.Min(day1, DateTime.DaysInMonth(year1, month1)));
+                var secondDate = new DateTime(year2, month2, Math.Min(day2, DateTime.DaysInMonth(year2, month2)));
 
                 if (firstDate <= _currentDate && _currentDate <= secondDate)
                 {

@@ -24,9 +24,10 @@ public partial class HuntingDateItem3Control : ContentView
 
     /// <summary>
     /// Folds the three period flags into the card colour. Each flag is 0 until its date is set, 1
-    /// when today falls in the period and 2 when it does not. The card changes only when at least
-    /// two flags are equal, and then turns green if any flag is 1 and red otherwise. With flags 1,
-    /// 2 and 0 nothing matches, so the card keeps its previous colour.
+    /// when today falls in the period or it runs all year, and 2 when it does not or there is no
+    /// season. The card changes only when at least two flags are equal, and then turns green if any
+    /// flag is 1 and red otherwise. With flags 1, 2 and 0 nothing matches, so the card keeps its
+    /// previous colour.
     /// </summary>
     private void CheckDates()
     {
@@ -120,8 +121,7 @@ public partial class HuntingDateItem3Control : ContentView
             this.BgColor = "s";
 
 
-            // This exact string marks a period with no dates. It is shown red but leaves the flag
-            // unchanged.
+            // This exact string marks a period with no dates. It is shown red and counts as closed.
             if (value == "-    -    -  ")
             {
                 dateLbl2.Text = value;
@@ -130,6 +130,7 @@ public partial class HuntingDateItem3Control : ContentView
 
                 Color a = (dateLbl2.BackgroundColor = (img2.BackgroundColor = Color.FromArgb("#F6D8D8")));
                 desc2.BackgroundColor = a;
+                Barwa1 = 2;
                 CheckDates();
 
                 return;
@@ -144,6 +145,7 @@ public partial class HuntingDateItem3Control : ContentView
 
                 Color a = (dateLbl2.BackgroundColor = (img2.BackgroundColor = Color.FromArgb("#CDF7CD")));
                 desc2.BackgroundColor = a;
+                Barwa1 = 1;
                 CheckDates();
 
 
@@ -196,10 +198,10 @@ public partial class HuntingDateItem3Control : ContentView
             }
 
 
-            // Throws ArgumentOutOfRangeException for a day that does not exist in the chosen year,
-            // such as 29.02 outside a leap year.
-            var targetDate1 = new DateTime(datey1, datem1, datek1);
-            var targetDate2 = new DateTime(datey2, datem2, datek2);
+            // A day that does not exist in the chosen year, such as 29.02 outside a leap year,
+            // becomes the month's last day.
+            var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
+            var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
 
 
             // Both ends are inclusive, and _currentDate has no time part, so a period is still
@@ -250,6 +252,7 @@ public partial class HuntingDateItem3Control : ContentView
 
                 Color a = (dateLbl3.BackgroundColor = (img3.BackgroundColor = Color.FromArgb("#F6D8D8")));
                 desc3.BackgroundColor = a;
+                Barwa2 = 2;
                 CheckDates();
                 return;
             }
@@ -265,6 +268,7 @@ public partial class HuntingDateItem3Control : ContentView
 
                 CheckDates();
 
+                Barwa2 = 1;
                 CheckDates();
                 return;
             }
@@ -310,8 +314,8 @@ public partial class HuntingDateItem3Control : ContentView
             }
 
 
-            var targetDate1 = new DateTime(datey1, datem1, datek1);
-            var targetDate2 = new DateTime(datey2, datem2, datek2);
+            var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
+            var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
 
 
             if (targetDate1 <= _currentDate && _currentDate <= targetDate2)
@@ -418,14 +422,13 @@ public partial class HuntingDateItem3Control : ContentView
                 Color a = (dateLbl.BackgroundColor = (img.BackgroundColor = Color.FromArgb("#F6D8D8")));
                 desc1.BackgroundColor = a;
 
+                Barwa3 = 2;
                 CheckDates();
                 return;
             }
 
 
 
-            // In this branch the flag is not set and CheckDates is not called, so this row does
-            // not take part in the card colour.
             if (value.Contains("cały"))
             {
                 dateLbl.Text = value;
@@ -434,7 +437,8 @@ public partial class HuntingDateItem3Control : ContentView
                 Color a = (dateLbl.BackgroundColor = (img.BackgroundColor = Color.FromArgb("#CDF7CD")));
                 desc1.BackgroundColor = a;
 
-
+                Barwa3 = 1;
+                CheckDates();
 
                 return;
             }
@@ -479,8 +483,8 @@ public partial class HuntingDateItem3Control : ContentView
             }
 
 
-            var targetDate1 = new DateTime(datey1, datem1, datek1);
-            var targetDate2 = new DateTime(datey2, datem2, datek2);
+            var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
+            var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
 
 
             if (targetDate1 <= _currentDate && _currentDate <= targetDate2)

@@ -128,9 +128,9 @@ public partial class HuntingDateItemControl : ContentView
 				}
 			}
 
-			// An invalid date such as 29.02 in a non-leap year throws here.
-			DateTime startdate = new DateTime(yStart, mStart, dStart);
-			DateTime enddate = new DateTime(yEnd, mEnd, dEnd);
+			// A day the year lacks, such as 29.02 in a non-leap year, becomes the month's last day.
+			DateTime startdate = new DateTime(yStart, mStart, Math.Min(dStart, DateTime.DaysInMonth(yStart, mStart)));
+			DateTime enddate = new DateTime(yEnd, mEnd, Math.Min(dEnd, DateTime.DaysInMonth(yEnd, mEnd)));
 
 			if (startdate <= _currentDate && _currentDate <= enddate)
 			{
