@@ -84,12 +84,13 @@ namespace GardaNor
 
         /// <summary>
         /// Runs on every appearance, so the notice list is fetched again each time the page returns
-        /// to view.
+        /// to view; the picker's list is cleared first, as the fetch only appends to it.
         /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
 
+            lista_komunikatow.Clear();
             await Pobierz_Komunikaty();
         }
 
@@ -104,13 +105,13 @@ namespace GardaNor
                 data["nr_obw"] = selected_district;
                 data["login"] = login;
 
-                var response = await wb.UploadValuesTaskAsync(address, "POST", data);
-                string result = string.Empty;
-                result = System.Text.Encoding.UTF8.GetString(response);
-                // Any parse failure, or a reply without a tab array, returns to the menu before
-                // the picker is touched.
+                // Any request or parse failure, or a reply without a tab array, returns to the menu
+                // before the picker is touched.
                 try
                 {
+                    var response = await wb.UploadValuesTaskAsync(address, "POST", data);
+                    string result = string.Empty;
+                    result = System.Text.Encoding.UTF8.GetString(response);
 
                     dynamic jsonData = Newtonsoft.Json.Linq.JObject.Parse(result);
                     // An empty tab sends the user back to the menu, yet the method carries on and
@@ -267,7 +268,16 @@ namespace GardaNor
                 data["id_info"] = id;
                 data["login"] = login;
 
-                var response = await wb.UploadValuesTaskAsync(address, "POST", data);
+                // A failed request leaves the notice and the picker as they are.
+                try
+                {
+                    var response = await wb.UploadValuesTaskAsync(address, "POST", data);
+                }
+                catch
+                {
+                    await DisplayAlert("Błąd", "Nie można zapisać. Spróbuj ponownie", "OK");
+                    return;
+                }
             }
 
             // The list is cleared before reloading because the fetch only appends to

@@ -58,6 +58,9 @@ public class MenuTests
         screen = app.Send("tap Potwierdź");
         Assert.Contains("[Tytul: Komunikat nr. 1 ▾] Komunikat nr. 1\n", screen);
         Assert.Contains("ASF w sąsiednim obwodzie", screen);
+        // Back from the notice's link the page appears again with the notice once.
+        app.Send("tap Mapa strefy");
+        Assert.Contains("[Tytul: Komunikat nr. 1 ▾] Komunikat nr. 1\n", app.Send("back"));
         screen = app.Send("tap Potwierdź");
         Assert.Contains("== Menu ==", screen);
         Assert.Contains("[district: 101 ▾]", screen);
