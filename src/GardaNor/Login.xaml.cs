@@ -790,16 +790,17 @@ namespace GardaNor
             {
 
 
-                // The request waits at most 20 seconds. used_address is appended as the last path
-                // segment of the message URL.
+                // The request waits at most 20 seconds; a failed or timed-out request shows the
+                // current version as an unreadable reply does. used_address is appended as the last
+                // path segment of the message URL.
                 using var clientInformacja = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
                 string zapytanieInformacja = $"{Elmevo.Constants.Settings.AppPortalAddress}welcome/komunikat/{used_address}";
 
-                HttpResponseMessage responseInformacja = await clientInformacja.GetAsync(zapytanieInformacja);
-                string jsonInformacja = await responseInformacja.Content.ReadAsStringAsync();
-
                 try
                 {
+                    HttpResponseMessage responseInformacja = await clientInformacja.GetAsync(zapytanieInformacja);
+                    string jsonInformacja = await responseInformacja.Content.ReadAsStringAsync();
+
                     dynamic odebraneInformacja = JsonConvert.DeserializeObject(jsonInformacja);
 
                     String wersjaApp = VersionTracking.CurrentVersion;
@@ -845,11 +846,11 @@ namespace GardaNor
                 using var clientInformacja = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
                 string zapytanieInformacja = $"{Elmevo.Constants.Settings.AppPortalAddress}welcome/komunikat/{used_address}";
 
-                HttpResponseMessage responseInformacja = await clientInformacja.GetAsync(zapytanieInformacja);
-                string jsonInformacja = await responseInformacja.Content.ReadAsStringAsync();
-
                 try
                 {
+                    HttpResponseMessage responseInformacja = await clientInformacja.GetAsync(zapytanieInformacja);
+                    string jsonInformacja = await responseInformacja.Content.ReadAsStringAsync();
+
                     dynamic odebraneInformacja = JsonConvert.DeserializeObject(jsonInformacja);
 
                     String wersjaApp = VersionTracking.CurrentVersion;
