@@ -184,10 +184,10 @@ public partial class Konfiguracja : ContentPage
             {
                 // DISTANCE keeps the first two characters of the interval label, for example "15
                 // m" gives "15" and "20 m (domyślnie)" gives "20". Every label therefore has to
-                // start with a two-digit number.
+                // start with a two-digit number. With no label selected the stored distance stays.
                 Elmevo.db.Localization tmp = new Localization
                 {
-                    DISTANCE = interval.Items[interval.SelectedIndex].Substring(0, 2),
+                    DISTANCE = interval.SelectedIndex < 0 ? t.DISTANCE : interval.Items[interval.SelectedIndex].Substring(0, 2),
                     ID = "1",
                     ROUTE = t.ROUTE,
                     ROUTE_NAME = t.ROUTE_NAME,
