@@ -66,7 +66,7 @@ public partial class Polowania : ContentPage
             return;
         }
 
-        // Shown before the request, so the overlay is already up when the request fails.
+        // Shown before the request; a failed request closes it again.
         overlay.IsVisible = true;
         wykaz.IsVisible = true;
 
@@ -141,8 +141,10 @@ public partial class Polowania : ContentPage
         }
         catch
         {
-            // Network, parse and missing-field errors all end here. The overlay stays open, and
-            // the buttons keep whatever state the previous tap left.
+            // Network, parse and missing-field errors all end here. The overlay is closed, so the
+            // previous hunt's participants and buttons are not offered for this one.
+            overlay.IsVisible = false;
+            wykaz.IsVisible = false;
             await DisplayAlert("Bład", "Nie można zapisać. Spróbuj ponownie", "OK");
             return;
         }

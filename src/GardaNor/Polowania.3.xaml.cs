@@ -40,8 +40,9 @@ public partial class Polowania : ContentPage {
                 data["Naganiacz3"] = naganiacz3.Text;
                 data["Naganiacz4"] = naganiacz4.Text;
 	    
-			    // Any network, HTTP or JSON failure lands in the catch below and shows the API
-			    // alert. A reply whose status is not "OK" changes nothing and shows no message.
+			    // Any network, HTTP or JSON failure, also of the reload, lands in the catch below,
+			    // which hides the loading layout and shows the API alert. A reply whose status is
+			    // not "OK" changes nothing and shows no message.
 			    var response = await wb.UploadValuesTaskAsync(address, "POST", data);
     		
                 dynamic x = JObject.Parse(System.Text.Encoding.UTF8.GetString(response));
@@ -60,6 +61,7 @@ public partial class Polowania : ContentPage {
         }
         catch
         {
+            Loading_Layout.IsVisible = false;
             await DisplayAlert("Plan polowań", "Brak dostępu do API", "OK");
         }
         
@@ -125,6 +127,7 @@ public partial class Polowania : ContentPage {
                 {
                     // The alert is shown after the catch block by way of this flag.
                     tak = 1;
+                    Loading_Layout.IsVisible = false;
                 }
                 if (tak == 1)
                     await DisplayAlert("Plan polowań zbiorowych", "Brak dostępu do API", "OK");
@@ -171,6 +174,7 @@ public partial class Polowania : ContentPage {
         }
         catch
         {
+            Loading_Layout.IsVisible = false;
             await DisplayAlert("Plan polowań zbiorowych", "Brak dostępu do API", "OK");
         }
         
