@@ -130,8 +130,9 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
         try
         {
-            // Any exception in this block, for example a font size that does not parse, is
-            // swallowed and the rest is skipped, so the district list and hunts stay empty.
+            // Any exception in this block, for example a font size that does not parse, skips the
+            // rest, so the district list and hunts stay empty; the catch reattaches the handlers
+            // and says so.
             if (theme.Equals("light"))
             {
                 ResourceDictionary dictionary = new ResourceDictionary
@@ -232,6 +233,11 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
             else
                 await GetNowAsync();
         }
-        catch { }
+        catch
+        {
+            district.SelectedIndexChanged += District_SelectedIndexChangedAsync;
+            hunts.SelectedIndexChanged += Hunts_SelectedIndexChangedAsync;
+            await DisplayAlert("Błąd", "Niepowodzenie autoryzacji lub błąd API", "OK");
+        }
     }
 }

@@ -291,14 +291,16 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
             }
 
-            // Runs only when no exception escapes; the outer catch swallows everything, so a
-            // network or parse failure leaves busy true and the loading layout visible.
+            // busy and the loading layout are reset here and, after a network or parse failure,
+            // in the catch below.
             busy = false;
             Loading_Layout.IsVisible = false;
         }
 
         catch
         {
+            busy = false;
+            Loading_Layout.IsVisible = false;
         }
 
 
