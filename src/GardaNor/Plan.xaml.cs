@@ -41,6 +41,8 @@ public partial class Plan : ContentPage
         }
         else
         {
+            // Rows of an earlier appearance are dropped before the rows are built again.
+            animalStack.Children.Clear();
             foreach (var item in result)
             {
                 // Any count or number that Int32.Parse cannot read makes that item disappear
