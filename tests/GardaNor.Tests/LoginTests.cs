@@ -171,13 +171,8 @@ public class LoginTests
         Assert.Contains("Aktualna wersja aplikacji: 1.0.0", app.Send("toolbar O programie..."));
         Assert.Contains("» przeglądarka: https://play.google.com/store/apps/details?id=com.elmevo", app.Send("answer Ok"));
 
-        // No server answering at all (a free port): the same message.
-        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        listener.Start();
-        Environment.SetEnvironmentVariable("ELMEVO_SERVER", "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/");
-        listener.Stop();
-        app.Start();
-        app.WaitFor("Zaloguj");
+        // No server answering at all: the same message.
+        app.StopServer();
         Assert.Contains("Aktualna wersja aplikacji: 1.0.0", app.Send("toolbar O programie..."));
     }
 }
