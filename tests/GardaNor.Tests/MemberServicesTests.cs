@@ -32,6 +32,14 @@ public class MemberServicesTests
         app.Send("select Szczenięta jamnika");
         Assert.Contains("» otwiera: tel:700300400", app.Send("answer Zadzwoń"));
 
+        // With the server out of reach, deleting my own advert says it failed.
+        app.ServerDown();
+        app.Send("select Lornetka 8x56");
+        Assert.Contains("Błąd podczas usuwania wpisu!", app.Send("answer Usuń wpis"));
+        app.Send("answer OK");
+        app.Send("answer OK");
+        app.ServerUp();
+
         Assert.Contains("Brak ogłoszeń!", app.Send("pick TypOgloszenia Kupię"));
         app.Send("answer OK");
         screen = app.Send("pick Zasięg Lokalny (tylko nasze KŁ)");

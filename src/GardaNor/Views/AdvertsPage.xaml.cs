@@ -40,9 +40,9 @@ public partial class AdvertsPage : ContentPage
 
                 var r = await App.ApiService.RemoveAd(a.id_ogloszenia);
 
-                // Success is judged by the response's tab text containing "popraw"; any other text
-                // shows the error alert.
-                if ((r as dynamic)?.tab?.ToString().Contains("popraw"))
+                // Success is judged by the response's tab text containing "popraw"; any other text,
+                // a reply without a tab or no reply at all shows the error alert.
+                if ((r as IDictionary<string, object>)?.TryGetValue("tab", out var tab) == true && tab?.ToString().Contains("popraw") == true)
                     await Application.Current.MainPage.DisplayAlert("Sukces", "Usunięto wpis!", "OK");
                 else
                     await Application.Current.MainPage.DisplayAlert("Błąd", "Błąd podczas usuwania wpisu!", "OK");
