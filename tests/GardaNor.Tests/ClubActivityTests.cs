@@ -168,6 +168,10 @@ public class ClubActivityTests
         app.Send("select Budowa paśnika");
         app.WaitFor("Wskazana praca już się odbyła");
         app.Send("answer OK");
+        // Today's work is not past.
+        app.Send("select Przegląd ambon");
+        app.WaitFor("[ Zapisz się ]");
+        app.Send("back");
         app.Send("select Wykoszenie poletka");
         app.WaitFor("Ilość osób jest wystarczająca");
         Assert.Contains("== < Plan prac gospodarczych ==", app.Send("answer OK"));

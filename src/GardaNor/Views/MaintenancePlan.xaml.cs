@@ -35,7 +35,7 @@ namespace GardaNor.Views
                 var dataArr = model.DataPracy.Split('-');
                 var dataPracy = new DateTime(int.Parse(dataArr[0]), int.Parse(dataArr[1]), int.Parse(dataArr[2]));
 
-                if (dataPracy.Date < DateTime.Now)
+                if (dataPracy.Date < DateTime.Today)
                 {
                     await DisplayAlert("Uwaga!", "Wskazana praca już się odbyła", "OK");
                     return;                  
