@@ -190,6 +190,19 @@ public class MapTests
         Assert.Contains("pinezka: Punkt ścieżki Obchód (50.81, 19.11) Obchód", screen);
         Assert.Contains("pinezka: Punkt ścieżki Obchód (50.812, 19.112) Obchód", screen);
         Assert.Contains("linia: Obchód (3 punktów)", screen);
+
+        // A point queued while the server is out of reach is sent once it is back.
+        app.Send("back");
+        app.Send("offline");
+        app.Send("gps 50.8130 19.1130");
+        app.ServerDown();
+        app.Send("online");
+        Thread.Sleep(12000);
+        app.ServerUp();
+        until = DateTime.UtcNow.AddSeconds(30);
+        while (!Server(app, "method", "PokazMojePunktyMapy", "login", "Wiśniewski Adam").Contains("50.813") && DateTime.UtcNow < until)
+            Thread.Sleep(200);
+        Assert.Contains("\"lat\":\"50.813\"", Server(app, "method", "PokazMojePunktyMapy", "login", "Wiśniewski Adam"));
     }
 
     [Fact]

@@ -56,6 +56,7 @@ namespace GardaNor.Views
         double temp_lat2;
         double temp_lon2;
         static MenuPageDetail listening;
+        static bool syncing;
         public MenuPageDetail()
         {
             BindingContext = this;
@@ -161,7 +162,8 @@ namespace GardaNor.Views
             db_localization = new SQLiteAsyncConnection(localization);
             wb = new WebClient();
             locator = CrossGeolocator.Current;
-            // Only the newest menu page records and syncs; the one it replaces stops.
+            // Only the newest menu page records; the one it replaces stops. The upload loop (Sync)
+            // runs once for the app, and each pass is made by the newest menu page.
             if (listening != null)
                 locator.PositionChanged -= listening.Locator_PositionChanged;
             listening = this;
@@ -233,7 +235,8 @@ namespace GardaNor.Views
 
             CheckGPSAsync();
 
-            Sync();
+            if (!syncing)
+                Sync();
 
             // Contractor members ("Org.kontr.") get every tile except Ewidencja disabled and
             // dimmed. This is applied after the permission flags, so it overrides them.
@@ -585,9 +588,10 @@ namespace GardaNor.Views
         private void Sync()
         {
             // Each pass runs on a new thread and, in finally, schedules the next one 5 seconds
-            // after it ends. This keeps the queue draining for as long as this page is the newest
-            // menu page, whether or not an error was thrown. Sending works only while the device
+            // after it ends, on the newest menu page. This keeps the queue draining whether or not
+            // an error was thrown, with one pass at a time. Sending works only while the device
             // reports Internet access.
+            syncing = true;
             new Thread(async () =>
             {
                 try
@@ -617,9 +621,12 @@ namespace GardaNor.Views
                                             ["login"] = a.LOGIN,
                                         };
 
+                                        // A row is deleted once its upload has gone through; a
+                                        // row whose upload throws stays queued for the next pass.
                                         try
                                         {
                                             await wb.UploadValuesTaskAsync(address, "POST", data);
+                                            await db_localization.DeleteAsync(a);
                                         }
                                         catch
                                         {
@@ -629,11 +636,6 @@ namespace GardaNor.Views
                             }
 
                             await Task.Delay(2000);
-
-                            // Position rows are deleted only after the whole upload loop has run.
-                            // An upload that throws is swallowed, so its row is dropped anyway and
-                            // is not retried.
-                            await db_localization.ExecuteScalarAsync<string>(string.Format("DELETE FROM COORDINATES_TEMP WHERE RODZAJ_PUNKTU == '{0}'", "Położenie"));
 
                             foreach (var a in await table.ToListAsync())
                             {
@@ -659,6 +661,7 @@ namespace GardaNor.Views
                                         try
                                         {
                                             await wb.UploadValuesTaskAsync(address, "POST", data);
+                                            await db_localization.DeleteAsync(a);
                                         }
                                         catch
                                         {
@@ -668,12 +671,6 @@ namespace GardaNor.Views
                             }
 
                             await Task.Delay(2000);
-
-                            // Every row queued by this page gets a GUID in LP, so this clears the
-                            // rest of the queue, the route points. A point inserted by the
-                            // position handler while the uploads were running is cleared here too,
-                            // without having been sent.
-                            await db_localization.ExecuteScalarAsync<string>(string.Format("DELETE FROM COORDINATES_TEMP WHERE LP != '{0}'", string.Empty));
                         }
                     }
                 }
@@ -684,16 +681,15 @@ namespace GardaNor.Views
                 {
                     await Task.Delay(5000);
 
-                    if (listening == this)
-                        Sync();
+                    listening.Sync();
                 }
             }).Start();
         }
 
         public string GenerateIDSQL()
         {
-            // Format "N" gives 32 hex digits without hyphens. The value is stored in LP, and
-            // Sync's final delete relies on LP being non-empty.
+            // Format "N" gives 32 hex digits without hyphens. The value is stored in LP, the key
+            // by which Sync deletes a row once it is sent.
             return Guid.NewGuid().ToString("N");
         }
 
@@ -911,7 +907,7 @@ namespace GardaNor.Views
             #region position 
             // Position sharing is driven by CONFIGURATION_YOU == "T" in the settings row. It uses
             // the same DISTANCE threshold as route recording, but its own reference point,
-            // temp_lat2/temp_lon2.
+            // temp_lat2/temp_lon2: the last position sent or queued.
             if (you == "T")
             {
                 if ((distance(temp_lat2, temp_lon2, point1, point2, 'K') * 1000) > double.Parse(distances, CultureInfo.InvariantCulture))
@@ -925,8 +921,8 @@ namespace GardaNor.Views
 
                         await Task.Delay(TimeSpan.FromSeconds(2));
 
-                        temp_lat2 = 0;
-                        temp_lon2 = 0;
+                        temp_lat2 = point1;
+                        temp_lon2 = point2;
 
                         await AddPoint(ident_group, point1.ToString().Replace(",", "."), point2.ToString().Replace(",", "."), typs, Settings.Login);
                     }
@@ -951,6 +947,9 @@ namespace GardaNor.Views
                             RODZAJ_PUNKTU = "Położenie",
                             LP = GenerateIDSQL()
                         };
+
+                        temp_lat2 = point1;
+                        temp_lon2 = point2;
 
                         await db_localization.InsertAsync(temp);
                     }
