@@ -41,15 +41,10 @@ public sealed class Harness : IDisposable
         AndroidStandIn.Device.Start(() => new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer), () => new MainActivity());
     }
 
-    // The server goes out of reach, then is back on the same address with its seed data (a server restart).
-    public void ServerDown()
+    // The server stopped by StopServer is back on the same address, with its seed data again (a server restart).
+    public void StartServer()
     {
-        _server.StopAsync().GetAwaiter().GetResult();
         ((IAsyncDisposable)_server).DisposeAsync().AsTask().GetAwaiter().GetResult();
-    }
-
-    public void ServerUp()
-    {
         _server = Server.StandInServer.Build(new[] { "--urls", Url });
         _server.StartAsync().GetAwaiter().GetResult();
     }
@@ -59,6 +54,9 @@ public sealed class Harness : IDisposable
     public string Send(string command) => AndroidStandIn.Device.Send(command);
 
     public string WaitFor(string text, int timeoutMs = 15000) => AndroidStandIn.Device.WaitFor(text, timeoutMs);
+
+    // The server goes away, as on a network loss: every later request fails.
+    public void StopServer() => _server.StopAsync().GetAwaiter().GetResult();
 
     // Logs in through the Login page (the club identifier and the district typed or picked only when given), past the
     // one-time tip popup and the messages to confirm, to the menu; returns the menu screen.

@@ -195,10 +195,10 @@ public class MapTests
         app.Send("back");
         app.Send("offline");
         app.Send("gps 50.8130 19.1130");
-        app.ServerDown();
+        app.StopServer();
         app.Send("online");
         Thread.Sleep(12000);
-        app.ServerUp();
+        app.StartServer();
         until = DateTime.UtcNow.AddSeconds(30);
         while (!Server(app, "method", "PokazMojePunktyMapy", "login", "Wiśniewski Adam").Contains("50.813") && DateTime.UtcNow < until)
             Thread.Sleep(200);

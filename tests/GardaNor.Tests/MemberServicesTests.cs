@@ -33,12 +33,12 @@ public class MemberServicesTests
         Assert.Contains("» otwiera: tel:700300400", app.Send("answer Zadzwoń"));
 
         // With the server out of reach, deleting my own advert says it failed.
-        app.ServerDown();
+        app.StopServer();
         app.Send("select Lornetka 8x56");
         Assert.Contains("Błąd podczas usuwania wpisu!", app.Send("answer Usuń wpis"));
         app.Send("answer OK");
         app.Send("answer OK");
-        app.ServerUp();
+        app.StartServer();
 
         Assert.Contains("Brak ogłoszeń!", app.Send("pick TypOgloszenia Kupię"));
         app.Send("answer OK");
