@@ -19,23 +19,35 @@ public partial class Edycja : ContentPage
 {
     private void RmButton_Clicked(object sender, EventArgs e)
     {
-		// Each remove button sits directly after the thumbnail it hides, so the preceding child is
-		// that image; reordering the layout children would hide the wrong view.
+		// Each remove button sits directly after its thumbnail, so the preceding child is that
+		// image; reordering the layout children would move the wrong views.
 		int inx=((sender as Button).Parent as StackLayout).Children.IndexOf(sender as View)-1;
+		// The button's command has removed this slot's photo from the row's list, so each later
+		// thumbnail moves up one slot and the last one shown is emptied and hidden with its button:
+		// slot i keeps showing photo i, as the photo button and the other commands expect.
+		for (; ((sender as Button).Parent as StackLayout).Children[inx + 2] is Image next && next.IsVisible; inx += 2)
+			(((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = next.Source;
+		(((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = null;
 		((((sender as Button).Parent as StackLayout).Children[inx] as VisualElement).IsVisible) = false;
-		((sender as Button).IsVisible) = false;
+		((((sender as Button).Parent as StackLayout).Children[inx + 1] as VisualElement).IsVisible) = false;
 	}
     private void RmButton_Clicked2(object sender, EventArgs e)
     {
         int inx=((sender as Button).Parent as StackLayout).Children.IndexOf(sender as View)-1;
+        for (; ((sender as Button).Parent as StackLayout).Children[inx + 2] is Image next && next.IsVisible; inx += 2)
+            (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = next.Source;
+        (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = null;
         ((((sender as Button).Parent as StackLayout).Children[inx] as VisualElement).IsVisible) = false;
-        ((sender as Button).IsVisible) = false;
+        ((((sender as Button).Parent as StackLayout).Children[inx + 1] as VisualElement).IsVisible) = false;
     }
     private void RmButton_Clicked3(object sender, EventArgs e)
     {
         int inx=((sender as Button).Parent as StackLayout).Children.IndexOf(sender as View)-1;
+        for (; ((sender as Button).Parent as StackLayout).Children[inx + 2] is Image next && next.IsVisible; inx += 2)
+            (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = next.Source;
+        (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = null;
         ((((sender as Button).Parent as StackLayout).Children[inx] as VisualElement).IsVisible) = false;
-        ((sender as Button).IsVisible) = false;
+        ((((sender as Button).Parent as StackLayout).Children[inx + 1] as VisualElement).IsVisible) = false;
     }
     /// <summary>
     /// Handles one item's photo button: caps the item at three photos, adds one from gallery or
@@ -225,13 +237,13 @@ public partial class Edycja : ContentPage
         map.MapClicked += Map_MapClicked;
 
         ShowDetailedMapModel adres;
-        // The camera is centered on the item's own coordinates when both are filled, otherwise on
-        // the coordinates returned for the stored district and address, at that result's zoom.
+        // The camera is centered on the item's own coordinates where they read as numbers, otherwise
+        // on the coordinates returned for the stored district and address, at that result's zoom.
         adres = await App.ApiService.GetDetailedMap(Preferences.Default.Get<string>("district", string.Empty), Preferences.Default.Get<string>("address", string.Empty));
         if (adres != null)
         {
             await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(
-                new Position(double.Parse(string.IsNullOrEmpty(ds) ? adres.Lat : ds.Replace(',', '.'), CultureInfo.InvariantCulture), double.Parse(string.IsNullOrEmpty(dd) ? adres.Lon : dd.Replace(',', '.'), CultureInfo.InvariantCulture)), double.Parse(adres.PowiekszenieMapy), 0, 0)));
+                new Position(double.TryParse(ds?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double camLat) ? camLat : double.Parse(adres.Lat, CultureInfo.InvariantCulture), double.TryParse(dd?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double camLon) ? camLon : double.Parse(adres.Lon, CultureInfo.InvariantCulture)), double.Parse(adres.PowiekszenieMapy), 0, 0)));
         }
         sendbutt = sender as Button;
     }

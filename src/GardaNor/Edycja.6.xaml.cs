@@ -201,6 +201,8 @@ public partial class Edycja : ContentPage
         }
         else if (mapStyle.SelectedItem.ToString() == "Widok BDOL")
         {
+            // The layers of the view shown before are removed, as in the views above.
+            map.TileLayers.Clear();
             map.MapType = MapType.None;
             map.IsTrafficEnabled = false;
             var maintiles = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL/MapServer/tile/{zoom}/{y}/{x}"), 256);
@@ -214,6 +216,7 @@ public partial class Edycja : ContentPage
         }
         else if (mapStyle.SelectedItem.ToString() == "Zanocuj w lesie")
         {
+            map.TileLayers.Clear();
             map.MapType = MapType.Terrain;
             map.IsTrafficEnabled = false;
             var maintiles = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapy.geoportal.gov.pl/wss/service/WMTS/guest/wmts/G2_MOBILE_500/tile/{zoom}/{y}/{x}"), 256);

@@ -59,23 +59,34 @@ public partial class Edycja : ContentPage
 
 
 
-        // Odbierz odpowiedź w postaci tablicy bajtów
-        var response = await client.UploadValuesTaskAsync(address, "POST", values);
-
-        // Dekoduj tablicę bajtów jako string z formatowaniem UTF-8
-        var responseInString = string.Empty;
-        responseInString = (string)(Encoding.UTF8.GetString(response));
-        // An empty reply counts as "no duplicate", and saving continues.
-        if (responseInString != "")
+        // A check that cannot be made (no connection, a server error or an unreadable reply)
+        // stops the save with a message.
+        try
         {
-            dynamic dyn = JObject.Parse(responseInString);
-            // Any status other than "Dublet" lets the save go ahead.
-            if (dyn.status.ToString() == "Dublet")
+            // Odbierz odpowiedź w postaci tablicy bajtów
+            var response = await client.UploadValuesTaskAsync(address, "POST", values);
+
+            // Dekoduj tablicę bajtów jako string z formatowaniem UTF-8
+            var responseInString = string.Empty;
+            responseInString = (string)(Encoding.UTF8.GetString(response));
+            // An empty reply counts as "no duplicate", and saving continues.
+            if (responseInString != "")
             {
-                OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
-                await DisplayAlert("Błąd zmiany zakończenia polowania", dyn.Info.ToString(), "OK");
-                return;
+                dynamic dyn = JObject.Parse(responseInString);
+                // Any status other than "Dublet" lets the save go ahead.
+                if (dyn.status.ToString() == "Dublet")
+                {
+                    OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
+                    await DisplayAlert("Błąd zmiany zakończenia polowania", dyn.Info.ToString(), "OK");
+                    return;
+                }
             }
+        }
+        catch
+        {
+            OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
+            await DisplayAlert("Edycja", "Niepowodzenie autoryzacji lub błąd API", "OK");
+            return;
         }
 
         var values2 = new NameValueCollection
@@ -179,14 +190,24 @@ public partial class Edycja : ContentPage
                             return;
                         }
 
+                        // Coordinates that cannot be read as numbers stop the save as well; the
+                        // entry's own check has already shown them in red.
+                        if (!string.IsNullOrEmpty(_latLbl[i].Text) && !double.TryParse(_latLbl[i].Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _)
+                            || !string.IsNullOrEmpty(_lonLbl[i].Text) && !double.TryParse(_lonLbl[i].Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+                        {
+                            OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
+                            await DisplayAlert("Edycja", "Formularz jest nie poprawnie wypełniony. Wprowadź lokalizację.", "OK");
+                            return;
+                        }
+
                         values2[$"wiek{i}"] = _wiek[i].Text;
                         values2[$"plec{i}"] = _plec[i].SelectedItem?.ToString();
                         values2[$"miejscepozyskania{i}"] = _placeEntry[i].Text;
-                        // The number is parsed and printed in the current culture, then any
-                        // decimal comma becomes a dot, so "52,1" is sent as "52.1". An empty label
-                        // is sent as "0".
-                        values2[$"lat{i}"] = !string.IsNullOrEmpty(_latLbl[i].Text) ? double.Parse(_latLbl[i].Text).ToString().Replace(',', '.') : "0";
-                        values2[$"lon{i}"] = !string.IsNullOrEmpty(_lonLbl[i].Text) ? double.Parse(_lonLbl[i].Text).ToString().Replace(',', '.') : "0";
+                        // A decimal comma is read as a dot, as the entry's own check reads it, and the
+                        // number is printed with any decimal comma made a dot, so "52,1" and "52.1"
+                        // are both sent as "52.1". An empty label is sent as "0".
+                        values2[$"lat{i}"] = !string.IsNullOrEmpty(_latLbl[i].Text) ? double.Parse(_latLbl[i].Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture).ToString().Replace(',', '.') : "0";
+                        values2[$"lon{i}"] = !string.IsNullOrEmpty(_lonLbl[i].Text) ? double.Parse(_lonLbl[i].Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture).ToString().Replace(',', '.') : "0";
 
                         try
                         {
@@ -260,7 +281,8 @@ public partial class Edycja : ContentPage
                                             zdjecia = zdjeciaZipod[i].Count == 0
                                                 ? new string[3]
                                                 : zdjeciaZipod[i].ToArray(),
-                                            waga = int.Parse(_weight[i].Text),
+                                            waga = Convert.ToInt32(float.Parse(_weight[i].Text.Replace(',', '.'),
+                                                System.Globalization.CultureInfo.InvariantCulture)),
                                             nr_znacznika = _marker[i].Text,
                                             imie_nazwisko = name.Text,
                                             nr_obwodu = selected_district.Replace("s", ""),
@@ -315,13 +337,20 @@ public partial class Edycja : ContentPage
 
         try
         {
-            // The reply body is read but never inspected. Any upload that does not throw is
-            // reported as saved.
+            // Only a reply with status "OK" is reported as saved. Another status shows the
+            // server's Info, and an unreadable reply the message below.
             var response2 = await client.UploadValuesTaskAsync(address, "POST", values2);
 
             // Dekoduj tablicę bajtów jako string z formatowaniem UTF-8
             var responseInString2 = string.Empty;
             responseInString2 = (string)(Encoding.UTF8.GetString(response2));
+            dynamic dyn2 = JObject.Parse(responseInString2);
+            if (dyn2.status.ToString() != "OK")
+            {
+                OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
+                await DisplayAlert("Edycja", dyn2.Info.ToString(), "OK");
+                return;
+            }
 
             OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
             await this.DisplayAlert("Edycja", "Zapisano poprawnie.", "OK");

@@ -167,7 +167,7 @@ namespace GardaNor;
 			// AutomationId holds the zero-based row index (count at creation), which lets this
 			// handler find its own species picker in _type. It compares the selected item against
 			// each big-animal name and resets any count other than "1" back to "1".
-			animCount.Unfocused += (a, b) =>
+			animCount.Unfocused += async (a, b) =>
 			{
 				foreach (var box in _bigAnimals)
 				{
@@ -181,10 +181,10 @@ namespace GardaNor;
 							{
 								animCount.Text = "1";
 								animCount.TextColor = Colors.Lime;
-								if (DisplayAlert(box, "Maksymalna ilość dla zwierzyny grubej to 1.", "OK").ToString() != "True")
-								{
-									animCount.TextColor = Colors.Black;
-								}
+								// The highlight stays until the alert is closed, then the theme's text
+								// colour returns.
+								await DisplayAlert(box, "Maksymalna ilość dla zwierzyny grubej to 1.", "OK");
+								animCount.TextColor = theme.Equals("light") ? Colors.Black : Colors.White;
 							}
 						}
 					}

@@ -41,6 +41,9 @@ public sealed class Harness : IDisposable
         AndroidStandIn.Device.Start(() => new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer), () => new MainActivity());
     }
 
+    // The server stops answering, as when the network is down.
+    public void StopServer() => _server.StopAsync().GetAwaiter().GetResult();
+
     public string Screen => AndroidStandIn.Device.Screen;
 
     public string Send(string command) => AndroidStandIn.Device.Send(command);

@@ -75,11 +75,20 @@ public class RegisterTests
         app.Send("pick data_end " + Today);
         app.Send("pick Hours2 23:59");
         app.Send("type shoots 1");
-        AddBoar(app, 1, "70");
+        AddBoar(app, 1, "70,5");
         app.Send("pick plec1 Samiec");
         app.Send("type wiek1 14");
         app.Send("gps 50.8229 19.1151");
         Assert.Contains("[0.00000: 50.82290]", app.Send("tap z GPS"));
+        app.Send("tap Dodaj zdjęcie - Id:0");
+        Assert.Contains("Dodano zdjęcie. Ilość zdjęć: 1", app.Send("answer Dodaj zdjęcie"));
+        app.Send("answer OK");
+        // A second photo, then both removed, first the first: one added again is the only one.
+        app.Send("tap Dodaj zdjęcie - Id:0");
+        app.Send("answer Dodaj zdjęcie");
+        app.Send("answer OK");
+        app.Send("tap Usuń zdjęcie");
+        app.Send("tap Usuń zdjęcie");
         app.Send("tap Dodaj zdjęcie - Id:0");
         Assert.Contains("Dodano zdjęcie. Ilość zdjęć: 1", app.Send("answer Dodaj zdjęcie"));
         app.Send("answer OK");
@@ -129,6 +138,9 @@ public class RegisterTests
         Assert.Contains("Brak podanego wieku dzika.", app.Send("tap Zapisz"));
         app.Send("answer OK");
         Assert.Equal(0, Server(app, ("method", "PokazSzczegolyPolowania"), ("id_book", "1"))["tab"].AsArray().Count);
+        // No connection for the check of other entries: a message, and nothing saved.
+        app.StopServer();
+        Assert.Contains("Niepowodzenie autoryzacji lub błąd API", app.Send("tap Zapisz"));
     }
 
     [Fact]
@@ -142,9 +154,15 @@ public class RegisterTests
         app.Send("type shoots 1");
         AddBoar(app, 1, "55");
         app.Send("type wiek1 8");
-        app.Send("tap z mapy");
+        // A latitude typed in degrees: the save asks for the location, the map opens on the district.
+        app.Send("type 0.00000 50°48'");
+        Assert.Contains("Wprowadź lokalizację.", app.Send("tap Zapisz"));
+        app.Send("answer OK");
+        Assert.Contains("zoom 13", app.Send("tap z mapy"));
         app.Send("mapclick 50.8111 19.1222");
         Assert.Contains("[0.00000: 19.12220]", app.Send("toolbar ok"));
+        // The latitude retyped with a decimal comma is saved as the same number.
+        app.Send("type 0.00000 50,8111");
         app.Send("tap Zapisz");
         Assert.Contains("Formularz jest nie poprawnie wypełniony. Dodaj zdjęcia.", app.Send("answer Tak"));
         app.Send("answer OK");
