@@ -697,9 +697,9 @@ public partial class Nowy_Wpis : ContentPage
                 var tmptime = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy HH:mm:ss"), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 var a_unix = DateTimeService.ConvertToUnixTime(parsedtime);
                 var b_unix = DateTimeService.ConvertToUnixTime(tmptime.AddHours(24));
-                // GetTime returns Unix seconds as a string. A value that does not parse throws out
-                // of this async void handler.
-                var serverdate = DateTimeService.ConvertToUnixTime((DateTimeOffset.FromUnixTimeSeconds(Int64.Parse(await App.ApiService.GetTime())).UtcDateTime).AddHours(00));
+                // GetTime returns Unix seconds as a string. When it fails (null) or does not parse,
+                // the device clock stands in for the server time.
+                var serverdate = DateTimeService.ConvertToUnixTime((DateTimeOffset.FromUnixTimeSeconds(Int64.TryParse(await App.ApiService.GetTime(), out long czas) ? czas : DateTimeService.ConvertToUnixTime(DateTime.Now)).UtcDateTime).AddHours(00));
                 // The length of one day in seconds, normally 86400. It is added to the server time
                 // to give the latest allowed start.
                 var dydiff = DateTimeService.ConvertToUnixTime(parsedtime.AddHours(24)) - DateTimeService.ConvertToUnixTime(parsedtime);
@@ -750,7 +750,8 @@ public partial class Nowy_Wpis : ContentPage
         {
 
             var parsedtime = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy") + " " + StartHourPicker.Time.ToString(), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-            var serverdate = DateTimeOffset.FromUnixTimeSeconds(long.Parse(await App.ApiService.GetTime())).UtcDateTime.AddHours(00);
+            // When the server time cannot be had (null) or does not parse, the device clock stands in.
+            var serverdate = DateTimeOffset.FromUnixTimeSeconds(long.TryParse(await App.ApiService.GetTime(), out long czas) ? czas : DateTimeService.ConvertToUnixTime(DateTime.Now)).UtcDateTime.AddHours(00);
             var serverdatetommorow = serverdate + TimeSpan.FromDays(1);
 
             long a = DateTimeService.ConvertToUnixTime(parsedtime);

@@ -139,9 +139,9 @@ namespace GardaNor
                                 map.GroundOverlays.Add(groundOverlay);
                             }
 
-                            // The raw text of extraData is searched first so that the indexer
-                            // below is only read when the key is present.
-                            if (obj.extraData.ToString().Contains("unclickable"))
+                            // The raw text of extraData, when there is one, is searched first so
+                            // that the indexer below is only read when the key is present.
+                            if (obj.extraData != null && obj.extraData.ToString().Contains("unclickable"))
                             {
                                 if (obj.extraData["unclickable"] == 1)
                                 {
@@ -168,9 +168,9 @@ namespace GardaNor
                                         h2 = DateTime.Now.Date.AddDays(1) + Hours2.Time;
                                     }
                                     // An end hour before the start hour means the window crosses
-                                    // midnight, e.g. 20:00 to 04:00 ends on the following day.
+                                    // midnight, e.g. 20:00 to 04:00 ends on the day after its start.
                                     if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
-                                        h2 = DateTime.Now.Date.AddDays(1) + Hours2.Time;
+                                        h2 = h2.Value.AddDays(1);
 
                                     // Start and End are parsed with the current culture, so they
                                     // must be stored in a form this culture reads back, as
@@ -224,7 +224,7 @@ namespace GardaNor
                             pin.Type = PinType.Place;
                             pin.ZIndex = 1;
 
-                            if (obj.extraData.ToString().Contains("unclickable"))
+                            if (obj.extraData != null && obj.extraData.ToString().Contains("unclickable"))
                             {
                                 if (obj.extraData["unclickable"] == 1)
                                 {
@@ -234,6 +234,8 @@ namespace GardaNor
                                     // loop below.
                                     used.Add(new UsesDistrictsModel { Start = DateTime.Now.ToString(), End = DateTime.Now.AddDays(2).ToString(), Name = nazwa, Name_Miejsce = nazwa_low, EndH = new TimeSpan(0, 0, 0).ToString(), StartH = new TimeSpan(0, 0, 0).ToString() });
                                 }
+                                else
+                                    pin.Label = $"{nazwa_low} : {nazwa}";
                             }
                             else
                                 pin.Label = $"{nazwa_low} : {nazwa}";
@@ -253,7 +255,7 @@ namespace GardaNor
                                         h2x = DateTime.Now.Date.AddDays(1) + Hours2.Time;
                                     }
                                     if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
-                                        h2x = DateTime.Now.Date.AddDays(1) + Hours2.Time;
+                                        h2x = h2x.Value.AddDays(1);
 
                                     DateTime dty = Convert.ToDateTime(ont.Start);
                                     DateTime dt2 = Convert.ToDateTime(ont.End);

@@ -414,8 +414,9 @@ public partial class Wpis_Mapy : FilterableMap
             if (e.PropertyName == TimePicker.TimeProperty.PropertyName)
             {
                 // Hours2 repeats the window placement so it can check the 9:00 limit against
-                // server time.
-                DateTime ddt = DateTimeService.ConvertFromUnixTime(long.Parse(await GardaNor.App.ApiService.GetTime()));
+                // server time; when that cannot be had (null) or does not parse, against the device
+                // clock.
+                DateTime ddt = long.TryParse(await GardaNor.App.ApiService.GetTime(), out long czas) ? DateTimeService.ConvertFromUnixTime(czas) : DateTime.Now;
                 TimeSpan ddtTime = new TimeSpan(ddt.Hour, ddt.Minute, ddt.Second);
                 string DateStart = "", DateEnd = "";
                 if (Hours1.Time < ddtTime && Hours2.Time < Hours1.Time)

@@ -150,6 +150,10 @@ public class EntryTests
         screen = SaveOlszyny(app, "101/12", start.AddHours(1), start.AddHours(2));
         Assert.Contains("Po zakończeniu polowania w tym łowisku obowiązuje przerwa: 30 minut.", screen);
         app.Send("answer OK");
+
+        // No connection: the form says the entry cannot be added.
+        app.StopServer();
+        Assert.Contains("nie można dodać nowego wpisu", app.Send("tap Zapisz"));
     }
 
     [Fact]
@@ -164,6 +168,34 @@ public class EntryTests
         app.Send("answer OK");
         Assert.Contains("Łowisko jest wolne.", app.Send("polygon Zagórze"));
         app.Send("answer Anuluj");
+
+        // No connection when the end hour changes: the map says it cannot load the grounds.
+        app.StopServer();
+        Assert.Contains("Niepowodzenie autoryzacji lub błąd API", app.Send("pick Hours2 22:00"));
+    }
+
+    [Fact]
+    public void MapWindowFromAnHourPastTodayEndsTheDayAfterTomorrow()
+    {
+        // The window starts tomorrow when its start hour has passed today, so one hour of today must have passed.
+        int hour = DateTime.Now.Hour;
+        if (hour < 2)
+            return;
+        using var app = new Harness();
+        string tomorrow = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+        using (var http = new HttpClient())
+            http.PostAsync(app.Url + "AndroidCross.php", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["method"] = "ZapiszPolowanie", ["nr_obw"] = "101", ["login"] = "Wiśniewski Adam", ["imie_nazwisko"] = "Wiśniewski Adam",
+                ["nazwa_low_miejsce"] = "Olszyny", ["miejsce_pol"] = "Lizawka", ["start_pol"] = tomorrow, ["godz_start"] = $"{hour - 2:00}:00:00",
+                ["end_pol"] = tomorrow, ["godz_end"] = $"{hour - 2:00}:30:00"
+            })).Wait();
+        app.LogIn("Kowalski Jan", "jan123");
+        app.Send("tap Wpis z mapy");
+        // From tomorrow at the hour before this one until the day after at the hour before that: the booking
+        // of tomorrow at that hour lies before the window.
+        app.Send($"pick Hours1 {hour - 1:00}:00");
+        Assert.Contains("pinezka: Olszyny : Lizawka (50.807, 19.129) Wolne", app.Send($"pick Hours2 {hour - 2:00}:00"));
     }
 
     [Fact]
