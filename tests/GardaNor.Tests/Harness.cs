@@ -41,14 +41,6 @@ public sealed class Harness : IDisposable
         AndroidStandIn.Device.Start(() => new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer), () => new MainActivity());
     }
 
-    // The server stopped by StopServer is back on the same address, with its seed data again (a server restart).
-    public void StartServer()
-    {
-        ((IAsyncDisposable)_server).DisposeAsync().AsTask().GetAwaiter().GetResult();
-        _server = Server.StandInServer.Build(new[] { "--urls", Url });
-        _server.StartAsync().GetAwaiter().GetResult();
-    }
-
     public string Screen => AndroidStandIn.Device.Screen;
 
     public string Send(string command) => AndroidStandIn.Device.Send(command);
@@ -57,6 +49,14 @@ public sealed class Harness : IDisposable
 
     // The server goes away, as on a network loss: every later request fails.
     public void StopServer() => _server.StopAsync().GetAwaiter().GetResult();
+
+    // The server stopped by StopServer is back on the same address, with its seed data again (a server restart).
+    public void StartServer()
+    {
+        ((IAsyncDisposable)_server).DisposeAsync().AsTask().GetAwaiter().GetResult();
+        _server = Server.StandInServer.Build(new[] { "--urls", Url });
+        _server.StartAsync().GetAwaiter().GetResult();
+    }
 
     // Logs in through the Login page (the club identifier and the district typed or picked only when given), past the
     // one-time tip popup and the messages to confirm, to the menu; returns the menu screen.
