@@ -11,7 +11,7 @@ namespace GardaNor.Tests;
 // One app on the Android stand-in against the server stand-in on a free 127.0.0.1 port, with a fresh data folder.
 public sealed class Harness : IDisposable
 {
-    readonly WebApplication _server;
+    WebApplication _server;
 
     public string Url { get; }
     public string DataFolder { get; }
@@ -39,6 +39,16 @@ public sealed class Harness : IDisposable
             if (p.CanWrite && (p.Name == "Address" || !p.Name.EndsWith("Address")))
                 p.SetValue(null, p.PropertyType.IsValueType ? Activator.CreateInstance(p.PropertyType) : null);
         AndroidStandIn.Device.Start(() => new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer), () => new MainActivity());
+    }
+
+    // The server goes down while the phone still reports internet, and comes back filled anew from seed.json.
+    public void StopServer() => _server.StopAsync().GetAwaiter().GetResult();
+
+    public void StartServer()
+    {
+        ((IAsyncDisposable)_server).DisposeAsync().AsTask().GetAwaiter().GetResult();
+        _server = Server.StandInServer.Build(new[] { "--urls", Url });
+        _server.StartAsync().GetAwaiter().GetResult();
     }
 
     public string Screen => AndroidStandIn.Device.Screen;

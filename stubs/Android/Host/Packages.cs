@@ -61,6 +61,9 @@ namespace AndroidStandIn
                         items.Add(new Item { Element = map, Native = polyline, Text = polyline.Tag?.ToString(), Line = "  linia: " + polyline.Tag + " (" + polyline.Positions.Count + " punktów)" });
                     foreach (var overlay in map.GroundOverlays.ToList())
                         items.Add(new Item { Element = map, Native = overlay, Line = "  nakładka: " + overlay.Tag });
+                    // Tile layers as drawn, bottom first: a higher ZIndex covers a lower one.
+                    foreach (var layer in map.TileLayers.OrderBy(l => l.ZIndex).ToList())
+                        items.Add(new Item { Element = map, Line = "  kafelki: " + layer });
                     return true;
                 case AutoSuggestBox box:
                     items.Add(new Item { Element = box, Name = name, Line = "[" + (name ?? box.PlaceholderText) + ": " + box.Text + "]" });
