@@ -19,6 +19,8 @@ public partial class Mapa : FilterableMap
         catch
         {
         }
+        // The group refresh stopped in OnDisappearing goes on.
+        group_timer?.Start();
 
         // Without internet only offline actions are offered; group, public points and weather
         // entries need the server.
@@ -161,6 +163,9 @@ public partial class Mapa : FilterableMap
         {
         }
 
+        // The group refresh makes no requests while the page is away.
+        group_timer?.Stop();
+
         // Only listening that the map started is stopped; the menu page's recording goes on.
         // Not awaited, so the page may finish disappearing before location listening has stopped.
         if (locatorStarted)
@@ -202,10 +207,10 @@ public partial class Mapa : FilterableMap
                         string responseString = string.Empty;
                         responseString = System.Text.Encoding.UTF8.GetString(diupa);
                         dynamic jsonObj = JObject.Parse(responseString);
-                        // Clears every pin, not only group pins, after the earlier removal of
-                        // SearchResult pins; other saved points on the map are lost on each
-                        // refresh.
-                        map.Pins.Clear();
+                        // Group pins that another refresh added meanwhile are removed too; the
+                        // district's and the user's other points stay on the map.
+                        foreach (Pin item in map.Pins.Where(x => x.Type == PinType.SearchResult).ToList())
+                            map.Pins.Remove(item);
                         foreach (dynamic json in jsonObj.tab)
                         {
                             pinek = new Pin
@@ -249,12 +254,13 @@ public partial class Mapa : FilterableMap
                 if (timer == false)
                 {
                     var dispatcher = Dispatcher;
-                    var timer = dispatcher.CreateTimer();
+                    var timer = group_timer = dispatcher.CreateTimer();
+                    this.timer = true;
                     timer.Interval = TimeSpan.FromSeconds(10);
                     timer.Tick += (s, e) =>
                     {
-                        // Set inside the tick, so the first manual call may start a timer and
-                        // every later call from the tick skips creating one.
+                        // Set already when the timer was created; every call from the tick skips
+                        // creating one.
                         this.timer = true;
                         _ = Groups();
                     };

@@ -205,7 +205,10 @@ public partial class Mapa : FilterableMap
                                     valuess["nazwa_sciezki"] = pl.Address.ToString();
                                     valuess["login"] = login;
                                     valuess["nazwa"] = pl.Label.ToString();
-                                    await wb.UploadValuesTaskAsync(address, "POST", valuess);
+                                    try{
+                                        await wb.UploadValuesTaskAsync(address, "POST", valuess);
+                                    }
+                                    catch{ }
                                 }
                                 // The list is reloaded first, then the current own drawing is
                                 // cleared from the map.

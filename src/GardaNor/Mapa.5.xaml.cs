@@ -89,18 +89,15 @@ namespace GardaNor
                 count_points_route = count_points_route + 1;
 
 
-                // The automatic numbering continues only while the name still contains "Punkt". If
-                // the user typed their own name, the counter is forced to 2 and the field is
-                // replaced with just "2". Later taps then see no "Punkt" and keep resetting to
-                // "2".
+                // The automatic numbering goes on after a name the user typed too: the field then
+                // gets the next "Punkt nr." name and the counter keeps counting.
                 if (name_point.Text.Contains("Punkt") == true)
                 {
                     name_point.Text = "Punkt nr. " + count_points_route.ToString();
                 }
                 else
                 {
-                    count_points_route = 2;
-                    name_point.Text = count_points_route.ToString();
+                    name_point.Text = "Punkt nr. " + count_points_route.ToString();
                 }
 
             }
@@ -160,8 +157,7 @@ namespace GardaNor
                     }
                     else
                     {
-                        count_points_route = 2;
-                        write_name_point.Text = count_points_route.ToString();
+                        write_name_point.Text = "Punkt nr. " + count_points_route.ToString();
                     }
 
 
@@ -231,8 +227,7 @@ namespace GardaNor
                         }
                         else
                         {
-                            count_points_route = 2;
-                            name_point1.Text = count_points_route.ToString();
+                            name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                         }
                     }
                     else
@@ -249,14 +244,14 @@ namespace GardaNor
                             var lon = e.Point.Longitude;
 
                             ypin.Position = new Position(lat, lon);
-                            if (type_point1.Items[type_point1.SelectedIndex].ToString() == "Zestrzał")
+                            if (write_type_point1.Items[write_type_point1.SelectedIndex].ToString() == "Zestrzał")
                             {
                                 ypin.Type = PinType.Generic;
                                 ypin.Icon = BitmapDescriptorFactory.FromBundle("zestrzal48");
                             }
                             else
                             {
-                                if (type_point1.Items[type_point1.SelectedIndex].ToString() == "Postrzałek")
+                                if (write_type_point1.Items[write_type_point1.SelectedIndex].ToString() == "Postrzałek")
                                 {
                                     // PinType.Place pins are removed by cancel_ident_Clicked, the
                                     // handler that hides public points.
@@ -265,22 +260,21 @@ namespace GardaNor
                                 }
                                 else
                                 {
-                                    if (type_point1.Items[type_point1.SelectedIndex].ToString() == "Urządzenie")
+                                    if (write_type_point1.Items[write_type_point1.SelectedIndex].ToString() == "Urządzenie")
                                     {
                                         ypin.Type = PinType.SavedPin;
                                         ypin.Icon = BitmapDescriptorFactory.FromBundle("marker1_green48");
                                     }
                                 }
                             }
-                            ypin.Label = name_point1.Text;
+                            ypin.Label = write_name_point1.Text;
                             lng = lon.ToString().Replace(",", ".");
                             this.lat = lat.ToString().Replace(",", ".");
 
                             map.Pins.Add(ypin);
 
-                            // The stored name and type come from the write_* controls, while the
-                            // pin label and icon came from name_point1 and type_point1. The two
-                            // can differ.
+                            // The stored name and type come from the write_* controls, as the pin
+                            // label and icon do.
                             Elmevo.db.Polylines marker = new Elmevo.db.Polylines()
                             {
                                 Latitude = lat,
@@ -300,8 +294,7 @@ namespace GardaNor
                             }
                             else
                             {
-                                count_points_route = 2;
-                                write_name_point1.Text = count_points_route.ToString();
+                                write_name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                             }
                         }
                         else
@@ -431,9 +424,8 @@ namespace GardaNor
                 }
 
 
-                // Success is shown even when uploads failed, because SaveRoute catches upload
-                // errors itself and returns normally. Only local database errors reach the catch
-                // below.
+                // SaveRoute keeps a row whose upload failed offline, so success means each row was
+                // sent or queued. Only local database errors reach the catch below.
                 await DisplayAlert("Mapa", "Ścieżkę zapisano poprawnie.", "OK");
             }
             catch { await DisplayAlert("Mapa", "Błąd zapisu ścieżki.", "OK"); }
@@ -441,14 +433,14 @@ namespace GardaNor
         }
 
         /// <summary>
-        /// Sends one row online, or writes it to Coordinates_Temp when there is no internet.
-        /// Network state is checked per row, so a single save can be split between the server and
-        /// local storage.
+        /// Sends one row online, or writes it to Coordinates_Temp when there is no internet or the
+        /// upload fails. Network state is checked per row, so a single save can be split between
+        /// the server and local storage.
         /// </summary>
-        private async Task SaveRoute(string lp, string lat, string lon, string name_p, string type_p)
+        private async Task SaveRoute(string lp, string lat, string lon, string name_p, string type_p, bool offline = false)
         {
 
-            if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
+            if (!offline && Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
             {
 
                 using (WebClient wb = new WebClient())
@@ -474,14 +466,15 @@ namespace GardaNor
                     }
                     else { data["udostepnij"] = "N"; }
 
-                    // An upload failure returns silently, so the caller cannot tell this row was
-                    // lost.
+                    // A failed upload keeps the row offline, to be sent later like one saved
+                    // without internet.
                     try
                     {
                         var response = await wb.UploadValuesTaskAsync(address, "POST", data);
                     }
                     catch
                     {
+                        await SaveRoute(lp, lat, lon, name_p, type_p, true);
                         return;
                     }
 
@@ -540,10 +533,10 @@ namespace GardaNor
         /// Same as SaveRoute, but reads the point form's controls (ident_point1, name_route1,
         /// share_point1).
         /// </summary>
-        private async Task SavePoints(string lp, string lat, string lon, string name_p, string type_p)
+        private async Task SavePoints(string lp, string lat, string lon, string name_p, string type_p, bool offline = false)
         {
 
-            if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
+            if (!offline && Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
             {
 
                 using (WebClient wb = new WebClient())
@@ -574,6 +567,7 @@ namespace GardaNor
                     }
                     catch
                     {
+                        await SavePoints(lp, lat, lon, name_p, type_p, true);
                         return;
                     }
 
@@ -647,7 +641,7 @@ namespace GardaNor
 
         /// <summary>
         /// Adds a route point from typed coordinates. Both "," and "." are accepted as the decimal
-        /// separator. Input that does not parse throws, and nothing here catches it.
+        /// separator. Input that does not parse, or no input, leads to the alert.
         /// </summary>
         private void next_point_route_Clicked(object sender, EventArgs e)
         {
@@ -656,8 +650,17 @@ namespace GardaNor
 
 
                 ypin = new Maui.GoogleMaps.Pin();
-                var lat = double.Parse(latitude_point_route.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                var lon = double.Parse(longitude_point_route.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                double lat, lon;
+                try
+                {
+                    lat = double.Parse(latitude_point_route.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                    lon = double.Parse(longitude_point_route.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                }
+                catch
+                {
+                    DisplayAlert("Mapa", "Podane współrzędne nie są prawidłowe", "OK");
+                    return;
+                }
 
                 ypin.Position = new Position(lat, lon);
                 // The PinType comes from the type name: "Ogólny" gives Generic, "Miejsce" gives
@@ -733,8 +736,7 @@ namespace GardaNor
                 }
                 else
                 {
-                    count_points_route = 2;
-                    write_name_point.Text = count_points_route.ToString();
+                    write_name_point.Text = "Punkt nr. " + count_points_route.ToString();
                 }
 
             }
@@ -927,8 +929,7 @@ namespace GardaNor
                     }
                     else
                     {
-                        count_points_route = 2;
-                        write_name_point1.Text = count_points_route.ToString();
+                        write_name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                     }
                 }
                 catch
@@ -962,8 +963,8 @@ namespace GardaNor
         }
 
         /// <summary>
-        /// As in save_route_Clicked, the success message appears even if uploads failed without any
-        /// error reaching this handler.
+        /// As in save_route_Clicked, a row whose upload failed is kept offline, and only local
+        /// database errors reach the catch.
         /// </summary>
         private async void save_point_Clicked(object sender, EventArgs e)
         {

@@ -38,7 +38,7 @@ namespace GardaNor
             // Numbering restarts at 1 and the route buffer is cleared, so an unfinished route or
             // point series is dropped when a new one starts.
             count_points_route = 1;
-            my_poly.Clear();
+            poly.Clear();
             name_point1.Text = "Punkt nr. " + count_points_route.ToString();
             write_name_point1.Text = "Punkt nr. " + count_points_route.ToString();
         }
@@ -164,14 +164,14 @@ namespace GardaNor
                         }
                     }
 
-                    // The timer flag is set only inside the first tick, so turning this on again
-                    // within the first 10 seconds starts a second timer. After that the existing
-                    // timer keeps calling Groups every 10 seconds even while group positions are
-                    // hidden. It is never stopped here, so check_position_group is what turns the
-                    // refresh on or off.
+                    // The timer flag is set when the timer is created, so turning this on again
+                    // starts no second timer. The timer keeps calling Groups every 10 seconds even
+                    // while group positions are hidden; only leaving the page stops it, so
+                    // check_position_group is what turns the refresh on or off.
                     if (timer == false)
                     {
-                        var dispatcherTimer = Dispatcher.CreateTimer();
+                        var dispatcherTimer = group_timer = Dispatcher.CreateTimer();
+                        timer = true;
                         dispatcherTimer.Interval = TimeSpan.FromSeconds(10);
                         dispatcherTimer.Tick += (s, e) =>
                         {
@@ -359,7 +359,7 @@ namespace GardaNor
         {
             route_view.IsVisible = true;
             count_points_route = 1;
-            my_poly.Clear();
+            poly.Clear();
             name_point.Text = "Punkt nr. " + count_points_route.ToString();
             write_name_point.Text = "Punkt nr. " + count_points_route.ToString();
 
@@ -430,9 +430,10 @@ namespace GardaNor
                         nazwa_fazy.Text = "Ósma faza";
                     }
 
-                    // With no known position, weather is fetched for fixed coordinates. They are
-                    // written into the page fields, so later SMS sharing sends these coordinates
-                    // as the last point.
+                    // With no known position, weather is fetched for fixed coordinates. They go
+                    // into locals that hide the page fields, so SMS sharing never sends them as
+                    // the last point.
+                    string lat = this.lat, lng = this.lng;
                     if(string.IsNullOrEmpty(lat) || string.IsNullOrEmpty(lng))
                     {
                         lat = "50.811817";
@@ -445,9 +446,9 @@ namespace GardaNor
                     Weather w = await Core.GetWeather(lat, lng);
                     if (w != null)
                     {
-                        // The result also becomes the page's binding context, which affects every
-                        // binding on the page that has no source of its own.
-                        BindingContext = w;
+                        // The result becomes the weather panel's binding context; the page keeps
+                        // the compass one.
+                        weather.BindingContext = w;
                         temperatura.Text = "Temperatura: " + w.Temperature;
                         wiatr.Text = "Wiatr: " + w.Wind;
                         wilgotnosc.Text = "Wilgotność: " + w.Humidity;
@@ -472,8 +473,8 @@ namespace GardaNor
             foreach (var pin in map.Pins.ToList())
             {
                 // District pins are recognised by "Obwód" inside their Address. A pin with a null
-                // Address would throw here and stop the rest of the handler.
-                if (pin.Address.Contains("Obwód"))
+                // Address (a public point) is skipped.
+                if (pin.Address != null && pin.Address.Contains("Obwód"))
                 {
                     map.Pins.Remove(pin);
                 }

@@ -85,8 +85,9 @@ public partial class Mapa : Elmevo.FilterableMap
                     foreach (Pin pin in map.Pins.ToList())
                     {
                         // District pins are recognised only by "Obwód" in their Address. A pin of
-                        // another category with that word would be removed too.
-                        if (pin.Address.Contains("Obwód"))
+                        // another category with that word would be removed too; pins with no
+                        // Address (public points) are skipped, as in the online branch.
+                        if (pin.Address != null && pin.Address.Contains("Obwód"))
                         {
                             map.Pins.Remove(pin);
                         }

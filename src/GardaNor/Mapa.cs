@@ -27,8 +27,10 @@ public partial class Mapa : Elmevo.FilterableMap
     double compassValue;
     bool _vibrated = false;
     bool check_position_group = false;
-    // Set by the first tick of the group refresh, so only one refresh timer is ever created.
+    // Set once the group refresh timer is created, so only one refresh timer is ever created.
     bool timer = false;
+    // The group refresh timer: stopped while the page is away, started again when it shows.
+    IDispatcherTimer group_timer;
     List<string> list;
     Pin pinek, ypin, sms_pin;
     Polyline line;

@@ -280,10 +280,10 @@ namespace GardaNor
                         map.MapType = MapType.None;
                         map.IsTrafficEnabled = false;
 
-                        var obwodowy = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL/MapServer/tile/{zoom}/{y}/{x}"), 256);
-                        var bdot = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL_Obwody_lowieckie/MapServer/tile/{zoom}/{y}/{x}"), 256);
-                        // The layer with the higher ZIndex draws on top, so the obwodowy layer
-                        // covers the bdot layer.
+                        var obwodowy = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL_Obwody_lowieckie/MapServer/tile/{zoom}/{y}/{x}"), 256);
+                        var bdot = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL/MapServer/tile/{zoom}/{y}/{x}"), 256);
+                        // The layer with the higher ZIndex draws on top, so the district borders
+                        // (obwodowy) lie over the forest base map (bdot).
                         obwodowy.ZIndex = 2;
                         bdot.ZIndex = 0;
                         map.TileLayers.Add(bdot);

@@ -57,8 +57,19 @@ public partial class Mapa : Elmevo.FilterableMap
     {
         var ypin = new Maui.GoogleMaps.Pin();
 
-        // Waits at most one second for a location fix before the pin is placed.
-        var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(1));
+        // Waits at most one second for a location fix before the pin is placed; without one the
+        // user is told and nothing is added.
+        GeolocatorPlugin.Abstractions.Position position = null;
+        try
+        {
+            position = await locator.GetPositionAsync(TimeSpan.FromSeconds(1));
+        }
+        catch { }
+        if (position == null)
+        {
+            await DisplayAlert("Lokalizacja", "Nie można pobrać lokalizacji!", "OK");
+            return;
+        }
         ypin.Position = new Maui.GoogleMaps.Position(position.Latitude, position.Longitude);
 
         // Only the three listed types get an icon; any other type keeps the map's default marker.
@@ -83,11 +94,11 @@ public partial class Mapa : Elmevo.FilterableMap
 
         // The point is also kept in poly so it can be saved later, with its type and name stored
         // beside the coordinates.
-        poly.Add(new Polylines { Latitude = position.Latitude, Longitude = position.Longitude, Name = name_point1.Text, Type = write_type_point1.Items[write_type_point1.SelectedIndex].ToString() });
+        poly.Add(new Polylines { Latitude = position.Latitude, Longitude = position.Longitude, Name = write_name_point1.Text, Type = write_type_point1.Items[write_type_point1.SelectedIndex].ToString() });
 
         count_points_route++;
-        // Auto-numbering goes on only while the name still holds "Punkt"; a custom name resets the
-        // counter to 2, so the next default name is "2".
+        // Auto-numbering goes on after a custom name too, so the next default name is the next
+        // "Punkt nr." one.
         if (write_name_point1.Text.Contains("Punkt"))
         {
             write_name_point1.Text = "Punkt nr. " + count_points_route;
@@ -95,8 +106,7 @@ public partial class Mapa : Elmevo.FilterableMap
         }
         else
         {
-            count_points_route = 2;
-            write_name_point1.Text = count_points_route.ToString();
+            write_name_point1.Text = "Punkt nr. " + count_points_route;
         }
 
     }
@@ -104,7 +114,17 @@ public partial class Mapa : Elmevo.FilterableMap
     {
         var ypin = new Maui.GoogleMaps.Pin();
 
-        var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(1));
+        GeolocatorPlugin.Abstractions.Position position = null;
+        try
+        {
+            position = await locator.GetPositionAsync(TimeSpan.FromSeconds(1));
+        }
+        catch { }
+        if (position == null)
+        {
+            await DisplayAlert("Lokalizacja", "Nie można pobrać lokalizacji!", "OK");
+            return;
+        }
         ypin.Position = new Maui.GoogleMaps.Position(position.Latitude, position.Longitude);
 
         ypin.Icon = BitmapDescriptorFactory.FromBundle("road48");
@@ -112,7 +132,7 @@ public partial class Mapa : Elmevo.FilterableMap
         ypin.Label = name_point.Text;
         map.Pins.Add(ypin);
 
-        poly.Add(new Polylines { Latitude = position.Latitude, Longitude = position.Longitude, Name = name_point1.Text, Type = type_point1.Items[type_point1.SelectedIndex].ToString() });
+        poly.Add(new Polylines { Latitude = position.Latitude, Longitude = position.Longitude, Name = name_point.Text, Type = type_point.Items[type_point.SelectedIndex].ToString() });
         count_points_route++;
 
         if (name_point.Text.Contains("Punkt"))
@@ -121,8 +141,7 @@ public partial class Mapa : Elmevo.FilterableMap
         }
         else
         {
-            count_points_route = 2;
-            name_point.Text = count_points_route.ToString();
+            name_point.Text = "Punkt nr. " + count_points_route;
         }
     }
     void hide_weather_Clicked(System.Object sender, System.EventArgs e)

@@ -50,6 +50,8 @@ public class MapTests
 
         Assert.DoesNotContain("Obwód 101", app.Send("toolbar Schowaj obwód"));
         Assert.Contains("pinezka: Dąbrowa : Ambona nr 2", app.Send("toolbar Pokaż obwód"));
+        // The BDOL style draws the hunting districts over the forest base map.
+        Assert.Matches(@"kafelki: \S+/WMTS_BDL/\S+\n  kafelki: \S+/WMTS_BDL_Obwody_lowieckie/", app.Send("pick style_map Widok BDOL"));
 
         screen = app.Send("back");
         Assert.Contains("[ Mapy ]", screen);
@@ -67,17 +69,22 @@ public class MapTests
         app.Send("type name_route1 Tropy");
         app.Send("tap Dalej");
         app.Send("type name_point1 Dzik");
-        app.Send("maplongclick 50.8190 19.1190");
+        Assert.Contains("[name_point1: Punkt nr. 2]", app.Send("maplongclick 50.8190 19.1190"));
         app.Send("pick type_point1 Postrzałek");
         app.Send("type name_point1 Lis");
         app.Send("maplongclick 50.8200 19.1200");
         app.Send("tap Wstecz");
         app.Send("toggle write1");
         app.Send("tap Dalej");
+        app.Send("type write_name_point1 Ambona");
+        Assert.Contains("pinezka: Ambona (50.8215, 19.1215)", app.Send("maplongclick 50.8215 19.1215"));
         app.Send("type write_name_point1 Paśnik");
         app.Send("type latitude_point 50,8211");
         app.Send("type longitude_point 19.1222");
         app.Send("tap Dodaj punkt");
+        app.Send("gps 50.8230 19.1230");
+        app.Send("type write_name_point1 Nęcisko");
+        app.Send("tap Dodaj moją pozycję");
         Assert.Contains("Punkty zapisano poprawnie.", app.Send("tap Zapisz"));
         app.Send("answer OK");
 
@@ -87,6 +94,8 @@ public class MapTests
         app.Send("tap Dalej");
         Assert.Contains("linia: Na ambonę (1 punktów)", app.Send("maplongclick 50.8100 19.1100"));
         app.Send("maplongclick 50.8110 19.1110");
+        app.Send("type name_point Drabina");
+        app.Send("tap Dodaj moją pozycję");
         Assert.Contains("Ścieżkę zapisano poprawnie.", app.Send("tap Zapisz"));
         app.Send("answer OK");
         // A path typed by coordinates keeps the typed point name.
@@ -111,17 +120,52 @@ public class MapTests
         Assert.Contains("pinezka: Dzik (50.819, 19.119) Tropy", screen);
         Assert.Contains("pinezka: Lis (50.82, 19.12) Tropy", screen);
         Assert.Contains("pinezka: Paśnik (50.8211, 19.1222) Tropy", screen);
+        Assert.Contains("pinezka: Ambona (50.8215, 19.1215) Tropy", screen);
+        Assert.Contains("pinezka: Nęcisko (50.823, 19.123) Tropy", screen);
         Assert.Contains("Usunąć punkt?", app.Send("pin Dzik"));
         app.Send("answer Tak");
         screen = app.Send("pick my_points_picker Tropy");
         Assert.DoesNotContain("Dzik", screen);
         Assert.Contains("pinezka: Lis", screen);
 
-        Assert.Contains("linia: Na ambonę (2 punktów)", app.Send("pick my_points_picker Na ambonę"));
+        screen = app.Send("pick my_points_picker Na ambonę");
+        Assert.Contains("pinezka: Drabina (50.823, 19.123) Na ambonę", screen);
+        Assert.Contains("linia: Na ambonę (3 punktów)", screen);
         Assert.Contains("Usunąć ścieżkę?", app.Send("polyline Na ambonę"));
         screen = app.Send("answer Tak");
         Assert.DoesNotContain("Na ambonę", screen);
         Assert.Contains("[my_points_picker:", screen);
+
+        // A delete the server does not answer leaves the map working.
+        app.Send("pick my_points_picker Tropy");
+        app.StopServer();
+        app.Send("pin Lis");
+        app.Send("answer Tak");
+        Assert.Contains("[Pokaż moje punkty/ścieżki]", app.Send("toolbar Schowaj moje punkty/ścieżki"));
+    }
+
+    [Fact]
+    public void PointsSavedWhileTheServerIsDownAreSentOnceItIsBack()
+    {
+        using var app = new Harness();
+        app.LogIn("Wiśniewski Adam", "adam123");
+        app.Send("tap Mapy");
+        app.Send("toolbar Dodaj punkty");
+        app.Send("type ident_point1 GRUPA1");
+        app.Send("type name_route1 Tropy");
+        app.Send("tap Dalej");
+        app.Send("type name_point1 Dzik");
+        app.Send("maplongclick 50.8190 19.1190");
+        app.StopServer();
+        Assert.Contains("Punkty zapisano poprawnie.", app.Send("tap Zapisz"));
+        app.Send("offline");
+        app.Send("answer OK");
+        app.StartServer();
+        app.Send("online");
+        var until = DateTime.UtcNow.AddSeconds(30);
+        while (!Server(app, "method", "PokazMojePunktyMapy", "login", "Wiśniewski Adam").Contains("\"nazwa\":\"Dzik\"") && DateTime.UtcNow < until)
+            Thread.Sleep(200);
+        Assert.Contains("\"nazwa_sciezki\":\"Tropy\"", Server(app, "method", "PokazMojePunktyMapy", "login", "Wiśniewski Adam"));
     }
 
     [Fact]
@@ -138,6 +182,11 @@ public class MapTests
         screen = app.Send("pick ident_points_picker Dojście do ambony");
         Assert.Contains("linia: Dojście do ambony (3 punktów)", screen);
         Assert.Contains("środek 50.8205, 19.118, zoom 15", screen);
+        // Offline, hiding the district leaves the public points, which have no address.
+        app.Send("offline");
+        screen = app.Send("toolbar Schowaj obwód");
+        Assert.DoesNotContain("Obwód 101", screen);
+        Assert.Contains("linia: Dojście do ambony (3 punktów)", screen);
     }
 
     [Fact]
@@ -150,6 +199,7 @@ public class MapTests
         var screen = app.Send("toolbar Pokaż pozycję grupy");
         Assert.Contains("pinezka: Nowak Piotr (50.8207, 19.1183) Myśliwy", screen);
         Assert.Contains("pinezka: Wiśniewski Adam (50.815, 19.121) Naganiacz", screen);
+        Assert.Contains("pinezka: Dąbrowa : Ambona nr 1", screen);
 
         // Adam's phone moves him; the page's timer shows it.
         Server(app, "method", "KasujPolozenie", "identyfikator", "GRUPA1", "login", "Wiśniewski Adam");
@@ -284,6 +334,16 @@ public class MapTests
         app.Send("tap Dalej");
         app.Send("type latitude_point 50.8x");
         app.Send("type longitude_point 19.12");
+        Assert.Contains("Podane współrzędne nie są prawidłowe", app.Send("tap Dodaj punkt"));
+        app.Send("answer OK");
+        app.Send("tap Dodaj moją pozycję");
+        app.WaitFor("Nie można pobrać lokalizacji!");
+        app.Send("answer OK");
+        app.Send("tap Anuluj");
+        app.Send("toolbar Rysuj ścieżkę");
+        app.Send("toggle write");
+        app.Send("tap Dalej");
+        app.Send("type latitude_point_route 50.8x");
         Assert.Contains("Podane współrzędne nie są prawidłowe", app.Send("tap Dodaj punkt"));
         app.Send("answer OK");
         app.Send("back");
