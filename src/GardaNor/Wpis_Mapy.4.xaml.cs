@@ -2,7 +2,6 @@ using CommunityToolkit.Maui.Views;
 using Elmevo;
 using Maui.GoogleMaps;
 using Mopups.Pages;
-using Microsoft.Maui.Controls.Internals;
 
 namespace GardaNor;
 
@@ -140,11 +139,5 @@ public partial class Wpis_Mapy : FilterableMap
                 menu,
             }
         };
-
-        // The hour pickers go by the names a XAML page gives them.
-        var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
-        NameScope.SetNameScope(this, nameScope);
-        nameScope.RegisterName("Hours1", Hours1);
-        nameScope.RegisterName("Hours2", Hours2);
     }
 }

@@ -137,14 +137,19 @@ namespace AndroidStandIn
 
         static readonly System.Reflection.FieldInfo NamesByElement = typeof(NameScope).GetField("_values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
-        // x:Name: XAML sets StyleId; names registered in code are found in the name scopes above the element.
+        // x:Name: XAML sets StyleId; names registered in code are found in the name scopes above the element, and a page
+        // built in code names a view by the page's field that holds it, as x:Name's field does.
         internal static string NameOf(Element element)
         {
             if (element.StyleId != null)
                 return element.StyleId;
             for (var scope = element; scope != null; scope = scope.Parent)
+            {
                 if (NameScope.GetNameScope(scope) is NameScope names && ((Dictionary<object, string>)NamesByElement.GetValue(names)).TryGetValue(element, out var name))
                     return name;
+                if (scope is Page page && NameScope.GetNameScope(page) == null && page.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FirstOrDefault(f => !f.Name.StartsWith("<") && f.GetValue(page) == element) is { } field)
+                    return field.Name;
+            }
             return element.AutomationId;
         }
 
