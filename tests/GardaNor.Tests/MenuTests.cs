@@ -71,6 +71,20 @@ public class MenuTests
     }
 
     [Fact]
+    public void MessagesToConfirmWithTheServerGoneStayUnconfirmed()
+    {
+        using var app = new Harness();
+        app.LogIn("Kowalski Jan", "jan123", "102");
+        app.Send("pick district 101");
+        app.Send("tap Potwierdź");
+        app.StopServer();
+        Assert.Contains("Nie można zapisać. Spróbuj ponownie", app.Send("tap Potwierdź"));
+        Assert.Contains("[Tytul: Komunikat nr. 1 ▾] Komunikat nr. 1\n", app.Send("answer OK"));
+        app.Send("tap Mapa strefy");
+        Assert.DoesNotContain("FATAL EXCEPTION", app.Send("back"));
+    }
+
+    [Fact]
     public void ATileNeedingADistrictWithNoneChosenSaysBrakObwodu()
     {
         using var app = new Harness();

@@ -65,6 +65,22 @@ public class RegisterTests
     }
 
     [Fact]
+    public void RegisterWithTheServerGoneSaysSoAndReloadsOnceItIsBack()
+    {
+        using var app = new Harness();
+        app.LogIn("Nowak Piotr", "piotr123");
+        app.StopServer();
+        Assert.Contains("Niepowodzenie autoryzacji lub błąd API", app.Send("tap Ewidencja"));
+        app.Send("answer OK");
+        app.StartServer();
+        Assert.Contains(Running, app.Send("pick hunts Aktualne"));
+
+        // A reload that fails takes its loading overlay away.
+        app.StopServer();
+        Assert.DoesNotContain("(…)", app.Send("pick hunts Wszystkie"));
+    }
+
+    [Fact]
     public void EditEndsTheHuntRecordsTheGameAndReportsTheBoarToZipod()
     {
         using var app = new Harness();
