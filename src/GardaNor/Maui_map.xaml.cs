@@ -53,23 +53,28 @@ public partial class Mapa : Elmevo.FilterableMap
         return true; // Do not close the application
     }
 
+    // Waits at most one second for a location fix; without one the user is told and null is returned.
+    async Task<GeolocatorPlugin.Abstractions.Position> MojaPozycja()
+    {
+        try
+        {
+            var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(1));
+            if (position != null)
+                return position;
+        }
+        catch { }
+        await DisplayAlert("Lokalizacja", "Nie można pobrać lokalizacji!", "OK");
+        return null;
+    }
+
     async void next_pointmy1_Clicked(System.Object sender, System.EventArgs e)
     {
         var ypin = new Maui.GoogleMaps.Pin();
 
-        // Waits at most one second for a location fix before the pin is placed; without one the
-        // user is told and nothing is added.
-        GeolocatorPlugin.Abstractions.Position position = null;
-        try
-        {
-            position = await locator.GetPositionAsync(TimeSpan.FromSeconds(1));
-        }
-        catch { }
+        // Without a location fix the user is told and nothing is added.
+        var position = await MojaPozycja();
         if (position == null)
-        {
-            await DisplayAlert("Lokalizacja", "Nie można pobrać lokalizacji!", "OK");
             return;
-        }
         ypin.Position = new Maui.GoogleMaps.Position(position.Latitude, position.Longitude);
 
         // Only the three listed types get an icon; any other type keeps the map's default marker.
@@ -114,17 +119,9 @@ public partial class Mapa : Elmevo.FilterableMap
     {
         var ypin = new Maui.GoogleMaps.Pin();
 
-        GeolocatorPlugin.Abstractions.Position position = null;
-        try
-        {
-            position = await locator.GetPositionAsync(TimeSpan.FromSeconds(1));
-        }
-        catch { }
+        var position = await MojaPozycja();
         if (position == null)
-        {
-            await DisplayAlert("Lokalizacja", "Nie można pobrać lokalizacji!", "OK");
             return;
-        }
         ypin.Position = new Maui.GoogleMaps.Position(position.Latitude, position.Longitude);
 
         ypin.Icon = BitmapDescriptorFactory.FromBundle("road48");
