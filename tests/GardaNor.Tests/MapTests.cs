@@ -20,6 +20,17 @@ public class MapTests
         app.WaitFor("[ Mapy ]");
     }
 
+    // The map's point form for the set Tropy of GRUPA1, its first point named Dzik.
+    static void PointForm(Harness app)
+    {
+        app.Send("tap Mapy");
+        app.Send("toolbar Dodaj punkty");
+        app.Send("type ident_point1 GRUPA1");
+        app.Send("type name_route1 Tropy");
+        app.Send("tap Dalej");
+        app.Send("type name_point1 Dzik");
+    }
+
     // What the club backend answers another member's phone.
     static string Server(Harness app, params string[] fields)
     {
@@ -63,12 +74,7 @@ public class MapTests
     {
         using var app = new Harness();
         app.LogIn("Wiśniewski Adam", "adam123");
-        app.Send("tap Mapy");
-        app.Send("toolbar Dodaj punkty");
-        app.Send("type ident_point1 GRUPA1");
-        app.Send("type name_route1 Tropy");
-        app.Send("tap Dalej");
-        app.Send("type name_point1 Dzik");
+        PointForm(app);
         Assert.Contains("[name_point1: Punkt nr. 2]", app.Send("maplongclick 50.8190 19.1190"));
         app.Send("pick type_point1 Postrzałek");
         app.Send("type name_point1 Lis");
@@ -149,12 +155,7 @@ public class MapTests
     {
         using var app = new Harness();
         app.LogIn("Wiśniewski Adam", "adam123");
-        app.Send("tap Mapy");
-        app.Send("toolbar Dodaj punkty");
-        app.Send("type ident_point1 GRUPA1");
-        app.Send("type name_route1 Tropy");
-        app.Send("tap Dalej");
-        app.Send("type name_point1 Dzik");
+        PointForm(app);
         app.Send("maplongclick 50.8190 19.1190");
         app.StopServer();
         Assert.Contains("Punkty zapisano poprawnie.", app.Send("tap Zapisz"));
