@@ -207,10 +207,10 @@ public partial class Edycja : ContentPage
             map.IsTrafficEnabled = false;
             var maintiles = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL/MapServer/tile/{zoom}/{y}/{x}"), 256);
             var maintiles2 = TileLayer.FromTileUri((x, y, zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL_Obwody_lowieckie/MapServer/tile/{zoom}/{y}/{x}"), 256);
-            // Tiles with a higher ZIndex draw on top, so the hunting-district layer (0) sits under
-            // the main forest layer (2).
-            maintiles.ZIndex = 2;
-            maintiles2.ZIndex = 0;
+            // Tiles with a higher ZIndex draw on top, so the hunting-district layer (2) lies over
+            // the main forest layer (0).
+            maintiles.ZIndex = 0;
+            maintiles2.ZIndex = 2;
             map.TileLayers.Add(maintiles2);
             map.TileLayers.Add(maintiles);
         }

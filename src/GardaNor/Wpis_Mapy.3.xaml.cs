@@ -504,9 +504,9 @@ public partial class Wpis_Mapy : FilterableMap
             // The tile URLs take zoom/row/column, so y comes before x, with 256-pixel tiles.
             TileLayer t1 = TileLayer.FromTileUri((int x, int y, int zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL/MapServer/tile/{zoom}/{y}/{x}"), 256);
             TileLayer t2 = TileLayer.FromTileUri((int x, int y, int zoom) => new Uri($"https://mapserver.bdl.lasy.gov.pl/arcgis/rest/services/WMTS_BDL_Obwody_lowieckie/MapServer/tile/{zoom}/{y}/{x}"), 256);
-            // The higher ZIndex draws t1 above the hunting-district layer t2.
-            t1.ZIndex = 2;
-            t2.ZIndex = 0;
+            // The higher ZIndex draws the hunting-district layer t2 above t1.
+            t1.ZIndex = 0;
+            t2.ZIndex = 2;
             map.TileLayers.Add(t2);
             map.TileLayers.Add(t1);
         }

@@ -52,6 +52,8 @@ public class EntryTests
         Assert.Contains("pinezka: Olszyny : Lizawka (50.807, 19.129) Wolne", screen);
         Assert.Contains("obszar: Pod Lasem : Uprawy", screen);
         Assert.Contains("zoom 13", screen);
+        // The BDOL style draws the hunting districts over the forest base map.
+        Assert.Matches(@"kafelki: \S+/WMTS_BDL/\S+\n  kafelki: \S+/WMTS_BDL_Obwody_lowieckie/", app.Send("pick mapStyle Widok BDOL"));
         Assert.Contains("Łowisko jest wolne.", app.Send("pin Olszyny : Lizawka"));
         screen = app.Send("answer Dodaj");
         Assert.Contains("== < Nowy wpis z mapy ==", screen);

@@ -175,6 +175,8 @@ public class RegisterTests
         Assert.Contains("Wprowadź lokalizację.", app.Send("tap Zapisz"));
         app.Send("answer OK");
         Assert.Contains("zoom 13", app.Send("tap z mapy"));
+        // The BDOL style draws the hunting districts over the forest base map.
+        Assert.Matches(@"kafelki: \S+/WMTS_BDL/\S+\n  kafelki: \S+/WMTS_BDL_Obwody_lowieckie/", app.Send("pick mapStyle Widok BDOL"));
         app.Send("mapclick 50.8111 19.1222");
         Assert.Contains("[0.00000: 19.12220]", app.Send("toolbar ok"));
         // The latitude retyped with a decimal comma is saved as the same number.
