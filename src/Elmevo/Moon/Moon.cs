@@ -18,46 +18,46 @@ namespace Elmevo.Moon
             if (s >= 12) {
                 s -= 12;
             }
-            int num = (int)(365.25 * (r + 4712));
-            int num2 = (int)(30.6 * s + 0.5);
-            int num3 = (int)((r / 100 + 49) * 0.75) - 38;
-            int num4 = num + num2 + day + 59;
-            if (num4 > 2299160) {
-                num4 -= num3;
+            int yearDays = (int)(365.25 * (r + 4712));
+            int monthDays = (int)(30.6 * s + 0.5);
+            int gregorianCorrection = (int)((r / 100 + 49) * 0.75) - 38;
+            int julianDay = yearDays + monthDays + day + 59;
+            if (julianDay > 2299160) {
+                julianDay -= gregorianCorrection;
             }
-            double num5 = (double)(num4 - 2451550.1) / 29.530588853;
+            double cycleFraction = (julianDay - 2451550.1) / 29.530588853;
             // Casting to int truncates toward zero, so dates before the reference day give a
             // negative fraction. Adding 1 moves it back into [0, 1).
-            num5 -= (double)((int)num5);
-            if (num5 < 0.0) {
-                num5 += 1.0;
+            cycleFraction -= (int)cycleFraction;
+            if (cycleFraction < 0.0) {
+                cycleFraction += 1.0;
             }
-            double num6 = num5 * 29.53;
+            double moonAge = cycleFraction * 29.53;
             // Eight equal bins, each about 3.69 days wide. The new-moon bin wraps round the cycle
             // start and covers both ends.
-            if (num6 > 27.6849270496875 || num6 <= 1.8456618033125)
+            if (moonAge > 27.6849270496875 || moonAge <= 1.8456618033125)
             {
                 Phase = MoonPhases.newmoon;
             }
-            else if (num6 > 1.8456618033125 && num6 <= 5.5369854099375) {
+            else if (moonAge > 1.8456618033125 && moonAge <= 5.5369854099375) {
                 Phase = MoonPhases.waxingcrescent;
             }
-            else if (num6 > 5.5369854099375 && num6 <= 9.2283090165625) {
+            else if (moonAge > 5.5369854099375 && moonAge <= 9.2283090165625) {
                 Phase = MoonPhases.firstquarter;
             }
-            else if (num6 > 9.2283090165625 && num6 <= 12.9196326231875) {
+            else if (moonAge > 9.2283090165625 && moonAge <= 12.9196326231875) {
                 Phase = MoonPhases.waxinggibbous;
             }
-            else if (num6 > 12.9196326231875 && num6 <= 16.6109562298125) {
+            else if (moonAge > 12.9196326231875 && moonAge <= 16.6109562298125) {
                 Phase = MoonPhases.fullmoon;
             }
-            else if (num6 > 16.6109562298125 && num6 <= 20.3022798364375) {
+            else if (moonAge > 16.6109562298125 && moonAge <= 20.3022798364375) {
                 Phase = MoonPhases.waninggibbous;
             }
-            else if (num6 > 20.3022798364375 && num6 <= 23.9936034430625) {
+            else if (moonAge > 20.3022798364375 && moonAge <= 23.9936034430625) {
                 Phase = MoonPhases.lastquarter;
             }
-            else if (num6 > 23.9936034430625 && num6 <= 27.6849270496875)
+            else if (moonAge > 23.9936034430625 && moonAge <= 27.6849270496875)
             {
                 Phase = MoonPhases.waningcrescent;
             }
