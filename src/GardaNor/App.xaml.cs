@@ -53,7 +53,7 @@ public partial class App : Application
                     {
                         Title = "OK"
                     },
-                    new Plugin.LocalNotification.NotificationAction(AccidentDetectionViewModel.LOCAL_NOTIFICATION_BUTOTN_TURN_OFF_ACTION_ID)
+                    new Plugin.LocalNotification.NotificationAction(AccidentDetectionViewModel.LOCAL_NOTIFICATION_BUTTON_TURN_OFF_ACTION_ID)
                     {
                         Title = "WYŁĄCZ"
                     }

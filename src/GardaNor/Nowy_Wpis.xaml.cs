@@ -88,7 +88,7 @@ public partial class Nowy_Wpis : ContentPage
                 HuntingNamePicker.Items.Clear();
                 try
                 {
-                    var result = await App.ApiService.GetDistricts(_vm.SelectedDiscrict, _vm.Address);
+                    var result = await App.ApiService.GetDistricts(_vm.SelectedDistrict, _vm.Address);
 
                     if (result == null)
                     {
@@ -143,7 +143,7 @@ public partial class Nowy_Wpis : ContentPage
 
                 _vm.HunterNameAutoText = _vm.Log != string.Empty ? _vm.Log : _vm.Login;
 
-                var result = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, _vm.HunterNameAutoText, _vm.Address);
+                var result = await App.ApiService.GetShootNumber(_vm.SelectedDistrict, _vm.HunterNameAutoText, _vm.Address);
 
                 if (result == null)
                 {
@@ -284,7 +284,7 @@ public partial class Nowy_Wpis : ContentPage
             var endTime = EndTimePicker.Time.ToString().Remove(EndTimePicker.Time.ToString().Length - 3);
             var startTime = StartHourPicker.Time.ToString().Remove(StartHourPicker.Time.ToString().Length - 3);
 
-            var myUsed = await App.ApiService.GetUsesDistricts(_vm.SelectedDiscrict, _vm.Address, startData, endData, startTime, endTime);
+            var myUsed = await App.ApiService.GetUsesDistricts(_vm.SelectedDistrict, _vm.Address, startData, endData, startTime, endTime);
             if (myUsed != null)
             {
                 used = myUsed;
@@ -342,7 +342,7 @@ public partial class Nowy_Wpis : ContentPage
                 {
                     // The current ground name is sent as picker text or entry text, depending on
                     // which control is visible.
-                    var result = await App.ApiService.GetNewDistricts(_vm.SelectedDiscrict, _vm.Address, _vm.IsHuntingNamePickerVisible, HuntingNamePicker.Items[HuntingNamePicker.SelectedIndex], HuntingNameEntry.Text);
+                    var result = await App.ApiService.GetNewDistricts(_vm.SelectedDistrict, _vm.Address, _vm.IsHuntingNamePickerVisible, HuntingNamePicker.Items[HuntingNamePicker.SelectedIndex], HuntingNameEntry.Text);
 
                     if (result == null)
                     {
@@ -386,7 +386,7 @@ public partial class Nowy_Wpis : ContentPage
                 return;
             }
 
-            var result = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, _vm.HunterNameAutoText, _vm.Address);
+            var result = await App.ApiService.GetShootNumber(_vm.SelectedDistrict, _vm.HunterNameAutoText, _vm.Address);
 
             if (result == null)
             {
@@ -581,7 +581,7 @@ public partial class Nowy_Wpis : ContentPage
                 nc["str_end_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse($"{EndDatePicker.Date.Value.ToString("yyyy-MM-dd")} {_vm.EndTime.ToString()}")).ToString();
                 nc["start_pol"] = StartDatePicker.Date.Value.ToString("yyyy-MM-dd");
                 nc["end_pol"] = EndDatePicker.Date.Value.ToString("yyyy-MM-dd");
-                nc["nr_obw"] = _vm.SelectedDiscrict;
+                nc["nr_obw"] = _vm.SelectedDistrict;
                 nc["nr_low"] = nr_low;
                 nc["info"] = comments.Text;
                 nc["login"] = _vm.Login;
@@ -879,7 +879,7 @@ public partial class Nowy_Wpis : ContentPage
 
                 _vm.ShootingNumbers.Clear();
 
-                var result = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, _vm.HunterNameAutoText, _vm.Address);
+                var result = await App.ApiService.GetShootNumber(_vm.SelectedDistrict, _vm.HunterNameAutoText, _vm.Address);
 
                 if (result == null)
                 {

@@ -77,7 +77,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         // Shows the stored login until Start replaces it with _vm.Login.
         name.Text = Microsoft.Maui.Storage.Preferences.Default.ContainsKey("log") ? Microsoft.Maui.Storage.Preferences.Default.Get("log", string.Empty) : string.Empty;
 
-        _vm.SetDiscrictAndAddress();
+        _vm.SetDistrictAndAddress();
         // The border guard alert option exists only when the Guards setting is "1".
         _vm.IsAlertBorderGuardsVisible = _vm.Guards =="1";
 
@@ -120,7 +120,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         name.IsVisible = _vm.IsSurnameEditable == "1" ? false : true;
         name2.IsVisible = _vm.IsSurnameEditable == "1" ? true : false;
 
-        var result = await App.ApiService.GetDistricts(_vm.SelectedDiscrict, _vm.Address);
+        var result = await App.ApiService.GetDistricts(_vm.SelectedDistrict, _vm.Address);
 
         if (result == null)
         {
@@ -163,7 +163,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
                 no2.IsVisible = false;
                 no.Items.Clear();
 
-                var result2 = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, _vm.Login, _vm.Address);
+                var result2 = await App.ApiService.GetShootNumber(_vm.SelectedDistrict, _vm.Login, _vm.Address);
 
 
 
@@ -211,7 +211,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         this.no.Items.Clear();
 
 
-        var obj = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, name.Text, _vm.Address);
+        var obj = await App.ApiService.GetShootNumber(_vm.SelectedDistrict, name.Text, _vm.Address);
 
        if (obj == null)
         {
@@ -364,7 +364,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
             response["godz_end"] = Hours2.Text;
             response["str_end_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse(data_end.Text + " " + Hours2.Text)).ToString();
 
-            response["nr_obw"] = _vm.SelectedDiscrict;
+            response["nr_obw"] = _vm.SelectedDistrict;
             response["nr_low"] = nr_low;
             response["dewizowe"] = hunt_ex.IsToggled == true ? "dewizowe" : string.Empty;
 
@@ -476,7 +476,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
             return;
         name.Text = (name2.SelectedItem as Hunters).Name;
 
-        var obj = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, name.Text, _vm.Address);
+        var obj = await App.ApiService.GetShootNumber(_vm.SelectedDistrict, name.Text, _vm.Address);
 
         if (obj == null)
         {

@@ -32,7 +32,7 @@ namespace Elmevo.Utils
             // Unknown action ids do nothing and leave the notification in place.
             switch (e.ActionId)
             {
-                case var id when id == AccidentDetectionViewModel.LOCAL_NOTIFICATION_BUTOTN_TURN_OFF_ACTION_ID:
+                case var id when id == AccidentDetectionViewModel.LOCAL_NOTIFICATION_BUTTON_TURN_OFF_ACTION_ID:
                     // The turn-off button disarms detection, while OK restarts it; both then
                     // cancel the notification.
                     AccidentDetectionViewModel.Disarm();

@@ -26,7 +26,7 @@ namespace Elmevo.ViewModels;
 public class AccidentDetectionViewModel
 {
     public static int LOCAL_NOTIFICATION_BUTTON_OK_ACTION_ID = 831;
-    public static int LOCAL_NOTIFICATION_BUTOTN_TURN_OFF_ACTION_ID = 24;
+    public static int LOCAL_NOTIFICATION_BUTTON_TURN_OFF_ACTION_ID = 24;
 
     private static Action AcceleratorRestartAction;
 

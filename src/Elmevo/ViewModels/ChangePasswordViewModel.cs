@@ -133,13 +133,13 @@ namespace Elmevo.ViewModels
                     // the detail page is reset to the main menu and the flyout is closed.
                     if (resp.Contains("zmienione"))
                     {
-                        FlyoutPage currnetPage = Application.Current.MainPage as FlyoutPage;
-                        currnetPage.Detail = new NavigationPage(new MenuPageDetail())
+                        FlyoutPage currentPage = Application.Current.MainPage as FlyoutPage;
+                        currentPage.Detail = new NavigationPage(new MenuPageDetail())
                         {
                             BarBackgroundColor = Color.FromArgb("#336633"),
                             BarTextColor = Colors.White
                         };
-                        currnetPage.IsPresented = false;
+                        currentPage.IsPresented = false;
                     }
                 });
             }

@@ -12,7 +12,7 @@ namespace Elmevo.ViewModels
     {
         /// <summary>
         /// Loads the stored settings immediately; district and address are filled only when
-        /// SetDiscrictAndAddress is called.
+        /// SetDistrictAndAddress is called.
         /// </summary>
         public NewMapPostViewModel(INavigation navigation)
         {
@@ -20,9 +20,9 @@ namespace Elmevo.ViewModels
             SetProperties();
         }
 
-        public void SetDiscrictAndAddress()
+        public void SetDistrictAndAddress()
         {
-            SelectedDiscrict = Preferences.Default.ContainsKey("district") ? Preferences.Default.Get("district", string.Empty) : string.Empty;
+            SelectedDistrict = Preferences.Default.ContainsKey("district") ? Preferences.Default.Get("district", string.Empty) : string.Empty;
             Address = Preferences.Default.ContainsKey("address") ? Preferences.Default.Get("address", string.Empty) : string.Empty;
         }
     }

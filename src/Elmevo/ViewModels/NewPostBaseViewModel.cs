@@ -72,7 +72,7 @@ namespace Elmevo.ViewModels
         }
 
         public string Log { get; set; }
-        public string SelectedDiscrict { get; set; }
+        public string SelectedDistrict { get; set; }
         public string Address { get; set; }
         public string ToNine { get; set; }
         public string Login { get; set; }

@@ -220,7 +220,7 @@ namespace Elmevo.ViewModels
         {
             // Preferences missing any of these keys become the empty string, never null.
             Log = Preferences.Default.ContainsKey("log") ? Preferences.Default.Get("log", string.Empty) : string.Empty;
-            SelectedDiscrict = Preferences.Default.ContainsKey("district") ? Preferences.Default.Get("district", string.Empty) : string.Empty;
+            SelectedDistrict = Preferences.Default.ContainsKey("district") ? Preferences.Default.Get("district", string.Empty) : string.Empty;
             Address = Preferences.Default.ContainsKey("address") ? Preferences.Default.Get("address", string.Empty) : string.Empty;
             ToNine = Preferences.Default.ContainsKey("dodziewiatej") ? Preferences.Default.Get("dodziewiatej", string.Empty) : string.Empty;
         }

@@ -12,13 +12,13 @@ namespace Elmevo.ViewModels;
 /// </summary>
 public class NowaObserwacjaViewModel : BaseViewModel
 {
-    private DateTime _dataObsewacji;
+    private DateTime _dataObserwacji;
     private object _wybranyGatunek;
     private String _ilosc;
     private string _uwagi;
     private object _selectedLowisko;
 
-    public DateTime DataObserwacji { get => _dataObsewacji; set { _dataObsewacji = value; RaisePropertyChanged("DataObserwacji"); } }
+    public DateTime DataObserwacji { get => _dataObserwacji; set { _dataObserwacji = value; RaisePropertyChanged("DataObserwacji"); } }
     public object WybranyGatunek { get => _wybranyGatunek; set { _wybranyGatunek = value; RaisePropertyChanged("WybranyGatunek"); } }
     public String Ilosc { get => _ilosc; set { _ilosc = value; RaisePropertyChanged("Ilosc"); } }
 
