@@ -28,7 +28,7 @@ public class AccidentDetectionViewModel
     public static int LOCAL_NOTIFICATION_BUTTON_OK_ACTION_ID = 831;
     public static int LOCAL_NOTIFICATION_BUTTON_TURN_OFF_ACTION_ID = 24;
 
-    private static Action AcceleratorRestartAction;
+    private static Action AccelerometerRestartAction;
 
     private const string Disabled = "no";
     private const string Disarmed = "was";
@@ -97,7 +97,7 @@ public class AccidentDetectionViewModel
         LastCancellationTokenSource = cancellationTokenSource;
 
         // During the start phase, a shock pushes the start timer back by calling Start again.
-        AcceleratorRestartAction = Restart;
+        AccelerometerRestartAction = Restart;
         Accelerometer.ReadingChanged += Accelerometer_ReadingChanged;
         Accelerometer.Start(SensorSpeed.UI);
 
@@ -241,7 +241,7 @@ public class AccidentDetectionViewModel
         LastCancellationTokenSource = cancellationTokenSource;
 
         // Accelerometer events now push back the reporting deadline instead of the start delay.
-        AcceleratorRestartAction = RestartFinalTimer;
+        AccelerometerRestartAction = RestartFinalTimer;
 
         _ = Task.Run(async () =>
         {
@@ -349,7 +349,7 @@ public class AccidentDetectionViewModel
         // anything more than 5% above gravity.
         if (1.05 < netAccelerationLength)
         {
-            MainThread.BeginInvokeOnMainThread(AcceleratorRestartAction);
+            MainThread.BeginInvokeOnMainThread(AccelerometerRestartAction);
         }
     }
 }
