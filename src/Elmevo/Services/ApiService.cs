@@ -276,18 +276,18 @@ namespace Elmevo.Services
 
         public Task<AdsCategories> GetAdvertCategories() => Get<AdsCategories>(null, new NameValueCollection { ["method"] = "PokazKategorieOgloszen" });
 
-        public Task<string> SaveHelpMe(SaveMeModel k) => Info(null, new NameValueCollection
+        public Task<string> SaveHelpMe(SaveMeModel model) => Info(null, new NameValueCollection
         {
             ["method"] = "ZapiszPomocnaDlon",
             ["login"] = Constants.Settings.Login,
             ["nr_obw"] = District,
-            ["godzina_od"] = k.FromDate.ToString(@"hh\:mm"),
-            ["godzina_do"] = k.DueDate.ToString(@"hh\:mm"),
-            ["postrzalek"] = k.Dog ? "1" : "0",
-            ["terenowka"] = k.MountaingVehicle ? "1" : "0",
-            ["traktor"] = k.Vehicle ? "1" : "0",
-            ["rece"] = k.CanHelp ? "1" : "0",
-            ["usun"] = k.Remove ? "1" : "0"
+            ["godzina_od"] = model.FromDate.ToString(@"hh\:mm"),
+            ["godzina_do"] = model.DueDate.ToString(@"hh\:mm"),
+            ["postrzalek"] = model.Dog ? "1" : "0",
+            ["terenowka"] = model.MountaingVehicle ? "1" : "0",
+            ["traktor"] = model.Vehicle ? "1" : "0",
+            ["rece"] = model.CanHelp ? "1" : "0",
+            ["usun"] = model.Remove ? "1" : "0"
         });
 
         public Task<Root> GetHelpMe() => Get<Root>(null, new NameValueCollection { ["method"] = "PokazPomocnaDlon", ["nr_obw"] = District });

@@ -42,7 +42,7 @@ public interface IApiService
 	Task<dynamic> AddAdvert(AddAdvertPostModel postModel, string typ, string zasieg, string kategoria);
 	Task<AdvertsResponse> GetAdverts(string typOgloszenia, string zasieg, string kategoria, string nazwiskoImie, string id, string akronim);
 	Task<AdsCategories> GetAdvertCategories();
-	Task<string> SaveHelpMe(SaveMeModel k);
+	Task<string> SaveHelpMe(SaveMeModel model);
 	Task<Root> GetHelpMe();
 	Task<String> ZapiszDaneUzytkownika(Elmevo.ViewModel.Tab tab);
 	Task<UserModel> PokazDaneUsera(string userId);
