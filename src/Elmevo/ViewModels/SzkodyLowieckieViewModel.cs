@@ -54,7 +54,6 @@ namespace Elmevo.ViewModels
             {
                 await Application.Current.MainPage.DisplayAlert("Sukces", "Szkoda łowiecka zapisana poprawnie!", "OK");
                 FlyoutPage page = Application.Current.MainPage as FlyoutPage;
-                var detail = page.Detail;
                 // Swaps the Detail page for a fresh report list instead of popping, so the form is
                 // dropped from navigation and the list reloads.
                 page.Detail = new NavigationPage(new GardaNor.Views.SzkodyLowieckieList())
