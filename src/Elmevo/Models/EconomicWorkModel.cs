@@ -19,9 +19,9 @@ namespace Elmevo.Models
         /// The parameter must not be null, because ToString is called on it. Only the exact text
         /// "1" gives the approved message; anything else gives the pending one.
         /// </summary>
-        public Command ItemTappedCommand => new(async (obj) =>
+        public Command ItemTappedCommand => new(async (status) =>
         {
-            await Application.Current.MainPage.DisplayAlert("", obj.ToString() =="1" ? "Praca zatwierdzona!" : "Oczekuje na zatwierdzenie.", "OK");
+            await Application.Current.MainPage.DisplayAlert("", status.ToString() =="1" ? "Praca zatwierdzona!" : "Oczekuje na zatwierdzenie.", "OK");
 
         });
     }

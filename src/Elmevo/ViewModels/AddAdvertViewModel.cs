@@ -242,14 +242,14 @@ namespace Elmevo.ViewModels
                     {
                         // The returned button text decides the branch; cancel or an empty choice
                         // matches neither and does nothing.
-                        var path = await Application.Current.MainPage.DisplayActionSheet(
+                        var action = await Application.Current.MainPage.DisplayActionSheet(
                             "Co chcesz zrobić?",
                             "Anuluj",
                             "",
                             "Dodaj zdjęcie",
                             "Zrób zdjęcie"
                         );
-                        if (path == "Dodaj zdjęcie")
+                        if (action == "Dodaj zdjęcie")
                         {
                             var photo = await MediaPicker.Default.PickPhotoAsync();
                             if (photo == null)
@@ -266,7 +266,7 @@ namespace Elmevo.ViewModels
                             var bytes = StreamExtensions.ReadFully(stream);
                             ChosenImage = ImageSource.FromStream(() => new MemoryStream(bytes));
                         }
-                        else if (path == "Zrób zdjęcie")
+                        else if (action == "Zrób zdjęcie")
                         {
                             if (!MediaPicker.Default.IsCaptureSupported)
                             {
@@ -334,8 +334,7 @@ namespace Elmevo.ViewModels
             byte[] bytes = new byte[stream.Length];
             stream.Seek(0, SeekOrigin.Begin);
             stream.Read(bytes, 0, (int)stream.Length);
-            string base64 = Convert.ToBase64String(bytes);
-            return base64;
+            return Convert.ToBase64String(bytes);
         }
         public static  byte[] ReadFully(this Stream input)
         {

@@ -215,7 +215,7 @@ namespace Elmevo.ViewModels
                 return new Command(async () =>
                 {
                     // This guard also drops searches made while Initialize is still loading.
-                    if (_isInitialized == false)
+                    if (!_isInitialized)
                         return;
 
                     IsBusy = true;
@@ -275,17 +275,17 @@ namespace Elmevo.ViewModels
             // Kept false while the defaults are assigned, so their setters do not start searches.
             _isInitialized = false;
 
-            var res = await App.ApiService.GetAdvertCategories();
+            var categories = await App.ApiService.GetAdvertCategories();
 
             // If categories fail to load, the method returns with _isInitialized still false, and
             // every later search stays disabled.
-            if (res is null)
+            if (categories is null)
             {
                 IsBusy = false;
                 return;
             }
 
-            var cat = res.tab.ToList();
+            var cat = categories.tab.ToList();
             // "Wszystkie" is placed first as the all-categories entry and is sent to the API as
             // the category name.
             cat.Insert(0, new() { NazwaKategorii = "Wszystkie" });
@@ -295,13 +295,13 @@ namespace Elmevo.ViewModels
             SelectedType = "Sprzedam";
             SelectedVoivo = "Wszystkie";
 
-            var res2 = await App.ApiService.GetAdverts("1",
+            var adverts = await App.ApiService.GetAdverts("1",
                                                        "1",
                                                        Categories.First().NazwaKategorii,
                                                        Constants.Settings.Login,
                                                        (Settings.IDUzytkownika),
                                                        Preferences.Default.Get("district", string.Empty));
-            await AddAdverts(res2);
+            await AddAdverts(adverts);
 
             _isInitialized = true;
         }

@@ -101,14 +101,14 @@ namespace Elmevo.ViewModels
                 await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Info!", "Twoje konto jest zerowe.", "OK");
 
 
-            var result2 = await App.ApiService.PokazKase(this._login, Address);
-            if (result2?.tab != null && result2?.status == "OK")
+            var cashDocuments = await App.ApiService.PokazKase(this._login, Address);
+            if (cashDocuments?.tab != null && cashDocuments?.status == "OK")
             {
                 // The old documents are cleared only on success; on failure the previous items
                 // stay.
                 Kasa.Clear();
 
-                foreach (var item in result2.tab)
+                foreach (var item in cashDocuments.tab)
                 {
                     // A document whose amount contains "-" gets a pink header; every other
                     // document gets green.
@@ -119,11 +119,11 @@ namespace Elmevo.ViewModels
             else
                 await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert("Info!", "W kasie nie masz dokumentów.", "OK");
 
-            var result3 = await App.ApiService.PokazRozliczeniazPozyskania(this._login, Address);
-            if (result3?.tab != null && result3?.status == "OK")
+            var settlements = await App.ApiService.PokazRozliczeniazPozyskania(this._login, Address);
+            if (settlements?.tab != null && settlements?.status == "OK")
             {
                 Pozyskania.Clear();
-                foreach (var item in result3.tab)
+                foreach (var item in settlements.tab)
                 {
                     // " PLN" is added to these fields on each load. The items are new objects from
                     // the API, so the suffix is not doubled across loads.

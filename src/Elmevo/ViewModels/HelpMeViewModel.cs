@@ -33,14 +33,14 @@ namespace Elmevo.ViewModels
         {
             // The empty destruction label shows no destroy button; a cancel or dismiss returns a
             // value matching neither branch, so nothing happens.
-            var response = await Application.Current.MainPage.DisplayActionSheet("Wybierz akcję", "Anuluj", "", "Zadzwoń", "SMS");
-            if (response == "Zadzwoń")
+            var action = await Application.Current.MainPage.DisplayActionSheet("Wybierz akcję", "Anuluj", "", "Zadzwoń", "SMS");
+            if (action == "Zadzwoń")
             {
                 // The number goes into the tel: URI unescaped, so spaces or other characters in
                 // telefon can make the Uri constructor throw.
                 await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri($"tel:{telefon}"));
             }
-            else if ((response == "SMS") && Microsoft.Maui.ApplicationModel.Communication.Sms.Default.IsComposeSupported)
+            else if ((action == "SMS") && Microsoft.Maui.ApplicationModel.Communication.Sms.Default.IsComposeSupported)
             {
                 // Empty body: the compose screen opens with only the recipient filled in.
                 var message = new Microsoft.Maui.ApplicationModel.Communication.SmsMessage("", telefon);

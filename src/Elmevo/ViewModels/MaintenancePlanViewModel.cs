@@ -60,10 +60,10 @@ namespace Elmevo.ViewModels
                         item.BgColor = Color.FromArgb("#F0B2BE");
                     }
 
-                    var dataOds = item.DataPracy.Split('-');
+                    var dateParts = item.DataPracy.Split('-');
                     // DataPracy must be "yyyy-MM-dd"; other formats throw and are caught, so the
                     // item is still added without its date colour.
-                    var checkDate = new DateTime(int.Parse(dataOds[0]), int.Parse(dataOds[1]), int.Parse(dataOds[2]));
+                    var checkDate = new DateTime(int.Parse(dateParts[0]), int.Parse(dateParts[1]), int.Parse(dateParts[2]));
                     // Compares with today's date, so today's job is not past yet.
                     if (checkDate.Date < DateTime.Today)
                     {

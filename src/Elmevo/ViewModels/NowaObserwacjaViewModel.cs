@@ -70,17 +70,17 @@ public class NowaObserwacjaViewModel : BaseViewModel
     public async Task Init()
     {
         IsBusy = true;
-        var view = await App.ApiService.GetDistricts(Constants.Settings.Districts, Constants.Settings.Address);
+        var districts = await App.ApiService.GetDistricts(Constants.Settings.Districts, Constants.Settings.Address);
 
 
-        if (view == null)
+        if (districts == null)
         {
             IsBusy = false;
             await Application.Current.MainPage.DisplayAlert("Błąd", "Niepowodzenie autoryzacji lub błąd API - 0001", "OK");
             return;
         }
 
-        foreach (var item in view.tab)
+        foreach (var item in districts.tab)
         {
             Lowiska.Add((string) item.nazwa_low);
         }
