@@ -55,7 +55,7 @@ namespace GardaNor
 
                 // Asks the platform to keep the screen awake while the map is open, so the
                 // position and district checks keep running where the hunter can see them.
-                DependencyService.Get<IScreenInterface>().RequestWakeClock();
+                DependencyService.Get<IScreenInterface>().RequestWakeLock();
                 listViewStack = new StackLayout { IsVisible = false };
                 listView = new ListView
                 {

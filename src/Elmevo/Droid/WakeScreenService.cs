@@ -17,7 +17,7 @@ namespace Elmevo.Droid
             Platform.CurrentActivity.Window.ClearFlags(WindowManagerFlags.KeepScreenOn);
         }
 
-        public void RequestWakeClock()
+        public void RequestWakeLock()
         {
             Platform.CurrentActivity.Window.AddFlags(WindowManagerFlags.KeepScreenOn);
         }

@@ -2,7 +2,7 @@ namespace Elmevo.Services
 {
     public interface IScreenInterface
     {
-        void RequestWakeClock();
+        void RequestWakeLock();
         void CancelRequest();
     }
 }
