@@ -39,7 +39,7 @@ namespace Elmevo.ViewModels
         }
 
         private ObservableCollection<string> _shootingNumbers { get; set; }
-        public ObservableCollection<db.NoOldTemp> temp { get; set; }
+        public ObservableCollection<db.NoOldTemp> HuntingGrounds { get; set; }
         public ObservableCollection<ViewModel.UsesDistrictsModel> used { get; set; }
 
         public NewPostViewModel(INavigation navigation)
@@ -48,7 +48,7 @@ namespace Elmevo.ViewModels
             used = new ObservableCollection<ViewModel.UsesDistrictsModel>();
             ShootingNumbers = new ObservableCollection<string>();
             HunterNameAutoDataSource = new ObservableCollection<db.Hunters>();
-            temp = new ObservableCollection<db.NoOldTemp>();
+            HuntingGrounds = new ObservableCollection<db.NoOldTemp>();
         }
 
         private TimeSpan _startHour;
