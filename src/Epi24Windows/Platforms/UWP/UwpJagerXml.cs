@@ -10,13 +10,13 @@ namespace Epi24Windows.Platforms.UWP
         public void SendXml(string path, string xml)
         {
             var data = Encoding.UTF8.GetBytes(xml);
-            var xmlFile = new MemoryStream(data);
+            var xmlStream = new MemoryStream(data);
 
             // FileMode.Create overwrites any earlier jagerXml.xml, so only the latest record is
             // kept; the backslash separator is hard-coded.
             var file = new FileStream(path + "\\jagerXml.xml", FileMode.Create, FileAccess.Write);
-            xmlFile.CopyTo(file);
-            xmlFile.Close();
+            xmlStream.CopyTo(file);
+            xmlStream.Close();
             file.Close();
         }
     }
