@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Elmevo.db;
 using Elmevo.Models;
-using Elmevo.Moon;
 using Elmevo.ViewModel;
 using Elmevo.ViewModels;
 using GardaNor.Views;
-using Newtonsoft.Json;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
-using Microsoft.Maui.Controls.PlatformConfiguration;
 
 namespace Elmevo.Services;
 

@@ -1,11 +1,3 @@
-using Elmevo.Models;
-using Elmevo.ViewModel;
-using Elmevo.ViewModels;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using Newtonsoft.Json;
-using Microsoft.AppCenter.Crashes;
-
 namespace Elmevo.Services
 {
     /// <summary>

@@ -1,6 +1,3 @@
-using Elmevo.Models;
-using Elmevo.ViewModels;
-
 namespace Elmevo.Services
 {
     /// <summary>
