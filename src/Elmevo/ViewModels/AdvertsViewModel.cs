@@ -387,5 +387,4 @@ namespace Elmevo.ViewModels
             }
         }
     }
-#nullable enable
 }
