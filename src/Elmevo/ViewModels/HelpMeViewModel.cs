@@ -128,13 +128,13 @@ namespace Elmevo.ViewModels
                 // first row wins.
                 if (Items.Any(x => x.nazwisko_imie == Settings.Login))
                 {
-                    var m = Items.First(x => x.nazwisko_imie == Settings.Login);
-                    Model.CanHelp = m.CanHelp;
-                    Model.Dog = m.Dog;
-                    Model.MountaingVehicle = m.MountaingVehicle;
-                    Model.Vehicle = m.Vehicle;
-                    Model.FromDate = m.FromDate;
-                    Model.DueDate = m.DueDate;
+                    var ownEntry = Items.First(x => x.nazwisko_imie == Settings.Login);
+                    Model.CanHelp = ownEntry.CanHelp;
+                    Model.Dog = ownEntry.Dog;
+                    Model.MountaingVehicle = ownEntry.MountaingVehicle;
+                    Model.Vehicle = ownEntry.Vehicle;
+                    Model.FromDate = ownEntry.FromDate;
+                    Model.DueDate = ownEntry.DueDate;
                 }
             }
         }
@@ -182,13 +182,13 @@ namespace Elmevo.ViewModels
 
                         if (Items.Any(x => x.nazwisko_imie == Settings.Login))
                         {
-                            var m = Items.First(x => x.nazwisko_imie == Settings.Login);
-                            Model.CanHelp = m.CanHelp;
-                            Model.Dog = m.Dog;
-                            Model.MountaingVehicle = m.MountaingVehicle;
-                            Model.Vehicle = m.Vehicle;
-                            Model.FromDate = m.FromDate;
-                            Model.DueDate = m.DueDate;
+                            var ownEntry = Items.First(x => x.nazwisko_imie == Settings.Login);
+                            Model.CanHelp = ownEntry.CanHelp;
+                            Model.Dog = ownEntry.Dog;
+                            Model.MountaingVehicle = ownEntry.MountaingVehicle;
+                            Model.Vehicle = ownEntry.Vehicle;
+                            Model.FromDate = ownEntry.FromDate;
+                            Model.DueDate = ownEntry.DueDate;
                         }
                     }
                 } );
