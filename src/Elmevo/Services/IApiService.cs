@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Elmevo.db;
 using Elmevo.Models;
-using Elmevo.Moon;
 using Elmevo.ViewModel;
 using Elmevo.ViewModels;
 using GardaNor.Views;
-using Newtonsoft.Json;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
-using Microsoft.Maui.Controls.PlatformConfiguration;
 
 namespace Elmevo.Services;
 
@@ -42,7 +39,7 @@ public interface IApiService
 	Task<dynamic> AddAdvert(AddAdvertPostModel postModel, string typ, string zasieg, string kategoria);
 	Task<AdvertsResponse> GetAdverts(string typOgloszenia, string zasieg, string kategoria, string nazwiskoImie, string id, string akronim);
 	Task<AdsCategories> GetAdvertCategories();
-	Task<string> SaveHelpMe(SaveMeModel k);
+	Task<string> SaveHelpMe(SaveMeModel model);
 	Task<Root> GetHelpMe();
 	Task<String> ZapiszDaneUzytkownika(Elmevo.ViewModel.Tab tab);
 	Task<UserModel> PokazDaneUsera(string userId);

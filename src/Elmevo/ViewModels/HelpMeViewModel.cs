@@ -33,14 +33,14 @@ namespace Elmevo.ViewModels
         {
             // The empty destruction label shows no destroy button; a cancel or dismiss returns a
             // value matching neither branch, so nothing happens.
-            var response = await Application.Current.MainPage.DisplayActionSheet("Wybierz akcję", "Anuluj", "", "Zadzwoń", "SMS");
-            if (response == "Zadzwoń")
+            var action = await Application.Current.MainPage.DisplayActionSheet("Wybierz akcję", "Anuluj", "", "Zadzwoń", "SMS");
+            if (action == "Zadzwoń")
             {
                 // The number goes into the tel: URI unescaped, so spaces or other characters in
                 // telefon can make the Uri constructor throw.
                 await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(new Uri($"tel:{telefon}"));
             }
-            else if ((response == "SMS") && Microsoft.Maui.ApplicationModel.Communication.Sms.Default.IsComposeSupported)
+            else if ((action == "SMS") && Microsoft.Maui.ApplicationModel.Communication.Sms.Default.IsComposeSupported)
             {
                 // Empty body: the compose screen opens with only the recipient filled in.
                 var message = new Microsoft.Maui.ApplicationModel.Communication.SmsMessage("", telefon);
@@ -128,13 +128,13 @@ namespace Elmevo.ViewModels
                 // first row wins.
                 if (Items.Any(x => x.nazwisko_imie == Settings.Login))
                 {
-                    var m = Items.First(x => x.nazwisko_imie == Settings.Login);
-                    Model.CanHelp = m.CanHelp;
-                    Model.Dog = m.Dog;
-                    Model.MountaingVehicle = m.MountaingVehicle;
-                    Model.Vehicle = m.Vehicle;
-                    Model.FromDate = m.FromDate;
-                    Model.DueDate = m.DueDate;
+                    var ownEntry = Items.First(x => x.nazwisko_imie == Settings.Login);
+                    Model.CanHelp = ownEntry.CanHelp;
+                    Model.Dog = ownEntry.Dog;
+                    Model.MountaingVehicle = ownEntry.MountaingVehicle;
+                    Model.Vehicle = ownEntry.Vehicle;
+                    Model.FromDate = ownEntry.FromDate;
+                    Model.DueDate = ownEntry.DueDate;
                 }
             }
         }
@@ -182,13 +182,13 @@ namespace Elmevo.ViewModels
 
                         if (Items.Any(x => x.nazwisko_imie == Settings.Login))
                         {
-                            var m = Items.First(x => x.nazwisko_imie == Settings.Login);
-                            Model.CanHelp = m.CanHelp;
-                            Model.Dog = m.Dog;
-                            Model.MountaingVehicle = m.MountaingVehicle;
-                            Model.Vehicle = m.Vehicle;
-                            Model.FromDate = m.FromDate;
-                            Model.DueDate = m.DueDate;
+                            var ownEntry = Items.First(x => x.nazwisko_imie == Settings.Login);
+                            Model.CanHelp = ownEntry.CanHelp;
+                            Model.Dog = ownEntry.Dog;
+                            Model.MountaingVehicle = ownEntry.MountaingVehicle;
+                            Model.Vehicle = ownEntry.Vehicle;
+                            Model.FromDate = ownEntry.FromDate;
+                            Model.DueDate = ownEntry.DueDate;
                         }
                     }
                 } );

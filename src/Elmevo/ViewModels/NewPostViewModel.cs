@@ -39,7 +39,7 @@ namespace Elmevo.ViewModels
         }
 
         private ObservableCollection<string> _shootingNumbers { get; set; }
-        public ObservableCollection<db.NoOldTemp> temp { get; set; }
+        public ObservableCollection<db.NoOldTemp> HuntingGrounds { get; set; }
         public ObservableCollection<ViewModel.UsesDistrictsModel> used { get; set; }
 
         public NewPostViewModel(INavigation navigation)
@@ -48,7 +48,7 @@ namespace Elmevo.ViewModels
             used = new ObservableCollection<ViewModel.UsesDistrictsModel>();
             ShootingNumbers = new ObservableCollection<string>();
             HunterNameAutoDataSource = new ObservableCollection<db.Hunters>();
-            temp = new ObservableCollection<db.NoOldTemp>();
+            HuntingGrounds = new ObservableCollection<db.NoOldTemp>();
         }
 
         private TimeSpan _startHour;
@@ -220,7 +220,7 @@ namespace Elmevo.ViewModels
         {
             // Preferences missing any of these keys become the empty string, never null.
             Log = Preferences.Default.ContainsKey("log") ? Preferences.Default.Get("log", string.Empty) : string.Empty;
-            SelectedDiscrict = Preferences.Default.ContainsKey("district") ? Preferences.Default.Get("district", string.Empty) : string.Empty;
+            SelectedDistrict = Preferences.Default.ContainsKey("district") ? Preferences.Default.Get("district", string.Empty) : string.Empty;
             Address = Preferences.Default.ContainsKey("address") ? Preferences.Default.Get("address", string.Empty) : string.Empty;
             ToNine = Preferences.Default.ContainsKey("dodziewiatej") ? Preferences.Default.Get("dodziewiatej", string.Empty) : string.Empty;
         }

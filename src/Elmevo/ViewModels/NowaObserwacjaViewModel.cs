@@ -12,13 +12,13 @@ namespace Elmevo.ViewModels;
 /// </summary>
 public class NowaObserwacjaViewModel : BaseViewModel
 {
-    private DateTime _dataObsewacji;
+    private DateTime _dataObserwacji;
     private object _wybranyGatunek;
     private String _ilosc;
     private string _uwagi;
     private object _selectedLowisko;
 
-    public DateTime DataObserwacji { get => _dataObsewacji; set { _dataObsewacji = value; RaisePropertyChanged("DataObserwacji"); } }
+    public DateTime DataObserwacji { get => _dataObserwacji; set { _dataObserwacji = value; RaisePropertyChanged("DataObserwacji"); } }
     public object WybranyGatunek { get => _wybranyGatunek; set { _wybranyGatunek = value; RaisePropertyChanged("WybranyGatunek"); } }
     public String Ilosc { get => _ilosc; set { _ilosc = value; RaisePropertyChanged("Ilosc"); } }
 
@@ -70,17 +70,17 @@ public class NowaObserwacjaViewModel : BaseViewModel
     public async Task Init()
     {
         IsBusy = true;
-        var view = await App.ApiService.GetDistricts(Constants.Settings.Districts, Constants.Settings.Address);
+        var districts = await App.ApiService.GetDistricts(Constants.Settings.Districts, Constants.Settings.Address);
 
 
-        if (view == null)
+        if (districts == null)
         {
             IsBusy = false;
             await Application.Current.MainPage.DisplayAlert("Błąd", "Niepowodzenie autoryzacji lub błąd API - 0001", "OK");
             return;
         }
 
-        foreach (var item in view.tab)
+        foreach (var item in districts.tab)
         {
             Lowiska.Add((string) item.nazwa_low);
         }
