@@ -52,7 +52,7 @@ namespace GardaNor.Views
             }
             // This is reached when the job is neither past nor full, or when its date or counts
             // could not be parsed.
-            await Navigation.PushAsync(new MainenanceDetailPage(model));
+            await Navigation.PushAsync(new MaintenanceDetailPage(model));
         }
     }
 }

@@ -4,9 +4,9 @@ using Elmevo.ViewModels;
 
 namespace GardaNor.Views;
 
-public partial class MainenanceDetailPage : ContentPage
+public partial class MaintenanceDetailPage : ContentPage
 {
-    public MainenanceDetailPage(PlanPracResponseValues model)
+    public MaintenanceDetailPage(PlanPracResponseValues model)
     {
         InitializeComponent();
         BindingContext = new MaintenanceDetailViewModel(model);
