@@ -27,8 +27,8 @@ namespace GardaNor.Views
         private IGeolocator locator;
         SQLiteConnection db_settings;
         SQLiteAsyncConnection db_localization;
-        string settings = System.IO.Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
-        string localization = System.IO.Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
+        string settings_path = System.IO.Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
+        string localization_path = System.IO.Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
         string selected_district = string.Empty;
         string address = string.Empty;
         string rec = string.Empty;
@@ -38,7 +38,6 @@ namespace GardaNor.Views
         string route_ident = string.Empty;
         string route_share = string.Empty;
         string position = string.Empty;
-        string add = string.Empty;
         WebClient wb;
         bool busy_districts;
         ToolbarItem helpItem;
@@ -51,10 +50,10 @@ namespace GardaNor.Views
         int maxAdId = 5;
         private bool _doOnce = false;
         private List<UrodzinyItem> _urodziny;
-        double temp_lat;
-        double temp_lon;
-        double temp_lat2;
-        double temp_lon2;
+        double last_route_lat;
+        double last_route_lon;
+        double last_position_lat;
+        double last_position_lon;
         static MenuPageDetail listening;
         static bool syncing;
         public MenuPageDetail()
@@ -96,11 +95,9 @@ namespace GardaNor.Views
                 Komunikaty_Button.ImageSource = ImageSource.FromFile("komunikaty_1.png");
 
 
-            string helpIcon = "helpandroid.png";
-
             helpItem = new ToolbarItem()
             {
-                IconImageSource = helpIcon
+                IconImageSource = "helpandroid.png"
             };
             helpItem.Clicked += HelpItem_Clicked;
             this.ToolbarItems.Add(helpItem);
@@ -124,11 +121,9 @@ namespace GardaNor.Views
                 this.ToolbarItems.Add(Gps_Button);
             }
 
-            string wylogujIcon = "wylogujandroid.png";
-
             LogoutItem = new ToolbarItem()
             {
-                IconImageSource = wylogujIcon
+                IconImageSource = "wylogujandroid.png"
             };
             LogoutItem.Clicked += Wyloguj_Button_Clicked;
             this.ToolbarItems.Add(LogoutItem);
@@ -158,8 +153,8 @@ namespace GardaNor.Views
             // Marks that the app has passed login for the next start.
             Preferences.Default.Set("loading", "LastLogin");
 
-            db_settings = new SQLiteConnection(settings);
-            db_localization = new SQLiteAsyncConnection(localization);
+            db_settings = new SQLiteConnection(settings_path);
+            db_localization = new SQLiteAsyncConnection(localization_path);
             wb = new WebClient();
             locator = CrossGeolocator.Current;
             // Only the newest menu page records; the one it replaces stops. The upload loop (Sync)
@@ -220,8 +215,8 @@ namespace GardaNor.Views
             // for the form and WpisNew for the map.
             if (Settings.Wpis == "1")
             {
-                Nowy_Wpis_Button.IsEnabled = Settings.WpisOld == "1" ? true : false;
-                Nowy_Wpis_Mapa_Button.IsEnabled = Settings.WpisNew == "1" ? true : false;
+                Nowy_Wpis_Button.IsEnabled = Settings.WpisOld == "1";
+                Nowy_Wpis_Mapa_Button.IsEnabled = Settings.WpisNew == "1";
             }
             else
             {
@@ -229,9 +224,9 @@ namespace GardaNor.Views
                 Nowy_Wpis_Mapa_Button.IsEnabled = false;
             }
 
-            Wykonanie_Planu_button.IsEnabled = Settings.Plan == "1" ? true : false;
+            Wykonanie_Planu_button.IsEnabled = Settings.Plan == "1";
 
-            Konfiguracja_Button.IsEnabled = Settings.ShowFinancialInfo == "1" ? true : false;
+            Konfiguracja_Button.IsEnabled = Settings.ShowFinancialInfo == "1";
 
             CheckGPSAsync();
 
@@ -340,7 +335,7 @@ namespace GardaNor.Views
 
             AdLogic();
 
-            if (busy_districts.Equals(false))
+            if (!busy_districts)
             {
                 await Districts();
 
@@ -854,8 +849,8 @@ namespace GardaNor.Views
                 }
             }
 
-            double point1 = e.Position.Latitude;
-            double point2 = e.Position.Longitude;
+            double lat = e.Position.Latitude;
+            double lon = e.Position.Longitude;
 
             #region route
             if (route == "Tak")
@@ -864,31 +859,29 @@ namespace GardaNor.Views
                 // from the last stored point. distance() returns kilometres and is multiplied by
                 // 1000, so DISTANCE is read as metres and must be parsed with the invariant
                 // culture: "25.5" means 25.5 m on any device locale.
-                if ((distance(temp_lat, temp_lon, point1, point2, 'K') * 1000) > double.Parse(distances, CultureInfo.InvariantCulture))
+                if ((distance(last_route_lat, last_route_lon, lat, lon, 'K') * 1000) > double.Parse(distances, CultureInfo.InvariantCulture))
                 {
                     // After a point is sent or queued, it becomes the reference point, so the next
                     // distance check measures from this point.
-                    temp_lat = point1;
-                    temp_lon = point2;
+                    last_route_lat = lat;
+                    last_route_lon = lon;
 
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
                         // Double.ToString uses the current culture, so a Polish locale gives
                         // "52,2297". Replacing the comma makes the server receive "52.2297"
                         // whatever the locale.
-                        await SaveRoute(route_ident, point1.ToString().Replace(",", "."), point2.ToString().Replace(",", "."), "Punkt ścieżki " + route_name, typs, route_name, route_share, Settings.Login);
+                        await SaveRoute(route_ident, lat.ToString().Replace(",", "."), lon.ToString().Replace(",", "."), "Punkt ścieżki " + route_name, typs, route_name, route_share, Settings.Login);
                     }
                     else
                     {
                         // With no network, the route point goes into COORDINATES_TEMP, tagged
                         // "Ścieżka", for Sync to upload later.
-                        var table_temp = db_localization.Table<Elmevo.db.Coordinates_Temp>();
-
-                        Elmevo.db.Coordinates_Temp temp = new Elmevo.db.Coordinates_Temp()
+                        Elmevo.db.Coordinates_Temp queued = new Elmevo.db.Coordinates_Temp()
                         {
                             IDENTYFIKATOR = route_ident,
-                            LAT = point1.ToString().Replace(",", "."),
-                            LON = point2.ToString().Replace(",", "."),
+                            LAT = lat.ToString().Replace(",", "."),
+                            LON = lon.ToString().Replace(",", "."),
                             NAZWA = "Punkt ścieżki " + route_name,
                             TYP_USERA = typs,
                             NAZWA_SCIEZKI = route_name,
@@ -898,7 +891,7 @@ namespace GardaNor.Views
                             LP = GenerateIDSQL()
                         };
 
-                        await db_localization.InsertAsync(temp);
+                        await db_localization.InsertAsync(queued);
                     }
                 }
             }
@@ -907,10 +900,10 @@ namespace GardaNor.Views
             #region position 
             // Position sharing is driven by CONFIGURATION_YOU == "T" in the settings row. It uses
             // the same DISTANCE threshold as route recording, but its own reference point,
-            // temp_lat2/temp_lon2: the last position sent or queued.
+            // last_position_lat/last_position_lon: the last position sent or queued.
             if (you == "T")
             {
-                if ((distance(temp_lat2, temp_lon2, point1, point2, 'K') * 1000) > double.Parse(distances, CultureInfo.InvariantCulture))
+                if ((distance(last_position_lat, last_position_lon, lat, lon, 'K') * 1000) > double.Parse(distances, CultureInfo.InvariantCulture))
                 {
                     if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                     {
@@ -921,24 +914,22 @@ namespace GardaNor.Views
 
                         await Task.Delay(TimeSpan.FromSeconds(2));
 
-                        temp_lat2 = point1;
-                        temp_lon2 = point2;
+                        last_position_lat = lat;
+                        last_position_lon = lon;
 
-                        await AddPoint(ident_group, point1.ToString().Replace(",", "."), point2.ToString().Replace(",", "."), typs, Settings.Login);
+                        await AddPoint(ident_group, lat.ToString().Replace(",", "."), lon.ToString().Replace(",", "."), typs, Settings.Login);
                     }
                     else
                     {
-                        var table_temp = db_localization.Table<Elmevo.db.Coordinates_Temp>();
-
                         // Offline, only the newest position per group and login is kept queued:
                         // the previous one is deleted before the new one is inserted.
                         await db_localization.ExecuteScalarAsync<string>("DELETE FROM COORDINATES_TEMP WHERE IDENTYFIKATOR == ? AND LOGIN = ? AND RODZAJ_PUNKTU = ?", ident_group, Settings.Login, "Położenie");
 
-                        Elmevo.db.Coordinates_Temp temp = new Elmevo.db.Coordinates_Temp()
+                        Elmevo.db.Coordinates_Temp queued = new Elmevo.db.Coordinates_Temp()
                         {
                             IDENTYFIKATOR = ident_group,
-                            LAT = point1.ToString().Replace(",", "."),
-                            LON = point2.ToString().Replace(",", "."),
+                            LAT = lat.ToString().Replace(",", "."),
+                            LON = lon.ToString().Replace(",", "."),
                             NAZWA = "n/d",
                             TYP_USERA = typs,
                             NAZWA_SCIEZKI = "n/d",
@@ -948,10 +939,10 @@ namespace GardaNor.Views
                             LP = GenerateIDSQL()
                         };
 
-                        temp_lat2 = point1;
-                        temp_lon2 = point2;
+                        last_position_lat = lat;
+                        last_position_lon = lon;
 
-                        await db_localization.InsertAsync(temp);
+                        await db_localization.InsertAsync(queued);
                     }
                 }
             }
@@ -1143,11 +1134,8 @@ namespace GardaNor.Views
                     // the index throws and the alert is shown.
                     await Navigation.PushAsync(new Ewidencja(district.Items[district.SelectedIndex]));
                 }
-                catch (Exception a)
+                catch
                 {
-                    var message = a.Message;
-                    var trace = a.StackTrace;
-
                     await DisplayAlert("Brak obwodu", "Funkcja niedostępna. Zaloguj się jeszcze raz.", "OK");
                     return;
                 }
@@ -1177,16 +1165,15 @@ namespace GardaNor.Views
                 };
 
                 var response = await wb.UploadValuesTaskAsync(Settings.Address, "POST", data);
-                string s = string.Empty;
-                s = Encoding.UTF8.GetString(response);
+                string json = Encoding.UTF8.GetString(response);
 
                 // An empty reply means nothing to confirm. Otherwise "tab" must exist in the JSON,
                 // or the dynamic access throws and is swallowed.
-                if (!(s == ""))
+                if (json != "")
                 {
-                    dynamic o = Newtonsoft.Json.Linq.JObject.Parse(s);
+                    dynamic reply = Newtonsoft.Json.Linq.JObject.Parse(json);
 
-                    if (o.tab.Count > 0)
+                    if (reply.tab.Count > 0)
                     {
                         await Navigation.PushAsync(new Do_Zatwierdzenia());
                     }
