@@ -63,7 +63,6 @@ public partial class HuntingDateItem3Control : ContentView
                 _textColor = value;
             }
 
-
             desc3.TextColor = desc2.TextColor = desc1.TextColor = dateLbl.TextColor = dateLbl2.TextColor = dateLbl3.TextColor = species.TextColor = Settings.Theme == "light" ? Color.FromArgb("#3f3f3f") : Colors.Black;
         }
     }
@@ -86,21 +85,11 @@ public partial class HuntingDateItem3Control : ContentView
 
             if (this.BackgroundColor == Color.FromArgb("#3f3f3f"))
             {
-                Color a = (box.BackgroundColor = Colors.Black);
-                Color b = (box3.BackgroundColor = a);
-                Color c = (box2.BackgroundColor = b);
-                Color d = (box1.BackgroundColor = c);
-                Color e = (box4.BackgroundColor = d);
-                box5.BackgroundColor = e;
+                box5.BackgroundColor = box4.BackgroundColor = box1.BackgroundColor = box2.BackgroundColor = box3.BackgroundColor = box.BackgroundColor = Colors.Black;
             }
             else if (this.BackgroundColor == Colors.Black)
             {
-                Color a = (box.BackgroundColor = Color.FromArgb("#3f3f3f"));
-                Color b = (box3.BackgroundColor = a);
-                Color c = (box2.BackgroundColor = b);
-                Color d = (box1.BackgroundColor = c);
-                Color e = (box4.BackgroundColor = d);
-                box5.BackgroundColor = e;
+                box5.BackgroundColor = box4.BackgroundColor = box1.BackgroundColor = box2.BackgroundColor = box3.BackgroundColor = box.BackgroundColor = Color.FromArgb("#3f3f3f");
             }
         }
     }
@@ -120,17 +109,14 @@ public partial class HuntingDateItem3Control : ContentView
             this.TextColorValue = "s";
             this.BgColor = "s";
 
-
             // This exact string marks a period with no dates. It is shown red and counts as closed.
             if (value == "-    -    -  ")
             {
                 dateLbl2.Text = value;
                 img2.Source = ImageSource.FromFile("iconfinder_close_box_red_34217.png");
 
-
-                Color a = (dateLbl2.BackgroundColor = (img2.BackgroundColor = Color.FromArgb("#F6D8D8")));
-                desc2.BackgroundColor = a;
-                Barwa1 = 2;
+                desc2.BackgroundColor = dateLbl2.BackgroundColor = img2.BackgroundColor = Color.FromArgb("#F6D8D8");
+                Barwa2 = 2;
                 CheckDates();
 
                 return;
@@ -143,11 +129,9 @@ public partial class HuntingDateItem3Control : ContentView
 
                 img2.Source = ImageSource.FromFile("ok.png");
 
-                Color a = (dateLbl2.BackgroundColor = (img2.BackgroundColor = Color.FromArgb("#CDF7CD")));
-                desc2.BackgroundColor = a;
-                Barwa1 = 1;
+                desc2.BackgroundColor = dateLbl2.BackgroundColor = img2.BackgroundColor = Color.FromArgb("#CDF7CD");
+                Barwa2 = 1;
                 CheckDates();
-
 
                 return;
             }
@@ -163,11 +147,8 @@ public partial class HuntingDateItem3Control : ContentView
             var datem2 = int.Parse(value.Substring(11, 2));
             var datey2 = 0;
 
-
-
             datey1 = DateTime.Now.Year;
             datey2 = DateTime.Now.Year;
-            var datec = DateTime.Now.Day;
             var datem = DateTime.Now.Month;
 
             // A start month after the end month means the period crosses New Year. Example: in
@@ -197,23 +178,19 @@ public partial class HuntingDateItem3Control : ContentView
                 }
             }
 
-
             // A day that does not exist in the chosen year, such as 29.02 outside a leap year,
             // becomes the month's last day.
             var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
             var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
-
 
             // Both ends are inclusive, and _currentDate has no time part, so a period is still
             // open on its last day.
             if (targetDate1 <= _currentDate && _currentDate <= targetDate2)
             {
                 img2.Source = ImageSource.FromFile("ok.png");
-                Color a = (dateLbl2.BackgroundColor = (img2.BackgroundColor = Color.FromArgb("#CDF7CD")));
-                desc2.BackgroundColor = a;
+                desc2.BackgroundColor = dateLbl2.BackgroundColor = img2.BackgroundColor = Color.FromArgb("#CDF7CD");
 
-                // Date2 writes Barwa1. The flags are numbered by assignment, not by row.
-                Barwa1 = 1;
+                Barwa2 = 1;
 
                 CheckDates();
 
@@ -221,10 +198,9 @@ public partial class HuntingDateItem3Control : ContentView
             else
             {
                 img2.Source = ImageSource.FromFile("iconfinder_close_box_red_34217.png");
-                Color a = (dateLbl2.BackgroundColor = (img2.BackgroundColor = Color.FromArgb("#F6D8D8")));
-                desc2.BackgroundColor = a;
+                desc2.BackgroundColor = dateLbl2.BackgroundColor = img2.BackgroundColor = Color.FromArgb("#F6D8D8");
 
-                Barwa1 = 2;
+                Barwa2 = 2;
                 CheckDates();
 
             }
@@ -241,39 +217,30 @@ public partial class HuntingDateItem3Control : ContentView
         {
             _date3 = value;
 
-
             // Unlike Date2, this setter does not reset the card background first.
             if (value == "-    -    -  ")
             {
                 dateLbl3.Text = value;
                 img3.Source = ImageSource.FromFile("iconfinder_close_box_red_34217.png");
 
-
-
-                Color a = (dateLbl3.BackgroundColor = (img3.BackgroundColor = Color.FromArgb("#F6D8D8")));
-                desc3.BackgroundColor = a;
-                Barwa2 = 2;
+                desc3.BackgroundColor = dateLbl3.BackgroundColor = img3.BackgroundColor = Color.FromArgb("#F6D8D8");
+                Barwa3 = 2;
                 CheckDates();
                 return;
             }
-
-
 
             if (value.Contains("cały"))
             {
                 dateLbl3.Text = value;
                 img3.Source = ImageSource.FromFile("ok.png");
-                Color a = (dateLbl3.BackgroundColor = (img3.BackgroundColor = Color.FromArgb("#CDF7CD")));
-                desc3.BackgroundColor = a;
+                desc3.BackgroundColor = dateLbl3.BackgroundColor = img3.BackgroundColor = Color.FromArgb("#CDF7CD");
 
                 CheckDates();
 
-                Barwa2 = 1;
+                Barwa3 = 1;
                 CheckDates();
                 return;
             }
-
-
 
             dateLbl3.Text = $"od: {value.Substring(0, 5)} {Environment.NewLine}do: {value.Substring(8, 5)}";
             var datek1 = int.Parse(value.Substring(0, 2));
@@ -284,11 +251,8 @@ public partial class HuntingDateItem3Control : ContentView
             var datem2 = int.Parse(value.Substring(11, 2));
             var datey2 = 0;
 
-
-
             datey1 = DateTime.Now.Year;
             datey2 = DateTime.Now.Year;
-            var datec = DateTime.Now.Day;
             var datem = DateTime.Now.Month;
 
             if (datem1 > datem2)
@@ -313,34 +277,30 @@ public partial class HuntingDateItem3Control : ContentView
                 }
             }
 
-
             var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
             var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
-
 
             if (targetDate1 <= _currentDate && _currentDate <= targetDate2)
             {
                 img3.Source = ImageSource.FromFile("ok.png");
-                Color a = (dateLbl3.BackgroundColor = (img3.BackgroundColor = Color.FromArgb("#CDF7CD")));
-                desc3.BackgroundColor = a;
+                desc3.BackgroundColor = dateLbl3.BackgroundColor = img3.BackgroundColor = Color.FromArgb("#CDF7CD");
 
                 CheckDates();
 
-                // Date3 writes Barwa2. The CheckDates call above this line still sees the old
+                // Date3 writes Barwa3. The CheckDates call above this line still sees the old
                 // flag, so only the call that follows uses the new one.
-                Barwa2 = 1;
+                Barwa3 = 1;
 
                 CheckDates();
             }
             else
             {
                 img3.Source = ImageSource.FromFile("iconfinder_close_box_red_34217.png");
-                Color a = (dateLbl3.BackgroundColor = (img3.BackgroundColor = Color.FromArgb("#F6D8D8")));
-                desc3.BackgroundColor = a;
+                desc3.BackgroundColor = dateLbl3.BackgroundColor = img3.BackgroundColor = Color.FromArgb("#F6D8D8");
 
                 CheckDates();
 
-                Barwa2 = 2;
+                Barwa3 = 2;
 
                 CheckDates();
             }
@@ -409,40 +369,31 @@ public partial class HuntingDateItem3Control : ContentView
         {
             _date = value;
 
-
-            // Date fills the first row and writes Barwa3.
+            // Date fills the first row and writes Barwa1.
             if (value == "-    -    -  ")
             {
                 dateLbl.Text = value;
                 img.Source = ImageSource.FromFile("iconfinder_close_box_red_34217.png");
 
+                desc1.BackgroundColor = dateLbl.BackgroundColor = img.BackgroundColor = Color.FromArgb("#F6D8D8");
 
-
-
-                Color a = (dateLbl.BackgroundColor = (img.BackgroundColor = Color.FromArgb("#F6D8D8")));
-                desc1.BackgroundColor = a;
-
-                Barwa3 = 2;
+                Barwa1 = 2;
                 CheckDates();
                 return;
             }
-
-
 
             if (value.Contains("cały"))
             {
                 dateLbl.Text = value;
                 img.Source = ImageSource.FromFile("ok.png");
 
-                Color a = (dateLbl.BackgroundColor = (img.BackgroundColor = Color.FromArgb("#CDF7CD")));
-                desc1.BackgroundColor = a;
+                desc1.BackgroundColor = dateLbl.BackgroundColor = img.BackgroundColor = Color.FromArgb("#CDF7CD");
 
-                Barwa3 = 1;
+                Barwa1 = 1;
                 CheckDates();
 
                 return;
             }
-
 
             dateLbl.Text = $"od: {value.Substring(0, 5)} {Environment.NewLine}do: {value.Substring(8, 5)}";
             var datek1 = int.Parse(value.Substring(0, 2));
@@ -453,11 +404,8 @@ public partial class HuntingDateItem3Control : ContentView
             var datem2 = int.Parse(value.Substring(11, 2));
             var datey2 = 0;
 
-
-
             datey1 = DateTime.Now.Year;
             datey2 = DateTime.Now.Year;
-            var datec = DateTime.Now.Day;
             var datem = DateTime.Now.Month;
 
             if (datem1 > datem2)
@@ -482,30 +430,24 @@ public partial class HuntingDateItem3Control : ContentView
                 }
             }
 
-
             var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
             var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
-
 
             if (targetDate1 <= _currentDate && _currentDate <= targetDate2)
             {
                 img.Source = ImageSource.FromFile("ok.png");
-                Color a = (dateLbl.BackgroundColor = (img.BackgroundColor = Color.FromArgb("#CDF7CD")));
-                desc1.BackgroundColor = a;
+                desc1.BackgroundColor = dateLbl.BackgroundColor = img.BackgroundColor = Color.FromArgb("#CDF7CD");
 
-
-                Barwa3 = 1;
+                Barwa1 = 1;
 
                 CheckDates();
             }
             else
             {
                 img.Source = ImageSource.FromFile("iconfinder_close_box_red_34217.png");
-                Color a = (dateLbl.BackgroundColor = (img.BackgroundColor = Color.FromArgb("#F6D8D8")));
-                desc1.BackgroundColor = a;
+                desc1.BackgroundColor = dateLbl.BackgroundColor = img.BackgroundColor = Color.FromArgb("#F6D8D8");
 
-
-                Barwa3 = 2;
+                Barwa1 = 2;
                 CheckDates();
             }
         }
