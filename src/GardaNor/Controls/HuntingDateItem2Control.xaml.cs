@@ -11,8 +11,8 @@ public partial class HuntingDateItem2Control : ContentView
     {
         // Today's date at midnight, captured once, so a control kept alive past midnight keeps
         // comparing against the day it was created.
-        var _date_ = DateTime.Today;
-        _currentDate = new DateTime(_date_.Year, _date_.Month, _date_.Day);
+        var today = DateTime.Today;
+        _currentDate = new DateTime(today.Year, today.Month, today.Day);
         InitializeComponent();
     }
 
