@@ -72,11 +72,11 @@ public partial class AddTaskView : ContentPage
     }
 
     /// <summary>
-    /// test
+    /// Loads the hunters' names for the suggestions
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private async void test(object sender, EventArgs e)
+    private async void LoadHunterNames(object sender, EventArgs e)
     {
         _vm.HunterNameAutoDataSource = await App.ApiService.GetSurnames(_vm.Address);
     }
@@ -101,16 +101,16 @@ public partial class AddTaskView : ContentPage
     /// <summary>
     /// Auto complete filter
     /// </summary>
-    /// <param name="obj"></param>
+    /// <param name="sender"></param>
     /// <param name="args"></param>
-    private void AutoSuggestBox_TextChanged(object obj, AutoSuggestBoxTextChangedEventArgs args)
+    private void AutoSuggestBox_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs args)
     {
-        var sender = obj as AutoSuggestBox;
+        var box = sender as AutoSuggestBox;
 
         if (args.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
         {
             //Set the ItemsSource to be your filtered dataset
-            sender.ItemsSource = _vm.HunterNameAutoDataSource.Where(x => x.Name.ToLower().Contains(_vm.Name.ToLower())).ToList();
+            box.ItemsSource = _vm.HunterNameAutoDataSource.Where(x => x.Name.ToLower().Contains(_vm.Name.ToLower())).ToList();
         }
         else
         {

@@ -26,11 +26,11 @@ public partial class AdvertsPage : ContentPage
 
     private async void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
     {
-        var a = e.Item as AdvertsTab;
+        var advert = e.Item as AdvertsTab;
 
         // Only an advert whose author id and login both match the current user offers edit and
         // delete; every other advert offers contact options.
-        if (a.id_uzyt == IDUzytkownika && a.user == Elmevo.Constants.Settings.Login)
+        if (advert.id_uzyt == IDUzytkownika && advert.user == Elmevo.Constants.Settings.Login)
         {
 
             var action = await DisplayActionSheet("Co chcesz zrobić?", "Anuluj", null, "Edytuj", "Usuń wpis");
@@ -38,11 +38,11 @@ public partial class AdvertsPage : ContentPage
             if (action == "Usuń wpis")
             {
 
-                var r = await App.ApiService.RemoveAd(a.id_ogloszenia);
+                var reply = await App.ApiService.RemoveAd(advert.id_ogloszenia);
 
                 // Success is judged by the response's tab text containing "popraw"; any other text,
                 // a reply without a tab or no reply at all shows the error alert.
-                if ((r as IDictionary<string, object>)?.TryGetValue("tab", out var tab) == true && tab?.ToString().Contains("popraw") == true)
+                if ((reply as IDictionary<string, object>)?.TryGetValue("tab", out var tab) == true && tab?.ToString().Contains("popraw") == true)
                     await Application.Current.MainPage.DisplayAlert("Sukces", "Usunięto wpis!", "OK");
                 else
                     await Application.Current.MainPage.DisplayAlert("Błąd", "Błąd podczas usuwania wpisu!", "OK");
@@ -60,7 +60,7 @@ public partial class AdvertsPage : ContentPage
                 if (Application.Current.MainPage is FlyoutPage flyout &&
                     flyout.Detail is NavigationPage navigationPage)
                 {
-                    await navigationPage.PushAsync(new AddAdvert(a));
+                    await navigationPage.PushAsync(new AddAdvert(advert));
                 }
             }
 
@@ -71,7 +71,7 @@ public partial class AdvertsPage : ContentPage
 
             if (action == "Zadzwoń")
             {
-                await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync("tel:" + a.telefon);
+                await Microsoft.Maui.ApplicationModel.Launcher.OpenAsync("tel:" + advert.telefon);
             }
             else if (action == "Wyślij SMS")
             {
@@ -80,7 +80,7 @@ public partial class AdvertsPage : ContentPage
                 {
                     var message = new Microsoft.Maui.ApplicationModel.Communication.SmsMessage(
                         "",  // nie wypełniamy wiadomości
-                        a.telefon       // numer telefonu
+                        advert.telefon       // numer telefonu
                     );
 
                     await Microsoft.Maui.ApplicationModel.Communication.Sms.Default.ComposeAsync(message);
@@ -92,7 +92,7 @@ public partial class AdvertsPage : ContentPage
                 {
                     var message = new Microsoft.Maui.ApplicationModel.Communication.EmailMessage
                     {
-                        To = new System.Collections.Generic.List<string> { a.email }
+                        To = new System.Collections.Generic.List<string> { advert.email }
                     };
                     await Microsoft.Maui.ApplicationModel.Communication.Email.ComposeAsync(message);
                 }
