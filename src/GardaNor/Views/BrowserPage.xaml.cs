@@ -10,7 +10,7 @@ public partial class BrowserPage : ContentPage
 
 		Title = title;
 
-		if (url.Contains("http") == false)
+		if (!url.Contains("http"))
 			url = url.Insert(0, "https://");
 
 		// Also true when "pdf" appears only in a path or query; the url is appended unencoded to

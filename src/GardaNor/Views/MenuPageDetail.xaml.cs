@@ -1,9 +1,7 @@
 using Microsoft.Maui.ApplicationModel;
 using System.Collections.Specialized;
 using Microsoft.Maui.Devices;
-using Microsoft.Maui.Graphics.Text;
 using Microsoft.Maui.Networking;
-using System.Diagnostics;
 using Application = Microsoft.Maui.Controls.Application;
 using System.Text;
 using System.Globalization;
@@ -14,7 +12,6 @@ using SQLite;
 using System.Timers;
 using Elmevo.ViewModel;
 using Elmevo.Constants;
-using Microsoft.Maui.Controls.Shapes;
 using CommunityToolkit.Maui;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Maui.Extensions;
