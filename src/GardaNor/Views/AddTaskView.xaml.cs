@@ -1,11 +1,8 @@
 using Elmevo.db;
 using Elmevo.ViewModels;
-using GardaNor.Controls;
 using MauiEx;
 using System;
-using System.Diagnostics.Tracing;
 using System.Linq;
-using System.Security.Cryptography;
 
 namespace GardaNor.Views;
 
