@@ -832,16 +832,16 @@ namespace GardaNor.Views
             var t = db_settings.Table<Elmevo.db.Settings>();
 
             string ident_group = string.Empty;
-            string typs = string.Empty;
-            string you = string.Empty;
+            string user_type = string.Empty;
+            string share_position = string.Empty;
 
             foreach (var s in t)
             {
                 if (s.ID == "1")
                 {
                     ident_group = s.CONFIGURATION_GROUP;
-                    typs = s.CONFIGURATION_TYPE;
-                    you = s.CONFIGURATION_YOU;
+                    user_type = s.CONFIGURATION_TYPE;
+                    share_position = s.CONFIGURATION_YOU;
                     break;
                 }
             }
@@ -868,7 +868,7 @@ namespace GardaNor.Views
                         // Double.ToString uses the current culture, so a Polish locale gives
                         // "52,2297". Replacing the comma makes the server receive "52.2297"
                         // whatever the locale.
-                        await SaveRoute(route_ident, lat.ToString().Replace(",", "."), lon.ToString().Replace(",", "."), "Punkt ścieżki " + route_name, typs, route_name, route_share, Settings.Login);
+                        await SaveRoute(route_ident, lat.ToString().Replace(",", "."), lon.ToString().Replace(",", "."), "Punkt ścieżki " + route_name, user_type, route_name, route_share, Settings.Login);
                     }
                     else
                     {
@@ -880,7 +880,7 @@ namespace GardaNor.Views
                             LAT = lat.ToString().Replace(",", "."),
                             LON = lon.ToString().Replace(",", "."),
                             NAZWA = "Punkt ścieżki " + route_name,
-                            TYP_USERA = typs,
+                            TYP_USERA = user_type,
                             NAZWA_SCIEZKI = route_name,
                             UDOSTEPNIJ = route_share,
                             LOGIN = Settings.Login,
@@ -898,7 +898,7 @@ namespace GardaNor.Views
             // Position sharing is driven by CONFIGURATION_YOU == "T" in the settings row. It uses
             // the same DISTANCE threshold as route recording, but its own reference point,
             // last_position_lat/last_position_lon: the last position sent or queued.
-            if (you == "T")
+            if (share_position == "T")
             {
                 if ((distance(last_position_lat, last_position_lon, lat, lon, 'K') * 1000) > double.Parse(distances, CultureInfo.InvariantCulture))
                 {
@@ -914,7 +914,7 @@ namespace GardaNor.Views
                         last_position_lat = lat;
                         last_position_lon = lon;
 
-                        await AddPoint(ident_group, lat.ToString().Replace(",", "."), lon.ToString().Replace(",", "."), typs, Settings.Login);
+                        await AddPoint(ident_group, lat.ToString().Replace(",", "."), lon.ToString().Replace(",", "."), user_type, Settings.Login);
                     }
                     else
                     {
@@ -928,7 +928,7 @@ namespace GardaNor.Views
                             LAT = lat.ToString().Replace(",", "."),
                             LON = lon.ToString().Replace(",", "."),
                             NAZWA = "n/d",
-                            TYP_USERA = typs,
+                            TYP_USERA = user_type,
                             NAZWA_SCIEZKI = "n/d",
                             UDOSTEPNIJ = "n/d",
                             LOGIN = Settings.Login,
@@ -946,7 +946,7 @@ namespace GardaNor.Views
             #endregion
         }
 
-        private async Task SaveRoute(string ident, string lat, string lon, string name_p, string user, string name_route, string share, string log)
+        private async Task SaveRoute(string ident, string lat, string lon, string name_p, string user_type, string name_route, string share, string login)
         {
             using (WebClient wb = new WebClient())
             {
@@ -957,10 +957,10 @@ namespace GardaNor.Views
                     ["lat"] = lat,
                     ["lon"] = lon,
                     ["nazwa"] = name_p,
-                    ["typ_usera"] = user,
+                    ["typ_usera"] = user_type,
                     ["rodzaj_punktu"] = "Ścieżka",
                     ["lp"] = "n/d",
-                    ["login"] = log,
+                    ["login"] = login,
                     ["nazwa_sciezki"] = name_route,
                     ["udostepnij"] = share
                 };
@@ -975,7 +975,7 @@ namespace GardaNor.Views
             }
         }
 
-        private async Task AddPoint(string ident, string lat, string lon, string user, string log)
+        private async Task AddPoint(string ident, string lat, string lon, string user_type, string login)
         {
             using (WebClient wb = new WebClient())
             {
@@ -985,8 +985,8 @@ namespace GardaNor.Views
                     ["identyfikator"] = ident,
                     ["lat"] = lat,
                     ["lon"] = lon,
-                    ["typ_usera"] = user,
-                    ["login"] = log,
+                    ["typ_usera"] = user_type,
+                    ["login"] = login,
                 };
 
                 try
@@ -999,7 +999,7 @@ namespace GardaNor.Views
             }
         }
 
-        private async Task RemovePoint(string ident, string log)
+        private async Task RemovePoint(string ident, string login)
         {
             using (WebClient wb = new WebClient())
             {
@@ -1007,7 +1007,7 @@ namespace GardaNor.Views
                 {
                     ["method"] = "KasujPolozenie",
                     ["identyfikator"] = ident,
-                    ["login"] = log,
+                    ["login"] = login,
                 };
 
                 try
