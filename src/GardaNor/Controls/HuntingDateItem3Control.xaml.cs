@@ -139,49 +139,49 @@ public partial class HuntingDateItem3Control : ContentView
             // example "01.10 - 28.02". Shorter text throws from Substring, and non-digits throw
             // from int.Parse.
             dateLbl2.Text = $"od: {value.Substring(0, 5)} {Environment.NewLine}do: {value.Substring(8, 5)}";
-            var datek1 = int.Parse(value.Substring(0, 2));
-            var datem1 = int.Parse(value.Substring(3, 2));
-            var datey1 = 0;
+            var day1 = int.Parse(value.Substring(0, 2));
+            var month1 = int.Parse(value.Substring(3, 2));
+            var year1 = 0;
 
-            var datek2 = int.Parse(value.Substring(8, 2));
-            var datem2 = int.Parse(value.Substring(11, 2));
-            var datey2 = 0;
+            var day2 = int.Parse(value.Substring(8, 2));
+            var month2 = int.Parse(value.Substring(11, 2));
+            var year2 = 0;
 
-            datey1 = DateTime.Now.Year;
-            datey2 = DateTime.Now.Year;
-            var datem = DateTime.Now.Month;
+            year1 = DateTime.Now.Year;
+            year2 = DateTime.Now.Year;
+            var monthNow = DateTime.Now.Month;
 
             // A start month after the end month means the period crosses New Year. Example: in
             // January, "01.10 - 28.02" gives 1 Oct of last year to 28 Feb of this year. In
             // November the same text gives 1 Oct of this year to 28 Feb of next year.
-            if (datem1 > datem2)
+            if (month1 > month2)
             {
-                if (datem1 >= datem && datem <= datem2)
+                if (month1 >= monthNow && monthNow <= month2)
                 {
-                    datey1 = DateTime.Now.Year - 1;
-                    datey2 = DateTime.Now.Year;
+                    year1 = DateTime.Now.Year - 1;
+                    year2 = DateTime.Now.Year;
                 }
                 else
                 {
-                    datey1 = DateTime.Now.Year;
-                    datey2 = DateTime.Now.Year + 1;
+                    year1 = DateTime.Now.Year;
+                    year2 = DateTime.Now.Year + 1;
                 }
             }
             else
             {
                 // When the period does not cross New Year, both ends use the current year on
                 // either branch.
-                if (datem1 >= datem)
+                if (month1 >= monthNow)
                 {
-                    datey1 = DateTime.Now.Year;
-                    datey2 = DateTime.Now.Year;
+                    year1 = DateTime.Now.Year;
+                    year2 = DateTime.Now.Year;
                 }
             }
 
             // A day that does not exist in the chosen year, such as 29.02 outside a leap year,
             // becomes the month's last day.
-            var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
-            var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
+            var targetDate1 = new DateTime(year1, month1, Math.Min(day1, DateTime.DaysInMonth(year1, month1)));
+            var targetDate2 = new DateTime(year2, month2, Math.Min(day2, DateTime.DaysInMonth(year2, month2)));
 
             // Both ends are inclusive, and _currentDate has no time part, so a period is still
             // open on its last day.
@@ -243,42 +243,42 @@ public partial class HuntingDateItem3Control : ContentView
             }
 
             dateLbl3.Text = $"od: {value.Substring(0, 5)} {Environment.NewLine}do: {value.Substring(8, 5)}";
-            var datek1 = int.Parse(value.Substring(0, 2));
-            var datem1 = int.Parse(value.Substring(3, 2));
-            var datey1 = 0;
+            var day1 = int.Parse(value.Substring(0, 2));
+            var month1 = int.Parse(value.Substring(3, 2));
+            var year1 = 0;
 
-            var datek2 = int.Parse(value.Substring(8, 2));
-            var datem2 = int.Parse(value.Substring(11, 2));
-            var datey2 = 0;
+            var day2 = int.Parse(value.Substring(8, 2));
+            var month2 = int.Parse(value.Substring(11, 2));
+            var year2 = 0;
 
-            datey1 = DateTime.Now.Year;
-            datey2 = DateTime.Now.Year;
-            var datem = DateTime.Now.Month;
+            year1 = DateTime.Now.Year;
+            year2 = DateTime.Now.Year;
+            var monthNow = DateTime.Now.Month;
 
-            if (datem1 > datem2)
+            if (month1 > month2)
             {
-                if (datem1 >= datem && datem <= datem2)
+                if (month1 >= monthNow && monthNow <= month2)
                 {
-                    datey1 = DateTime.Now.Year - 1;
-                    datey2 = DateTime.Now.Year;
+                    year1 = DateTime.Now.Year - 1;
+                    year2 = DateTime.Now.Year;
                 }
                 else
                 {
-                    datey1 = DateTime.Now.Year;
-                    datey2 = DateTime.Now.Year + 1;
+                    year1 = DateTime.Now.Year;
+                    year2 = DateTime.Now.Year + 1;
                 }
             }
             else
             {
-                if (datem1 >= datem)
+                if (month1 >= monthNow)
                 {
-                    datey1 = DateTime.Now.Year;
-                    datey2 = DateTime.Now.Year;
+                    year1 = DateTime.Now.Year;
+                    year2 = DateTime.Now.Year;
                 }
             }
 
-            var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
-            var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
+            var targetDate1 = new DateTime(year1, month1, Math.Min(day1, DateTime.DaysInMonth(year1, month1)));
+            var targetDate2 = new DateTime(year2, month2, Math.Min(day2, DateTime.DaysInMonth(year2, month2)));
 
             if (targetDate1 <= _currentDate && _currentDate <= targetDate2)
             {
@@ -396,42 +396,42 @@ public partial class HuntingDateItem3Control : ContentView
             }
 
             dateLbl.Text = $"od: {value.Substring(0, 5)} {Environment.NewLine}do: {value.Substring(8, 5)}";
-            var datek1 = int.Parse(value.Substring(0, 2));
-            var datem1 = int.Parse(value.Substring(3, 2));
-            var datey1 = 0;
+            var day1 = int.Parse(value.Substring(0, 2));
+            var month1 = int.Parse(value.Substring(3, 2));
+            var year1 = 0;
 
-            var datek2 = int.Parse(value.Substring(8, 2));
-            var datem2 = int.Parse(value.Substring(11, 2));
-            var datey2 = 0;
+            var day2 = int.Parse(value.Substring(8, 2));
+            var month2 = int.Parse(value.Substring(11, 2));
+            var year2 = 0;
 
-            datey1 = DateTime.Now.Year;
-            datey2 = DateTime.Now.Year;
-            var datem = DateTime.Now.Month;
+            year1 = DateTime.Now.Year;
+            year2 = DateTime.Now.Year;
+            var monthNow = DateTime.Now.Month;
 
-            if (datem1 > datem2)
+            if (month1 > month2)
             {
-                if (datem1 >= datem && datem <= datem2)
+                if (month1 >= monthNow && monthNow <= month2)
                 {
-                    datey1 = DateTime.Now.Year - 1;
-                    datey2 = DateTime.Now.Year;
+                    year1 = DateTime.Now.Year - 1;
+                    year2 = DateTime.Now.Year;
                 }
                 else
                 {
-                    datey1 = DateTime.Now.Year;
-                    datey2 = DateTime.Now.Year + 1;
+                    year1 = DateTime.Now.Year;
+                    year2 = DateTime.Now.Year + 1;
                 }
             }
             else
             {
-                if (datem1 >= datem)
+                if (month1 >= monthNow)
                 {
-                    datey1 = DateTime.Now.Year;
-                    datey2 = DateTime.Now.Year;
+                    year1 = DateTime.Now.Year;
+                    year2 = DateTime.Now.Year;
                 }
             }
 
-            var targetDate1 = new DateTime(datey1, datem1, Math.Min(datek1, DateTime.DaysInMonth(datey1, datem1)));
-            var targetDate2 = new DateTime(datey2, datem2, Math.Min(datek2, DateTime.DaysInMonth(datey2, datem2)));
+            var targetDate1 = new DateTime(year1, month1, Math.Min(day1, DateTime.DaysInMonth(year1, month1)));
+            var targetDate2 = new DateTime(year2, month2, Math.Min(day2, DateTime.DaysInMonth(year2, month2)));
 
             if (targetDate1 <= _currentDate && _currentDate <= targetDate2)
             {
