@@ -100,14 +100,14 @@ public partial class HuntingDateItemControl : ContentView
 			int yEnd = 0;
 			yStart = DateTime.Now.Year;
 			yEnd = DateTime.Now.Year;
-			int m = DateTime.Now.Month;
+			int monthNow = DateTime.Now.Month;
 
 			// The start month is after the end month, so the season crosses the new year, for
 			// example October to February. The branch picks which year each end falls in from the
 			// current month.
 			if (mStart > mEnd)
 			{
-				if (mStart >= m && m <= mEnd)
+				if (mStart >= monthNow && monthNow <= mEnd)
 				{
 					yStart = DateTime.Now.Year - 1;
 					yEnd = DateTime.Now.Year;
@@ -121,7 +121,7 @@ public partial class HuntingDateItemControl : ContentView
 			else
 			{
 				// A season within one year keeps both dates in the current year.
-				if (mStart >= m)
+				if (mStart >= monthNow)
 				{
 					yStart = DateTime.Now.Year;
 					yEnd = DateTime.Now.Year;
