@@ -191,7 +191,7 @@ namespace GardaNor
                 FontAutoScalingEnabled = false
             };
             Grid.SetRow(loginButton, 4);
-            loginButton.Clicked += Button_Clicked;
+            loginButton.Clicked += Login_Clicked;
             formGrid.Children.Add(loginButton);
 
             appVersion = new Label

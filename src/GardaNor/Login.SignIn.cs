@@ -91,7 +91,7 @@ public partial class Login : ContentPage
 				// busy_districts true and blocks later refreshes.
 				busy_districts = false;
 
-				// An empty list keeps the picker disabled, so Button_Clicked sees SelectedIndex
+				// An empty list keeps the picker disabled, so Login_Clicked sees SelectedIndex
 				// below 0 and refuses to log in.
 				if (district.Items.Count < 1)
 				{
@@ -178,7 +178,7 @@ public partial class Login : ContentPage
         }
     }
 
-    private async void Button_Clicked(object sender, EventArgs e)
+    private async void Login_Clicked(object sender, EventArgs e)
 	{
 		int error = 0;
 		try
@@ -211,7 +211,7 @@ public partial class Login : ContentPage
 		}
 
 		// A negative SelectedIndex means no district was loaded or chosen.
-		if(error == 0 && district.SelectedIndex >= 0) await Log();
+		if(error == 0 && district.SelectedIndex >= 0) await LogIn();
 		else await DisplayAlert("Logowanie", "Proszę wybrać obwód i/lub uzupełnić wszystkie pola.", "OK");
 
 
@@ -221,7 +221,7 @@ public partial class Login : ContentPage
     /// Logs in at the club's API (method Zaloguj) with the MD5 of the password. On success the
     /// settings row, the session settings and the preferences are filled and the menu opens.
     /// </summary>
-    private async System.Threading.Tasks.Task Log()
+    private async System.Threading.Tasks.Task LogIn()
     {
         IsSpinnerVisible = true;
         try
@@ -365,7 +365,7 @@ public partial class Login : ContentPage
         }
         else if(listView.SelectedItem.ToString() == "Regulamin")
         {
-            Ti6_Clicked(sender, e);
+            Regulations_Clicked(sender, e);
         }
         else if(listView.SelectedItem.ToString() == "Odśwież obwody")
         {

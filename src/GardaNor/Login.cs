@@ -52,9 +52,9 @@ namespace GardaNor
             else
                 logo.Source = isLightMode ? "logo" : "logo_white";
         }
-        string settings = Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
-        string coordinates = Path.Combine(FileSystem.AppDataDirectory, "coordinates.db3");
-        string localization = Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
+        string settings_path = Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
+        string coordinates_path = Path.Combine(FileSystem.AppDataDirectory, "coordinates.db3");
+        string localization_path = Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
         string theme = string.Empty;
 
         string address = string.Empty;
@@ -182,7 +182,7 @@ namespace GardaNor
                     Text = "Regulamin",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti6.Clicked += Ti6_Clicked;
+                ti6.Clicked += Regulations_Clicked;
 
                 ToolbarItem ti7 = new ToolbarItem
                 {
@@ -220,9 +220,9 @@ namespace GardaNor
 
             // The second argument is sqlite-net's storeDateTimeAsTicks, so DateTime columns are
             // stored as text rather than ticks.
-            db_settings = new SQLite.SQLiteConnection(settings, false);
-            db_coordinates = new SQLite.SQLiteConnection(coordinates, false);
-            db_localization = new SQLite.SQLiteConnection(localization, false);
+            db_settings = new SQLite.SQLiteConnection(settings_path, false);
+            db_coordinates = new SQLite.SQLiteConnection(coordinates_path, false);
+            db_localization = new SQLite.SQLiteConnection(localization_path, false);
 
             // dodanie kolumny jeżeli nie istnieje
             try
@@ -520,7 +520,7 @@ namespace GardaNor
         }
         private bool _isSpinnerVisible;
 
-        private async void Ti6_Clicked(object sender, EventArgs e)
+        private async void Regulations_Clicked(object sender, EventArgs e)
         {
             await Navigation.PushAsync(new Regulations());
         }
