@@ -12,9 +12,9 @@ public partial class Konfiguracja : ContentPage
 {
 
     //Szablon pliku z ustawieniami - 2.3.2+
-    readonly String settings = Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
+    readonly String settings_path = Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
     //Szablon pliku z parametrami GPS - 2.3.2+
-    readonly String localization = Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
+    readonly String localization_path = Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
 
 
     //Baza - 2.3.2+
@@ -37,8 +37,8 @@ public partial class Konfiguracja : ContentPage
 
 		Title = "Konfiguracja"; //Nagłówek - 2.3.2+
 
-        db_settings = new SQLiteAsyncConnection(settings, false);
-        db_localization = new SQLiteAsyncConnection(localization, false);
+        db_settings = new SQLiteAsyncConnection(settings_path, false);
+        db_localization = new SQLiteAsyncConnection(localization_path, false);
 
 		edycjaWpisuSwitch.IsToggled = Elmevo.Constants.Settings.EdycjaWpisu;
 
