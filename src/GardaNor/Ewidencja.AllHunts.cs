@@ -54,27 +54,25 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                     ["nr_obw"] = selected_district
                 };
                 var response = await wb.UploadValuesTaskAsync(address, "POST", data);
-                string responseInString = string.Empty;
 
-                dynamic stuff =
+                dynamic json =
                 JObject.Parse(Encoding.UTF8.GetString(response));
 
                 int position = 0;
                 int last_position = 0;
-                if (stuff.status == "OK")
+                if (json.status == "OK")
                 {
 
                     try
                     {
-                        foreach (var item in stuff.tab)
+                        foreach (var item in json.tab)
                         {
                             try
                             {
 
                                 // tworzymy czas do porownania
-                                long miliDate = item.str_end_pol;
-                                var time = DateTime.Now;
-                                long actual_time = ConvertToUnixTime(time.ToLocalTime());
+                                long end_time = item.str_end_pol;
+                                long actual_time = ConvertToUnixTime(DateTime.Now.ToLocalTime());
 
 
                                 object login;
@@ -91,27 +89,26 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 {
                                     login = item.login.ToString();
                                 }
-                                object dziennikarz_deklaracja;
+                                object displayed_name;
 
                                 if (Elmevo.Constants.Settings.TypCzlonka == "Org.kontr.")
                                 {
                                     object nr_odst1 = item.nr_odst;
-                                    dziennikarz_deklaracja = (nr_odst1 == null ? null : nr_odst1.ToString());
+                                    displayed_name = (nr_odst1 == null ? null : nr_odst1.ToString());
                                 }
                                 else
                                 {
 
                                     // Other members see "name / nr_odst"; a missing nr_odst leaves
                                     // the text ending in " / ".
-                                    object nr_odst1 = (item.imie_nazwisko.ToString() + " / " + (item.nr_odst == null ? null : ((object)item.nr_odst).ToString()));
-                                    dziennikarz_deklaracja = nr_odst1;
+                                    displayed_name = (item.imie_nazwisko.ToString() + " / " + (item.nr_odst == null ? null : ((object)item.nr_odst).ToString()));
                                 }
 
 
                                 EwidencjaModel model = new EwidencjaModel
                                 {
                                     Login = (string)login,
-                                    Name = (string)dziennikarz_deklaracja,
+                                    Name = (string)displayed_name,
 
                                     Place = item.nazwa_low.ToString(),
                                     Place2 = item.nazwa_low_miejsce.ToString(),
@@ -163,7 +160,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 // An entry whose end time (str_end_pol, compared with the current
                                 // Unix time) is still ahead and which is not cancelled gets the
                                 // highlight colour, overriding the alternating colour.
-                                if (miliDate > actual_time && item.anulowano != "T")
+                                if (end_time > actual_time && item.anulowano != "T")
                                 {
                                     model.RowColor = Microsoft.Maui.Graphics.Color.FromArgb("#F0B2BE");
                                 }
@@ -173,11 +170,10 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 {
                                     long end = item.str_end_pol;
 
-                                    DateTime now = DateTime.Now;
                                     // The icon check shifts the current time back by time_change
                                     // before comparing, so it can differ from the highlight check
                                     // above by that offset.
-                                    var actual_time2 = ConvertToUnixTime(now.ToLocalTime()) - time_change;
+                                    var actual_time2 = ConvertToUnixTime(DateTime.Now.ToLocalTime()) - time_change;
                                     if (end > actual_time2 && item.anulowano != "T")
                                     {
                                         model.ShowIcon = true;

@@ -41,13 +41,13 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                 var response = await wb.UploadValuesTaskAsync(address, "POST", data);
                 // The reply is read as UTF-8 JSON. Fields are read dynamically, so a missing field
                 // throws only when it is read.
-                dynamic test = JObject.Parse(Encoding.UTF8.GetString(response));
+                dynamic json = JObject.Parse(Encoding.UTF8.GetString(response));
 
-                if (test["status"] == "OK")
+                if (json["status"] == "OK")
                 {
                     try
                     {
-                        foreach (var t in test["tab"])
+                        foreach (var t in json["tab"])
                         {
                             try
                             {

@@ -22,7 +22,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 		if (Elmevo.Constants.Settings.TypCzlonka == "Org.kontr.")
 			return;
         var itm = e.Item as EwidencjaModel;
-		string ex = string.Empty;
+		string dewizowe = string.Empty;
 		long str_end_pol = 0;
 		string anulowano = string.Empty;
 		string edycjaWpisu = string.Empty;
@@ -54,7 +54,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 						}
 
 						gatunek.Text = sb.ToString();
-						ex = data.tab[0].dewizowe;
+						dewizowe = data.tab[0].dewizowe;
 					}
 					catch
 					{
@@ -72,10 +72,10 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
 				if (data2.status == "OK")
 				{
-					// These values replace any from the first call. ex is overwritten by the
+					// These values replace any from the first call. dewizowe is overwritten by the
 					// second response whenever it succeeds.
 					edycjaWpisu = data2.tab[0].EdycjaWpisu;
-					ex = data2.tab[0].dewizowe;
+					dewizowe = data2.tab[0].dewizowe;
 					phone = data2.tab[0].telefon;
 					str_end_pol = data2.tab[0].str_end_pol;
 					anulowano = data2.tab[0].anulowano;
@@ -84,7 +84,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
 				// Call and text buttons are enabled only when a phone number is known. Otherwise
 				// they are greyed out with the alternate icons.
-				if(string.IsNullOrEmpty(phone).Equals(true))
+				if(string.IsNullOrEmpty(phone))
 				{
 					call.IsEnabled = false;
                     sms.IsEnabled = false;
@@ -156,7 +156,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 		else
 			edit.Animals = "Tak";
 
-		if (ex == string.Empty)
+		if (dewizowe == string.Empty)
 			edit.Exhunting = "False";
 		else
 			edit.Exhunting = "True";

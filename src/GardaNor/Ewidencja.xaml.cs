@@ -135,7 +135,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
             // and says so.
             if (theme.Equals("light"))
             {
-                ResourceDictionary dictionary = new ResourceDictionary
+                Resources = new ResourceDictionary
                 {
                     { "backgroundColor", Color.FromArgb("#ffffff") },
                     { "textColor", Color.FromArgb("#000000") },
@@ -143,11 +143,10 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                     { "placeholder", Microsoft.Maui.Graphics.Colors.LightGray },
                     { "fontSize", double.Parse(App.EwidencjaFontSize) }
                 };
-                Resources = dictionary;
             }
             else
             {
-                ResourceDictionary dictionary_dark = new ResourceDictionary
+                Resources = new ResourceDictionary
                 {
                     { "backgroundColor", Color.FromArgb("#414040") },
                     { "textColor", Color.FromArgb("#ffffff") },
@@ -155,7 +154,6 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                     { "placeholder", Color.FromArgb("#696a69") },
                     { "fontSize", double.Parse(App.EwidencjaFontSize) }
                 };
-                Resources = dictionary_dark;
             }
 
             if (theme.Equals("light"))
