@@ -22,12 +22,12 @@ public partial class Konfiguracja : ContentPage
     readonly SQLiteAsyncConnection db_localization;
 
     string address;//Adres serwera - 2.3.2+
-    String type_tmp = "";//Typ pracy - 2.3.2+
+    String saved_type = "";//Typ pracy - 2.3.2+
     string userId;
-    String interval_tmp = "";
-    String you_tmp = "";
-    String line_tmp = "";
-    String group_tmp = "";
+    String saved_interval = "";
+    String saved_you = "";
+    String saved_line = "";
+    String saved_group = "";
 
     private string accidentDetectionPhoneNumber = string.Empty;
 
@@ -79,11 +79,11 @@ public partial class Konfiguracja : ContentPage
         foreach (var q_settings_a in await q_settings.ToListAsync())//2.3.2+
         {
             userId = q_settings_a.LOGIN;
-            type_tmp = q_settings_a.CONFIGURATION_TYPE;//2.3.2+
-            interval_tmp = q_settings_a.CONFIGURATION_INTERVAL;//2.3.2+
-            you_tmp = q_settings_a.CONFIGURATION_YOU;//2.3.2+
-            line_tmp = q_settings_a.CONFIGURATION_LINE;//2.3.2+
-            group_tmp = q_settings_a.CONFIGURATION_GROUP;//2.3.2+
+            saved_type = q_settings_a.CONFIGURATION_TYPE;//2.3.2+
+            saved_interval = q_settings_a.CONFIGURATION_INTERVAL;//2.3.2+
+            saved_you = q_settings_a.CONFIGURATION_YOU;//2.3.2+
+            saved_line = q_settings_a.CONFIGURATION_LINE;//2.3.2+
+            saved_group = q_settings_a.CONFIGURATION_GROUP;//2.3.2+
         }
 	
         //Wczytuje zasoby - 2.3.2+
@@ -97,12 +97,12 @@ public partial class Konfiguracja : ContentPage
         interval.Items.Add("20 m (domyślnie)");
         interval.Items.Add("30 m");
 	
-        type.SelectedItem = type_tmp;
-        interval.SelectedItem = interval_tmp;
+        type.SelectedItem = saved_type;
+        interval.SelectedItem = saved_interval;
         // The settings table stores switches as "T" for on and "N" for off.
-        you.IsToggled = you_tmp == "T";
-        line.IsToggled = line_tmp == "T";
-        group_name.Text = group_tmp;
+        you.IsToggled = saved_you == "T";
+        line.IsToggled = saved_line == "T";
+        group_name.Text = saved_group;
         
         // Preferences store "tak" or "nie". A missing key reads as an empty string, so the switch
         // starts off.
@@ -185,7 +185,7 @@ public partial class Konfiguracja : ContentPage
                 // DISTANCE keeps the first two characters of the interval label, for example "15
                 // m" gives "15" and "20 m (domyślnie)" gives "20". Every label therefore has to
                 // start with a two-digit number. With no label selected the stored distance stays.
-                Elmevo.db.Localization tmp = new Localization
+                Elmevo.db.Localization localization = new Localization
                 {
                     DISTANCE = interval.SelectedIndex < 0 ? t.DISTANCE : interval.Items[interval.SelectedIndex].Substring(0, 2),
                     ID = "1",
@@ -195,16 +195,16 @@ public partial class Konfiguracja : ContentPage
                     ROUTE_SHARE = t.ROUTE_SHARE
                 };
 
-                if (you.IsToggled.ToString().Equals("True"))
+                if (you.IsToggled)
                 {
-                    tmp.POSITION = "T";
+                    localization.POSITION = "T";
                 }
                 else
                 {
-                    tmp.POSITION = "N";
+                    localization.POSITION = "N";
                 }                            
 
-                await db_localization.UpdateAsync(tmp);
+                await db_localization.UpdateAsync(localization);
             }
         }
 
@@ -215,7 +215,7 @@ public partial class Konfiguracja : ContentPage
             {
                 // Every column is copied from the stored row because UpdateAsync writes all
                 // columns by primary key. Only the configuration fields below change.
-                Elmevo.db.Settings tmp = new Settings
+                Elmevo.db.Settings settings = new Settings
                 {
                     ID = "1",
                     ADDRESS = q.ADDRESS,
@@ -248,27 +248,27 @@ public partial class Konfiguracja : ContentPage
                 {
                     // An empty picker has SelectedIndex -1, so indexing throws and the value
                     // already stored is kept.
-                    tmp.CONFIGURATION_INTERVAL = interval.Items[interval.SelectedIndex];
+                    settings.CONFIGURATION_INTERVAL = interval.Items[interval.SelectedIndex];
                 }
                 catch
                 {
-                    tmp.CONFIGURATION_INTERVAL = q.CONFIGURATION_INTERVAL;
+                    settings.CONFIGURATION_INTERVAL = q.CONFIGURATION_INTERVAL;
                 }
 
                 try
                 {
-                    tmp.CONFIGURATION_TYPE = type.Items[type.SelectedIndex];
+                    settings.CONFIGURATION_TYPE = type.Items[type.SelectedIndex];
                 }
                 catch
                 {
-                    tmp.CONFIGURATION_TYPE = q.CONFIGURATION_TYPE;
+                    settings.CONFIGURATION_TYPE = q.CONFIGURATION_TYPE;
                 }                
 
-                tmp.CONFIGURATION_LINE = line.IsToggled.ToString().Equals("True") ? "T" : "N";
+                settings.CONFIGURATION_LINE = line.IsToggled ? "T" : "N";
 
-                tmp.CONFIGURATION_YOU = you.IsToggled.ToString().Equals("True") ? "T" : "N";
+                settings.CONFIGURATION_YOU = you.IsToggled ? "T" : "N";
 
-                await db_settings.UpdateAsync(tmp);
+                await db_settings.UpdateAsync(settings);
 
                 await DisplayAlert("Konfiguracja", "Ustawienia zapisane.", "OK");
 
