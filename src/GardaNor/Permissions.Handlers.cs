@@ -43,8 +43,7 @@ public partial class Permissions : ContentPage
 
 	private async void Decline_Clicked(object sender, EventArgs e)
 	{
-		string value = null;
-        Preferences.Default.Set("name1", value);
+        Preferences.Default.Set<string>("name1", null);
         await Navigation.PopAsync();
     }
 }

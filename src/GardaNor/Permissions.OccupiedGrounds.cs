@@ -25,8 +25,7 @@ namespace GardaNor
                 try
                 {
                     var response = await wb.UploadValuesTaskAsync(address, "POST", parameters);
-                    string responseString = string.Empty;
-                    responseString = Encoding.UTF8.GetString(response);                   
+                    string responseString = Encoding.UTF8.GetString(response);                   
                     try
                     {
                         dynamic json = Newtonsoft.Json.Linq.JObject.Parse(responseString);
@@ -37,7 +36,7 @@ namespace GardaNor
                             {
                                 // This branch matches on the ground name only; the else branch
                                 // below also requires the sub-location name2 to match.
-                                if (showFull == false || (showFull == true && Elmevo.Constants.Settings.InformujOZajetymLowisku == "1"))
+                                if (!showFull || (showFull && Elmevo.Constants.Settings.InformujOZajetymLowisku == "1"))
                                 {
                                     if (item.nazwa_low == name1 && item.anulowano != "T")
                                     {

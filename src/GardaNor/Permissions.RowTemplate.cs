@@ -8,7 +8,7 @@ namespace GardaNor;
 
 public partial class Permissions : ContentPage, INotifyPropertyChanged
 {
-	private sealed partial class lt
+	private sealed partial class RowTemplate
 	{
 		internal object LoadDataTemplate()
 		{

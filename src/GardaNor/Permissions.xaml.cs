@@ -27,7 +27,7 @@ public partial class Permissions : ContentPage, INotifyPropertyChanged
 	public Permissions(bool showPerm)
 	{
 		InitializeComponent();
-		dataGrid.ItemTemplate = new DataTemplate(new lt().LoadDataTemplate);
+		dataGrid.ItemTemplate = new DataTemplate(new RowTemplate().LoadDataTemplate);
 		showFull = showPerm;
 		NavigationPage.SetHasBackButton(this, false);
 		BindingContext = _vm = new PermissionViewModel();
