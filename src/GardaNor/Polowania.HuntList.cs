@@ -51,7 +51,7 @@ public partial class Polowania : ContentPage
                 }
                 else
                 {
-                    foreach (var data2 in resultObject["tab"])
+                    foreach (var row in resultObject["tab"])
                     {
                         lp++;
                         
@@ -61,43 +61,42 @@ public partial class Polowania : ContentPage
                         // not advanced, so the colour pattern carries on without a gap.
                         try
                         {
-                            var tmp = new Elmevo.ViewModel.PolowaniaModel()
+                            var model = new Elmevo.ViewModel.PolowaniaModel()
                             {
                                 Lp = lp.ToString(),
-                                Data = data2["data_polowania"].ToString(),
-                                Data2 = "Data: " + data2["data_polowania"].ToString(),
-                                Gatunki = data2["gatunki"].ToString(),
-                                Gatunki2 = "Polujemy na: \n" + data2["gatunki"].ToString(),
-                                Miejsce = data2["miejsce_polowania"].ToString(),
-                                Miejsce2 = "Miejsce polowania: \n" + data2["miejsce_polowania"].ToString(),
-                                Prowadzacy = data2["prowadzacy"].ToString() + "\n" + data2["organizator"].ToString(),
-                                Uwagi = data2["uwagi"].ToString(),
-                                ID = data2["id_polowaniazbiorowego"].ToString(),
-                                IloscOsob = data2["iloscosob"],
-                                MaxIloscOsob = data2["maxiloscosob"],
-                                IloscOsobDisplayed = string.Format("Ilość osób: {0}/{1} (zgł/max)", data2["iloscosob"], data2["maxiloscosob"]),
-                                UwagiDisplayed = (!string.IsNullOrEmpty(data2["uwagi"].ToString()) ? string.Format("Uwagi: {0}", data2["uwagi"]) : string.Empty),
+                                Data = row["data_polowania"].ToString(),
+                                Data2 = "Data: " + row["data_polowania"].ToString(),
+                                Gatunki = row["gatunki"].ToString(),
+                                Gatunki2 = "Polujemy na: \n" + row["gatunki"].ToString(),
+                                Miejsce = row["miejsce_polowania"].ToString(),
+                                Miejsce2 = "Miejsce polowania: \n" + row["miejsce_polowania"].ToString(),
+                                Prowadzacy = row["prowadzacy"].ToString() + "\n" + row["organizator"].ToString(),
+                                Uwagi = row["uwagi"].ToString(),
+                                ID = row["id_polowaniazbiorowego"].ToString(),
+                                IloscOsob = row["iloscosob"],
+                                MaxIloscOsob = row["maxiloscosob"],
+                                IloscOsobDisplayed = string.Format("Ilość osób: {0}/{1} (zgł/max)", row["iloscosob"], row["maxiloscosob"]),
+                                UwagiDisplayed = (!string.IsNullOrEmpty(row["uwagi"].ToString()) ? string.Format("Uwagi: {0}", row["uwagi"]) : string.Empty),
                             };
 
 
-                            var temp = tmp;
                             // Rows alternate dark and light, starting dark. With position 0 and
                             // last_position 0, row 0 gets the dark colour. Row 1 matches
                             // last_position + 1, so it gets the light colour and last_position
                             // becomes 2. Row 2 is dark, and row 3 is light again.
                             if (position == last_position + 1)
                             {
-                                temp.RowColor = Microsoft.Maui.Graphics.Color.FromArgb("#EDF7F2");
+                                model.RowColor = Microsoft.Maui.Graphics.Color.FromArgb("#EDF7F2");
                                 last_position = position + 1;
                             }
                             else
                             {
-                                temp.RowColor = Microsoft.Maui.Graphics.Color.FromArgb("#D3E8D9");
+                                model.RowColor = Microsoft.Maui.Graphics.Color.FromArgb("#D3E8D9");
                             }
 
-                            temp.HuntingIcon = SetHuntingIcon(temp);
+                            model.HuntingIcon = SetHuntingIcon(model);
 
-                            polowania.Add(temp);
+                            polowania.Add(model);
                             position++;
                         }
                         catch (Exception ex)

@@ -93,8 +93,7 @@ public partial class Polowania : ContentPage
 
                 var response = await wb.UploadValuesTaskAsync(address, "POST", data);
 
-                string responseInString = string.Empty;
-                responseInString = Encoding.UTF8.GetString(response);
+                string responseInString = Encoding.UTF8.GetString(response);
 
                 dynamic json = Newtonsoft.Json.Linq.JObject.Parse(responseInString);
 

@@ -45,8 +45,8 @@ public partial class Polowania : ContentPage {
 			    // not "OK" changes nothing and shows no message.
 			    var response = await wb.UploadValuesTaskAsync(address, "POST", data);
     		
-                dynamic x = JObject.Parse(System.Text.Encoding.UTF8.GetString(response));
-                        if (x.status == "OK")
+                dynamic json = JObject.Parse(System.Text.Encoding.UTF8.GetString(response));
+                        if (json.status == "OK")
                         {
                             // The list is reloaded before the dialogs close, so the user sees
                             // updated entries once the overlay disappears.
@@ -80,7 +80,7 @@ public partial class Polowania : ContentPage {
             // message.
             if (gosc.Text.Length > 4)
             {
-                int tak=0;
+                int failed=0;
                 // The inner catch keeps request failures apart from the outer catch, so a network
                 // error shows the API alert rather than the name-required message.
                 try
@@ -111,8 +111,8 @@ public partial class Polowania : ContentPage {
 
                         var response = await wb.UploadValuesTaskAsync(address, "POST", data);
 
-                        dynamic x = JObject.Parse(System.Text.Encoding.UTF8.GetString(response));
-                        if (x.status == "OK")
+                        dynamic json = JObject.Parse(System.Text.Encoding.UTF8.GetString(response));
+                        if (json.status == "OK")
                         {
                             await GetAsync();
                             overlay.IsVisible = false;
@@ -126,10 +126,10 @@ public partial class Polowania : ContentPage {
                 catch
                 {
                     // The alert is shown after the catch block by way of this flag.
-                    tak = 1;
+                    failed = 1;
                     Loading_Layout.IsVisible = false;
                 }
-                if (tak == 1)
+                if (failed == 1)
                     await DisplayAlert("Plan polowań zbiorowych", "Brak dostępu do API", "OK");
             }
             else
