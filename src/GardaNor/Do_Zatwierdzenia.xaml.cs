@@ -45,8 +45,7 @@ namespace GardaNor
 
             // Only the settings row with ID "1" supplies the login and theme; with no such row
             // both stay empty and the dark colours are used.
-            List<Settings> settings = App.Database.Table<Settings>().ToList();
-            foreach (var itm in settings)
+            foreach (var itm in App.Database.Table<Settings>().ToList())
             {
                 if (itm.ID == "1")
                 {
@@ -110,8 +109,7 @@ namespace GardaNor
                 try
                 {
                     var response = await wb.UploadValuesTaskAsync(address, "POST", data);
-                    string result = string.Empty;
-                    result = System.Text.Encoding.UTF8.GetString(response);
+                    string result = System.Text.Encoding.UTF8.GetString(response);
 
                     dynamic jsonData = Newtonsoft.Json.Linq.JObject.Parse(result);
                     // An empty tab sends the user back to the menu, yet the method carries on and

@@ -46,8 +46,7 @@ public partial class Komunikaty : ContentPage
             };
         }
 
-        var settings = App.Database.Table<Settings>().ToList();
-        foreach (Settings s in settings)
+        foreach (Settings s in App.Database.Table<Settings>().ToList())
         {
             if (s.ID == "1")
             {
@@ -162,7 +161,7 @@ public partial class Komunikaty : ContentPage
                         // With a null accept button and "OK" as cancel, tapping OK returns false,
                         // so the page closes once the alert is dismissed.
                         var ans = await DisplayAlert("Komunikaty", "Brak Wiadomości.", null, "OK");
-                        if ((ans.ToString()) == "False")
+                        if (!ans)
 						{
                             await Navigation.PopAsync();
                         }
@@ -176,7 +175,7 @@ public partial class Komunikaty : ContentPage
 			catch
 			{
 				var ans = await DisplayAlert("Komunikaty", "Brak Wiadomości.", null, "OK");
-                if ((ans.ToString()) == "False")
+                if (!ans)
 				{
 					await Navigation.PopAsync();
 				}

@@ -34,7 +34,7 @@ public partial class Plan : ContentPage
             var answer = await DisplayAlert("Plan", "Brak planu.", null, "OK");
             // With a null accept button, DisplayAlert returns false when its only button, OK, is
             // tapped. Dismissing the alert therefore leads back out of the page.
-            if (answer.ToString() == "False")
+            if (!answer)
             {
                 await Navigation.PopAsync();
             }
