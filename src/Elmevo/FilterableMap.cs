@@ -41,7 +41,7 @@ public abstract class FilterableMap : ContentPage
         }
 
         MapFilters mapFilters = new MapFilters(currentStates);
-        mapFilters.filterNamesChangedEventHandler += OnFilterNamesChangedEvent;
+        mapFilters.FilterNamesChanged += OnFilterNamesChangedEvent;
         await popupNavigation.PushAsync(mapFilters);
     }
 

@@ -25,7 +25,7 @@ namespace GardaNor
                 entries = value;
             }
         }
-        public event EventHandler<FilterNamesChangedEventArgs> filterNamesChangedEventHandler;
+        public event EventHandler<FilterNamesChangedEventArgs> FilterNamesChanged;
 
         public MapFilters(Dictionary<string, bool> filterNames)
         {
@@ -59,7 +59,7 @@ namespace GardaNor
 
             // The caller gets a new dictionary, and it is raised before the pop so handlers run
             // while the dialog is still open.
-            filterNamesChangedEventHandler?.Invoke(this, new FilterNamesChangedEventArgs { Entries = filterNames });
+            FilterNamesChanged?.Invoke(this, new FilterNamesChangedEventArgs { Entries = filterNames });
 
             await popupNavigation.PopAsync();
         }
