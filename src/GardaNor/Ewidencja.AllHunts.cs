@@ -128,20 +128,20 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 // Parse failures here throw into the per-entry catch, which shows
                                 // an alert and skips the entry; the parsed start values are not
                                 // stored.
-                                TimeSpan dodatek = TimeSpan.Parse(item.godz_start.ToString());
+                                TimeSpan hour_start = TimeSpan.Parse(item.godz_start.ToString());
                                 DateTime.ParseExact(item.start_pol.ToString(), "yyyy-MM-dd", CultureInfo.InvariantCulture);
 
-                                TimeSpan dodatek2 = TimeSpan.Parse(item.godz_end.ToString());
+                                TimeSpan hour_end = TimeSpan.Parse(item.godz_end.ToString());
                                 DateTime date_end = DateTime.ParseExact(item.end_pol.ToString(), "yyyy-MM-dd", CultureInfo.InvariantCulture);
 
 
                                 model.Date_End = date_end;
-                                model.Hour_End = dodatek2;
+                                model.Hour_End = hour_end;
                                 // DateTime is immutable and Add returns a new value, so these
                                 // calls leave date_end unchanged; Date_End holds the date only,
                                 // with the hour kept separately in Hour_End.
-                                date_end.Add(dodatek2);
-                                date_end.Add(dodatek2);
+                                date_end.Add(hour_end);
+                                date_end.Add(hour_end);
                                 // kazdy  drugi rekord
                                 if (position == (last_position + 1))
                                 {

@@ -84,19 +84,19 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
                                 // The full server time strings are parsed here. Dates must be
                                 // exactly yyyy-MM-dd, read with the invariant culture.
-                                TimeSpan val_start = TimeSpan.Parse(t.godz_start.ToString());
-                                DateTime result_start = DateTime.ParseExact(t.start_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                                TimeSpan hour_start = TimeSpan.Parse(t.godz_start.ToString());
+                                DateTime date_start = DateTime.ParseExact(t.start_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 
-                                TimeSpan val = TimeSpan.Parse(t.godz_end.ToString());
-                                DateTime result = DateTime.ParseExact(t.end_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                                TimeSpan hour_end = TimeSpan.Parse(t.godz_end.ToString());
+                                DateTime date_end = DateTime.ParseExact(t.end_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 
-                                ewidencja_aktual.Date_End = result;
-                                ewidencja_aktual.Hour_End = val;
+                                ewidencja_aktual.Date_End = date_end;
+                                ewidencja_aktual.Hour_End = hour_end;
 
-                                result.Add(val);
-                                result.Add(val);
-                                ewidencja_aktual.Date_End = result;
-                                ewidencja_aktual.Hour_End = val;
+                                date_end.Add(hour_end);
+                                date_end.Add(hour_end);
+                                ewidencja_aktual.Date_End = date_end;
+                                ewidencja_aktual.Hour_End = hour_end;
 
                                 ewidencja_aktual.RowColor = Color.FromArgb("#F0B2BE");
 
