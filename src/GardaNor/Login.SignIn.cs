@@ -47,8 +47,7 @@ public partial class Login : ContentPage
                 }
                 var uri = new Uri(combinedUrl);
                 var response = await wb.UploadValuesTaskAsync(uri, "POST", data);
-                string responseInString = string.Empty;
-                responseInString = Encoding.UTF8.GetString(response);
+                string responseInString = Encoding.UTF8.GetString(response);
 
 
                 dynamic api_obj = JObject.Parse(responseInString);
