@@ -68,14 +68,14 @@ public partial class App : Application
         // throws unless the stored text is "true" or "false", in any case.
         ShouldShowHuntingGroundNumber = Microsoft.Maui.Storage.Preferences.ContainsKey("WyswietlNumeryLowisk") ? bool.Parse(Microsoft.Maui.Storage.Preferences.Get("WyswietlNumeryLowisk", string.Empty).ToString()) : true;
         EwidencjaFontSize = Microsoft.Maui.Storage.Preferences.ContainsKey("EwidencjaFontSize") ? Microsoft.Maui.Storage.Preferences.Get("EwidencjaFontSize", string.Empty).ToString() : "12";
-        HuntingGroundNumberColor = Microsoft.Maui.Storage.Preferences.ContainsKey("KolorWyswietlaniaNumerowLowisk") ? SetHuntingGroundColor(Microsoft.Maui.Storage.Preferences.Get("KolorWyswietlaniaNumerowLowisk", string.Empty).ToString()) : Colors.Yellow;
+        HuntingGroundNumberColor = Microsoft.Maui.Storage.Preferences.ContainsKey("KolorWyswietlaniaNumerowLowisk") ? HuntingGroundColorFromName(Microsoft.Maui.Storage.Preferences.Get("KolorWyswietlaniaNumerowLowisk", string.Empty).ToString()) : Colors.Yellow;
     }
 
     /// <summary>
     /// Maps Polish colour names. An unknown name falls back to yellow, the same as a missing
     /// preference.
     /// </summary>
-    static Color SetHuntingGroundColor(string colorName)
+    static Color HuntingGroundColorFromName(string colorName)
     {
         return colorName switch
         {

@@ -112,15 +112,15 @@ public partial class Konfiguracja : ContentPage
 		urodziny.IsToggled = Preferences.Default.Get("urodziny", string.Empty) == "tak";
         
         ShowHuntingGroundNumberSwitch.IsToggled = App.ShouldShowHuntingGroundNumber;
-        HuntingGroundNumberColorPicker.SelectedItem = SetPickerValue();
-        FontSizePicker.SelectedItem = SetFontSizeValue();
+        HuntingGroundNumberColorPicker.SelectedItem = HuntingGroundNumberColorLabel();
+        FontSizePicker.SelectedItem = FontSizeLabel();
     }
 
     /// <summary>
     /// Maps the stored size back to its picker label. Any value other than 11, 14 or 18 leaves the
     /// picker empty.
     /// </summary>
-    private string SetFontSizeValue()
+    private string FontSizeLabel()
 	{
 		switch (App.EwidencjaFontSize)
 		{
@@ -139,7 +139,7 @@ public partial class Konfiguracja : ContentPage
     /// Only these five exact colours map to a label. Any other colour leaves the picker without a
     /// selection.
     /// </summary>
-    private static string SetPickerValue()
+    private static string HuntingGroundNumberColorLabel()
     {
         if (App.HuntingGroundNumberColor == Colors.Red)
         {
@@ -302,7 +302,7 @@ public partial class Konfiguracja : ContentPage
 
         // This write comes last, so EwidencjaFontSize holds the mapped size ("11", "14" or "18")
         // when App.SetProperties reads the preferences.
-        Preferences.Default.Set("EwidencjaFontSize", SetFontSize());
+        Preferences.Default.Set("EwidencjaFontSize", SelectedFontSize());
 
         // This runs after every preference is written, so the app picks up the new values.
         App.SetProperties();
@@ -427,7 +427,7 @@ public partial class Konfiguracja : ContentPage
     /// <summary>
     /// An unrecognised or unselected size falls back to "14", the medium size.
     /// </summary>
-    private string SetFontSize()
+    private string SelectedFontSize()
     {
 	    var selectedValue = FontSizePicker.SelectedItem.ToString();
 	    switch (selectedValue)
