@@ -124,14 +124,14 @@ namespace GardaNor
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
 
-                ToolbarItem ti1 = new ToolbarItem
+                ToolbarItem moreItem = new ToolbarItem
                 {
                     IconImageSource = "more.png",
                     Text = "more"
                 };
-                ti1.Clicked += More_Clicked;
+                moreItem.Clicked += More_Clicked;
 
-                ToolbarItems.Add(ti1);
+                ToolbarItems.Add(moreItem);
 
                 List<string> more_items = new List<string>();
 
@@ -148,70 +148,70 @@ namespace GardaNor
             }
             else if (DeviceInfo.Platform == DevicePlatform.Android)
             {
-                ToolbarItem ti2 = new ToolbarItem
+                ToolbarItem lightThemeItem = new ToolbarItem
                 {
                     Text = "Jasna kompozycja",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti2.Clicked += Light_Theme_Clicked;
+                lightThemeItem.Clicked += Light_Theme_Clicked;
 
-                ToolbarItem ti3 = new ToolbarItem
+                ToolbarItem darkThemeItem = new ToolbarItem
                 {
                     Text = "Ciemna kompozycja",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti3.Clicked += Dark_Theme_Clicked;
+                darkThemeItem.Clicked += Dark_Theme_Clicked;
 
-                ToolbarItem ti4 = new ToolbarItem
+                ToolbarItem identItem = new ToolbarItem
                 {
                     Text = "Zmień identyfikator",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti4.Clicked += Ident_Clicked;
+                identItem.Clicked += Ident_Clicked;
 
-                ToolbarItem ti5 = new ToolbarItem
+                ToolbarItem refreshItem = new ToolbarItem
                 {
                     Text = "Odśwież obwody",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti5.Clicked += Refresh_Clicked;
+                refreshItem.Clicked += Refresh_Clicked;
 
 
-                ToolbarItem ti6 = new ToolbarItem
+                ToolbarItem regulationsItem = new ToolbarItem
                 {
                     Text = "Regulamin",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti6.Clicked += Regulations_Clicked;
+                regulationsItem.Clicked += Regulations_Clicked;
 
-                ToolbarItem ti7 = new ToolbarItem
+                ToolbarItem offlineItem = new ToolbarItem
                 {
                     Text = "Tryb offline",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti7.Clicked += Offline_Clicked;
+                offlineItem.Clicked += Offline_Clicked;
 
-                ToolbarItem ti8 = new ToolbarItem
+                ToolbarItem aboutItem = new ToolbarItem
                 {
                     Text = "O programie...",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti8.Clicked += About_Clicked;
+                aboutItem.Clicked += About_Clicked;
 
-                ToolbarItem ti9 = new ToolbarItem
+                ToolbarItem blankItem = new ToolbarItem
                 {
                     Text = "",
                     Order = ToolbarItemOrder.Secondary,
                 };
 
-                ToolbarItems.Add(ti2);
-                ToolbarItems.Add(ti3);
-                ToolbarItems.Add(ti4);
-                ToolbarItems.Add(ti5);
-                ToolbarItems.Add(ti6);
-                ToolbarItems.Add(ti7);
-                ToolbarItems.Add(ti8);
-                ToolbarItems.Add(ti9);
+                ToolbarItems.Add(lightThemeItem);
+                ToolbarItems.Add(darkThemeItem);
+                ToolbarItems.Add(identItem);
+                ToolbarItems.Add(refreshItem);
+                ToolbarItems.Add(regulationsItem);
+                ToolbarItems.Add(offlineItem);
+                ToolbarItems.Add(aboutItem);
+                ToolbarItems.Add(blankItem);
             }
 
             identCollection = new ObservableCollection<Identyfikator>();
