@@ -22,7 +22,7 @@ public partial class Login : ContentPage
 	/// Reloads the district picker from the club's API. busy_districts stays true until the finally
 	/// block, so Refresh_Clicked never starts a second load while one is running.
 	/// </summary>
-	private async System.Threading.Tasks.Task Districts()
+	private async System.Threading.Tasks.Task LoadDistricts()
 	{
 		busy_districts = true;
 		// The identifier the picker is loaded for: leaving the identifier box unchanged does not reload it.
@@ -162,7 +162,7 @@ public partial class Login : ContentPage
         }
         else
         {
-            // The identifier is always used as a path segment here, unlike Districts and
+            // The identifier is always used as a path segment here, unlike LoadDistricts and
             // Offline_Clicked, which send "demo" and empty to the root endpoint.
             bool isPassChange = await App.ApiService.LostPass(imie.Text?.Trim(), nazwisko.Text?.Trim(), email.Text?.Trim(), Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?");
 
@@ -403,7 +403,7 @@ public partial class Login : ContentPage
         // The district picker is reloaded for an identifier just typed or chosen.
         if (busy_districts.Equals(false) && strttolower.Text != districts_ident)
         {
-            await Districts();
+            await LoadDistricts();
         }
     }
 }

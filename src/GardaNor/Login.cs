@@ -652,7 +652,7 @@ namespace GardaNor
             // unless it was already loaded for it.
             if (busy_districts.Equals(false) && strttolower.Text != districts_ident)
             {
-                await Districts();
+                await LoadDistricts();
             }
         }
 
@@ -707,7 +707,7 @@ namespace GardaNor
             // The district picker is reloaded for the identifier now shown.
             if (busy_districts.Equals(false))
             {
-                await Districts();
+                await LoadDistricts();
             }
         }
 
@@ -719,7 +719,7 @@ namespace GardaNor
             listView2.IsVisible = false;
             if (busy_districts.Equals(false))
             {
-                await Districts();
+                await LoadDistricts();
             }
         }
 
