@@ -22,7 +22,7 @@ public partial class Ewidencja
         Navigation.PushAsync(new Wpis_Mapy());
     }
 
-    private void District_SelectedIndexChangedAsync(object sender, EventArgs e)
+    private void District_SelectedIndexChanged(object sender, EventArgs e)
     {
         selected_district = district.SelectedItem.ToString();
         Hunts_SelectedIndexChangedAsync(sender, e);

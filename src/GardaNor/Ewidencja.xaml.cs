@@ -121,7 +121,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
         // Handlers come off before the pickers are cleared and refilled, so that clearing and the
         // selections set in code below don't fire them. Removing them first also keeps repeated
         // appearances from adding them twice.
-        district.SelectedIndexChanged -= District_SelectedIndexChangedAsync;
+        district.SelectedIndexChanged -= District_SelectedIndexChanged;
         hunts.SelectedIndexChanged -= Hunts_SelectedIndexChangedAsync;
 
         district.Items.Clear();
@@ -222,7 +222,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
             // Reattached only after the selections above are set, so that filling the pickers does
             // not trigger a reload.
-            district.SelectedIndexChanged += District_SelectedIndexChangedAsync;
+            district.SelectedIndexChanged += District_SelectedIndexChanged;
             hunts.SelectedIndexChanged += Hunts_SelectedIndexChangedAsync;
 
             // "Wszystkie" loads all hunts. Any other entry loads only current ones.
@@ -233,7 +233,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
         }
         catch
         {
-            district.SelectedIndexChanged += District_SelectedIndexChangedAsync;
+            district.SelectedIndexChanged += District_SelectedIndexChanged;
             hunts.SelectedIndexChanged += Hunts_SelectedIndexChangedAsync;
             await DisplayAlert("Błąd", "Niepowodzenie autoryzacji lub błąd API", "OK");
         }
