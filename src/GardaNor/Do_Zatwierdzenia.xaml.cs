@@ -150,18 +150,18 @@ namespace GardaNor
 
                                 // nr and i both rise only for kept notices, so the picker title
                                 // number and No stay in step with the list.
-                                Elmevo.db.Komunikaty k = new Elmevo.db.Komunikaty();
-                                k.TYTUL = "Komunikat nr. " + nr.ToString();
-                                k.DATA_DO = itm.data_do;
-                                k.ID_INFO = itm.id_info;
-                                k.INFO = itm.info;
-                                k.Link1 = itm.Link1;
-                                k.Link1Desc = itm.OpisLinku1;
-                                k.Link2 = itm.Link2;
-                                k.Link2Desc = itm.OpisLinku2;
-                                k.Link3 = itm.Link3;
-                                k.Link3Desc = itm.OpisLinku3;
-                                lista_komunikatow.Add(k);
+                                Elmevo.db.Komunikaty komunikat = new Elmevo.db.Komunikaty();
+                                komunikat.TYTUL = "Komunikat nr. " + nr.ToString();
+                                komunikat.DATA_DO = itm.data_do;
+                                komunikat.ID_INFO = itm.id_info;
+                                komunikat.INFO = itm.info;
+                                komunikat.Link1 = itm.Link1;
+                                komunikat.Link1Desc = itm.OpisLinku1;
+                                komunikat.Link2 = itm.Link2;
+                                komunikat.Link2Desc = itm.OpisLinku2;
+                                komunikat.Link3 = itm.Link3;
+                                komunikat.Link3Desc = itm.OpisLinku3;
+                                lista_komunikatow.Add(komunikat);
 
                                 nr++;
                             }

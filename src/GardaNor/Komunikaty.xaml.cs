@@ -129,7 +129,7 @@ public partial class Komunikaty : ContentPage
 							// The counter rises only for kept announcements, so numbering runs
 							// 1..n without gaps left by expired ones.
 							i++;
-							KomunikatyModel data = new KomunikatyModel()
+							KomunikatyModel komunikat = new KomunikatyModel()
 							{
 								No = i.ToString(),
 								Content = rs.info,
@@ -147,13 +147,13 @@ public partial class Komunikaty : ContentPage
 							// pale violet red.
 							if (rs.kolor == "1")
 							{
-								data.Color = Colors.LightYellow;
+								komunikat.Color = Colors.LightYellow;
 							}
 							else
                             {
-								data.Color = Colors.PaleVioletRed;
+								komunikat.Color = Colors.PaleVioletRed;
                             }
-							komunikaty.Add(data);
+							komunikaty.Add(komunikat);
                         }	
 					}
 					if(komunikaty.Count == 0)
