@@ -121,7 +121,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
         // Handlers come off before the pickers are cleared and refilled, so that clearing and the
         // selections set in code below don't fire them. Removing them first also keeps repeated
         // appearances from adding them twice.
-        district.SelectedIndexChanged -= District_SelectedIndexChangedAsync;
+        district.SelectedIndexChanged -= District_SelectedIndexChanged;
         hunts.SelectedIndexChanged -= Hunts_SelectedIndexChangedAsync;
 
         district.Items.Clear();
@@ -135,7 +135,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
             // and says so.
             if (theme.Equals("light"))
             {
-                ResourceDictionary dictionary = new ResourceDictionary
+                Resources = new ResourceDictionary
                 {
                     { "backgroundColor", Color.FromArgb("#ffffff") },
                     { "textColor", Color.FromArgb("#000000") },
@@ -143,11 +143,10 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                     { "placeholder", Microsoft.Maui.Graphics.Colors.LightGray },
                     { "fontSize", double.Parse(App.EwidencjaFontSize) }
                 };
-                Resources = dictionary;
             }
             else
             {
-                ResourceDictionary dictionary_dark = new ResourceDictionary
+                Resources = new ResourceDictionary
                 {
                     { "backgroundColor", Color.FromArgb("#414040") },
                     { "textColor", Color.FromArgb("#ffffff") },
@@ -155,7 +154,6 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                     { "placeholder", Color.FromArgb("#696a69") },
                     { "fontSize", double.Parse(App.EwidencjaFontSize) }
                 };
-                Resources = dictionary_dark;
             }
 
             if (theme.Equals("light"))
@@ -224,7 +222,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
             // Reattached only after the selections above are set, so that filling the pickers does
             // not trigger a reload.
-            district.SelectedIndexChanged += District_SelectedIndexChangedAsync;
+            district.SelectedIndexChanged += District_SelectedIndexChanged;
             hunts.SelectedIndexChanged += Hunts_SelectedIndexChangedAsync;
 
             // "Wszystkie" loads all hunts. Any other entry loads only current ones.
@@ -235,7 +233,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
         }
         catch
         {
-            district.SelectedIndexChanged += District_SelectedIndexChangedAsync;
+            district.SelectedIndexChanged += District_SelectedIndexChanged;
             hunts.SelectedIndexChanged += Hunts_SelectedIndexChangedAsync;
             await DisplayAlert("Błąd", "Niepowodzenie autoryzacji lub błąd API", "OK");
         }

@@ -46,8 +46,7 @@ public partial class Komunikaty : ContentPage
             };
         }
 
-        var settings = App.Database.Table<Settings>().ToList();
-        foreach (Settings s in settings)
+        foreach (Settings s in App.Database.Table<Settings>().ToList())
         {
             if (s.ID == "1")
             {
@@ -130,7 +129,7 @@ public partial class Komunikaty : ContentPage
 							// The counter rises only for kept announcements, so numbering runs
 							// 1..n without gaps left by expired ones.
 							i++;
-							KomunikatyModel data = new KomunikatyModel()
+							KomunikatyModel komunikat = new KomunikatyModel()
 							{
 								No = i.ToString(),
 								Content = rs.info,
@@ -148,13 +147,13 @@ public partial class Komunikaty : ContentPage
 							// pale violet red.
 							if (rs.kolor == "1")
 							{
-								data.Color = Colors.LightYellow;
+								komunikat.Color = Colors.LightYellow;
 							}
 							else
                             {
-								data.Color = Colors.PaleVioletRed;
+								komunikat.Color = Colors.PaleVioletRed;
                             }
-							komunikaty.Add(data);
+							komunikaty.Add(komunikat);
                         }	
 					}
 					if(komunikaty.Count == 0)
@@ -162,7 +161,7 @@ public partial class Komunikaty : ContentPage
                         // With a null accept button and "OK" as cancel, tapping OK returns false,
                         // so the page closes once the alert is dismissed.
                         var ans = await DisplayAlert("Komunikaty", "Brak Wiadomości.", null, "OK");
-                        if ((ans.ToString()) == "False")
+                        if (!ans)
 						{
                             await Navigation.PopAsync();
                         }
@@ -176,7 +175,7 @@ public partial class Komunikaty : ContentPage
 			catch
 			{
 				var ans = await DisplayAlert("Komunikaty", "Brak Wiadomości.", null, "OK");
-                if ((ans.ToString()) == "False")
+                if (!ans)
 				{
 					await Navigation.PopAsync();
 				}

@@ -41,13 +41,13 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                 var response = await wb.UploadValuesTaskAsync(address, "POST", data);
                 // The reply is read as UTF-8 JSON. Fields are read dynamically, so a missing field
                 // throws only when it is read.
-                dynamic test = JObject.Parse(Encoding.UTF8.GetString(response));
+                dynamic json = JObject.Parse(Encoding.UTF8.GetString(response));
 
-                if (test["status"] == "OK")
+                if (json["status"] == "OK")
                 {
                     try
                     {
-                        foreach (var t in test["tab"])
+                        foreach (var t in json["tab"])
                         {
                             try
                             {
@@ -84,19 +84,19 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
 
                                 // The full server time strings are parsed here. Dates must be
                                 // exactly yyyy-MM-dd, read with the invariant culture.
-                                TimeSpan val_start = TimeSpan.Parse(t.godz_start.ToString());
-                                DateTime result_start = DateTime.ParseExact(t.start_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                                TimeSpan hour_start = TimeSpan.Parse(t.godz_start.ToString());
+                                DateTime date_start = DateTime.ParseExact(t.start_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 
-                                TimeSpan val = TimeSpan.Parse(t.godz_end.ToString());
-                                DateTime result = DateTime.ParseExact(t.end_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                                TimeSpan hour_end = TimeSpan.Parse(t.godz_end.ToString());
+                                DateTime date_end = DateTime.ParseExact(t.end_pol.ToString(), "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 
-                                ewidencja_aktual.Date_End = result;
-                                ewidencja_aktual.Hour_End = val;
+                                ewidencja_aktual.Date_End = date_end;
+                                ewidencja_aktual.Hour_End = hour_end;
 
-                                result.Add(val);
-                                result.Add(val);
-                                ewidencja_aktual.Date_End = result;
-                                ewidencja_aktual.Hour_End = val;
+                                date_end.Add(hour_end);
+                                date_end.Add(hour_end);
+                                ewidencja_aktual.Date_End = date_end;
+                                ewidencja_aktual.Hour_End = hour_end;
 
                                 ewidencja_aktual.RowColor = Color.FromArgb("#F0B2BE");
 

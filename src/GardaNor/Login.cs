@@ -52,9 +52,9 @@ namespace GardaNor
             else
                 logo.Source = isLightMode ? "logo" : "logo_white";
         }
-        string settings = Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
-        string coordinates = Path.Combine(FileSystem.AppDataDirectory, "coordinates.db3");
-        string localization = Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
+        string settings_path = Path.Combine(FileSystem.AppDataDirectory, "settings2.db3");
+        string coordinates_path = Path.Combine(FileSystem.AppDataDirectory, "coordinates.db3");
+        string localization_path = Path.Combine(FileSystem.AppDataDirectory, "localization.db3");
         string theme = string.Empty;
 
         string address = string.Empty;
@@ -124,14 +124,14 @@ namespace GardaNor
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
 
-                ToolbarItem ti1 = new ToolbarItem
+                ToolbarItem moreItem = new ToolbarItem
                 {
                     IconImageSource = "more.png",
                     Text = "more"
                 };
-                ti1.Clicked += More_Clicked;
+                moreItem.Clicked += More_Clicked;
 
-                ToolbarItems.Add(ti1);
+                ToolbarItems.Add(moreItem);
 
                 List<string> more_items = new List<string>();
 
@@ -148,70 +148,70 @@ namespace GardaNor
             }
             else if (DeviceInfo.Platform == DevicePlatform.Android)
             {
-                ToolbarItem ti2 = new ToolbarItem
+                ToolbarItem lightThemeItem = new ToolbarItem
                 {
                     Text = "Jasna kompozycja",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti2.Clicked += Light_Theme_Clicked;
+                lightThemeItem.Clicked += Light_Theme_Clicked;
 
-                ToolbarItem ti3 = new ToolbarItem
+                ToolbarItem darkThemeItem = new ToolbarItem
                 {
                     Text = "Ciemna kompozycja",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti3.Clicked += Dark_Theme_Clicked;
+                darkThemeItem.Clicked += Dark_Theme_Clicked;
 
-                ToolbarItem ti4 = new ToolbarItem
+                ToolbarItem identItem = new ToolbarItem
                 {
                     Text = "Zmień identyfikator",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti4.Clicked += Ident_Clicked;
+                identItem.Clicked += Ident_Clicked;
 
-                ToolbarItem ti5 = new ToolbarItem
+                ToolbarItem refreshItem = new ToolbarItem
                 {
                     Text = "Odśwież obwody",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti5.Clicked += Refresh_Clicked;
+                refreshItem.Clicked += Refresh_Clicked;
 
 
-                ToolbarItem ti6 = new ToolbarItem
+                ToolbarItem regulationsItem = new ToolbarItem
                 {
                     Text = "Regulamin",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti6.Clicked += Ti6_Clicked;
+                regulationsItem.Clicked += Regulations_Clicked;
 
-                ToolbarItem ti7 = new ToolbarItem
+                ToolbarItem offlineItem = new ToolbarItem
                 {
                     Text = "Tryb offline",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti7.Clicked += Offline_Clicked;
+                offlineItem.Clicked += Offline_Clicked;
 
-                ToolbarItem ti8 = new ToolbarItem
+                ToolbarItem aboutItem = new ToolbarItem
                 {
                     Text = "O programie...",
                     Order = ToolbarItemOrder.Secondary,
                 };
-                ti8.Clicked += About_Clicked;
+                aboutItem.Clicked += About_Clicked;
 
-                ToolbarItem ti9 = new ToolbarItem
+                ToolbarItem blankItem = new ToolbarItem
                 {
                     Text = "",
                     Order = ToolbarItemOrder.Secondary,
                 };
 
-                ToolbarItems.Add(ti2);
-                ToolbarItems.Add(ti3);
-                ToolbarItems.Add(ti4);
-                ToolbarItems.Add(ti5);
-                ToolbarItems.Add(ti6);
-                ToolbarItems.Add(ti7);
-                ToolbarItems.Add(ti8);
-                ToolbarItems.Add(ti9);
+                ToolbarItems.Add(lightThemeItem);
+                ToolbarItems.Add(darkThemeItem);
+                ToolbarItems.Add(identItem);
+                ToolbarItems.Add(refreshItem);
+                ToolbarItems.Add(regulationsItem);
+                ToolbarItems.Add(offlineItem);
+                ToolbarItems.Add(aboutItem);
+                ToolbarItems.Add(blankItem);
             }
 
             identCollection = new ObservableCollection<Identyfikator>();
@@ -220,9 +220,9 @@ namespace GardaNor
 
             // The second argument is sqlite-net's storeDateTimeAsTicks, so DateTime columns are
             // stored as text rather than ticks.
-            db_settings = new SQLite.SQLiteConnection(settings, false);
-            db_coordinates = new SQLite.SQLiteConnection(coordinates, false);
-            db_localization = new SQLite.SQLiteConnection(localization, false);
+            db_settings = new SQLite.SQLiteConnection(settings_path, false);
+            db_coordinates = new SQLite.SQLiteConnection(coordinates_path, false);
+            db_localization = new SQLite.SQLiteConnection(localization_path, false);
 
             // dodanie kolumny jeżeli nie istnieje
             try
@@ -520,7 +520,7 @@ namespace GardaNor
         }
         private bool _isSpinnerVisible;
 
-        private async void Ti6_Clicked(object sender, EventArgs e)
+        private async void Regulations_Clicked(object sender, EventArgs e)
         {
             await Navigation.PushAsync(new Regulations());
         }
@@ -652,7 +652,7 @@ namespace GardaNor
             // unless it was already loaded for it.
             if (busy_districts.Equals(false) && strttolower.Text != districts_ident)
             {
-                await Districts();
+                await LoadDistricts();
             }
         }
 
@@ -707,7 +707,7 @@ namespace GardaNor
             // The district picker is reloaded for the identifier now shown.
             if (busy_districts.Equals(false))
             {
-                await Districts();
+                await LoadDistricts();
             }
         }
 
@@ -719,7 +719,7 @@ namespace GardaNor
             listView2.IsVisible = false;
             if (busy_districts.Equals(false))
             {
-                await Districts();
+                await LoadDistricts();
             }
         }
 

@@ -54,27 +54,25 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                     ["nr_obw"] = selected_district
                 };
                 var response = await wb.UploadValuesTaskAsync(address, "POST", data);
-                string responseInString = string.Empty;
 
-                dynamic stuff =
+                dynamic json =
                 JObject.Parse(Encoding.UTF8.GetString(response));
 
                 int position = 0;
                 int last_position = 0;
-                if (stuff.status == "OK")
+                if (json.status == "OK")
                 {
 
                     try
                     {
-                        foreach (var item in stuff.tab)
+                        foreach (var item in json.tab)
                         {
                             try
                             {
 
                                 // tworzymy czas do porownania
-                                long miliDate = item.str_end_pol;
-                                var time = DateTime.Now;
-                                long actual_time = ConvertToUnixTime(time.ToLocalTime());
+                                long end_time = item.str_end_pol;
+                                long actual_time = ConvertToUnixTime(DateTime.Now.ToLocalTime());
 
 
                                 object login;
@@ -91,27 +89,26 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 {
                                     login = item.login.ToString();
                                 }
-                                object dziennikarz_deklaracja;
+                                object displayed_name;
 
                                 if (Elmevo.Constants.Settings.TypCzlonka == "Org.kontr.")
                                 {
                                     object nr_odst1 = item.nr_odst;
-                                    dziennikarz_deklaracja = (nr_odst1 == null ? null : nr_odst1.ToString());
+                                    displayed_name = (nr_odst1 == null ? null : nr_odst1.ToString());
                                 }
                                 else
                                 {
 
                                     // Other members see "name / nr_odst"; a missing nr_odst leaves
                                     // the text ending in " / ".
-                                    object nr_odst1 = (item.imie_nazwisko.ToString() + " / " + (item.nr_odst == null ? null : ((object)item.nr_odst).ToString()));
-                                    dziennikarz_deklaracja = nr_odst1;
+                                    displayed_name = (item.imie_nazwisko.ToString() + " / " + (item.nr_odst == null ? null : ((object)item.nr_odst).ToString()));
                                 }
 
 
                                 EwidencjaModel model = new EwidencjaModel
                                 {
                                     Login = (string)login,
-                                    Name = (string)dziennikarz_deklaracja,
+                                    Name = (string)displayed_name,
 
                                     Place = item.nazwa_low.ToString(),
                                     Place2 = item.nazwa_low_miejsce.ToString(),
@@ -131,20 +128,20 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 // Parse failures here throw into the per-entry catch, which shows
                                 // an alert and skips the entry; the parsed start values are not
                                 // stored.
-                                TimeSpan dodatek = TimeSpan.Parse(item.godz_start.ToString());
+                                TimeSpan hour_start = TimeSpan.Parse(item.godz_start.ToString());
                                 DateTime.ParseExact(item.start_pol.ToString(), "yyyy-MM-dd", CultureInfo.InvariantCulture);
 
-                                TimeSpan dodatek2 = TimeSpan.Parse(item.godz_end.ToString());
+                                TimeSpan hour_end = TimeSpan.Parse(item.godz_end.ToString());
                                 DateTime date_end = DateTime.ParseExact(item.end_pol.ToString(), "yyyy-MM-dd", CultureInfo.InvariantCulture);
 
 
                                 model.Date_End = date_end;
-                                model.Hour_End = dodatek2;
+                                model.Hour_End = hour_end;
                                 // DateTime is immutable and Add returns a new value, so these
                                 // calls leave date_end unchanged; Date_End holds the date only,
                                 // with the hour kept separately in Hour_End.
-                                date_end.Add(dodatek2);
-                                date_end.Add(dodatek2);
+                                date_end.Add(hour_end);
+                                date_end.Add(hour_end);
                                 // kazdy  drugi rekord
                                 if (position == (last_position + 1))
                                 {
@@ -163,7 +160,7 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 // An entry whose end time (str_end_pol, compared with the current
                                 // Unix time) is still ahead and which is not cancelled gets the
                                 // highlight colour, overriding the alternating colour.
-                                if (miliDate > actual_time && item.anulowano != "T")
+                                if (end_time > actual_time && item.anulowano != "T")
                                 {
                                     model.RowColor = Microsoft.Maui.Graphics.Color.FromArgb("#F0B2BE");
                                 }
@@ -173,11 +170,10 @@ public partial class Ewidencja : ContentPage, INotifyPropertyChanged
                                 {
                                     long end = item.str_end_pol;
 
-                                    DateTime now = DateTime.Now;
                                     // The icon check shifts the current time back by time_change
                                     // before comparing, so it can differ from the highlight check
                                     // above by that offset.
-                                    var actual_time2 = ConvertToUnixTime(now.ToLocalTime()) - time_change;
+                                    var actual_time2 = ConvertToUnixTime(DateTime.Now.ToLocalTime()) - time_change;
                                     if (end > actual_time2 && item.anulowano != "T")
                                     {
                                         model.ShowIcon = true;

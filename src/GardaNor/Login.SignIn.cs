@@ -22,7 +22,7 @@ public partial class Login : ContentPage
 	/// Reloads the district picker from the club's API. busy_districts stays true until the finally
 	/// block, so Refresh_Clicked never starts a second load while one is running.
 	/// </summary>
-	private async System.Threading.Tasks.Task Districts()
+	private async System.Threading.Tasks.Task LoadDistricts()
 	{
 		busy_districts = true;
 		// The identifier the picker is loaded for: leaving the identifier box unchanged does not reload it.
@@ -47,8 +47,7 @@ public partial class Login : ContentPage
                 }
                 var uri = new Uri(combinedUrl);
                 var response = await wb.UploadValuesTaskAsync(uri, "POST", data);
-                string responseInString = string.Empty;
-                responseInString = Encoding.UTF8.GetString(response);
+                string responseInString = Encoding.UTF8.GetString(response);
 
 
                 dynamic api_obj = JObject.Parse(responseInString);
@@ -91,7 +90,7 @@ public partial class Login : ContentPage
 				// busy_districts true and blocks later refreshes.
 				busy_districts = false;
 
-				// An empty list keeps the picker disabled, so Button_Clicked sees SelectedIndex
+				// An empty list keeps the picker disabled, so Login_Clicked sees SelectedIndex
 				// below 0 and refuses to log in.
 				if (district.Items.Count < 1)
 				{
@@ -163,7 +162,7 @@ public partial class Login : ContentPage
         }
         else
         {
-            // The identifier is always used as a path segment here, unlike Districts and
+            // The identifier is always used as a path segment here, unlike LoadDistricts and
             // Offline_Clicked, which send "demo" and empty to the root endpoint.
             bool isPassChange = await App.ApiService.LostPass(imie.Text?.Trim(), nazwisko.Text?.Trim(), email.Text?.Trim(), Elmevo.Constants.Settings.HuntingPortalAddress + strttolower.Text + "/AndroidCross.php?");
 
@@ -178,7 +177,7 @@ public partial class Login : ContentPage
         }
     }
 
-    private async void Button_Clicked(object sender, EventArgs e)
+    private async void Login_Clicked(object sender, EventArgs e)
 	{
 		int error = 0;
 		try
@@ -211,7 +210,7 @@ public partial class Login : ContentPage
 		}
 
 		// A negative SelectedIndex means no district was loaded or chosen.
-		if(error == 0 && district.SelectedIndex >= 0) await Log();
+		if(error == 0 && district.SelectedIndex >= 0) await LogIn();
 		else await DisplayAlert("Logowanie", "Proszę wybrać obwód i/lub uzupełnić wszystkie pola.", "OK");
 
 
@@ -221,7 +220,7 @@ public partial class Login : ContentPage
     /// Logs in at the club's API (method Zaloguj) with the MD5 of the password. On success the
     /// settings row, the session settings and the preferences are filled and the menu opens.
     /// </summary>
-    private async System.Threading.Tasks.Task Log()
+    private async System.Threading.Tasks.Task LogIn()
     {
         IsSpinnerVisible = true;
         try
@@ -365,7 +364,7 @@ public partial class Login : ContentPage
         }
         else if(listView.SelectedItem.ToString() == "Regulamin")
         {
-            Ti6_Clicked(sender, e);
+            Regulations_Clicked(sender, e);
         }
         else if(listView.SelectedItem.ToString() == "Odśwież obwody")
         {
@@ -404,7 +403,7 @@ public partial class Login : ContentPage
         // The district picker is reloaded for an identifier just typed or chosen.
         if (busy_districts.Equals(false) && strttolower.Text != districts_ident)
         {
-            await Districts();
+            await LoadDistricts();
         }
     }
 }
