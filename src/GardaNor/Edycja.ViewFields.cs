@@ -7,7 +7,7 @@ namespace GardaNor
 {
     public partial class Edycja : ContentPage
     {
-        // The views InitializeComponent (Edycja.7) builds in code.
+        // The views InitializeComponent (Edycja.Layout.cs) builds in code.
         StackLayout display, Stack, Stack2, Stack3, animals, map1, Spinner;
         Label idbook, animal, miejsce_pol, nazwa_low_miejsce, name;
         Switch hunt_ex, cancel, mail;

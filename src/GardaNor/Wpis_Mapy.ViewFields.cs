@@ -7,7 +7,7 @@ namespace GardaNor;
 
 public partial class Wpis_Mapy : FilterableMap
 {
-    // The views InitializeComponent (Wpis_Mapy.4) builds in code.
+    // The views InitializeComponent (Wpis_Mapy.Layout.cs) builds in code.
     ToolbarItem Menus;
     TimePicker Hours1, Hours2;
     Maui.GoogleMaps.Map map;
