@@ -110,8 +110,8 @@ public partial class Wpis_Mapy : FilterableMap
 
             // TimeSpan.ToString gives "hh:mm:ss". Removing the last three characters leaves
             // "hh:mm", e.g. 06:30:00 becomes "06:30".
-            string h1 = Hours1.Time.ToString(), h2 = Hours1.Time.ToString().Substring(0, 2), h3 = Hours2.Time.ToString(), h4 = Hours2.Time.ToString().Substring(0, 2);
-            string h1a = h1.Remove(h1.Length - 3), h2a = h3.Remove(h3.Length - 3);
+            string h1 = Hours1.Time.ToString(), h2 = Hours2.Time.ToString();
+            string h1a = h1.Remove(h1.Length - 3), h2a = h2.Remove(h2.Length - 3);
 
             nm = new New_Map() { Name1 = nazwa1, Name2 = nazwa2, HourStart = h1a, HourEnd = h2a };
             // The window is placed using the time from the API, not the device clock. If the call
@@ -181,7 +181,7 @@ public partial class Wpis_Mapy : FilterableMap
             {
                 var answer = await DisplayAlert(e.Pin.Label, "Łowisko jest wolne.", "Dodaj", "Anuluj");
                 // The answer is true only when "Dodaj" was pressed.
-                if (answer.ToString() == "True")
+                if (answer)
                 {
                     // A new entry needs the network. The check comes after the dates are computed
                     // but before the entry page opens.
@@ -195,12 +195,12 @@ public partial class Wpis_Mapy : FilterableMap
                     // Midnight today plus 33 hours is 9:00 tomorrow. Example: at 14:00 on day D,
                     // the limit is D+1 09:00, so a window ending at D+1 10:00 is refused when
                     // ToNine is "1".
-                    DateTime endd = dt.Date.AddHours(33);
+                    DateTime latestEnd = dt.Date.AddHours(33);
                     // The 9:00 limit applies only when the view model flag is the string "1". Any
                     // other value lets any end time through.
                     if (_viewModel.ToNine.Equals("1"))
                     {
-                        if (end > endd)
+                        if (end > latestEnd)
                         {
                             await DisplayAlert("Nowy wpis", $"Możesz ustawić polowanie maksymalnie do godziny 9:00.", "OK");
                             return;
@@ -226,8 +226,8 @@ public partial class Wpis_Mapy : FilterableMap
         {
             Polygon p = sender as Polygon;
             bool use = false;
-            string h1 = Hours1.Time.ToString(), h2 = Hours1.Time.ToString().Substring(0, 2), h3 = Hours2.Time.ToString(), h4 = Hours2.Time.ToString().Substring(0, 2);
-            string h1a = h1.Remove(h1.Length - 3), h2a = h3.Remove(h3.Length - 3);
+            string h1 = Hours1.Time.ToString(), h2 = Hours2.Time.ToString();
+            string h1a = h1.Remove(h1.Length - 3), h2a = h2.Remove(h2.Length - 3);
             try
             {
                 // The loop body only inspects the polygon tag and stops at the first match. If
@@ -295,7 +295,7 @@ public partial class Wpis_Mapy : FilterableMap
                 {
                     var answer = await DisplayAlert(p.Tag.ToString(), $"Łowisko jest wolne.", "Dodaj", "Anuluj");
 
-                    if (answer.ToString() == "True")
+                    if (answer)
                     {
                         if (Connectivity.Current.NetworkAccess != NetworkAccess.Internet)
                         {
@@ -340,10 +340,10 @@ public partial class Wpis_Mapy : FilterableMap
                         DateTime end = DateTime.Parse(nm.DateEnd + " " + nm.HourEnd);
                         // This is the same 9:00-next-day limit as for pins, counted from the
                         // server date.
-                        DateTime endd = rr.Date.AddHours(33);
+                        DateTime latestEnd = rr.Date.AddHours(33);
                         if (_viewModel.ToNine.Equals("1"))
                         {
-                            if (end > endd)
+                            if (end > latestEnd)
                             {
                                 await DisplayAlert("Nowy wpis", $"Możesz ustawić polowanie maksymalnie do godziny 9:00.", "OK");
                                 return;
@@ -448,12 +448,12 @@ public partial class Wpis_Mapy : FilterableMap
                 string hh1a = h1h.Remove(h1h.Length - 3), hh2a = h2h.Remove(h2h.Length - 3);
                 DateTime start = DateTime.Parse(DateStart + " " + hh1a);
                 DateTime end = DateTime.Parse(DateEnd + " " + hh2a);
-                DateTime endd = ddt.Date.AddHours(33);
+                DateTime latestEnd = ddt.Date.AddHours(33);
                 if (_viewModel.ToNine.Equals("1"))
                 {
                     // Here the limit only warns. The chosen hour is kept and the map is still
                     // reloaded.
-                    if (end > endd)
+                    if (end > latestEnd)
                     {
                         await DisplayAlert("Nowy wpis", $"Możesz ustawić polowanie maksymalnie do godziny 9:00.", "OK");
                     }

@@ -11,7 +11,7 @@ namespace GardaNor
     {
         private async Task Add_ObjectsAsync()
         {
-            dynamic obj;
+            dynamic overlay;
             // busy stays true for the whole load and is set back only at the end, so an exception
             // thrown outside the inner try blocks leaves it set.
             busy = true;
@@ -35,28 +35,28 @@ namespace GardaNor
 
             using (WebClient wc = new WebClient())
             {
-                var ob = await App.ApiService.ShowMap(_viewModel.SelectedDistrict, _viewModel.Address);
+                var reply = await App.ApiService.ShowMap(_viewModel.SelectedDistrict, _viewModel.Address);
 
-                if (ob != null)
+                if (reply != null)
                 {
                     // A reply without tab means the district's grounds are switched off, so the
                     // page closes instead of showing an empty map.
-                    if (ob.tab == null)
+                    if (reply.tab == null)
                     {
                         await DisplayAlert("Nowy wpis z mapy", "Łowiska są wyłączone!", "OK");
                         await Navigation.PopAsync();
                         return;
                     }
-                    foreach (var itm in ob.tab)
+                    foreach (var itm in reply.tab)
                     {
                         if (itm.type == "polygon")
                         {
                             string nazwa_low = itm.nazwa_low;
                             string nazwa = itm.name;
-                            obj = JObject.Parse((string)itm.overlays);
+                            overlay = JObject.Parse((string)itm.overlays);
 
                             Polygon poly = new Polygon();
-                            foreach (var d in obj.path)
+                            foreach (var d in overlay.path)
                             {
                                 poly.Positions.Add(new Position((double)d[0], (double)d[1]));
                             }
@@ -69,9 +69,9 @@ namespace GardaNor
                                 // A color that Color.FromArgb cannot read, or a missing extraData,
                                 // falls back to the same pale green fill; only the hue is kept and
                                 // the alpha is forced to 0.20.
-                                if (obj != null && obj.extraData != null && obj.extraData.color != null)
+                                if (overlay != null && overlay.extraData != null && overlay.extraData.color != null)
                                 {
-                                    string color = obj.extraData.color;
+                                    string color = overlay.extraData.color;
                                     var colr = Microsoft.Maui.Graphics.Color.FromArgb(color);
                                     poly.FillColor = Color.FromRgba(colr.Red, colr.Green, colr.Blue, 0.20);
                                 }
@@ -95,21 +95,20 @@ namespace GardaNor
                             {
                                 var totalLng = 0d;
                                 var totalLat = 0d;
-                                var t = 0d;
+                                var count = 0d;
                                 foreach (var item in poly.Positions)
                                 {
                                     totalLng += item.Longitude;
                                     totalLat += item.Latitude;
-                                    t++;
+                                    count++;
                                 }
 
                                 // The label sits at the plain average of the vertices, e.g. points
                                 // at latitudes 52.0, 52.2 and 52.4 give 52.2; for odd shapes this
                                 // point can fall outside the area.
-                                var centerLng = totalLng / t;
-                                var centerLat = totalLat / t;
-                                GroundOverlay groundOverlay = new GroundOverlay();
-                                GroundOverlay groundOverlay2 = new GroundOverlay()
+                                var centerLng = totalLng / count;
+                                var centerLat = totalLat / count;
+                                GroundOverlay groundOverlay = new GroundOverlay()
                                 {
                                     IsVisible = true,
                                     Transparency = 0.0f,
@@ -135,15 +134,14 @@ namespace GardaNor
                                     Tag = itm.nr_low,
                                 };
 
-                                groundOverlay = groundOverlay2;
                                 map.GroundOverlays.Add(groundOverlay);
                             }
 
                             // The raw text of extraData, when there is one, is searched first so
                             // that the indexer below is only read when the key is present.
-                            if (obj.extraData != null && obj.extraData.ToString().Contains("unclickable"))
+                            if (overlay.extraData != null && overlay.extraData.ToString().Contains("unclickable"))
                             {
-                                if (obj.extraData["unclickable"] == 1)
+                                if (overlay.extraData["unclickable"] == 1)
                                 {
                                     poly.Tag = $"{nazwa_low} | {nazwa} | łowisko wyłączone.";
                                     // A switched-off ground is recorded as a booking from now to
@@ -218,15 +216,15 @@ namespace GardaNor
                         {
                             string nazwa_low = itm.nazwa_low;
                             string nazwa = itm.name;
-                            obj = JObject.Parse((string)itm.overlays);
+                            overlay = JObject.Parse((string)itm.overlays);
                             Pin pin = new Pin();
-                            pin.Position = new Position((double)obj.coordinates[0], (double)obj.coordinates[1]);
+                            pin.Position = new Position((double)overlay.coordinates[0], (double)overlay.coordinates[1]);
                             pin.Type = PinType.Place;
                             pin.ZIndex = 1;
 
-                            if (obj.extraData != null && obj.extraData.ToString().Contains("unclickable"))
+                            if (overlay.extraData != null && overlay.extraData.ToString().Contains("unclickable"))
                             {
-                                if (obj.extraData["unclickable"] == 1)
+                                if (overlay.extraData["unclickable"] == 1)
                                 {
                                     pin.Label = $"{nazwa_low} : {nazwa} (Wyłączone)";
                                     // Same two-day entry as for polygons, so a switched-off marker
@@ -240,7 +238,7 @@ namespace GardaNor
                             else
                                 pin.Label = $"{nazwa_low} : {nazwa}";
 
-                            pin.Icon = SetPinIcon((string)obj.icon);
+                            pin.Icon = SetPinIcon((string)overlay.icon);
 
                             pin.Address = "Wolne";
                             try
@@ -257,11 +255,11 @@ namespace GardaNor
                                     if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
                                         h2x = h2x.Value.AddDays(1);
 
-                                    DateTime dty = Convert.ToDateTime(ont.Start);
+                                    DateTime dt = Convert.ToDateTime(ont.Start);
                                     DateTime dt2 = Convert.ToDateTime(ont.End);
                                     TimeSpan x1 = TimeSpan.Parse(ont.StartH);
                                     TimeSpan x2 = TimeSpan.Parse(ont.EndH);
-                                    var dt3 = dty.Add(x1);
+                                    var dt3 = dt.Add(x1);
                                     var dt4 = dt2.Add(x2);
 
                                     if ((itm.name == ont.Name_Miejsce && itm.nazwa_low == ont.Name && h1x >= dt3 && h1x <= dt4)
@@ -279,7 +277,7 @@ namespace GardaNor
                                             // swapped for red, plus the 48 size suffix; if that
                                             // bundle image fails to load the pin keeps the default
                                             // marker because Icon was cleared first.
-                                            string iconPin = obj.icon.ToString().Replace("img/mapa/", "").Replace("green", "red").Replace(".png", "");
+                                            string iconPin = overlay.icon.ToString().Replace("img/mapa/", "").Replace("green", "red").Replace(".png", "");
                                             pin.Icon = BitmapDescriptorFactory.FromBundle(iconPin + "48");
                                         }
                                         catch
