@@ -21,7 +21,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
     /// collection on every OnAppearing.
     /// </summary>
     ObservableCollection<Elmevo.db.Hunters> huntersCollection;
-    ObservableCollection<Elmevo.db.NoOldTemp> temp;
+    ObservableCollection<Elmevo.db.NoOldTemp> grounds;
     /// <summary>
     /// Set while GetShoot is loading permit numbers. While it is set, Start skips the permit lookup
     /// and suggestion picks leave the name unchanged.
@@ -72,7 +72,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
     {
         base.OnAppearing();
         huntersCollection = new ObservableCollection<Elmevo.db.Hunters>();
-        temp = new ObservableCollection<Elmevo.db.NoOldTemp>();
+        grounds = new ObservableCollection<Elmevo.db.NoOldTemp>();
 
         // Shows the stored login until Start replaces it with _vm.Login.
         name.Text = Microsoft.Maui.Storage.Preferences.Default.ContainsKey("log") ? Microsoft.Maui.Storage.Preferences.Default.Get("log", string.Empty) : string.Empty;
@@ -89,8 +89,8 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         Hours2.Text = _newMap.HourEnd;
         // "1" means a single-hunt permit, chosen from a list of permit numbers (no). Any other
         // value shows free text entry (no2).
-        no.IsVisible = _vm.OneTimeShooting == "1" ? true : false;
-        no2.IsVisible = _vm.OneTimeShooting == "1" ? false : true;
+        no.IsVisible = _vm.OneTimeShooting == "1";
+        no2.IsVisible = _vm.OneTimeShooting != "1";
         // Runs after the form fields are filled, because Start compares name_hunting2.Text against
         // the district records.
         await Start();
@@ -107,18 +107,18 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         
         // Matches the login against hunter names without regard to case. If nothing matches, the
         // first hunter is selected.
-        var obj = huntersCollection.Where(x => x.Name.ToLower().Equals(_vm.Login.ToLower())).FirstOrDefault();
+        var loggedHunter = huntersCollection.Where(x => x.Name.ToLower().Equals(_vm.Login.ToLower())).FirstOrDefault();
         name.Text = _vm.Login;
         name.IsSuggestionListOpen = false;
-        if (obj!=null)
-            name2.SelectedIndex = huntersCollection.IndexOf(obj);
+        if (loggedHunter != null)
+            name2.SelectedIndex = huntersCollection.IndexOf(loggedHunter);
         else
             name2.SelectedIndex = 0;
 
         // When the surname is editable, the picker (name2) replaces the free text suggestion box
         // (name).
-        name.IsVisible = _vm.IsSurnameEditable == "1" ? false : true;
-        name2.IsVisible = _vm.IsSurnameEditable == "1" ? true : false;
+        name.IsVisible = _vm.IsSurnameEditable != "1";
+        name2.IsVisible = _vm.IsSurnameEditable == "1";
 
         var result = await App.ApiService.GetDistricts(_vm.SelectedDiscrict, _vm.Address);
 
@@ -154,7 +154,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
             }
         }
 
-        if (busy == false)
+        if (!busy)
         {
 
             if (_vm.OneTimeShooting == "1")
@@ -163,13 +163,13 @@ public partial class Nowy_Wpis_Mapy : ContentPage
                 no2.IsVisible = false;
                 no.Items.Clear();
 
-                var result2 = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, _vm.Login, _vm.Address);
+                var shootNumbers = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, _vm.Login, _vm.Address);
 
 
 
                 // A null reply means no valid permit. The method stops here and the list stays
                 // empty.
-                if (result2 == null)
+                if (shootNumbers == null)
                 {
                     await DisplayAlert("Uwaga!", "Brak ważnego odstrzału - wpis niemożliwy", "OK");
                     return;
@@ -177,7 +177,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
                 else
                 {
                     StringBuilder sb = new StringBuilder();
-                    foreach (var item in result2)
+                    foreach (var item in shootNumbers)
                     {
                         string item_odst = item.nr_odst;
                         sb.Append(item_odst + ",");
@@ -205,15 +205,15 @@ public partial class Nowy_Wpis_Mapy : ContentPage
     private async Task GetShoot()
     {
         busy = true;
-        this.no.IsVisible= (_vm.OneTimeShooting == "1") ? true : false;
-        this.no2.IsVisible = (_vm.OneTimeShooting != "1") ? true : false;
+        this.no.IsVisible = _vm.OneTimeShooting == "1";
+        this.no2.IsVisible = _vm.OneTimeShooting != "1";
         
         this.no.Items.Clear();
 
 
-        var obj = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, name.Text, _vm.Address);
+        var shootNumbers = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, name.Text, _vm.Address);
 
-       if (obj == null)
+       if (shootNumbers == null)
         {
             // Free text permits (OneTimeShooting not "1") raise no alert when the server returns
             // nothing.
@@ -225,7 +225,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         else
         {
             StringBuilder sb = new StringBuilder();
-            foreach (var item in obj)
+            foreach (var item in shootNumbers)
             {
                 string item_odst = item.nr_odst;
                 sb.Append(item_odst + ",");
@@ -366,16 +366,16 @@ public partial class Nowy_Wpis_Mapy : ContentPage
 
             response["nr_obw"] = _vm.SelectedDiscrict;
             response["nr_low"] = nr_low;
-            response["dewizowe"] = hunt_ex.IsToggled == true ? "dewizowe" : string.Empty;
+            response["dewizowe"] = hunt_ex.IsToggled ? "dewizowe" : string.Empty;
 
             // The picker value is used when it is shown. It may be a single number or the combined
             // comma-joined item.
-            response["nr_odst"] = (no.IsVisible == true) ? no.Items[no.SelectedIndex].ToString() : no2.Text;
+            response["nr_odst"] = no.IsVisible ? no.Items[no.SelectedIndex].ToString() : no2.Text;
             response["info"] = comments.Text;
             response["nazwa_low_miejsce"] = name_hunting2.Text;
             response["miejsce_pol"] = another_info2.Text;
-            response["powiadomsg"] = _vm.IsAlertToggled == true ? "1" : "0";
-            response["powiadomienie_sg"] = _vm.IsAlertToggled == true ? mails.Text : string.Empty;
+            response["powiadomsg"] = _vm.IsAlertToggled ? "1" : "0";
+            response["powiadomienie_sg"] = _vm.IsAlertToggled ? mails.Text : string.Empty;
             if (_vm.IsAlertToggled)
             {
                 response["nr_rejestracyjny"] = plate.Text;
@@ -458,7 +458,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
     /// </summary>
     private async void name_Unfocused(object sender, FocusEventArgs e)
     {
-        if (busy == false)
+        if (!busy)
         {
             await GetShoot();
         }
@@ -476,9 +476,9 @@ public partial class Nowy_Wpis_Mapy : ContentPage
             return;
         name.Text = (name2.SelectedItem as Hunters).Name;
 
-        var obj = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, name.Text, _vm.Address);
+        var shootNumbers = await App.ApiService.GetShootNumber(_vm.SelectedDiscrict, name.Text, _vm.Address);
 
-        if (obj == null)
+        if (shootNumbers == null)
         {
             if (_vm.OneTimeShooting == "1")
             {
@@ -488,7 +488,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         else
         {
             StringBuilder sb = new StringBuilder();
-            foreach (var item in obj)
+            foreach (var item in shootNumbers)
             {
                 string item_odst = item.nr_odst;
                 sb.Append(item_odst + ",");
@@ -509,9 +509,9 @@ public partial class Nowy_Wpis_Mapy : ContentPage
         }
     }
 
-    private void AutoSuggestBox_TextChanged(object obj, AutoSuggestBoxTextChangedEventArgs args)
+    private void AutoSuggestBox_TextChanged(object sender, AutoSuggestBoxTextChangedEventArgs args)
     {
-        AutoSuggestBox sender = obj as AutoSuggestBox;
+        AutoSuggestBox box = sender as AutoSuggestBox;
         // Filters only on user typing, so the assignments made in code do not reopen the
         // suggestions.
         if (args.Reason == AutoSuggestionBoxTextChangeReason.UserInput)
@@ -522,7 +522,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
             {
                 hunters.Add(item.Name);
             }
-            sender.ItemsSource = hunters;
+            box.ItemsSource = hunters;
         }
     }
 
@@ -530,7 +530,7 @@ public partial class Nowy_Wpis_Mapy : ContentPage
     {
         // Picks made during a permit load are ignored. Unfocus then triggers GetShoot for the
         // chosen name.
-        if (busy == false)
+        if (!busy)
         {
             name.Text = e.SelectedItem.ToString();
             name.Unfocus();
