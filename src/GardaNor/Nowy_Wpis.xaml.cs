@@ -25,7 +25,7 @@ public partial class Nowy_Wpis : ContentPage
         private string nr_low = string.Empty;
 
         private ObservableCollection<Hunters> huntersCollection;
-        private ObservableCollection<NoOldTemp> temp;
+        private ObservableCollection<NoOldTemp> grounds;
         private ObservableCollection<UsesDistrictsModel> used;
         private bool busy;
         private NewPostViewModel _vm;
@@ -50,7 +50,7 @@ public partial class Nowy_Wpis : ContentPage
 
             used = new ObservableCollection<UsesDistrictsModel>();
             huntersCollection = new ObservableCollection<Hunters>();
-            temp = new ObservableCollection<NoOldTemp>();
+            grounds = new ObservableCollection<NoOldTemp>();
             HunterNameAutoComplete.IsSuggestionListOpen = false;
             HunterNameAutoComplete.ItemsSource = new List<string>();
             _vm.SetLocalProperties();
@@ -96,7 +96,7 @@ public partial class Nowy_Wpis : ContentPage
                     }
                     else
                     {
-                        // Each ground name is kept in temp together with its number and border
+                        // Each ground name is kept in grounds together with its number and border
                         // guard address, because the picker itself holds only the names.
                         foreach (var my in result.tab)
                         {
@@ -105,18 +105,17 @@ public partial class Nowy_Wpis : ContentPage
 
                             var no = my.nr_low as string;
                             var mail = my.powiadomienie_sg as string;
-                            var tmp = new NoOldTemp() { No = no, Name = name, Mail = mail };
-                            temp.Add(tmp);
+                            grounds.Add(new NoOldTemp() { No = no, Name = name, Mail = mail });
                         }
 
                         // A non-empty Log means the page is being reopened after CheckUsed stored
                         // the form, and that name takes priority over the login.
                         _vm.HunterNameAutoText = _vm.Log != string.Empty ? _vm.Log : _vm.Login;
 
-                        var obj = HunterNameCombo.Items.Where(x => x == _vm.HunterNameAutoText).FirstOrDefault();
-                        if (obj != null)
+                        var listedName = HunterNameCombo.Items.Where(x => x == _vm.HunterNameAutoText).FirstOrDefault();
+                        if (listedName != null)
                         {
-                            HunterNameCombo.SelectedIndex = HunterNameCombo.Items.IndexOf(obj);
+                            HunterNameCombo.SelectedIndex = HunterNameCombo.Items.IndexOf(listedName);
                         }
                         else
                         {
@@ -295,9 +294,9 @@ public partial class Nowy_Wpis : ContentPage
         {
             try
             {
-                foreach (var item in temp)
+                foreach (var item in grounds)
                 {
-                    // Matching is by name, so when two grounds share a name the first one in temp
+                    // Matching is by name, so when two grounds share a name the first one in grounds
                     // wins.
                     if (item.Name == HuntingNamePicker.Items[HuntingNamePicker.SelectedIndex].ToString())
                     {
@@ -564,9 +563,9 @@ public partial class Nowy_Wpis : ContentPage
                 // The next day after the start date. With ToNine set, the end may be no later than
                 // that day, and on that day the hour must not be above 9. For example, "10:00:00"
                 // parses to hour 10 and is rejected, while "09:30" gives 9 and is allowed.
-                var days = (StartDatePicker.Date.Value).AddDays(1);
+                var nextDay = StartDatePicker.Date.Value.AddDays(1);
 
-                if (_vm.ToNine.Equals("1") && EndDatePicker.Date > days || (_vm.ToNine.Equals("1") && EndDatePicker.Date == days && int.Parse(EndTimePicker.Time.ToString().Substring(0, 2)) > 9))
+                if (_vm.ToNine.Equals("1") && EndDatePicker.Date > nextDay || (_vm.ToNine.Equals("1") && EndDatePicker.Date == nextDay && int.Parse(EndTimePicker.Time.ToString().Substring(0, 2)) > 9))
                 {
                     Spinner.IsVisible = false;
                     await DisplayAlert("Nowy wpis", "Możesz ustawić polowanie maksymalnie do godziny 9:00.", "OK");
@@ -593,7 +592,7 @@ public partial class Nowy_Wpis : ContentPage
                 nc["dewizowe"] = hunt_ex.IsToggled ? "dewizowe" : string.Empty;
                 nc["nr_odst"] = _vm.IsShootingNumberPickerVisible ? ShootingNumberPicker.Items[ShootingNumberPicker.SelectedIndex].ToString() : ShootingNumberEntry.Text;
                 nc["nazwa_low_miejsce"] = _vm.IsHuntingNamePickerVisible ? HuntingNamePicker.Items[HuntingNamePicker.SelectedIndex].ToString() : HuntingNameEntry.Text;
-                nc["miejsce_pol"] = AnotherInfoPicker.IsVisible == true ? AnotherInfoPicker.Items[AnotherInfoPicker.SelectedIndex].ToString() : AnotherInfoEntry.Text;
+                nc["miejsce_pol"] = AnotherInfoPicker.IsVisible ? AnotherInfoPicker.Items[AnotherInfoPicker.SelectedIndex].ToString() : AnotherInfoEntry.Text;
                 nc["powiadomsg"] = _vm.IsAlertToggled ? "1" : "0";
                 nc["powiadomienie_sg"] = _vm.IsAlertToggled ? _vm.GuardsEmail : string.Empty;
 
@@ -694,18 +693,18 @@ public partial class Nowy_Wpis : ContentPage
                 // The start must be no earlier than the server time and less than one day after
                 // it. The start is also compared with its own date plus 24 hours.
                 var parsedtime = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy") + " " + StartHourPicker.Time.ToString(), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                var tmptime = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy HH:mm:ss"), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                var a_unix = DateTimeService.ConvertToUnixTime(parsedtime);
-                var b_unix = DateTimeService.ConvertToUnixTime(tmptime.AddHours(24));
+                var startDay = DateTime.ParseExact(StartDatePicker.Date.Value.ToString("dd.MM.yyyy HH:mm:ss"), "dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                var startUnix = DateTimeService.ConvertToUnixTime(parsedtime);
+                var dayAfterUnix = DateTimeService.ConvertToUnixTime(startDay.AddHours(24));
                 // GetTime returns Unix seconds as a string. When it fails (null) or does not parse,
                 // the device clock stands in for the server time.
                 var serverdate = DateTimeService.ConvertToUnixTime((DateTimeOffset.FromUnixTimeSeconds(Int64.TryParse(await App.ApiService.GetTime(), out long czas) ? czas : DateTimeService.ConvertToUnixTime(DateTime.Now)).UtcDateTime).AddHours(00));
                 // The length of one day in seconds, normally 86400. It is added to the server time
                 // to give the latest allowed start.
-                var dydiff = DateTimeService.ConvertToUnixTime(parsedtime.AddHours(24)) - DateTimeService.ConvertToUnixTime(parsedtime);
-                var servmacdate = serverdate + dydiff;
+                var dayLength = DateTimeService.ConvertToUnixTime(parsedtime.AddHours(24)) - DateTimeService.ConvertToUnixTime(parsedtime);
+                var latestStart = serverdate + dayLength;
 
-                if (a_unix >= b_unix || a_unix < serverdate || a_unix > servmacdate)
+                if (startUnix >= dayAfterUnix || startUnix < serverdate || startUnix > latestStart)
                 {
                     StartHourPicker.TextColor = StartDatePicker.TextColor = Colors.Red;
                 }
@@ -754,11 +753,11 @@ public partial class Nowy_Wpis : ContentPage
             var serverdate = DateTimeOffset.FromUnixTimeSeconds(long.TryParse(await App.ApiService.GetTime(), out long czas) ? czas : DateTimeService.ConvertToUnixTime(DateTime.Now)).UtcDateTime.AddHours(00);
             var serverdatetommorow = serverdate + TimeSpan.FromDays(1);
 
-            long a = DateTimeService.ConvertToUnixTime(parsedtime);
-            long b = DateTimeService.ConvertToUnixTime(serverdatetommorow);
-            long c = DateTimeService.ConvertToUnixTime(serverdate);
+            long start = DateTimeService.ConvertToUnixTime(parsedtime);
+            long latest = DateTimeService.ConvertToUnixTime(serverdatetommorow);
+            long earliest = DateTimeService.ConvertToUnixTime(serverdate);
 
-            if (a >= b || a < c)
+            if (start >= latest || start < earliest)
             {
                 StartDatePicker.TextColor = StartHourPicker.TextColor = Colors.Red;
             }
@@ -842,9 +841,9 @@ public partial class Nowy_Wpis : ContentPage
         /// Filters only on typing, not on programmatic text changes. The match is a
         /// case-insensitive substring, so "kow" matches "Nowak Kowalski".
         /// </summary>
-        private void AutoSuggestBox_TextChanged(object obj, MauiEx.AutoSuggestBoxTextChangedEventArgs args)
+        private void AutoSuggestBox_TextChanged(object sender, MauiEx.AutoSuggestBoxTextChangedEventArgs args)
         {
-            var asb = obj as MauiEx.AutoSuggestBox;
+            var asb = sender as MauiEx.AutoSuggestBox;
 
             if (args.Reason == MauiEx.AutoSuggestionBoxTextChangeReason.UserInput)
             {
