@@ -49,7 +49,7 @@ namespace GardaNor;
 			#endregion
 
 			#region Labels
-			Label num = new Label
+			Label numberLabel = new Label
 			{
 				Margin = new Thickness(-10, -10, 0, 0),
 				WidthRequest = 20,
@@ -169,13 +169,13 @@ namespace GardaNor;
 			// each big-animal name and resets any count other than "1" back to "1".
 			animCount.Unfocused += async (a, b) =>
 			{
-				foreach (var box in _bigAnimals)
+				foreach (var bigAnimal in _bigAnimals)
 				{
 					try
 					{
 						// If nothing is selected, SelectedIndex is -1 and the indexer throws. The
 						// empty catch then leaves the count untouched.
-						if (_type[int.Parse(animCount.AutomationId)].Items[_type[int.Parse(animCount.AutomationId)].SelectedIndex] == box)
+						if (_type[int.Parse(animCount.AutomationId)].Items[_type[int.Parse(animCount.AutomationId)].SelectedIndex] == bigAnimal)
 						{
 							if (animCount.Text != "1")
 							{
@@ -183,7 +183,7 @@ namespace GardaNor;
 								animCount.TextColor = Colors.Lime;
 								// The highlight stays until the alert is closed, then the theme's text
 								// colour returns.
-								await DisplayAlert(box, "Maksymalna ilość dla zwierzyny grubej to 1.", "OK");
+								await DisplayAlert(bigAnimal, "Maksymalna ilość dla zwierzyny grubej to 1.", "OK");
 								animCount.TextColor = theme.Equals("light") ? Colors.Black : Colors.White;
 							}
 						}
@@ -274,7 +274,7 @@ namespace GardaNor;
 			mark.BackgroundColor = theme.Equals("light") ? Colors.White : Color.FromArgb("#414040");
 			weight.BackgroundColor = theme.Equals("light") ? Colors.White : Color.FromArgb("#414040");
 
-			num.TextColor = theme.Equals("light") ? Colors.Black : Colors.White;
+			numberLabel.TextColor = theme.Equals("light") ? Colors.Black : Colors.White;
 			anim.TextColor = theme.Equals("light") ? Colors.Black : Colors.White;
 			animCount.TextColor = theme.Equals("light") ? Colors.Black : Colors.White;
 			animCount.PlaceholderColor = theme.Equals("light") ? Colors.Black : Colors.White;
@@ -291,7 +291,7 @@ namespace GardaNor;
 			sl2.Children.Add(mark);
 			sl2.Children.Add(weight);
 
-			sl.Children.Add(num);
+			sl.Children.Add(numberLabel);
 			sl.Children.Add(sl1);
 			sl.Children.Add(sl2);
 			#endregion
@@ -325,7 +325,7 @@ namespace GardaNor;
 			// only under that setting.
 			if (Constants.Settings.OdstrzałyJednoznaczne == "1")
 			{
-				Picker sl44 = new Picker
+				Picker nrOdstrzPicker = new Picker
 				{
 					WidthRequest = 130,
 					StyleId = "animal" + (count + 1),
@@ -336,15 +336,15 @@ namespace GardaNor;
 					BackgroundColor = theme.Equals("light") ? Colors.White : Color.FromArgb("#414040"),
 					Margin = new Thickness(0, 0, 0, 0)
 				};
-				foreach (string box in nrOdstrzalu)
+				foreach (string nr in nrOdstrzalu)
 				{
-					sl44.Items.Add(box);
+					nrOdstrzPicker.Items.Add(nr);
 				}
 				// A single shot number is preselected. A comma-separated value is not, and the
 				// picker starts empty.
-				if (!_nrOdstrzEwid.Contains(',')) { sl44.SelectedItem = _nrOdstrzEwid; }
-				_nrOdstrz.Add(sl44);
-				sl.Children.Add(sl44);
+				if (!_nrOdstrzEwid.Contains(',')) { nrOdstrzPicker.SelectedItem = _nrOdstrzEwid; }
+				_nrOdstrz.Add(nrOdstrzPicker);
+				sl.Children.Add(nrOdstrzPicker);
 			}
 			#endregion
 
@@ -516,7 +516,7 @@ namespace GardaNor;
 					// The Id shown on the button uses the same pre-Add count, so it matches the
 					// row's index in zdjeciaZipod.
 					Button addPhotoBtn = new Button { Text = $"Dodaj zdjęcie - Id:{zdjeciaZipod.Count}", BackgroundColor = Colors.GreenYellow, CornerRadius = 10, TextColor = Colors.Black, FontSize = 16, IsVisible = false };
-					addPhotoBtn.Clicked += async (objec, sen) => await ZdjButton_Clicked(objec, sen);
+					addPhotoBtn.Clicked += async (sender, args) => await ZdjButton_Clicked(sender, args);
 					btnZipod.Add(addPhotoBtn);
 
 					// CommandParameter is captured before the Add at line 476, so it equals the

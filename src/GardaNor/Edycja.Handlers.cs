@@ -154,7 +154,6 @@ public partial class Edycja : ContentPage
                     // catch below then skips only that row.
                     if (_type[i].Items[_type[i].SelectedIndex].ToString() != String.Empty)
                     {
-                        _type[i].Items[_type[i].SelectedIndex].ToString();
                         // Sarna Koźle is on the big-game list but is not counted against the
                         // number of shots.
                         if (_bigAnimals.Contains(_type[i].Items[_type[i].SelectedIndex].ToString()) && _type[i].Items[_type[i].SelectedIndex].ToString() != "Sarna Koźle")

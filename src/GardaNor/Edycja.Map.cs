@@ -146,8 +146,8 @@ public partial class Edycja : ContentPage {
 			return;
 		}
 
-		var w = (sender as Button).Parent as StackLayout;
-		var container = w.Parent as StackLayout;
+		var buttonRow = (sender as Button).Parent as StackLayout;
+		var container = buttonRow.Parent as StackLayout;
 		var stacks = container.Children.Where(y => y.GetType() == typeof(StackLayout)).ToList();
 
 		// The last two StackLayout siblings are taken as the latitude and longitude rows, in that

@@ -67,10 +67,10 @@ public partial class Edycja : ContentPage
             return;
         }
         FileResult result = null;
-        var strona = await Application.Current.MainPage
+        var wybor = await Application.Current.MainPage
             .DisplayActionSheet("Co chcesz zrobić?", "Anuluj", "", "Dodaj zdjęcie", "Zrób zdjęcie");
         string zdj = "";
-        if (strona == "Dodaj zdjęcie")
+        if (wybor == "Dodaj zdjęcie")
         {
             result = await MediaPicker.Default.PickPhotoAsync();
             if (result == null)
@@ -114,7 +114,7 @@ public partial class Edycja : ContentPage
                     : (zdjeciaZipod[number].Count + 1);
             await Application.Current.MainPage.DisplayAlert("Sukces", $"Dodano zdjęcie. Ilość zdjęć: {ilosc}", "OK");
         }
-        else if (strona == "Zrób zdjęcie")
+        else if (wybor == "Zrób zdjęcie")
         {
            if (MediaPicker.Default.IsCaptureSupported)
                 result = await MediaPicker.Default.CapturePhotoAsync();
@@ -169,14 +169,14 @@ public partial class Edycja : ContentPage
         {
             licznik = i;
             {
-                Image nm =(p.Parent as StackLayout).Children[inx + (licznik * 2 - 1)] as Image;
-                nm.IsVisible = true;
+                Image thumbnail =(p.Parent as StackLayout).Children[inx + (licznik * 2 - 1)] as Image;
+                thumbnail.IsVisible = true;
                 // Only an empty slot gets a source, so earlier thumbnails keep their images and
                 // the new photo fills the first free one.
-                if (nm.Source == null)
+                if (thumbnail.Source == null)
                 {
                     byte[] bytes = Convert.FromBase64String(zdj.Replace("data:image/jpeg;base64,", ""));
-                    nm.Source = ImageSource.FromStream(() => new MemoryStream(bytes));
+                    thumbnail.Source = ImageSource.FromStream(() => new MemoryStream(bytes));
                 }
 
                 ((p.Parent as StackLayout).Children[inx + (licznik * 2)] as Button).IsVisible =
@@ -191,25 +191,25 @@ public partial class Edycja : ContentPage
         // children, each ending with its Entry; adding another StackLayout after them would
         // redirect both fields.
         List<IView> views=(((sender as Button).Parent as StackLayout).Parent as StackLayout).Children.Where(y =>y.GetType() == typeof(StackLayout)).ToList();
-        StackLayout stackLayout=views[views.Count-2]  as StackLayout;
-        StackLayout stackLayout1 = views[views.Count - 1] as StackLayout;
+        StackLayout latStack=views[views.Count-2]  as StackLayout;
+        StackLayout lonStack = views[views.Count - 1] as StackLayout;
         // The button is remembered so Map_MapClicked can find the same item's coordinate entries
         // later.
         sendbutt = sender as Button;
         await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.LocationWhenInUse>();
         
-        string ds = (stackLayout.Children[stackLayout.Children.Count - 1] as Entry).Text;
-        string dd = (stackLayout1.Children[stackLayout1.Children.Count - 1] as Entry).Text;
+        string latText = (latStack.Children[latStack.Children.Count - 1] as Entry).Text;
+        string lonText = (lonStack.Children[lonStack.Children.Count - 1] as Entry).Text;
 
-        if (!String.IsNullOrEmpty(ds) &&
-        !String.IsNullOrEmpty(dd))
+        if (!String.IsNullOrEmpty(latText) &&
+        !String.IsNullOrEmpty(lonText))
         {
             try
             {
                 // Commas are turned into dots and parsed invariantly, so both "52,1" and "52.1"
                 // work; unparseable text just leaves no pin.
-                double lat = double.Parse(ds.Replace(',', '.'), CultureInfo.InvariantCulture);
-                double lon = double.Parse(dd.Replace(',', '.'), CultureInfo.InvariantCulture);
+                double lat = double.Parse(latText.Replace(',', '.'), CultureInfo.InvariantCulture);
+                double lon = double.Parse(lonText.Replace(',', '.'), CultureInfo.InvariantCulture);
                 map.Pins.Clear();
                 map.Pins.Add(new Maui.GoogleMaps.Pin
                 {
@@ -229,7 +229,7 @@ public partial class Edycja : ContentPage
         await Add_ObjectsAsync();
         ToolbarItems.Clear();
         ToolbarItem item = new ToolbarItem();
-        item.IconImageSource = (FileImageSource)ImageSource.FromFile("ok");
+        item.IconImageSource = ImageSource.FromFile("ok");
         item.Clicked += Zz_Clicked; 
         ToolbarItems.Add(item);
         // Unsubscribing first keeps the handler attached once, however often the map is opened.
@@ -243,7 +243,7 @@ public partial class Edycja : ContentPage
         if (adres != null)
         {
             await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(
-                new Position(double.TryParse(ds?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double camLat) ? camLat : double.Parse(adres.Lat, CultureInfo.InvariantCulture), double.TryParse(dd?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double camLon) ? camLon : double.Parse(adres.Lon, CultureInfo.InvariantCulture)), double.Parse(adres.PowiekszenieMapy), 0, 0)));
+                new Position(double.TryParse(latText?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double camLat) ? camLat : double.Parse(adres.Lat, CultureInfo.InvariantCulture), double.TryParse(lonText?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double camLon) ? camLon : double.Parse(adres.Lon, CultureInfo.InvariantCulture)), double.Parse(adres.PowiekszenieMapy), 0, 0)));
         }
         sendbutt = sender as Button;
     }
@@ -257,7 +257,7 @@ public partial class Edycja : ContentPage
         map1.IsVisible = false;
         ToolbarItems.Clear();
         ToolbarItem item = new ToolbarItem();
-        item.IconImageSource = (FileImageSource)ImageSource.FromFile("add25");
+        item.IconImageSource = ImageSource.FromFile("add25");
         item.Clicked += Add_Clicked;
         ToolbarItems.Add(item);
     }
@@ -265,15 +265,15 @@ public partial class Edycja : ContentPage
     {
         map.Pins.Clear();
         List<IView> views = (((sendbutt as Button).Parent as StackLayout).Parent as StackLayout).Children.Where(y => y.GetType() == typeof(StackLayout)).ToList();
-        StackLayout stackLayout = views[views.Count - 2] as StackLayout;
-        StackLayout stackLayout1 = views[views.Count - 1] as StackLayout;
+        StackLayout latStack = views[views.Count - 2] as StackLayout;
+        StackLayout lonStack = views[views.Count - 1] as StackLayout;
 
-        Entry ds = (stackLayout.Children[stackLayout.Children.Count - 1] as Entry);
+        Entry latEntry = (latStack.Children[latStack.Children.Count - 1] as Entry);
         // Coordinates are written with five decimals in the current culture, which the parsing
         // above accepts whether it uses a comma or a dot.
-        ds.Text = e.Point.Latitude.ToString("F5");
-        Entry dd = (stackLayout1.Children[stackLayout1.Children.Count - 1] as Entry);
-        dd.Text = e.Point.Longitude.ToString("F5");
+        latEntry.Text = e.Point.Latitude.ToString("F5");
+        Entry lonEntry = (lonStack.Children[lonStack.Children.Count - 1] as Entry);
+        lonEntry.Text = e.Point.Longitude.ToString("F5");
         map.Pins.Add(new Maui.GoogleMaps.Pin
         {
             Position = new Position(e.Point.Latitude, e.Point.Longitude), Label = $"lat:{e.Point.Latitude.ToString("F5")} lon:{e.Point.Longitude.ToString("F5")}"

@@ -14,7 +14,7 @@ namespace GardaNor;
 
 public partial class Edycja : ContentPage
 {
-    async Task Addrow2Clicked(bool zakonczTeraz)
+    async Task SaveHuntResult(bool zakonczTeraz)
     {
         // When ToNine is "1" and the hunt ends on a later day than it started, the end hour may be
         // at most 9. Only the hour is compared, so 09:59 passes (9 is not > 9) and 10:00 is
@@ -37,13 +37,13 @@ public partial class Edycja : ContentPage
         // The same client sends both the duplicate check and the save.
         using var client = new WebClient();// Utwórz nowy klient
 
-        var godzinaStartowa = Hours2.Time.ToString();
+        var godzinaKoncowa = Hours2.Time.ToString();
 
         if (zakonczTeraz)
         {
             // Ending now replaces only the clock time. The duplicate check below still pairs it
             // with data_end's date, while the save request uses today's date.
-            godzinaStartowa = DateTime.Now.ToString("HH:mm:ss");
+            godzinaKoncowa = DateTime.Now.ToString("HH:mm:ss");
         }
 
         //dublety
@@ -52,7 +52,7 @@ public partial class Edycja : ContentPage
         var values = new NameValueCollection
         {
             { "method", "ProbaDubletu" },
-            { "str_end_pol", DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.Value.ToString("yyyy-MM-dd")} {godzinaStartowa}")).ToString() },
+            { "str_end_pol", DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.Value.ToString("yyyy-MM-dd")} {godzinaKoncowa}")).ToString() },
             { "imie_nazwisko", name.Text },
             { "id_book", idbook.Text }
         };
@@ -68,7 +68,7 @@ public partial class Edycja : ContentPage
 
             // Dekoduj tablicę bajtów jako string z formatowaniem UTF-8
             var responseInString = string.Empty;
-            responseInString = (string)(Encoding.UTF8.GetString(response));
+            responseInString = Encoding.UTF8.GetString(response);
             // An empty reply counts as "no duplicate", and saving continues.
             if (responseInString != "")
             {
@@ -92,7 +92,7 @@ public partial class Edycja : ContentPage
         var values2 = new NameValueCollection
         {
             { "method", "ZapiszWynikPolowania" },
-            { "str_end_pol", !zakonczTeraz ? DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.Value.ToString("yyyy-MM-dd")} {godzinaStartowa}")).ToString() : DateTimeService.ConvertToUnixTime(DateTime.Now).ToString() },
+            { "str_end_pol", !zakonczTeraz ? DateTimeService.ConvertToUnixTime(DateTime.Parse($"{data_end.Date.Value.ToString("yyyy-MM-dd")} {godzinaKoncowa}")).ToString() : DateTimeService.ConvertToUnixTime(DateTime.Now).ToString() },
             { "str_start_pol", DateTimeService.ConvertToUnixTime(DateTime.Parse($"{StartDate.Date.ToString("yyyy-MM-dd")} {hourStart}")).ToString() },
             { "start_pol", StartDate.Date.ToString("yyyy-MM-dd") },
             { "end_pol", !zakonczTeraz ? data_end.Date.Value.ToString("yyyy-MM-dd") : DateTime.Now.ToString("yyyy-MM-dd") },
@@ -130,7 +130,7 @@ public partial class Edycja : ContentPage
 
         // Drops the trailing ":ss", so "08:30:00" becomes "08:30". A value shorter than three
         // characters throws, and the form is rejected.
-        try { values2["godz_end"] = godzinaStartowa.Remove(godzinaStartowa.Length - 3); }
+        try { values2["godz_end"] = godzinaKoncowa.Remove(godzinaKoncowa.Length - 3); }
         catch
         {
             OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
@@ -343,7 +343,7 @@ public partial class Edycja : ContentPage
 
             // Dekoduj tablicę bajtów jako string z formatowaniem UTF-8
             var responseInString2 = string.Empty;
-            responseInString2 = (string)(Encoding.UTF8.GetString(response2));
+            responseInString2 = Encoding.UTF8.GetString(response2);
             dynamic dyn2 = JObject.Parse(responseInString2);
             if (dyn2.status.ToString() != "OK")
             {

@@ -50,12 +50,12 @@ public partial class Edycja : ContentPage
 
                 // The district is read from preferences here, not from selected_district, so the
                 // two may differ.
-                var nr = await App.ApiService.GetShootNumber(Preferences.Default.Get("district", string.Empty), name.Text, Elmevo.Constants.Settings.Address);
+                var shootNumbers = await App.ApiService.GetShootNumber(Preferences.Default.Get("district", string.Empty), name.Text, Elmevo.Constants.Settings.Address);
                 
 
-                if (nr != null)
+                if (shootNumbers != null)
                 {
-                    foreach (var nrOdst in nr)
+                    foreach (var nrOdst in shootNumbers)
                     {
                         string s = nrOdst.nr_odst;
                         nrOdstrzalu.Add(s);
@@ -314,9 +314,9 @@ public partial class Edycja : ContentPage
                     // selecting index 0 means no address chosen yet.
                     if(theme != "light")
                     {
-                        Hunters hunters1 = new Hunters();
-                        hunters1.Name = "Wybierz e-mail";
-                        _mails.Insert(0, hunters1);
+                        Hunters placeholder = new Hunters();
+                        placeholder.Name = "Wybierz e-mail";
+                        _mails.Insert(0, placeholder);
                     }
                     
                 }

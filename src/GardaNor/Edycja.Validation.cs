@@ -32,7 +32,7 @@ public partial class Edycja : ContentPage
     {
         Spinner.IsVisible = true;
         OverlayShadow.IsVisible = true;
-        // This flag makes Save_Clicked save a valid form through Addrow2Clicked(true), so the
+        // This flag makes Save_Clicked save a valid form through SaveHuntResult(true), so the
         // finish path saves only when the checks pass.
         finishClicked = true;
         
@@ -207,7 +207,6 @@ public partial class Edycja : ContentPage
 
                     if (_type[i].Items[_type[i].SelectedIndex].ToString() != String.Empty)
                     {
-                        string a = _type[i].Items[_type[i].SelectedIndex].ToString();
                         // Only big game counts towards the shot limit, and "Sarna Koźle" is left
                         // out even if it is in _bigAnimals.
                         if (_bigAnimals.Contains(_type[i].Items[_type[i].SelectedIndex].ToString()) && _type[i].Items[_type[i].SelectedIndex].ToString()!= "Sarna Koźle")
@@ -231,15 +230,15 @@ public partial class Edycja : ContentPage
         for (int i = 0; i <= _datePickers.Count - 1; i++)
         {
             #region Walikacja dat
-            TimeSpan time2 = _timePickers[i].Time.Value;
+            TimeSpan harvestTime = _timePickers[i].Time.Value;
 
-            DateTime date2 = _datePickers[i].Date.Value;
+            DateTime harvestDate = _datePickers[i].Date.Value;
 
             // Only the time of day is added to the picked date. For example, a date at 00:00 with
             // a time of 14:30:15 becomes 14:30:15 on that day.
-            date2 = date2.AddHours(time2.Hours);
-            date2 = date2.AddMinutes(time2.Minutes);
-            date2 = date2.AddSeconds(time2.Seconds);
+            harvestDate = harvestDate.AddHours(harvestTime.Hours);
+            harvestDate = harvestDate.AddMinutes(harvestTime.Minutes);
+            harvestDate = harvestDate.AddSeconds(harvestTime.Seconds);
 
             DateTime endDate = data_end.Date.Value;
             // The end limit gets no seconds. With an end of 18:00, a harvest at 18:00:30 is after
@@ -248,7 +247,7 @@ public partial class Edycja : ContentPage
             endDate = endDate.AddMinutes(Hours2.Time.Value.Minutes);
 
             // czy wszystkie daty są poprawne
-            if (date2.Ticks < this.StartDate.Ticks || date2.Ticks > endDate.Ticks)
+            if (harvestDate.Ticks < this.StartDate.Ticks || harvestDate.Ticks > endDate.Ticks)
             {
                 // Pickers that pass keep whatever colour they had, because only failures are
                 // recoloured here.
@@ -340,7 +339,7 @@ public partial class Edycja : ContentPage
         else
         {
             // When finishClicked is set, a valid form is saved and the hunt ended now.
-            await Addrow2Clicked(finishClicked);
+            await SaveHuntResult(finishClicked);
         }
         #endregion
 
