@@ -341,51 +341,51 @@ public partial class Nowy_Wpis_Mapy : ContentPage
     {
         try
         {
-            var response = new NameValueCollection();
-            response["method"] = "ZapiszPolowanie";
+            var form = new NameValueCollection();
+            form["method"] = "ZapiszPolowanie";
 
-            response["start_pol"] = data_start.Text;
-            response["end_pol"] = data_end.Text;
+            form["start_pol"] = data_start.Text;
+            form["end_pol"] = data_end.Text;
 
-            response["login"] = _vm.Login;
+            form["login"] = _vm.Login;
 
             // In editable mode the name comes from the picker. A null SelectedItem throws and ends
             // in the catch.
             if(_vm.IsSurnameEditable == "1")
-                response["imie_nazwisko"] = (name2.SelectedItem as Hunters).Name;
+                form["imie_nazwisko"] = (name2.SelectedItem as Hunters).Name;
             else
-                response["imie_nazwisko"] = name.Text;
-            response["login"] = _vm.Login;
+                form["imie_nazwisko"] = name.Text;
+            form["login"] = _vm.Login;
 
-            response["godz_start"] = Hours1.Text;
+            form["godz_start"] = Hours1.Text;
             // The date and hour text are joined and parsed with the device culture, then sent as
             // Unix time.
-            response["str_start_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse(data_start.Text + " " + Hours1.Text)).ToString();
-            response["godz_end"] = Hours2.Text;
-            response["str_end_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse(data_end.Text + " " + Hours2.Text)).ToString();
+            form["str_start_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse(data_start.Text + " " + Hours1.Text)).ToString();
+            form["godz_end"] = Hours2.Text;
+            form["str_end_pol"] = DateTimeService.ConvertToUnixTime(DateTime.Parse(data_end.Text + " " + Hours2.Text)).ToString();
 
-            response["nr_obw"] = _vm.SelectedDiscrict;
-            response["nr_low"] = nr_low;
-            response["dewizowe"] = hunt_ex.IsToggled ? "dewizowe" : string.Empty;
+            form["nr_obw"] = _vm.SelectedDiscrict;
+            form["nr_low"] = nr_low;
+            form["dewizowe"] = hunt_ex.IsToggled ? "dewizowe" : string.Empty;
 
             // The picker value is used when it is shown. It may be a single number or the combined
             // comma-joined item.
-            response["nr_odst"] = no.IsVisible ? no.Items[no.SelectedIndex].ToString() : no2.Text;
-            response["info"] = comments.Text;
-            response["nazwa_low_miejsce"] = name_hunting2.Text;
-            response["miejsce_pol"] = another_info2.Text;
-            response["powiadomsg"] = _vm.IsAlertToggled ? "1" : "0";
-            response["powiadomienie_sg"] = _vm.IsAlertToggled ? mails.Text : string.Empty;
+            form["nr_odst"] = no.IsVisible ? no.Items[no.SelectedIndex].ToString() : no2.Text;
+            form["info"] = comments.Text;
+            form["nazwa_low_miejsce"] = name_hunting2.Text;
+            form["miejsce_pol"] = another_info2.Text;
+            form["powiadomsg"] = _vm.IsAlertToggled ? "1" : "0";
+            form["powiadomienie_sg"] = _vm.IsAlertToggled ? mails.Text : string.Empty;
             if (_vm.IsAlertToggled)
             {
-                response["nr_rejestracyjny"] = plate.Text;
-                response["miejscowosc"] = city.Text;
-                response["marka_pojazdu"] = mark.Text;
+                form["nr_rejestracyjny"] = plate.Text;
+                form["miejscowosc"] = city.Text;
+                form["marka_pojazdu"] = mark.Text;
             }
 
-            response["login"] = _vm.Login;
+            form["login"] = _vm.Login;
 
-            var result2 = await App.ApiService.SaveHunting(response, _vm.Address);
+            var result = await App.ApiService.SaveHunting(form, _vm.Address);
             // The pause length comes from the "pauza" preference in seconds. Only span.Minutes is
             // shown, so 90 seconds reads as 1 minute.
             TimeSpan span = (Microsoft.Maui.Storage.Preferences.Default.ContainsKey("pauza")) ? TimeSpan.FromSeconds(int.Parse(Microsoft.Maui.Storage.Preferences.Default.Get("pauza", string.Empty))) : TimeSpan.FromSeconds(0);
@@ -393,16 +393,16 @@ public partial class Nowy_Wpis_Mapy : ContentPage
             this.Spinner.IsVisible = false;
             // The server's status string selects the message. Any unknown status shows the
             // contact-the-administrator text.
-            switch (result2.status.ToString() as string)
+            switch (result.status.ToString() as string)
             {
                 case "Dublet":
-                    await DisplayAlert("Nowy wpis", result2.Info.ToString(), "OK");
+                    await DisplayAlert("Nowy wpis", result.Info.ToString(), "OK");
                     break;
                 case "Pauza":
-                    await DisplayAlert("Nowy wpis", result2.Info.ToString() + span.Minutes + " minut.", "OK");
+                    await DisplayAlert("Nowy wpis", result.Info.ToString() + span.Minutes + " minut.", "OK");
                     break;
                 case "OK":
-                    var alert = DisplayAlert("Nowy wpis", result2.Info.ToString() + "Darz Bór!", "OK");
+                    var alert = DisplayAlert("Nowy wpis", result.Info.ToString() + "Darz Bór!", "OK");
                     if (alert.ToString() != "True")
                     {
                         await Navigation.PushAsync(new Ewidencja(null));
