@@ -308,39 +308,39 @@ public partial class Wpis_Mapy : FilterableMap
                         string name2 = StringHelper.After(p.Tag.ToString(), ": ");
 
                         nm = new New_Map { Name1 = name1, Name2 = name2, HourStart = h1a, HourEnd = h2a };
-                        DateTime rr = DateTimeService.ConvertFromUnixTime(long.Parse(await GardaNor.App.ApiService.GetTime()));
-                        TimeSpan rrTime = new TimeSpan(rr.Hour, rr.Minute, rr.Second);
-                        if (Hours1.Time < rrTime && Hours2.Time < Hours1.Time)
+                        DateTime dt = DateTimeService.ConvertFromUnixTime(long.Parse(await GardaNor.App.ApiService.GetTime()));
+                        TimeSpan dtTime = new TimeSpan(dt.Hour, dt.Minute, dt.Second);
+                        if (Hours1.Time < dtTime && Hours2.Time < Hours1.Time)
                         {
-                            nm.DateStart = rr.AddDays(1).ToString("yyyy-MM-dd");
-                            nm.DateEnd = rr.AddDays(2).ToString("yyyy-MM-dd");
+                            nm.DateStart = dt.AddDays(1).ToString("yyyy-MM-dd");
+                            nm.DateEnd = dt.AddDays(2).ToString("yyyy-MM-dd");
                         }
-                        else if (Hours1.Time < rrTime)
+                        else if (Hours1.Time < dtTime)
                         {
-                            nm.DateStart = rr.AddDays(1).ToString("yyyy-MM-dd");
-                            nm.DateEnd = rr.AddDays(1).ToString("yyyy-MM-dd");
+                            nm.DateStart = dt.AddDays(1).ToString("yyyy-MM-dd");
+                            nm.DateEnd = dt.AddDays(1).ToString("yyyy-MM-dd");
                         }
-                        else if (Hours2.Time < rrTime)
+                        else if (Hours2.Time < dtTime)
                         {
-                            nm.DateStart = rr.ToString("yyyy-MM-dd");
-                            nm.DateEnd = rr.AddDays(1).ToString("yyyy-MM-dd");
+                            nm.DateStart = dt.ToString("yyyy-MM-dd");
+                            nm.DateEnd = dt.AddDays(1).ToString("yyyy-MM-dd");
                         }
                         else if (Hours2.Time < Hours1.Time)
                         {
-                            nm.DateStart = rr.ToString("yyyy-MM-dd");
-                            nm.DateEnd = rr.AddDays(1).ToString("yyyy-MM-dd");
+                            nm.DateStart = dt.ToString("yyyy-MM-dd");
+                            nm.DateEnd = dt.AddDays(1).ToString("yyyy-MM-dd");
                         }
                         else
                         {
-                            nm.DateStart = rr.ToString("yyyy-MM-dd");
-                            nm.DateEnd = rr.ToString("yyyy-MM-dd");
+                            nm.DateStart = dt.ToString("yyyy-MM-dd");
+                            nm.DateEnd = dt.ToString("yyyy-MM-dd");
                         }
 
                         DateTime start = DateTime.Parse(nm.DateStart + " " + nm.HourStart);
                         DateTime end = DateTime.Parse(nm.DateEnd + " " + nm.HourEnd);
                         // This is the same 9:00-next-day limit as for pins, counted from the
                         // server date.
-                        DateTime latestEnd = rr.Date.AddHours(33);
+                        DateTime latestEnd = dt.Date.AddHours(33);
                         if (_viewModel.ToNine.Equals("1"))
                         {
                             if (end > latestEnd)

@@ -153,7 +153,7 @@ namespace GardaNor
 
                             try
                             {
-                                foreach (var ont in used)
+                                foreach (var booking in used)
                                 {
                                     var h1 = DateTime.Now.Date + Hours1.Time;
                                     var h2 = DateTime.Now.Date + Hours2.Time;
@@ -174,10 +174,10 @@ namespace GardaNor
                                     // must be stored in a form this culture reads back, as
                                     // DateTime.Now.ToString() is; StartH and EndH are added on as
                                     // times of day.
-                                    DateTime dt = Convert.ToDateTime(ont.Start);
-                                    DateTime dt2 = Convert.ToDateTime(ont.End);
-                                    TimeSpan x1 = TimeSpan.Parse(ont.StartH);
-                                    TimeSpan x2 = TimeSpan.Parse(ont.EndH);
+                                    DateTime dt = Convert.ToDateTime(booking.Start);
+                                    DateTime dt2 = Convert.ToDateTime(booking.End);
+                                    TimeSpan x1 = TimeSpan.Parse(booking.StartH);
+                                    TimeSpan x2 = TimeSpan.Parse(booking.EndH);
                                     var dt3 = dt.Add(x1);
                                     var dt4 = dt2.Add(x2);
 
@@ -185,9 +185,9 @@ namespace GardaNor
                                     // entry's Name_Miejsce and its nazwa_low equals Name; the
                                     // three clauses catch a start inside the booking, an end
                                     // inside it, or a chosen window that covers the whole booking.
-                                    if ((itm.name == ont.Name_Miejsce && itm.nazwa_low == ont.Name && h1 >= dt3 && h1 <= dt4)
-                                        || (itm.name == ont.Name_Miejsce && itm.nazwa_low == ont.Name && h2 >= dt3 && h2 <= dt4)
-                                        || (itm.name == ont.Name_Miejsce && itm.nazwa_low == ont.Name && h1 <= dt3 && h2 >= dt4))
+                                    if ((itm.name == booking.Name_Miejsce && itm.nazwa_low == booking.Name && h1 >= dt3 && h1 <= dt4)
+                                        || (itm.name == booking.Name_Miejsce && itm.nazwa_low == booking.Name && h2 >= dt3 && h2 <= dt4)
+                                        || (itm.name == booking.Name_Miejsce && itm.nazwa_low == booking.Name && h1 <= dt3 && h2 >= dt4))
                                     {
                                         poly.FillColor = Color.FromRgba(255, 0, 0, 0.20);
                                         poly.Tag = $"{nazwa_low} | {nazwa} | łowisko zajęte.";
@@ -243,7 +243,7 @@ namespace GardaNor
                             pin.Address = "Wolne";
                             try
                             {
-                                foreach (var ont in used)
+                                foreach (var booking in used)
                                 {
                                     var h1x = DateTime.Now.Date + Hours1.Time;
                                     var h2x = DateTime.Now.Date + Hours2.Time;
@@ -255,20 +255,20 @@ namespace GardaNor
                                     if (Hours2.Time.Value.Hours < Hours1.Time.Value.Hours)
                                         h2x = h2x.Value.AddDays(1);
 
-                                    DateTime dt = Convert.ToDateTime(ont.Start);
-                                    DateTime dt2 = Convert.ToDateTime(ont.End);
-                                    TimeSpan x1 = TimeSpan.Parse(ont.StartH);
-                                    TimeSpan x2 = TimeSpan.Parse(ont.EndH);
+                                    DateTime dt = Convert.ToDateTime(booking.Start);
+                                    DateTime dt2 = Convert.ToDateTime(booking.End);
+                                    TimeSpan x1 = TimeSpan.Parse(booking.StartH);
+                                    TimeSpan x2 = TimeSpan.Parse(booking.EndH);
                                     var dt3 = dt.Add(x1);
                                     var dt4 = dt2.Add(x2);
 
-                                    if ((itm.name == ont.Name_Miejsce && itm.nazwa_low == ont.Name && h1x >= dt3 && h1x <= dt4)
-                                        || (itm.name == ont.Name_Miejsce && itm.nazwa_low == ont.Name && h2x >= dt3 && h2x <= dt4)
-                                        || (itm.name == ont.Name_Miejsce && itm.nazwa_low == ont.Name && h1x <= dt3 && h2x >= dt4))
+                                    if ((itm.name == booking.Name_Miejsce && itm.nazwa_low == booking.Name && h1x >= dt3 && h1x <= dt4)
+                                        || (itm.name == booking.Name_Miejsce && itm.nazwa_low == booking.Name && h2x >= dt3 && h2x <= dt4)
+                                        || (itm.name == booking.Name_Miejsce && itm.nazwa_low == booking.Name && h1x <= dt3 && h2x >= dt4))
                                     {
                                         // Removing ":00" shortens hour strings, so 08:00:00 shows
                                         // as 08.
-                                        pin.Address = $"Zajęte przez: {ont.User} Od: {ont.StartH.ToString().Replace(":00", "")} Do: {ont.EndH.ToString().Replace(":00", "")}";
+                                        pin.Address = $"Zajęte przez: {booking.User} Od: {booking.StartH.ToString().Replace(":00", "")} Do: {booking.EndH.ToString().Replace(":00", "")}";
                                         pin.Icon = null;
                                         try
                                         {
