@@ -119,7 +119,7 @@ namespace GardaNor;
 					anim.TitleColor = Colors.White;
 				}
 
-				for (int kis = 0; kis <= _type.Count - 1; kis++)
+				for (int i = 0; i <= _type.Count - 1; i++)
 				{
 					try
 					{
@@ -127,38 +127,38 @@ namespace GardaNor;
 						// destination is forced to index 1 ("Użytek własny"). Big game has a fixed
 						// count of "1" and an editable weight. The destination item order at lines
 						// 183-185 must stay the same for index 1 to keep meaning own use.
-						if (!_bigAnimals.Contains((_type[kis].SelectedItem as Animals).Name))
+						if (!_bigAnimals.Contains((_type[i].SelectedItem as Animals).Name))
 						{
-							_weight[kis].IsReadOnly = true;
-							_weight[kis].Text = "1";
-							_count[kis].IsReadOnly = false;
-							_destination[kis].SelectedIndex = 1;
+							_weight[i].IsReadOnly = true;
+							_weight[i].Text = "1";
+							_count[i].IsReadOnly = false;
+							_destination[i].SelectedIndex = 1;
 							OnPropertyChanged("New_Animal");
 						}
 						else
 						{
-							_count[kis].IsReadOnly = true;
-							_count[kis].Text = "1";
-							_weight[kis].IsReadOnly = false;
+							_count[i].IsReadOnly = true;
+							_count[i].Text = "1";
+							_weight[i].IsReadOnly = false;
 						}
 						// The boar-only controls (info label, place, sex, age, coordinates,
 						// GPS/map buttons) are shown only when the selected species name is
 						// exactly "Dzik".
-						_infoDziki[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
-						_placeEntry[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
-						_plec[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
+						_infoDziki[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_placeEntry[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_plec[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
 						// btnZipod only gets entries when SendZipod is on, so it is indexed only
 						// under the same setting.
 						if (Constants.Settings.SendZipod)
 						{
-							btnZipod[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
+							btnZipod[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
 						}
-						_latLbl[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
-						_latStack[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
-						_lonStack[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
-						_wiek[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
-						_btns1[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
-						_btns2[kis].IsVisible = (_type[kis].SelectedItem as Animals).Name == "Dzik";
+						_latLbl[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_latStack[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_lonStack[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_wiek[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_btns1[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_btns2[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
 					}
 					catch { }
 				}

@@ -77,15 +77,15 @@ public partial class Edycja : ContentPage
                     try
                     {
                         var response = await wb.UploadValuesTaskAsync(address, "POST", values);
-                        dynamic n = JObject.Parse(Encoding.UTF8.GetString(response));
+                        dynamic reply = JObject.Parse(Encoding.UTF8.GetString(response));
 
-                        if (n.status == "OK")
+                        if (reply.status == "OK")
                         {
                             // id indexes the parallel control lists that New_Animal appends to; it
                             // must advance once per returned row so row n fills the n-th set of
                             // controls.
                             int id = 0;
-                            foreach (var m in n.tab)
+                            foreach (var m in reply.tab)
                             {
                                 _emailZipod = m.ZipodEmailConfirm;
 
@@ -216,10 +216,10 @@ public partial class Edycja : ContentPage
                 {
                     var response = await wb.UploadValuesTaskAsync(address, "POST", values2);
 
-                    dynamic n = JObject.Parse(Encoding.UTF8.GetString(response));
-                    if (n.status == "OK")
+                    dynamic reply = JObject.Parse(Encoding.UTF8.GetString(response));
+                    if (reply.status == "OK")
                     {
-                        foreach (var m in n.tab)
+                        foreach (var m in reply.tab)
                         {
                             // The records list is scanned for the current entry; the loop stops at
                             // the first id_book match.
