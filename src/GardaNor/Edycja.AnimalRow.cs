@@ -153,7 +153,7 @@ namespace GardaNor;
 						{
 							btnZipod[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
 						}
-						_latLbl[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
+						_latEntry[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
 						_latStack[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
 						_lonStack[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
 						_wiek[i].IsVisible = (_type[i].SelectedItem as Animals).Name == "Dzik";
@@ -312,12 +312,12 @@ namespace GardaNor;
 			_datePickers.Add(pozyskanieDate);
 			pozyskanieTime = new TimePicker { BackgroundColor = theme.Equals("light") ? Color.FromArgb("#ffffff") : Color.FromArgb("#414040"), TextColor = theme.Equals("light") ? Colors.Black : Colors.White, FontSize = 16, Time = DateTime.Now.TimeOfDay };
 			_timePickers.Add(pozyskanieTime);
-			StackLayout sl33 = new StackLayout
+			StackLayout dateTimeRow = new StackLayout
 			{
 				Orientation = StackOrientation.Horizontal
 			};
-			sl33.Children.Add(pozyskanieDate);
-			sl33.Children.Add(pozyskanieTime);
+			dateTimeRow.Children.Add(pozyskanieDate);
+			dateTimeRow.Children.Add(pozyskanieTime);
 			#endregion
 
 			#region Odstrzały jednoznaczne
@@ -348,13 +348,13 @@ namespace GardaNor;
 			}
 			#endregion
 
-			sl.Children.Add(sl33);
+			sl.Children.Add(dateTimeRow);
 
 			#region Dodatkowe informacje o dzikach
 			if (Constants.Settings.DodatkoweInfoDziki)
 			{
 				#region Dziki
-				StackLayout sl3 = new StackLayout
+				StackLayout positionButtonsRow = new StackLayout
 				{
 					Orientation = StackOrientation.Horizontal,
 					HorizontalOptions = LayoutOptions.Center
@@ -392,8 +392,8 @@ namespace GardaNor;
 				_btns2.Add(from_map);
 
 				#region Deer Position Determination
-				sl3.Children.Add(lastPos);
-				sl3.Children.Add(from_map);
+				positionButtonsRow.Children.Add(lastPos);
+				positionButtonsRow.Children.Add(from_map);
 				StackLayout llat = new StackLayout
 				{
 					IsVisible = false,
@@ -442,9 +442,9 @@ namespace GardaNor;
 
 				llat.Children.Add(lat);
 				llat.Children.Add(lat_entry);
-				// _latLbl holds the latitude entry itself, not a label. It is the list the
+				// _latEntry holds each row's latitude entry. It is the list the
 				// selection handler toggles.
-				_latLbl.Add(lat_entry);
+				_latEntry.Add(lat_entry);
 				_latStack.Add(llat);
 
 				StackLayout llon = new StackLayout
@@ -487,9 +487,9 @@ namespace GardaNor;
 					else ((Entry)s).TextColor = theme.Equals("light") ? Colors.Black : Colors.White;
 				};
 
-				// _lonLbl is filled here but not toggled by the selection handler. Visibility
+				// _lonEntry is filled here but not toggled by the selection handler. Visibility
 				// follows the _lonStack container instead.
-				_lonLbl.Add(lon_entry);
+				_lonEntry.Add(lon_entry);
 
 				llon.Children.Add(lon);
 				llon.Children.Add(lon_entry);
@@ -502,13 +502,13 @@ namespace GardaNor;
 				sl.Children.Add(pozyskanieWiekLabel);
 
 				#region Plec and wiek
-				StackLayout sl4 = new StackLayout
+				StackLayout sexAgeRow = new StackLayout
 				{
 					Orientation = StackOrientation.Horizontal,
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};
-				sl4.Children.Add(pozyskaniePlec);
-				sl4.Children.Add(pozyskanieWiek);
+				sexAgeRow.Children.Add(pozyskaniePlec);
+				sexAgeRow.Children.Add(pozyskanieWiek);
 				#endregion
 				#region Zipod
 				if (Constants.Settings.SendZipod)
@@ -546,8 +546,8 @@ namespace GardaNor;
 					sl.Children.Add(deletePhotoBtn3);
 				}
 				#endregion
-				sl.Children.Add(sl4);
-				sl.Children.Add(sl3);
+				sl.Children.Add(sexAgeRow);
+				sl.Children.Add(positionButtonsRow);
 				sl.Children.Add(llat);
 				sl.Children.Add(llon);
 			}

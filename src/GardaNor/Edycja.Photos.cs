@@ -55,10 +55,10 @@ public partial class Edycja : ContentPage
     /// </summary>
     private async Task ZdjButton_Clicked(object sender, EventArgs e)
     {
-        Button p = sender as Button;
+        Button photoButton = sender as Button;
         // The item number is read back from the button caption, so the caption text must keep
         // exactly this prefix followed by an integer key of zdjeciaZipod.
-        int number =int.Parse(p.Text.Replace("Dodaj zdjęcie - Id:", ""));
+        int number =int.Parse(photoButton.Text.Replace("Dodaj zdjęcie - Id:", ""));
         // Three is the per-item photo limit; the list for the item must already exist in
         // zdjeciaZipod.
         if (zdjeciaZipod[number].Count >= 3)
@@ -163,13 +163,11 @@ public partial class Edycja : ContentPage
         // Thumbnails and remove buttons follow the photo button in pairs: image i is at offset
         // 2i-1 and its button at 2i, so the layout must hold three such pairs after each photo
         // button.
-        int inx = ((p.Parent as StackLayout).Children.IndexOf(sender as View));
-        int licznik=1;
+        int inx = ((photoButton.Parent as StackLayout).Children.IndexOf(sender as View));
         for (int i = 1; i <= zdjeciaZipod[number].Count(); i++)
         {
-            licznik = i;
             {
-                Image thumbnail =(p.Parent as StackLayout).Children[inx + (licznik * 2 - 1)] as Image;
+                Image thumbnail =(photoButton.Parent as StackLayout).Children[inx + (i * 2 - 1)] as Image;
                 thumbnail.IsVisible = true;
                 // Only an empty slot gets a source, so earlier thumbnails keep their images and
                 // the new photo fills the first free one.
@@ -179,7 +177,7 @@ public partial class Edycja : ContentPage
                     thumbnail.Source = ImageSource.FromStream(() => new MemoryStream(bytes));
                 }
 
-                ((p.Parent as StackLayout).Children[inx + (licznik * 2)] as Button).IsVisible =
+                ((photoButton.Parent as StackLayout).Children[inx + (i * 2)] as Button).IsVisible =
                     true;
             }
         }

@@ -192,8 +192,8 @@ public partial class Edycja : ContentPage
 
                         // Coordinates that cannot be read as numbers stop the save as well; the
                         // entry's own check has already shown them in red.
-                        if (!string.IsNullOrEmpty(_latLbl[i].Text) && !double.TryParse(_latLbl[i].Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _)
-                            || !string.IsNullOrEmpty(_lonLbl[i].Text) && !double.TryParse(_lonLbl[i].Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+                        if (!string.IsNullOrEmpty(_latEntry[i].Text) && !double.TryParse(_latEntry[i].Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _)
+                            || !string.IsNullOrEmpty(_lonEntry[i].Text) && !double.TryParse(_lonEntry[i].Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
                         {
                             OverlayShadow.IsVisible = false; Spinner.IsVisible = false;
                             await DisplayAlert("Edycja", "Formularz jest nie poprawnie wypełniony. Wprowadź lokalizację.", "OK");
@@ -206,8 +206,8 @@ public partial class Edycja : ContentPage
                         // A decimal comma is read as a dot, as the entry's own check reads it, and the
                         // number is printed with any decimal comma made a dot, so "52,1" and "52.1"
                         // are both sent as "52.1". An empty label is sent as "0".
-                        values2[$"lat{i}"] = !string.IsNullOrEmpty(_latLbl[i].Text) ? double.Parse(_latLbl[i].Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture).ToString().Replace(',', '.') : "0";
-                        values2[$"lon{i}"] = !string.IsNullOrEmpty(_lonLbl[i].Text) ? double.Parse(_lonLbl[i].Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture).ToString().Replace(',', '.') : "0";
+                        values2[$"lat{i}"] = !string.IsNullOrEmpty(_latEntry[i].Text) ? double.Parse(_latEntry[i].Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture).ToString().Replace(',', '.') : "0";
+                        values2[$"lon{i}"] = !string.IsNullOrEmpty(_lonEntry[i].Text) ? double.Parse(_lonEntry[i].Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture).ToString().Replace(',', '.') : "0";
 
                         try
                         {
@@ -244,8 +244,8 @@ public partial class Edycja : ContentPage
                                 {
                                     // Sending to ZIPOD needs both coordinates and at least one
                                     // photo for this row.
-                                    if (!string.IsNullOrEmpty(_latLbl[i].Text) &&
-                                        !string.IsNullOrEmpty(_lonLbl[i].Text))
+                                    if (!string.IsNullOrEmpty(_latEntry[i].Text) &&
+                                        !string.IsNullOrEmpty(_lonEntry[i].Text))
                                     {
                                         if (zdjeciaZipod[i].Count == 0)
                                         {
@@ -263,13 +263,13 @@ public partial class Edycja : ContentPage
                                             client_id = Guid.NewGuid().ToString(),
                                             data = _datePickers[i].Date.Value.ToString("yyyy-MM-dd"),
                                             godzina = _timePickers[i].Time.Value.ToString(@"hh\:mm"),
-                                            lat = string.IsNullOrEmpty(_latLbl[i].Text)
+                                            lat = string.IsNullOrEmpty(_latEntry[i].Text)
                                                 ? 0f
-                                                : float.Parse(_latLbl[i].Text.Replace(',', '.'),
+                                                : float.Parse(_latEntry[i].Text.Replace(',', '.'),
                                                     System.Globalization.CultureInfo.InvariantCulture),
-                                            lng = string.IsNullOrEmpty(_lonLbl[i].Text)
+                                            lng = string.IsNullOrEmpty(_lonEntry[i].Text)
                                                 ? 0f
-                                                : float.Parse(_lonLbl[i].Text.Replace(',', '.'),
+                                                : float.Parse(_lonEntry[i].Text.Replace(',', '.'),
                                                     System.Globalization.CultureInfo.InvariantCulture),
                                             dzik = "odstrzelony",
                                             typ_odstrzalu = selected_district.Contains("s") ? "sanitarny" : "polowanie",

@@ -95,9 +95,9 @@ public partial class Edycja : ContentPage
                                 // Selection is made by stepping SelectedIndex through the items
                                 // until the text matches; with no match the last item stays
                                 // selected, not none.
-                                for (int nr1 = 0; nr1 < _type[id].Items.Count; nr1++)
+                                for (int i = 0; i < _type[id].Items.Count; i++)
                                 {
-                                    _type[id].SelectedIndex = nr1;
+                                    _type[id].SelectedIndex = i;
                                     if (_type[id].Items[_type[id].SelectedIndex] == m.animals.ToString())
                                     {
                                         break;
@@ -105,9 +105,9 @@ public partial class Edycja : ContentPage
                                 }
                                 _count[id].Text = m.ilosc.ToString();
 
-                                for (int nr2 = 0; nr2 < _destination[id].Items.Count; nr2++)
+                                for (int i = 0; i < _destination[id].Items.Count; i++)
                                 {
-                                    _destination[id].SelectedIndex = nr2;
+                                    _destination[id].SelectedIndex = i;
                                     if (_destination[id].Items[_destination[id].SelectedIndex] == m.przeznaczenie.ToString())
                                     {
                                         break;
@@ -124,9 +124,9 @@ public partial class Edycja : ContentPage
                                 // otherwise the shot-number picker is left as New_Animal set it.
                                 if (Elmevo.Constants.Settings.OdstrzałyJednoznaczne == "1")
                                 {
-                                    for (int nr3 = 0; nr3 < _nrOdstrz[id].Items.Count; nr3++)
+                                    for (int i = 0; i < _nrOdstrz[id].Items.Count; i++)
                                     {
-                                        _nrOdstrz[id].SelectedIndex = nr3;
+                                        _nrOdstrz[id].SelectedIndex = i;
                                         if (_nrOdstrz[id].Items[_nrOdstrz[id].SelectedIndex] == m.nr_odst.ToString())
                                         {
                                             break;
@@ -153,7 +153,7 @@ public partial class Edycja : ContentPage
 
                                         _placeEntry[id].IsVisible = true;
                                         _plec[id].IsVisible = true;
-                                        _latLbl[id].IsVisible = true;
+                                        _latEntry[id].IsVisible = true;
                                         _wiek[id].IsVisible = _infoDziki[id].IsVisible = _latStack[id].IsVisible = _btns2[id].IsVisible = true;
                                         _lonStack[id].IsVisible = _btns1[id].IsVisible = true;
                                         if (Elmevo.Constants.Settings.SendZipod)
@@ -164,8 +164,8 @@ public partial class Edycja : ContentPage
                                         _wiek[id].Text = m.wiek.ToString();
                                         // Coordinates have dots swapped for commas, so 52.23 is
                                         // shown as 52,23.
-                                        _latLbl[id].Text = m.lat.ToString().Replace('.', ',');
-                                        _lonLbl[id].Text = m.lon.ToString().Replace('.', ',');
+                                        _latEntry[id].Text = m.lat.ToString().Replace('.', ',');
+                                        _lonEntry[id].Text = m.lon.ToString().Replace('.', ',');
                                     }
                                 }
                                 

@@ -50,8 +50,8 @@ public partial class Edycja : ContentPage
     private List<Picker> _plec;
     private List<Entry> _wiek;
     
-    List<Entry> _lonLbl;
-    List<Entry> _latLbl;
+    List<Entry> _lonEntry;
+    List<Entry> _latEntry;
     
     private DateTime _originalEndDate;
     private TimeSpan _originalEndTime;
@@ -139,8 +139,8 @@ public partial class Edycja : ContentPage
         _wiek = new();
         nrOdstrzalu = new();
         
-        _lonLbl = new();
-        _latLbl = new();
+        _lonEntry = new();
+        _latEntry = new();
         _placeEntry = new();
         _bigAnimals = new();
         AddBigAnimals();
