@@ -416,39 +416,39 @@ public partial class Wpis_Mapy : FilterableMap
                 // Hours2 repeats the window placement so it can check the 9:00 limit against
                 // server time; when that cannot be had (null) or does not parse, against the device
                 // clock.
-                DateTime ddt = long.TryParse(await GardaNor.App.ApiService.GetTime(), out long czas) ? DateTimeService.ConvertFromUnixTime(czas) : DateTime.Now;
-                TimeSpan ddtTime = new TimeSpan(ddt.Hour, ddt.Minute, ddt.Second);
+                DateTime dt = long.TryParse(await GardaNor.App.ApiService.GetTime(), out long czas) ? DateTimeService.ConvertFromUnixTime(czas) : DateTime.Now;
+                TimeSpan dtTime = new TimeSpan(dt.Hour, dt.Minute, dt.Second);
                 string DateStart = "", DateEnd = "";
-                if (Hours1.Time < ddtTime && Hours2.Time < Hours1.Time)
+                if (Hours1.Time < dtTime && Hours2.Time < Hours1.Time)
                 {
-                    DateStart = ddt.AddDays(1).ToString("yyyy-MM-dd");
-                    DateEnd = ddt.AddDays(2).ToString("yyyy-MM-dd");
+                    DateStart = dt.AddDays(1).ToString("yyyy-MM-dd");
+                    DateEnd = dt.AddDays(2).ToString("yyyy-MM-dd");
                 }
-                else if (Hours1.Time < ddtTime)
+                else if (Hours1.Time < dtTime)
                 {
-                    DateStart = ddt.AddDays(1).ToString("yyyy-MM-dd");
-                    DateEnd = ddt.AddDays(1).ToString("yyyy-MM-dd");
+                    DateStart = dt.AddDays(1).ToString("yyyy-MM-dd");
+                    DateEnd = dt.AddDays(1).ToString("yyyy-MM-dd");
                 }
-                else if (Hours2.Time < ddtTime)
+                else if (Hours2.Time < dtTime)
                 {
-                    DateStart = ddt.ToString("yyyy-MM-dd");
-                    DateEnd = ddt.AddDays(1).ToString("yyyy-MM-dd");
+                    DateStart = dt.ToString("yyyy-MM-dd");
+                    DateEnd = dt.AddDays(1).ToString("yyyy-MM-dd");
                 }
                 else if (Hours2.Time < Hours1.Time)
                 {
-                    DateStart = ddt.ToString("yyyy-MM-dd");
-                    DateEnd = ddt.AddDays(1).ToString("yyyy-MM-dd");
+                    DateStart = dt.ToString("yyyy-MM-dd");
+                    DateEnd = dt.AddDays(1).ToString("yyyy-MM-dd");
                 }
                 else
                 {
-                    DateStart = ddt.ToString("yyyy-MM-dd");
-                    DateEnd = ddt.ToString("yyyy-MM-dd");
+                    DateStart = dt.ToString("yyyy-MM-dd");
+                    DateEnd = dt.ToString("yyyy-MM-dd");
                 }
                 string h1h = Hours1.Time.ToString(), h2h = Hours2.Time.ToString();
                 string hh1a = h1h.Remove(h1h.Length - 3), hh2a = h2h.Remove(h2h.Length - 3);
                 DateTime start = DateTime.Parse(DateStart + " " + hh1a);
                 DateTime end = DateTime.Parse(DateEnd + " " + hh2a);
-                DateTime latestEnd = ddt.Date.AddHours(33);
+                DateTime latestEnd = dt.Date.AddHours(33);
                 if (_viewModel.ToNine.Equals("1"))
                 {
                     // Here the limit only warns. The chosen hour is kept and the map is still
