@@ -50,12 +50,12 @@ public partial class Edycja : ContentPage
 
                 // The district is read from preferences here, not from selected_district, so the
                 // two may differ.
-                var nr = await App.ApiService.GetShootNumber(Preferences.Default.Get("district", string.Empty), name.Text, Elmevo.Constants.Settings.Address);
+                var shootNumbers = await App.ApiService.GetShootNumber(Preferences.Default.Get("district", string.Empty), name.Text, Elmevo.Constants.Settings.Address);
                 
 
-                if (nr != null)
+                if (shootNumbers != null)
                 {
-                    foreach (var nrOdst in nr)
+                    foreach (var nrOdst in shootNumbers)
                     {
                         string s = nrOdst.nr_odst;
                         nrOdstrzalu.Add(s);
@@ -77,15 +77,15 @@ public partial class Edycja : ContentPage
                     try
                     {
                         var response = await wb.UploadValuesTaskAsync(address, "POST", values);
-                        dynamic n = JObject.Parse(Encoding.UTF8.GetString(response));
+                        dynamic reply = JObject.Parse(Encoding.UTF8.GetString(response));
 
-                        if (n.status == "OK")
+                        if (reply.status == "OK")
                         {
                             // id indexes the parallel control lists that New_Animal appends to; it
                             // must advance once per returned row so row n fills the n-th set of
                             // controls.
                             int id = 0;
-                            foreach (var m in n.tab)
+                            foreach (var m in reply.tab)
                             {
                                 _emailZipod = m.ZipodEmailConfirm;
 
@@ -95,9 +95,9 @@ public partial class Edycja : ContentPage
                                 // Selection is made by stepping SelectedIndex through the items
                                 // until the text matches; with no match the last item stays
                                 // selected, not none.
-                                for (int nr1 = 0; nr1 < _type[id].Items.Count; nr1++)
+                                for (int i = 0; i < _type[id].Items.Count; i++)
                                 {
-                                    _type[id].SelectedIndex = nr1;
+                                    _type[id].SelectedIndex = i;
                                     if (_type[id].Items[_type[id].SelectedIndex] == m.animals.ToString())
                                     {
                                         break;
@@ -105,9 +105,9 @@ public partial class Edycja : ContentPage
                                 }
                                 _count[id].Text = m.ilosc.ToString();
 
-                                for (int nr2 = 0; nr2 < _destination[id].Items.Count; nr2++)
+                                for (int i = 0; i < _destination[id].Items.Count; i++)
                                 {
-                                    _destination[id].SelectedIndex = nr2;
+                                    _destination[id].SelectedIndex = i;
                                     if (_destination[id].Items[_destination[id].SelectedIndex] == m.przeznaczenie.ToString())
                                     {
                                         break;
@@ -124,9 +124,9 @@ public partial class Edycja : ContentPage
                                 // otherwise the shot-number picker is left as New_Animal set it.
                                 if (Elmevo.Constants.Settings.OdstrzałyJednoznaczne == "1")
                                 {
-                                    for (int nr3 = 0; nr3 < _nrOdstrz[id].Items.Count; nr3++)
+                                    for (int i = 0; i < _nrOdstrz[id].Items.Count; i++)
                                     {
-                                        _nrOdstrz[id].SelectedIndex = nr3;
+                                        _nrOdstrz[id].SelectedIndex = i;
                                         if (_nrOdstrz[id].Items[_nrOdstrz[id].SelectedIndex] == m.nr_odst.ToString())
                                         {
                                             break;
@@ -153,7 +153,7 @@ public partial class Edycja : ContentPage
 
                                         _placeEntry[id].IsVisible = true;
                                         _plec[id].IsVisible = true;
-                                        _latLbl[id].IsVisible = true;
+                                        _latEntry[id].IsVisible = true;
                                         _wiek[id].IsVisible = _infoDziki[id].IsVisible = _latStack[id].IsVisible = _btns2[id].IsVisible = true;
                                         _lonStack[id].IsVisible = _btns1[id].IsVisible = true;
                                         if (Elmevo.Constants.Settings.SendZipod)
@@ -164,8 +164,8 @@ public partial class Edycja : ContentPage
                                         _wiek[id].Text = m.wiek.ToString();
                                         // Coordinates have dots swapped for commas, so 52.23 is
                                         // shown as 52,23.
-                                        _latLbl[id].Text = m.lat.ToString().Replace('.', ',');
-                                        _lonLbl[id].Text = m.lon.ToString().Replace('.', ',');
+                                        _latEntry[id].Text = m.lat.ToString().Replace('.', ',');
+                                        _lonEntry[id].Text = m.lon.ToString().Replace('.', ',');
                                     }
                                 }
                                 
@@ -216,10 +216,10 @@ public partial class Edycja : ContentPage
                 {
                     var response = await wb.UploadValuesTaskAsync(address, "POST", values2);
 
-                    dynamic n = JObject.Parse(Encoding.UTF8.GetString(response));
-                    if (n.status == "OK")
+                    dynamic reply = JObject.Parse(Encoding.UTF8.GetString(response));
+                    if (reply.status == "OK")
                     {
-                        foreach (var m in n.tab)
+                        foreach (var m in reply.tab)
                         {
                             // The records list is scanned for the current entry; the loop stops at
                             // the first id_book match.
@@ -314,9 +314,9 @@ public partial class Edycja : ContentPage
                     // selecting index 0 means no address chosen yet.
                     if(theme != "light")
                     {
-                        Hunters hunters1 = new Hunters();
-                        hunters1.Name = "Wybierz e-mail";
-                        _mails.Insert(0, hunters1);
+                        Hunters placeholder = new Hunters();
+                        placeholder.Name = "Wybierz e-mail";
+                        _mails.Insert(0, placeholder);
                     }
                     
                 }
