@@ -23,7 +23,7 @@ public partial class Mapa : Elmevo.FilterableMap
     IGeolocator locator;
     // Set when the map started the shared listener itself (the menu page may already listen).
     bool locatorStarted;
-    double locator1, locator2;
+    double locatorLatitude, locatorLongitude;
     double compassValue;
     bool _vibrated = false;
     bool check_position_group = false;

@@ -134,7 +134,7 @@ namespace GardaNor
                 // move of 3 m. The start call is not awaited, so the constructor goes on before
                 // listening begins.
                 locator.DesiredAccuracy = 3;
-                locator.PositionChanged += Locator_PositionChanged1;
+                locator.PositionChanged += Locator_PositionChanged;
                 locatorStarted = !locator.IsListening;
                 locator.StartListeningAsync(TimeSpan.FromSeconds(1), 3);
 
@@ -334,7 +334,7 @@ namespace GardaNor
 
                 // The "tak" preference controls two things together: the compass overlay and the
                 // heading-following camera.
-                if (Preferences.Default.Get("compass", string.Empty).ToString() == "tak")
+                if (Preferences.Default.Get("compass", string.Empty) == "tak")
                 {
                     Kompas.IsVisible = true;
                     moveMap = true;
@@ -358,7 +358,7 @@ namespace GardaNor
 
         private async void Ruch()
         {
-            if (moveMap==true)
+            if (moveMap)
             {
                 // Target, zoom and tilt are kept, and only the bearing is replaced by the last
                 // compass reading. The animation lasts 1 s.
@@ -375,12 +375,12 @@ namespace GardaNor
         }
 
 
-        private void Locator_PositionChanged1(object sender, PositionEventArgs e)
+        private void Locator_PositionChanged(object sender, PositionEventArgs e)
         {
 
 
-            locator1 = e.Position.Latitude;
-            locator2 = e.Position.Longitude;
+            locatorLatitude = e.Position.Latitude;
+            locatorLongitude = e.Position.Longitude;
 
 
             // In cultures that use a decimal comma, the comma is swapped for a dot so the stored
@@ -406,18 +406,18 @@ namespace GardaNor
                 Point p = new Point(e.Position.Longitude * 1000000, e.Position.Latitude * 1000000);
                 List<Point> points = new List<Point>();
                 // Polygons are matched by a substring of their tag.
-                List<Polygon> Polygons = map.Polygons.Where(x => x.Tag.ToString().Contains(CurrentPolygon)).ToList();
+                List<Polygon> polygons = map.Polygons.Where(x => x.Tag.ToString().Contains(CurrentPolygon)).ToList();
 
                 // The check runs only when exactly one polygon matches. With none or several, no
                 // alert state changes.
-                if (Polygons == null || Polygons.Count == 0 || Polygons.Count > 1)
+                if (polygons == null || polygons.Count == 0 || polygons.Count > 1)
                     return;
 
                 // The district check and its alert run only when the "wyjscieZaLowisko" preference
                 // is "tak".
-                if (Preferences.Default.Get("wyjscieZaLowisko", string.Empty).ToString() == "tak")
+                if (Preferences.Default.Get("wyjscieZaLowisko", string.Empty) == "tak")
                 {
-                    foreach (var polygon in Polygons)
+                    foreach (var polygon in polygons)
                     {
                         foreach (var position in polygon.Positions)
                         {
@@ -427,7 +427,7 @@ namespace GardaNor
                         // the next exit vibrates again.
                         if (isInside(points.ToArray(), points.Count, p))
                         {
-                            if (insideError.IsVisible == true)
+                            if (insideError.IsVisible)
                             {
                                 insideError.IsVisible = false;
                                 _vibrated = false;
@@ -450,7 +450,7 @@ namespace GardaNor
                         }
                         else
                         {
-                            if (insideError.IsVisible == false)
+                            if (!insideError.IsVisible)
                                 insideError.IsVisible = true;
                         }
                         // The point list is rebuilt per polygon, so vertices never mix between
@@ -461,7 +461,7 @@ namespace GardaNor
             }
             // Vibration happens once per exit. _vibrated stays true until the position is inside
             // again.
-            if (insideError.IsVisible == true && _vibrated == false && Preferences.Default.Get("wyjscieZaLowisko", string.Empty).ToString() == "tak")
+            if (insideError.IsVisible && !_vibrated && Preferences.Default.Get("wyjscieZaLowisko", string.Empty) == "tak")
             {
                 try
                 {
@@ -469,8 +469,7 @@ namespace GardaNor
                     // like in Cancel.
                     Vibration.Vibrate();
                     _vibrated = true;
-                    var duration = TimeSpan.FromSeconds(5);
-                    Vibration.Vibrate(duration);
+                    Vibration.Vibrate(TimeSpan.FromSeconds(5));
                 }
                 catch (Microsoft.Maui.ApplicationModel.FeatureNotSupportedException)
                 {
