@@ -182,8 +182,8 @@ public partial class Mapa : FilterableMap
             {
                 string lat = string.Empty;
                 string lng = string.Empty;
-                double point1 = 0;
-                double point2 = 0;
+                double latitude = 0;
+                double longitude = 0;
 
                 // Iterates over a copy because removing from map.Pins while enumerating it
                 // directly would throw.
@@ -203,9 +203,9 @@ public partial class Mapa : FilterableMap
                     myNameValueCollection.Add("login", login);
                     try
                     {
-                        var diupa = await webClient.UploadValuesTaskAsync(address, "POST", myNameValueCollection);
+                        var response = await webClient.UploadValuesTaskAsync(address, "POST", myNameValueCollection);
                         string responseString = string.Empty;
-                        responseString = System.Text.Encoding.UTF8.GetString(diupa);
+                        responseString = System.Text.Encoding.UTF8.GetString(response);
                         dynamic jsonObj = JObject.Parse(responseString);
                         // Group pins that another refresh added meanwhile are removed too; the
                         // district's and the user's other points stay on the map.
@@ -233,9 +233,9 @@ public partial class Mapa : FilterableMap
                             lng = json.lon;
                             // Commas are turned into dots and parsed with the invariant culture,
                             // so "50,81" and "50.81" both give 50.81 regardless of device locale.
-                            point1 = double.Parse(lat.Replace(",", "."), CultureInfo.InvariantCulture);
-                            point2 = double.Parse(lng.Replace(",", "."), CultureInfo.InvariantCulture);
-                            pinek.Position = new Position(point1, point2);
+                            latitude = double.Parse(lat.Replace(",", "."), CultureInfo.InvariantCulture);
+                            longitude = double.Parse(lng.Replace(",", "."), CultureInfo.InvariantCulture);
+                            pinek.Position = new Position(latitude, longitude);
                             map.Pins.Add(pinek);
 
                         }
@@ -243,7 +243,7 @@ public partial class Mapa : FilterableMap
                         // in the response; with an empty list it moves to 0,0. The zoom value is
                         // read from the picker text after its first 14 characters, so item text
                         // must keep that prefix length followed by a number.
-                        await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(point1, point2), double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(14)))));
+                        await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(latitude, longitude), double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(14)))));
 
                     }
                     catch { }
@@ -251,17 +251,16 @@ public partial class Mapa : FilterableMap
                 #region timer                        
                 // The field marks that a repeating timer already exists; without the check each
                 // tick would create another timer, doubling refreshes every ten seconds.
-                if (timer == false)
+                if (!timerCreated)
                 {
-                    var dispatcher = Dispatcher;
-                    var timer = group_timer = dispatcher.CreateTimer();
-                    this.timer = true;
+                    var timer = group_timer = Dispatcher.CreateTimer();
+                    timerCreated = true;
                     timer.Interval = TimeSpan.FromSeconds(10);
                     timer.Tick += (s, e) =>
                     {
                         // Set already when the timer was created; every call from the tick skips
                         // creating one.
-                        this.timer = true;
+                        timerCreated = true;
                         _ = Groups();
                     };
                     timer.Start();

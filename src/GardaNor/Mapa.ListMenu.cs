@@ -103,8 +103,8 @@ namespace GardaNor
                     // position that is shared by SMS or used for weather.
                     string lat = string.Empty;
                     string lon = string.Empty;
-                    double point1 = 0;
-                    double point2 = 0;
+                    double latitude = 0;
+                    double longitude = 0;
                     // Group member pins are told apart from all other pins only by PinType.Place,
                     // so other code must not use Place for its own pins or they get wiped on
                     // refresh.
@@ -147,9 +147,9 @@ namespace GardaNor
                                 // Coordinates may come with a decimal comma. For example "50,8118"
                                 // becomes "50.8118" and parses as 50.8118 under the invariant
                                 // culture whatever the device locale is.
-                                point1 = Double.Parse(lat.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                                point2 = Double.Parse(lon.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                                pinek.Position = new Position(point1, point2);
+                                latitude = Double.Parse(lat.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                                longitude = Double.Parse(lon.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                                pinek.Position = new Position(latitude, longitude);
                                 map.Pins.Add(pinek);
                             }
 
@@ -157,7 +157,7 @@ namespace GardaNor
                             // list it would go to 0,0, but the loop body never runs then and the
                             // point stays 0,0. The zoom picker text is read from character 14 on,
                             // so its items must keep a 14-character prefix before the number.
-                            await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(point1, point2), Double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(14)), 0, 0)));
+                            await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(latitude, longitude), Double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(14)), 0, 0)));
                         }
                         catch
                         {
@@ -168,14 +168,14 @@ namespace GardaNor
                     // starts no second timer. The timer keeps calling Groups every 10 seconds even
                     // while group positions are hidden; only leaving the page stops it, so
                     // check_position_group is what turns the refresh on or off.
-                    if (timer == false)
+                    if (!timerCreated)
                     {
                         var dispatcherTimer = group_timer = Dispatcher.CreateTimer();
-                        timer = true;
+                        timerCreated = true;
                         dispatcherTimer.Interval = TimeSpan.FromSeconds(10);
                         dispatcherTimer.Tick += (s, e) =>
                         {
-                            timer = true;
+                            timerCreated = true;
                             Groups();
                         };
                         dispatcherTimer.Start();

@@ -28,7 +28,7 @@ public partial class Mapa : Elmevo.FilterableMap
     bool _vibrated = false;
     bool check_position_group = false;
     // Set once the group refresh timer is created, so only one refresh timer is ever created.
-    bool timer = false;
+    bool timerCreated = false;
     // The group refresh timer: stopped while the page is away, started again when it shows.
     IDispatcherTimer group_timer;
     List<string> list;
