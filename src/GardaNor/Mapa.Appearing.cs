@@ -273,9 +273,9 @@ public partial class Mapa : FilterableMap
 
     private async Task AddMyPoints()
     {
-        List<string> temp_Picker = new List<string>();
+        List<string> path_names = new List<string>();
         my_points_picker.Items.Clear();
-        temp_Picker.Clear();
+        path_names.Clear();
 
         // In non-light themes a placeholder entry is added at index 0 and selected, standing in
         // for the picker title.
@@ -301,12 +301,12 @@ public partial class Mapa : FilterableMap
                     dynamic jsonObj = JObject.Parse(responseString);
                     foreach (dynamic json in jsonObj.tab)
                     {
-                        string temp_path = json.nazwa_sciezki;
+                        string path_name = json.nazwa_sciezki;
                         // Entries with an empty path name are skipped; Distinct below drops
                         // repeated names so each path appears once.
-                        if (temp_path != string.Empty)
+                        if (path_name != string.Empty)
                         {
-                            temp_Picker.Add(temp_path);
+                            path_names.Add(path_name);
                         }
                     }
                 }
@@ -316,9 +316,7 @@ public partial class Mapa : FilterableMap
         }
         try
         {
-            List<string> point_picker = new List<string>();
-            point_picker.Clear();
-            foreach (string sciezka in temp_Picker.Distinct().ToList())
+            foreach (string sciezka in path_names.Distinct().ToList())
             {
                 my_points_picker.Items.Add(sciezka);
 
