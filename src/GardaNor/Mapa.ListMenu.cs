@@ -379,52 +379,52 @@ namespace GardaNor
                     weather.IsVisible = true;
                     // The phase comes from the local date only, not the time of day or the
                     // position.
-                    Elmevo.Moon.Moon moo = new Elmevo.Moon.Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                    Elmevo.Moon.Moon moon = new Elmevo.Moon.Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                     // The phase is matched by its lower-case text name. A phase name outside these
                     // eight leaves the previous image and label in place.
-                    if (moo.Phase.ToString() == "newmoon")
+                    if (moon.Phase.ToString() == "newmoon")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("new_moon.png");
                         nazwa_fazy.Text = "Nów";
                     }
 
-                    if (moo.Phase.ToString() == "waxingcrescent")
+                    if (moon.Phase.ToString() == "waxingcrescent")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waxing_crescent.png");
                         nazwa_fazy.Text = "Druga faza";
                     }
 
-                    if (moo.Phase.ToString() == "firstquarter")
+                    if (moon.Phase.ToString() == "firstquarter")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("first_quarter.png");
                         nazwa_fazy.Text = "Pierwsza kwadra";
                     }
 
-                    if (moo.Phase.ToString() == "waxinggibbous")
+                    if (moon.Phase.ToString() == "waxinggibbous")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waxing_gibbous.png");
                         nazwa_fazy.Text = "Czwarta faza";
                     }
 
-                    if (moo.Phase.ToString() == "fullmoon")
+                    if (moon.Phase.ToString() == "fullmoon")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("full_moon.png");
                         nazwa_fazy.Text = "Pełnia";
                     }
 
-                    if (moo.Phase.ToString() == "waninggibbous")
+                    if (moon.Phase.ToString() == "waninggibbous")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waning_gibbous.png");
                         nazwa_fazy.Text = "Szósta faza";
                     }
 
-                    if (moo.Phase.ToString() == "lastquarter")
+                    if (moon.Phase.ToString() == "lastquarter")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("third_quarter.png");
                         nazwa_fazy.Text = "Ostatnia kwadra";
                     }
 
-                    if (moo.Phase.ToString() == "waningcrescent")
+                    if (moon.Phase.ToString() == "waningcrescent")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waning_crescent.png");
                         nazwa_fazy.Text = "Ósma faza";

@@ -329,45 +329,45 @@ public partial class Mapa : Elmevo.FilterableMap
                 weather.IsVisible = true;
 
                 // The phase uses today's local date only, not the position.
-                Moon Helios = new Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                Moon moon = new Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                 // The checks are independent ifs on the lower-case enum name. A phase with no
                 // match leaves the previous image and name on screen.
-                if (Helios.Phase.ToString() == "newmoon")
+                if (moon.Phase.ToString() == "newmoon")
                 {
                     obrazy_ksiezyca.Source = "new_moon.png";
                     nazwa_fazy.Text = "Nów";
                 }
-                if (Helios.Phase.ToString() == "waxingcrescent")
+                if (moon.Phase.ToString() == "waxingcrescent")
                 {
                     obrazy_ksiezyca.Source = "waxing_crescent.png";
                     nazwa_fazy.Text = "Druga faza";
                 }
-                if (Helios.Phase.ToString() == "firstquarter")
+                if (moon.Phase.ToString() == "firstquarter")
                 {
                     obrazy_ksiezyca.Source = "first_quarter.png";
                     nazwa_fazy.Text = "Pierwsza kwadra";
                 }
-                if (Helios.Phase.ToString() == "waxinggibbous")
+                if (moon.Phase.ToString() == "waxinggibbous")
                 {
                     obrazy_ksiezyca.Source = "waxing_gibbous.png";
                     nazwa_fazy.Text = "Czwarta faza";
                 }
-                if (Helios.Phase.ToString() == "fullmoon")
+                if (moon.Phase.ToString() == "fullmoon")
                 {
                     obrazy_ksiezyca.Source = "full_moon.png";
                     nazwa_fazy.Text = "Pełnia";
                 }
-                if (Helios.Phase.ToString() == "waninggibbous")
+                if (moon.Phase.ToString() == "waninggibbous")
                 {
                     obrazy_ksiezyca.Source = "waning_gibbous.png";
                     nazwa_fazy.Text = "Szósta faza";
                 }
-                if (Helios.Phase.ToString() == "lastquarter")
+                if (moon.Phase.ToString() == "lastquarter")
                 {
                     obrazy_ksiezyca.Source = "third_quarter.png";
                     nazwa_fazy.Text = "Ostatnia kwadra";
                 }
-                if (Helios.Phase.ToString() == "waningcrescent")
+                if (moon.Phase.ToString() == "waningcrescent")
                 {
                     obrazy_ksiezyca.Source = "waning_crescent.png";
                     nazwa_fazy.Text = "Ósma faza";
