@@ -37,7 +37,7 @@ public partial class Mapa : FilterableMap
 {
     private async Task AddIdentPoints(string ident)
     {
-        List<string> temp2_Picker = new List<string>();
+        List<string> path_names = new List<string>();
         ident_points_picker.Items.Clear();
         // In a non-light theme the first picker item is a fixed heading, kept selected as a
         // placeholder instead of the title.
@@ -48,7 +48,6 @@ public partial class Mapa : FilterableMap
             ident_points_picker.SelectedIndex = 0;
             ident_points_picker.Title = string.Empty;
         }
-        string tag = string.Empty;
 
         using (WebClient client = new WebClient())
         {
@@ -75,7 +74,7 @@ public partial class Mapa : FilterableMap
                             // picker entries.
                             if (nazwaS != string.Empty)
                             {
-                                temp2_Picker.Add(nazwaS);
+                                path_names.Add(nazwaS);
                             }
                         }
                     }
@@ -88,8 +87,7 @@ public partial class Mapa : FilterableMap
         {
             // Several points share one path name, so duplicates are collapsed; Distinct keeps
             // first-seen order.
-            var _TempPicker = temp2_Picker.Distinct().ToList();
-            foreach (string i in _TempPicker)
+            foreach (string i in path_names.Distinct().ToList())
             {
                 ident_points_picker.Items.Add(i);
             }
@@ -153,14 +151,14 @@ public partial class Mapa : FilterableMap
 
                         // The server may send either a comma or a dot as decimal separator;
                         // "52,23" becomes 52.23 under the invariant culture.
-                        double lat666 = double.Parse(latit.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
-                        double lon666 = double.Parse(longi.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        double latitude = double.Parse(latit.Replace(",", "."), CultureInfo.InvariantCulture);
+                        double longitude = double.Parse(longi.Replace(",", "."), CultureInfo.InvariantCulture);
                     
                         types = row.rodzaj_punktu;
 
                         var pin = new Pin
                         {
-                            Position = new Position(lat666, lon666)
+                            Position = new Position(latitude, longitude)
                         };
                         if (types == "Zestrzał")
                         {
@@ -185,8 +183,8 @@ public partial class Mapa : FilterableMap
                         {
                             pin.Icon = BitmapDescriptorFactory.FromBundle("road48");
                         }
-                        string name2 = row.nazwa;
-                        pin.Label = name2;
+                        string label = row.nazwa;
+                        pin.Label = label;
                         // Address carries the path name and Label the point name; the delete
                         // request reads both back from the tapped pin.
                         pin.Address = name;
@@ -236,8 +234,8 @@ public partial class Mapa : FilterableMap
                         tag = row.nazwa_sciezki;
                         Polylines p = new Polylines
                         {
-                            Latitude = lat666,
-                            Longitude = lon666,
+                            Latitude = latitude,
+                            Longitude = longitude,
                             Name = tag,
                             Type = types
                         };
