@@ -75,22 +75,22 @@ namespace GardaNor
 
                     //sprawdzenie po polach wezla czy ta informacja zawiera lat,lon
 
-                    foreach (var tm in json.tab)
+                    foreach (var row in json.tab)
                     {
                         // Only shared points ("T") on the chosen route are shown. The match on the
                         // route name is exact.
-                        if (tm.udostepnij == "T" && tm.nazwa_sciezki == name)
+                        if (row.udostepnij == "T" && row.nazwa_sciezki == name)
                         {
-                            lat = tm.lat;
-                            lon = tm.lon;
+                            lat = row.lat;
+                            lon = row.lon;
                             // Commas become dots before parsing with the invariant culture, so
                             // "52,1" and "52.1" both parse as 52.1 whatever the device locale.
-                            double ddd = double.Parse(lat.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
-                            double ssss = double.Parse(lon.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
-                            type = tm.rodzaj_punktu;
+                            double latitude = double.Parse(lat.Replace(",", "."), CultureInfo.InvariantCulture);
+                            double longitude = double.Parse(lon.Replace(",", "."), CultureInfo.InvariantCulture);
+                            type = row.rodzaj_punktu;
                             Pin pin = new Maui.GoogleMaps.Pin
                             {
-                                Position = new Position(ddd, ssss)
+                                Position = new Position(latitude, longitude)
                             };
                             // Kinds with no icon here keep the default marker.
                             if (type == "Zestrzał")
@@ -124,24 +124,22 @@ namespace GardaNor
                                 
                             }
 
-                            string label = tm.nazwa;
+                            string label = row.nazwa;
                             pin.Label = label;
                             map.Pins.Add(pin);
 
                             //uzupełnia dane liniii zaronowej
-                            tag = tm.nazwa_sciezki;
+                            tag = row.nazwa_sciezki;
 
-                            // One-element list built per point; only its first item goes to
+                            // Each point goes straight to
                             // my_poly, so my_poly keeps the server's order for the line.
-                            var p = new List<Elmevo.db.Polylines>(); ;
-                            p.Add(new Elmevo.db.Polylines
+                            my_poly.Add(new Elmevo.db.Polylines
                             {
-                                Latitude = ddd,
-                                Longitude = ssss,
+                                Latitude = latitude,
+                                Longitude = longitude,
                                 Name = tag,
                                 Type = type
                             });
-                            my_poly.Add(p[0]);
                         }
                     }
                 }
