@@ -15,7 +15,6 @@ namespace GardaNor
     using SQLite;
     using System.Collections.Specialized;
     using System.Net;
-    using static System.Net.Mime.MediaTypeNames;
 
     public partial class Mapa : Elmevo.FilterableMap
     {
@@ -26,7 +25,7 @@ namespace GardaNor
         /// </summary>
         private void Map_MapLongClicked(object sender, MapLongClickedEventArgs e)
         {
-            if (route_page2.IsVisible == true && touch.IsToggled == true)
+            if (route_page2.IsVisible && touch.IsToggled)
             {
 
                 ypin = new Maui.GoogleMaps.Pin();
@@ -91,7 +90,7 @@ namespace GardaNor
 
                 // The automatic numbering goes on after a name the user typed too: the field then
                 // gets the next "Punkt nr." name and the counter keeps counting.
-                if (name_point.Text.Contains("Punkt") == true)
+                if (name_point.Text.Contains("Punkt"))
                 {
                     name_point.Text = "Punkt nr. " + count_points_route.ToString();
                 }
@@ -106,7 +105,7 @@ namespace GardaNor
 
                 // This branch matches the touch branch, except it reads the coordinate-entry name
                 // and type fields (write_name_point, write_type_point).
-                if (route_page2.IsVisible == true && write.IsToggled == true)
+                if (route_page2.IsVisible && write.IsToggled)
                 {
                     ypin = new Maui.GoogleMaps.Pin();
                     double lat = e.Point.Latitude;
@@ -151,7 +150,7 @@ namespace GardaNor
                     map.Pins.Add(ypin);
 
                     count_points_route = count_points_route + 1;
-                    if (write_name_point.Text.Contains("Punkt") == true)
+                    if (write_name_point.Text.Contains("Punkt"))
                     {
                         write_name_point.Text = "Punkt nr. " + count_points_route.ToString();
                     }
@@ -166,7 +165,7 @@ namespace GardaNor
                 {
                     // Point mode by touch. The icon depends on the selected type. Any type other
                     // than the three listed keeps the default icon and PinType.
-                    if (point_page2.IsVisible == true && touch1.IsToggled == true)
+                    if (point_page2.IsVisible && touch1.IsToggled)
                     {
 
                         ypin = new Maui.GoogleMaps.Pin();
@@ -221,7 +220,7 @@ namespace GardaNor
                         poly.Add(marker);
 
                         count_points_route = count_points_route + 1;
-                        if (name_point1.Text.Contains("Punkt") == true)
+                        if (name_point1.Text.Contains("Punkt"))
                         {
                             name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                         }
@@ -236,7 +235,7 @@ namespace GardaNor
                         // long-press. The PinType here differs by type: Place for "Postrzałek" and
                         // SavedPin for "Urządzenie". That changes which hide action removes the
                         // pin.
-                        if (point_page2.IsVisible == true && write1.IsToggled == true)
+                        if (point_page2.IsVisible && write1.IsToggled)
                         {
 
                             ypin = new Maui.GoogleMaps.Pin();
@@ -288,7 +287,7 @@ namespace GardaNor
 
                             count_points_route = count_points_route + 1;
 
-                            if (write_name_point1.Text.Contains("Punkt") == true)
+                            if (write_name_point1.Text.Contains("Punkt"))
                             {
                                 write_name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                             }
@@ -345,7 +344,7 @@ namespace GardaNor
         /// </summary>
         private void touch_Toggled(object sender, ToggledEventArgs e)
         {
-            if (touch.IsToggled == true)
+            if (touch.IsToggled)
             {
                 write.IsToggled = false;
             }
@@ -353,7 +352,7 @@ namespace GardaNor
 
         private void write_Toggled(object sender, ToggledEventArgs e)
         {
-            if (write.IsToggled == true)
+            if (write.IsToggled)
             {
                 touch.IsToggled = false;
             }
@@ -460,7 +459,7 @@ namespace GardaNor
                     };
 
                     // Sharing is sent as "T" or "N" according to the share toggle.
-                    if (share_point.IsToggled == true)
+                    if (share_point.IsToggled)
                     {
                         data["udostepnij"] = "T";
                     }
@@ -470,7 +469,7 @@ namespace GardaNor
                     // without internet.
                     try
                     {
-                        var response = await wb.UploadValuesTaskAsync(address, "POST", data);
+                        await wb.UploadValuesTaskAsync(address, "POST", data);
                     }
                     catch
                     {
@@ -511,7 +510,7 @@ namespace GardaNor
 
                 };
 
-                if (share_point.IsToggled == true)
+                if (share_point.IsToggled)
                 {
                     ap.UDOSTEPNIJ = "T";
                 }
@@ -555,7 +554,7 @@ namespace GardaNor
                         ["nazwa_sciezki"] = name_route1.Text
                     };
 
-                    if (share_point1.IsToggled == true)
+                    if (share_point1.IsToggled)
                     {
                         data["udostepnij"] = "T";
                     }
@@ -563,7 +562,7 @@ namespace GardaNor
 
                     try
                     {
-                        var response = await wb.UploadValuesTaskAsync(address, "POST", data);
+                        await wb.UploadValuesTaskAsync(address, "POST", data);
                     }
                     catch
                     {
@@ -601,7 +600,7 @@ namespace GardaNor
 
                 };
 
-                if (share_point1.IsToggled == true)
+                if (share_point1.IsToggled)
                 {
                     ap.UDOSTEPNIJ = "T";
                 }
@@ -620,7 +619,7 @@ namespace GardaNor
             route_page1.IsVisible = false;
             route_page2.IsVisible = true;
 
-            if (write.IsToggled == true)
+            if (write.IsToggled)
             {
                 route_write_view.IsVisible = true;
             }
@@ -645,7 +644,7 @@ namespace GardaNor
         /// </summary>
         private void next_point_route_Clicked(object sender, EventArgs e)
         {
-            if (route_page2.IsVisible == true && write.IsToggled == true)
+            if (route_page2.IsVisible && write.IsToggled)
             {
 
 
@@ -730,7 +729,7 @@ namespace GardaNor
 
                 count_points_route = count_points_route + 1;
 
-                if (write_name_point.Text.Contains("Punkt") == true)
+                if (write_name_point.Text.Contains("Punkt"))
                 {
                     write_name_point.Text = "Punkt nr. " + count_points_route.ToString();
                 }
@@ -840,7 +839,7 @@ namespace GardaNor
 
         private void touch1_Toggled(object sender, ToggledEventArgs e)
         {
-            if (touch1.IsToggled == true)
+            if (touch1.IsToggled)
             {
                 write1.IsToggled = false;
             }
@@ -848,7 +847,7 @@ namespace GardaNor
 
         private void write1_Toggled(object sender, ToggledEventArgs e)
         {
-            if (write1.IsToggled == true)
+            if (write1.IsToggled)
             {
                 touch1.IsToggled = false;
             }
@@ -871,7 +870,7 @@ namespace GardaNor
             point_page1.IsVisible = false;
             point_page2.IsVisible = true;
 
-            if (write1.IsToggled == true)
+            if (write1.IsToggled)
             {
                 point_write_view.IsVisible = true;
             }
@@ -887,7 +886,7 @@ namespace GardaNor
         /// </summary>
         private void next_point_Clicked_1(object sender, EventArgs e)
         {
-            if (point_page2.IsVisible == true && write1.IsToggled == true)
+            if (point_page2.IsVisible && write1.IsToggled)
             {
                 try
                 {
@@ -923,7 +922,7 @@ namespace GardaNor
 
                     count_points_route = count_points_route + 1;
 
-                    if (write_name_point1.Text.Contains("Punkt") == true)
+                    if (write_name_point1.Text.Contains("Punkt"))
                     {
                         write_name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                     }
