@@ -32,8 +32,9 @@ namespace GardaNor
         /// list, which resets any other toggled label back to its "Pokaż" form.
         /// </summary>
         private async void listView_ItemSelected(object sender, SelectedItemChangedEventArgs e) 
-        {if (listView.SelectedItem.ToString() == "Dodaj punkty")
-    {
+        {
+        if (listView.SelectedItem.ToString() == "Dodaj punkty")
+        {
             points_view.IsVisible = true;
             // Numbering restarts at 1 and the route buffer is cleared, so an unfinished route or
             // point series is dropped when a new one starts.
@@ -485,18 +486,18 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Przestań pokazywać pozycję grupy")
         {
-                // This branch has no network check, so positions can always be hidden while
-                // offline.
-                List<string> s = list.Select(s => s.Replace("Przestań pokazywać pozycję grupy", "Pokaż pozycję grupy")).ToList();
-                listView.ItemsSource = s;
-                check_position_group = false;
-                foreach (var pin in map.Pins.ToList())
+            // This branch has no network check, so positions can always be hidden while
+            // offline.
+            List<string> s = list.Select(s => s.Replace("Przestań pokazywać pozycję grupy", "Pokaż pozycję grupy")).ToList();
+            listView.ItemsSource = s;
+            check_position_group = false;
+            foreach (var pin in map.Pins.ToList())
+            {
+                if (pin.Type == PinType.Place)
                 {
-                    if (pin.Type == PinType.Place)
-                    {
-                        map.Pins.Remove(pin);
-                    }
+                    map.Pins.Remove(pin);
                 }
+            }
         }
         else if (listView.SelectedItem.ToString() == "Schowaj moje punkty/ścieżki")
         {
@@ -575,5 +576,6 @@ namespace GardaNor
         // handler runs again for this reset, so the selected item is read as text at the start of
         // each pass.
         listView.SelectedItem = -1;
-        }}
+        }
+    }
 }
