@@ -1,25 +1,8 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using Maui.GoogleMaps;
-using System.Timers;
 using System.Net;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
-using Plugin.LocalNotification;
-using Plugin.LocalNotification.EventArgs;
-using System.Net.Sockets;
-using System.Net.NetworkInformation;
-using Microsoft.Maui.Devices.Sensors;
-using System.Net.Mail;
-using Microsoft.Maui.ApplicationModel.Communication;
-using Microsoft.Maui.Networking;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Elmevo.Weather;
-using Elmevo.Moon;
 
 namespace GardaNor
 {

@@ -1,35 +1,11 @@
-using Android;
-using Android.Gms.Common;
 using Elmevo.db;
-using CommunityToolkit.Maui;
-using CommunityToolkit.Maui.Views;
 using Elmevo;
 using Maui.GoogleMaps;
-using Microsoft.Maui;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Controls.Xaml;
-using Microsoft.Maui.Graphics;
-using Microsoft.Maui.Graphics.Platform;
-using Microsoft.Maui.Platform;
-using Microsoft.VisualBasic;
-using Mopups.Pages;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Drawing;
 using System.Globalization;
-using System.Linq.Expressions;
-using System.Linq;
-using System.Net.Http;
 using System.Net;
-using System.Runtime;
 using System.Text;
-using System.Threading.Tasks;
-using System.Timers;
-using AndroidX.Core.Content;
-using Environment = System.Environment;
-using Platform = Microsoft.Maui.ApplicationModel.Platform;
 
 namespace GardaNor;
 

@@ -1,22 +1,6 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Xml.Serialization;
 using Maui.GoogleMaps;
-using Microsoft.Maui.Graphics;
-using Microsoft.Maui.Platform;
-using Microsoft.Maui.Storage;
-using Microsoft.Maui.ApplicationModel.Communication;
-using Elmevo.db;
-using System.Net.Http;
-using System.Net.Http.Json;
-using System.Web;
-using Newtonsoft.Json.Linq;
-using Microsoft.Maui.Networking;
-using Newtonsoft.Json;
 using Elmevo.Weather;
 using Elmevo.Moon;
-using Mopups.Pages;
 
 namespace GardaNor;
 

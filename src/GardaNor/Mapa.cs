@@ -1,7 +1,6 @@
 using System.Collections.Specialized;
 using System.Net;
 using System.Text;
-using GeolocatorPlugin;
 using GeolocatorPlugin.Abstractions;
 using Maui.GoogleMaps;
 using Newtonsoft.Json.Linq;
