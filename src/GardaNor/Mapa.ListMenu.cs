@@ -51,8 +51,7 @@ namespace GardaNor
             // obwód" branch.
             if (listView.SelectedItem.ToString() == "Pokaż obwód")
             {
-                List<string> s = list.Select(s => s.Replace("Pokaż obwód", "Schowaj obwód")).ToList();
-                listView.ItemsSource = s;
+                listView.ItemsSource = list.Select(s => s.Replace("Pokaż obwód", "Schowaj obwód")).ToList();
                 await Add_ObjectsAsync();
             }
             else
@@ -80,8 +79,7 @@ namespace GardaNor
                 // "Przestań pokazywać pozycję grupy" branch, which also skips the network check.
                 if (listView.SelectedItem.ToString() == "Pokaż pozycję grupy")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż pozycję grupy", "Przestań pokazywać pozycję grupy")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż pozycję grupy", "Przestań pokazywać pozycję grupy")).ToList();
                     check_position_group = true;
                     // These locals hide the page's lat field, so the group fetch never changes the
                     // position that is shared by SMS or used for weather.
@@ -188,8 +186,7 @@ namespace GardaNor
             {
                 if (listView.SelectedItem.ToString() == "Pokaż moje punkty/ścieżki")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż moje punkty/ścieżki", "Schowaj moje punkty/ścieżki")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż moje punkty/ścieżki", "Schowaj moje punkty/ścieżki")).ToList();
                     await AddMyPoints();
                     my_view.IsVisible = true;
                 }
@@ -239,8 +236,7 @@ namespace GardaNor
             {
                 if (listView.SelectedItem.ToString() == "Pokaż publiczne punkty/ścieżki")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż publiczne punkty/ścieżki", "Schowaj publiczne punkty/ścieżki")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż publiczne punkty/ścieżki", "Schowaj publiczne punkty/ścieżki")).ToList();
                     ident_view.IsVisible = true;
                     // Focusing and then unfocusing the identifier field runs whatever its focus
                     // handlers do, without leaving the keyboard open.
@@ -358,8 +354,7 @@ namespace GardaNor
             {
                 if (listView.SelectedItem.ToString() == "Pokaż pogodę")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż pogodę", "Schowaj pogodę")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż pogodę", "Schowaj pogodę")).ToList();
                     weather.IsVisible = true;
                     // The phase comes from the local date only, not the time of day or the
                     // position.
@@ -452,8 +447,7 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Schowaj obwód")
         {
-            var s = list.Select(s => s.Replace("Schowaj obwód", "Pokaż obwód")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj obwód", "Pokaż obwód")).ToList();
             foreach (var pin in map.Pins.ToList())
             {
                 // District pins are recognised by "Obwód" inside their Address. A pin with a null
@@ -471,8 +465,7 @@ namespace GardaNor
         {
             // This branch has no network check, so positions can always be hidden while
             // offline.
-            List<string> s = list.Select(s => s.Replace("Przestań pokazywać pozycję grupy", "Pokaż pozycję grupy")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Przestań pokazywać pozycję grupy", "Pokaż pozycję grupy")).ToList();
             check_position_group = false;
             foreach (var pin in map.Pins.ToList())
             {
@@ -484,8 +477,7 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Schowaj moje punkty/ścieżki")
         {
-            List<string> s = list.Select(s => s.Replace("Schowaj moje punkty/ścieżki", "Pokaż moje punkty/ścieżki")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj moje punkty/ścieżki", "Pokaż moje punkty/ścieżki")).ToList();
             my_view.IsVisible = false;
             try
             {
@@ -516,8 +508,7 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Schowaj publiczne punkty/ścieżki")
         {
-            List<string> s = list.Select(s => s.Replace("Schowaj publiczne punkty/ścieżki", "Pokaż publiczne punkty/ścieżki")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj publiczne punkty/ścieżki", "Pokaż publiczne punkty/ścieżki")).ToList();
             ident_view.IsVisible = false;
             try
             {
@@ -547,8 +538,7 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Schowaj pogodę")
         {
-            List<string> s = list.Select(s => s.Replace("Schowaj pogodę", "Pokaż pogodę")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj pogodę", "Pokaż pogodę")).ToList();
             weather.IsVisible = false;
         }
 
