@@ -1,13 +1,5 @@
 using Elmevo.db;
-using GeolocatorPlugin.Abstractions;
 using Maui.GoogleMaps;
-using Microsoft.Maui.Devices;
-using Microsoft.Maui.Platform;
-using Mopups.Pages;
-using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Graphics;
-using Microsoft.Maui.ApplicationModel;
-using System.Linq;
 
 namespace GardaNor;
 

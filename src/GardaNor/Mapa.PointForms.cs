@@ -1,18 +1,11 @@
 namespace GardaNor
 {
     using System;
-    using Microsoft.Maui;
     using Microsoft.Maui.Controls;
-    using Microsoft.Maui.Controls.Xaml;
     using Microsoft.Maui.Networking;
-    using Mopups.Pages;
     using Maui.GoogleMaps;
-    using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using GeolocatorPlugin;
-    using Plugin.LocalNotification;
-    using SQLite;
     using System.Collections.Specialized;
     using System.Net;
 

@@ -1,17 +1,9 @@
 using Elmevo;
-using Elmevo.db;
 using Maui.GoogleMaps;
-using Microsoft.Maui.Layouts;
 using Newtonsoft.Json.Linq;
-using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
 using System.Globalization;
 
 namespace GardaNor
