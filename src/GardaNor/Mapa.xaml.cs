@@ -180,36 +180,36 @@ namespace GardaNor
                 Compass.ReadingChanged += Compass_ReadingChanged;
                 map.MapLongClicked += Map_MapLongClicked;
 
-                RelativeLayout rl = new RelativeLayout();
-                rl.Children.Add(map,
+                RelativeLayout mapLayout = new RelativeLayout();
+                mapLayout.Children.Add(map,
                                    Constraint.Constant(0),
                                    Constraint.Constant(0),
                                    Constraint.RelativeToParent((parent) => { return parent.Width; }),
                                    Constraint.RelativeToParent((parent) => { return parent.Height; }));
 
-                rl.Children.Add(Kompas,
+                mapLayout.Children.Add(Kompas,
                    Constraint.Constant(5),
                    Constraint.Constant(5),
                    Constraint.RelativeToParent((parent) => { return 75; }),
                    Constraint.RelativeToParent((parent) => { return 75; }));
 
-                StackLayout stack = new StackLayout { Orientation = StackOrientation.Vertical, VerticalOptions = LayoutOptions.FillAndExpand, Margin = new Thickness(0, 0, 0, -35) };
-                stack.Children.Add(rl);
+                StackLayout mapStack = new StackLayout { Orientation = StackOrientation.Vertical, VerticalOptions = LayoutOptions.FillAndExpand, Margin = new Thickness(0, 0, 0, -35) };
+                mapStack.Children.Add(mapLayout);
 
-                StackLayout stack2 = new StackLayout { Orientation = StackOrientation.Vertical, VerticalOptions = LayoutOptions.FillAndExpand };
-                stack2.Children.Add(listViewStack);
-                stack2.Children.Add(points_view);
-                stack2.Children.Add(route_view);
-                stack2.Children.Add(my_view);
-                stack2.Children.Add(ident_view);
-                stack2.Children.Add(weather);
-                stack2.Children.Add(stack);
-                stack2.Children.Add(menu);
-                stack2.Children.Add(insideError);
+                StackLayout pageLayout = new StackLayout { Orientation = StackOrientation.Vertical, VerticalOptions = LayoutOptions.FillAndExpand };
+                pageLayout.Children.Add(listViewStack);
+                pageLayout.Children.Add(points_view);
+                pageLayout.Children.Add(route_view);
+                pageLayout.Children.Add(my_view);
+                pageLayout.Children.Add(ident_view);
+                pageLayout.Children.Add(weather);
+                pageLayout.Children.Add(mapStack);
+                pageLayout.Children.Add(menu);
+                pageLayout.Children.Add(insideError);
 
-                AbsoluteLayout.SetLayoutBounds(stack2, new Rect(0, 0, 1, 1));
-                AbsoluteLayout.SetLayoutFlags(stack2, AbsoluteLayoutFlags.All);
-                Content = stack2;
+                AbsoluteLayout.SetLayoutBounds(pageLayout, new Rect(0, 0, 1, 1));
+                AbsoluteLayout.SetLayoutFlags(pageLayout, AbsoluteLayoutFlags.All);
+                Content = pageLayout;
 
                 // Only the settings row with ID "1" is read. If it is missing, the fields keep
                 // their empty defaults.
