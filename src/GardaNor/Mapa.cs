@@ -1,7 +1,6 @@
 using System.Collections.Specialized;
 using System.Net;
 using System.Text;
-using GeolocatorPlugin;
 using GeolocatorPlugin.Abstractions;
 using Maui.GoogleMaps;
 using Newtonsoft.Json.Linq;
@@ -23,12 +22,12 @@ public partial class Mapa : Elmevo.FilterableMap
     IGeolocator locator;
     // Set when the map started the shared listener itself (the menu page may already listen).
     bool locatorStarted;
-    double locator1, locator2;
+    double locatorLatitude, locatorLongitude;
     double compassValue;
     bool _vibrated = false;
     bool check_position_group = false;
     // Set once the group refresh timer is created, so only one refresh timer is ever created.
-    bool timer = false;
+    bool timerCreated = false;
     // The group refresh timer: stopped while the page is away, started again when it shows.
     IDispatcherTimer group_timer;
     List<string> list;

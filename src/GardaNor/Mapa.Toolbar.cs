@@ -1,22 +1,6 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Xml.Serialization;
 using Maui.GoogleMaps;
-using Microsoft.Maui.Graphics;
-using Microsoft.Maui.Platform;
-using Microsoft.Maui.Storage;
-using Microsoft.Maui.ApplicationModel.Communication;
-using Elmevo.db;
-using System.Net.Http;
-using System.Net.Http.Json;
-using System.Web;
-using Newtonsoft.Json.Linq;
-using Microsoft.Maui.Networking;
-using Newtonsoft.Json;
 using Elmevo.Weather;
 using Elmevo.Moon;
-using Mopups.Pages;
 
 namespace GardaNor;
 
@@ -329,45 +313,45 @@ public partial class Mapa : Elmevo.FilterableMap
                 weather.IsVisible = true;
 
                 // The phase uses today's local date only, not the position.
-                Moon Helios = new Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                Moon moon = new Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                 // The checks are independent ifs on the lower-case enum name. A phase with no
                 // match leaves the previous image and name on screen.
-                if (Helios.Phase.ToString() == "newmoon")
+                if (moon.Phase.ToString() == "newmoon")
                 {
                     obrazy_ksiezyca.Source = "new_moon.png";
                     nazwa_fazy.Text = "Nów";
                 }
-                if (Helios.Phase.ToString() == "waxingcrescent")
+                if (moon.Phase.ToString() == "waxingcrescent")
                 {
                     obrazy_ksiezyca.Source = "waxing_crescent.png";
                     nazwa_fazy.Text = "Druga faza";
                 }
-                if (Helios.Phase.ToString() == "firstquarter")
+                if (moon.Phase.ToString() == "firstquarter")
                 {
                     obrazy_ksiezyca.Source = "first_quarter.png";
                     nazwa_fazy.Text = "Pierwsza kwadra";
                 }
-                if (Helios.Phase.ToString() == "waxinggibbous")
+                if (moon.Phase.ToString() == "waxinggibbous")
                 {
                     obrazy_ksiezyca.Source = "waxing_gibbous.png";
                     nazwa_fazy.Text = "Czwarta faza";
                 }
-                if (Helios.Phase.ToString() == "fullmoon")
+                if (moon.Phase.ToString() == "fullmoon")
                 {
                     obrazy_ksiezyca.Source = "full_moon.png";
                     nazwa_fazy.Text = "Pełnia";
                 }
-                if (Helios.Phase.ToString() == "waninggibbous")
+                if (moon.Phase.ToString() == "waninggibbous")
                 {
                     obrazy_ksiezyca.Source = "waning_gibbous.png";
                     nazwa_fazy.Text = "Szósta faza";
                 }
-                if (Helios.Phase.ToString() == "lastquarter")
+                if (moon.Phase.ToString() == "lastquarter")
                 {
                     obrazy_ksiezyca.Source = "third_quarter.png";
                     nazwa_fazy.Text = "Ostatnia kwadra";
                 }
-                if (Helios.Phase.ToString() == "waningcrescent")
+                if (moon.Phase.ToString() == "waningcrescent")
                 {
                     obrazy_ksiezyca.Source = "waning_crescent.png";
                     nazwa_fazy.Text = "Ósma faza";

@@ -1,25 +1,8 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using Maui.GoogleMaps;
-using System.Timers;
 using System.Net;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
-using Plugin.LocalNotification;
-using Plugin.LocalNotification.EventArgs;
-using System.Net.Sockets;
-using System.Net.NetworkInformation;
-using Microsoft.Maui.Devices.Sensors;
-using System.Net.Mail;
-using Microsoft.Maui.ApplicationModel.Communication;
-using Microsoft.Maui.Networking;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Elmevo.Weather;
-using Elmevo.Moon;
 
 namespace GardaNor
 {
@@ -32,8 +15,9 @@ namespace GardaNor
         /// list, which resets any other toggled label back to its "Pokaż" form.
         /// </summary>
         private async void listView_ItemSelected(object sender, SelectedItemChangedEventArgs e) 
-        {if (listView.SelectedItem.ToString() == "Dodaj punkty")
-    {
+        {
+        if (listView.SelectedItem.ToString() == "Dodaj punkty")
+        {
             points_view.IsVisible = true;
             // Numbering restarts at 1 and the route buffer is cleared, so an unfinished route or
             // point series is dropped when a new one starts.
@@ -67,8 +51,7 @@ namespace GardaNor
             // obwód" branch.
             if (listView.SelectedItem.ToString() == "Pokaż obwód")
             {
-                List<string> s = list.Select(s => s.Replace("Pokaż obwód", "Schowaj obwód")).ToList();
-                listView.ItemsSource = s;
+                listView.ItemsSource = list.Select(s => s.Replace("Pokaż obwód", "Schowaj obwód")).ToList();
                 await Add_ObjectsAsync();
             }
             else
@@ -96,15 +79,14 @@ namespace GardaNor
                 // "Przestań pokazywać pozycję grupy" branch, which also skips the network check.
                 if (listView.SelectedItem.ToString() == "Pokaż pozycję grupy")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż pozycję grupy", "Przestań pokazywać pozycję grupy")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż pozycję grupy", "Przestań pokazywać pozycję grupy")).ToList();
                     check_position_group = true;
                     // These locals hide the page's lat field, so the group fetch never changes the
                     // position that is shared by SMS or used for weather.
                     string lat = string.Empty;
                     string lon = string.Empty;
-                    double point1 = 0;
-                    double point2 = 0;
+                    double latitude = 0;
+                    double longitude = 0;
                     // Group member pins are told apart from all other pins only by PinType.Place,
                     // so other code must not use Place for its own pins or they get wiped on
                     // refresh.
@@ -147,9 +129,9 @@ namespace GardaNor
                                 // Coordinates may come with a decimal comma. For example "50,8118"
                                 // becomes "50.8118" and parses as 50.8118 under the invariant
                                 // culture whatever the device locale is.
-                                point1 = Double.Parse(lat.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                                point2 = Double.Parse(lon.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                                pinek.Position = new Position(point1, point2);
+                                latitude = Double.Parse(lat.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                                longitude = Double.Parse(lon.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                                pinek.Position = new Position(latitude, longitude);
                                 map.Pins.Add(pinek);
                             }
 
@@ -157,7 +139,7 @@ namespace GardaNor
                             // list it would go to 0,0, but the loop body never runs then and the
                             // point stays 0,0. The zoom picker text is read from character 14 on,
                             // so its items must keep a 14-character prefix before the number.
-                            await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(point1, point2), Double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(14)), 0, 0)));
+                            await map.MoveCamera(CameraUpdateFactory.NewCameraPosition(new CameraPosition(new Position(latitude, longitude), Double.Parse(zoom.Items[zoom.SelectedIndex].ToString().Substring(14)), 0, 0)));
                         }
                         catch
                         {
@@ -168,14 +150,14 @@ namespace GardaNor
                     // starts no second timer. The timer keeps calling Groups every 10 seconds even
                     // while group positions are hidden; only leaving the page stops it, so
                     // check_position_group is what turns the refresh on or off.
-                    if (timer == false)
+                    if (!timerCreated)
                     {
                         var dispatcherTimer = group_timer = Dispatcher.CreateTimer();
-                        timer = true;
+                        timerCreated = true;
                         dispatcherTimer.Interval = TimeSpan.FromSeconds(10);
                         dispatcherTimer.Tick += (s, e) =>
                         {
-                            timer = true;
+                            timerCreated = true;
                             Groups();
                         };
                         dispatcherTimer.Start();
@@ -204,8 +186,7 @@ namespace GardaNor
             {
                 if (listView.SelectedItem.ToString() == "Pokaż moje punkty/ścieżki")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż moje punkty/ścieżki", "Schowaj moje punkty/ścieżki")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż moje punkty/ścieżki", "Schowaj moje punkty/ścieżki")).ToList();
                     await AddMyPoints();
                     my_view.IsVisible = true;
                 }
@@ -255,8 +236,7 @@ namespace GardaNor
             {
                 if (listView.SelectedItem.ToString() == "Pokaż publiczne punkty/ścieżki")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż publiczne punkty/ścieżki", "Schowaj publiczne punkty/ścieżki")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż publiczne punkty/ścieżki", "Schowaj publiczne punkty/ścieżki")).ToList();
                     ident_view.IsVisible = true;
                     // Focusing and then unfocusing the identifier field runs whatever its focus
                     // handlers do, without leaving the keyboard open.
@@ -374,57 +354,56 @@ namespace GardaNor
             {
                 if (listView.SelectedItem.ToString() == "Pokaż pogodę")
                 {
-                    List<string> s = list.Select(s => s.Replace("Pokaż pogodę", "Schowaj pogodę")).ToList();
-                    listView.ItemsSource = s;
+                    listView.ItemsSource = list.Select(s => s.Replace("Pokaż pogodę", "Schowaj pogodę")).ToList();
                     weather.IsVisible = true;
                     // The phase comes from the local date only, not the time of day or the
                     // position.
-                    Elmevo.Moon.Moon moo = new Elmevo.Moon.Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                    Elmevo.Moon.Moon moon = new Elmevo.Moon.Moon(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                     // The phase is matched by its lower-case text name. A phase name outside these
                     // eight leaves the previous image and label in place.
-                    if (moo.Phase.ToString() == "newmoon")
+                    if (moon.Phase.ToString() == "newmoon")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("new_moon.png");
                         nazwa_fazy.Text = "Nów";
                     }
 
-                    if (moo.Phase.ToString() == "waxingcrescent")
+                    if (moon.Phase.ToString() == "waxingcrescent")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waxing_crescent.png");
                         nazwa_fazy.Text = "Druga faza";
                     }
 
-                    if (moo.Phase.ToString() == "firstquarter")
+                    if (moon.Phase.ToString() == "firstquarter")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("first_quarter.png");
                         nazwa_fazy.Text = "Pierwsza kwadra";
                     }
 
-                    if (moo.Phase.ToString() == "waxinggibbous")
+                    if (moon.Phase.ToString() == "waxinggibbous")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waxing_gibbous.png");
                         nazwa_fazy.Text = "Czwarta faza";
                     }
 
-                    if (moo.Phase.ToString() == "fullmoon")
+                    if (moon.Phase.ToString() == "fullmoon")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("full_moon.png");
                         nazwa_fazy.Text = "Pełnia";
                     }
 
-                    if (moo.Phase.ToString() == "waninggibbous")
+                    if (moon.Phase.ToString() == "waninggibbous")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waning_gibbous.png");
                         nazwa_fazy.Text = "Szósta faza";
                     }
 
-                    if (moo.Phase.ToString() == "lastquarter")
+                    if (moon.Phase.ToString() == "lastquarter")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("third_quarter.png");
                         nazwa_fazy.Text = "Ostatnia kwadra";
                     }
 
-                    if (moo.Phase.ToString() == "waningcrescent")
+                    if (moon.Phase.ToString() == "waningcrescent")
                     {
                         obrazy_ksiezyca.Source = FileImageSource.FromFile("waning_crescent.png");
                         nazwa_fazy.Text = "Ósma faza";
@@ -468,8 +447,7 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Schowaj obwód")
         {
-            var s = list.Select(s => s.Replace("Schowaj obwód", "Pokaż obwód")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj obwód", "Pokaż obwód")).ToList();
             foreach (var pin in map.Pins.ToList())
             {
                 // District pins are recognised by "Obwód" inside their Address. A pin with a null
@@ -485,23 +463,21 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Przestań pokazywać pozycję grupy")
         {
-                // This branch has no network check, so positions can always be hidden while
-                // offline.
-                List<string> s = list.Select(s => s.Replace("Przestań pokazywać pozycję grupy", "Pokaż pozycję grupy")).ToList();
-                listView.ItemsSource = s;
-                check_position_group = false;
-                foreach (var pin in map.Pins.ToList())
+            // This branch has no network check, so positions can always be hidden while
+            // offline.
+            listView.ItemsSource = list.Select(s => s.Replace("Przestań pokazywać pozycję grupy", "Pokaż pozycję grupy")).ToList();
+            check_position_group = false;
+            foreach (var pin in map.Pins.ToList())
+            {
+                if (pin.Type == PinType.Place)
                 {
-                    if (pin.Type == PinType.Place)
-                    {
-                        map.Pins.Remove(pin);
-                    }
+                    map.Pins.Remove(pin);
                 }
+            }
         }
         else if (listView.SelectedItem.ToString() == "Schowaj moje punkty/ścieżki")
         {
-            List<string> s = list.Select(s => s.Replace("Schowaj moje punkty/ścieżki", "Pokaż moje punkty/ścieżki")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj moje punkty/ścieżki", "Pokaż moje punkty/ścieżki")).ToList();
             my_view.IsVisible = false;
             try
             {
@@ -532,8 +508,7 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Schowaj publiczne punkty/ścieżki")
         {
-            List<string> s = list.Select(s => s.Replace("Schowaj publiczne punkty/ścieżki", "Pokaż publiczne punkty/ścieżki")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj publiczne punkty/ścieżki", "Pokaż publiczne punkty/ścieżki")).ToList();
             ident_view.IsVisible = false;
             try
             {
@@ -563,8 +538,7 @@ namespace GardaNor
         }
         else if (listView.SelectedItem.ToString() == "Schowaj pogodę")
         {
-            List<string> s = list.Select(s => s.Replace("Schowaj pogodę", "Pokaż pogodę")).ToList();
-            listView.ItemsSource = s;
+            listView.ItemsSource = list.Select(s => s.Replace("Schowaj pogodę", "Pokaż pogodę")).ToList();
             weather.IsVisible = false;
         }
 
@@ -575,5 +549,6 @@ namespace GardaNor
         // handler runs again for this reset, so the selected item is read as text at the start of
         // each pass.
         listView.SelectedItem = -1;
-        }}
+        }
+    }
 }

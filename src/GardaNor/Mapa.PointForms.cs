@@ -1,21 +1,13 @@
 namespace GardaNor
 {
     using System;
-    using Microsoft.Maui;
     using Microsoft.Maui.Controls;
-    using Microsoft.Maui.Controls.Xaml;
     using Microsoft.Maui.Networking;
-    using Mopups.Pages;
     using Maui.GoogleMaps;
-    using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using GeolocatorPlugin;
-    using Plugin.LocalNotification;
-    using SQLite;
     using System.Collections.Specialized;
     using System.Net;
-    using static System.Net.Mime.MediaTypeNames;
 
     public partial class Mapa : Elmevo.FilterableMap
     {
@@ -26,7 +18,7 @@ namespace GardaNor
         /// </summary>
         private void Map_MapLongClicked(object sender, MapLongClickedEventArgs e)
         {
-            if (route_page2.IsVisible == true && touch.IsToggled == true)
+            if (route_page2.IsVisible && touch.IsToggled)
             {
 
                 ypin = new Maui.GoogleMaps.Pin();
@@ -91,7 +83,7 @@ namespace GardaNor
 
                 // The automatic numbering goes on after a name the user typed too: the field then
                 // gets the next "Punkt nr." name and the counter keeps counting.
-                if (name_point.Text.Contains("Punkt") == true)
+                if (name_point.Text.Contains("Punkt"))
                 {
                     name_point.Text = "Punkt nr. " + count_points_route.ToString();
                 }
@@ -106,7 +98,7 @@ namespace GardaNor
 
                 // This branch matches the touch branch, except it reads the coordinate-entry name
                 // and type fields (write_name_point, write_type_point).
-                if (route_page2.IsVisible == true && write.IsToggled == true)
+                if (route_page2.IsVisible && write.IsToggled)
                 {
                     ypin = new Maui.GoogleMaps.Pin();
                     double lat = e.Point.Latitude;
@@ -151,7 +143,7 @@ namespace GardaNor
                     map.Pins.Add(ypin);
 
                     count_points_route = count_points_route + 1;
-                    if (write_name_point.Text.Contains("Punkt") == true)
+                    if (write_name_point.Text.Contains("Punkt"))
                     {
                         write_name_point.Text = "Punkt nr. " + count_points_route.ToString();
                     }
@@ -166,7 +158,7 @@ namespace GardaNor
                 {
                     // Point mode by touch. The icon depends on the selected type. Any type other
                     // than the three listed keeps the default icon and PinType.
-                    if (point_page2.IsVisible == true && touch1.IsToggled == true)
+                    if (point_page2.IsVisible && touch1.IsToggled)
                     {
 
                         ypin = new Maui.GoogleMaps.Pin();
@@ -221,7 +213,7 @@ namespace GardaNor
                         poly.Add(marker);
 
                         count_points_route = count_points_route + 1;
-                        if (name_point1.Text.Contains("Punkt") == true)
+                        if (name_point1.Text.Contains("Punkt"))
                         {
                             name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                         }
@@ -236,7 +228,7 @@ namespace GardaNor
                         // long-press. The PinType here differs by type: Place for "Postrzałek" and
                         // SavedPin for "Urządzenie". That changes which hide action removes the
                         // pin.
-                        if (point_page2.IsVisible == true && write1.IsToggled == true)
+                        if (point_page2.IsVisible && write1.IsToggled)
                         {
 
                             ypin = new Maui.GoogleMaps.Pin();
@@ -288,7 +280,7 @@ namespace GardaNor
 
                             count_points_route = count_points_route + 1;
 
-                            if (write_name_point1.Text.Contains("Punkt") == true)
+                            if (write_name_point1.Text.Contains("Punkt"))
                             {
                                 write_name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                             }
@@ -345,7 +337,7 @@ namespace GardaNor
         /// </summary>
         private void touch_Toggled(object sender, ToggledEventArgs e)
         {
-            if (touch.IsToggled == true)
+            if (touch.IsToggled)
             {
                 write.IsToggled = false;
             }
@@ -353,7 +345,7 @@ namespace GardaNor
 
         private void write_Toggled(object sender, ToggledEventArgs e)
         {
-            if (write.IsToggled == true)
+            if (write.IsToggled)
             {
                 touch.IsToggled = false;
             }
@@ -460,7 +452,7 @@ namespace GardaNor
                     };
 
                     // Sharing is sent as "T" or "N" according to the share toggle.
-                    if (share_point.IsToggled == true)
+                    if (share_point.IsToggled)
                     {
                         data["udostepnij"] = "T";
                     }
@@ -470,7 +462,7 @@ namespace GardaNor
                     // without internet.
                     try
                     {
-                        var response = await wb.UploadValuesTaskAsync(address, "POST", data);
+                        await wb.UploadValuesTaskAsync(address, "POST", data);
                     }
                     catch
                     {
@@ -511,7 +503,7 @@ namespace GardaNor
 
                 };
 
-                if (share_point.IsToggled == true)
+                if (share_point.IsToggled)
                 {
                     ap.UDOSTEPNIJ = "T";
                 }
@@ -555,7 +547,7 @@ namespace GardaNor
                         ["nazwa_sciezki"] = name_route1.Text
                     };
 
-                    if (share_point1.IsToggled == true)
+                    if (share_point1.IsToggled)
                     {
                         data["udostepnij"] = "T";
                     }
@@ -563,7 +555,7 @@ namespace GardaNor
 
                     try
                     {
-                        var response = await wb.UploadValuesTaskAsync(address, "POST", data);
+                        await wb.UploadValuesTaskAsync(address, "POST", data);
                     }
                     catch
                     {
@@ -601,7 +593,7 @@ namespace GardaNor
 
                 };
 
-                if (share_point1.IsToggled == true)
+                if (share_point1.IsToggled)
                 {
                     ap.UDOSTEPNIJ = "T";
                 }
@@ -620,7 +612,7 @@ namespace GardaNor
             route_page1.IsVisible = false;
             route_page2.IsVisible = true;
 
-            if (write.IsToggled == true)
+            if (write.IsToggled)
             {
                 route_write_view.IsVisible = true;
             }
@@ -645,7 +637,7 @@ namespace GardaNor
         /// </summary>
         private void next_point_route_Clicked(object sender, EventArgs e)
         {
-            if (route_page2.IsVisible == true && write.IsToggled == true)
+            if (route_page2.IsVisible && write.IsToggled)
             {
 
 
@@ -730,7 +722,7 @@ namespace GardaNor
 
                 count_points_route = count_points_route + 1;
 
-                if (write_name_point.Text.Contains("Punkt") == true)
+                if (write_name_point.Text.Contains("Punkt"))
                 {
                     write_name_point.Text = "Punkt nr. " + count_points_route.ToString();
                 }
@@ -840,7 +832,7 @@ namespace GardaNor
 
         private void touch1_Toggled(object sender, ToggledEventArgs e)
         {
-            if (touch1.IsToggled == true)
+            if (touch1.IsToggled)
             {
                 write1.IsToggled = false;
             }
@@ -848,7 +840,7 @@ namespace GardaNor
 
         private void write1_Toggled(object sender, ToggledEventArgs e)
         {
-            if (write1.IsToggled == true)
+            if (write1.IsToggled)
             {
                 touch1.IsToggled = false;
             }
@@ -871,7 +863,7 @@ namespace GardaNor
             point_page1.IsVisible = false;
             point_page2.IsVisible = true;
 
-            if (write1.IsToggled == true)
+            if (write1.IsToggled)
             {
                 point_write_view.IsVisible = true;
             }
@@ -887,7 +879,7 @@ namespace GardaNor
         /// </summary>
         private void next_point_Clicked_1(object sender, EventArgs e)
         {
-            if (point_page2.IsVisible == true && write1.IsToggled == true)
+            if (point_page2.IsVisible && write1.IsToggled)
             {
                 try
                 {
@@ -923,7 +915,7 @@ namespace GardaNor
 
                     count_points_route = count_points_route + 1;
 
-                    if (write_name_point1.Text.Contains("Punkt") == true)
+                    if (write_name_point1.Text.Contains("Punkt"))
                     {
                         write_name_point1.Text = "Punkt nr. " + count_points_route.ToString();
                     }
