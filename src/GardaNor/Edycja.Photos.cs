@@ -33,21 +33,11 @@ public partial class Edycja : ContentPage
 	}
     private void RmButton_Clicked2(object sender, EventArgs e)
     {
-        int inx=((sender as Button).Parent as StackLayout).Children.IndexOf(sender as View)-1;
-        for (; ((sender as Button).Parent as StackLayout).Children[inx + 2] is Image next && next.IsVisible; inx += 2)
-            (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = next.Source;
-        (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = null;
-        ((((sender as Button).Parent as StackLayout).Children[inx] as VisualElement).IsVisible) = false;
-        ((((sender as Button).Parent as StackLayout).Children[inx + 1] as VisualElement).IsVisible) = false;
+        RmButton_Clicked(sender, e);
     }
     private void RmButton_Clicked3(object sender, EventArgs e)
     {
-        int inx=((sender as Button).Parent as StackLayout).Children.IndexOf(sender as View)-1;
-        for (; ((sender as Button).Parent as StackLayout).Children[inx + 2] is Image next && next.IsVisible; inx += 2)
-            (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = next.Source;
-        (((sender as Button).Parent as StackLayout).Children[inx] as Image).Source = null;
-        ((((sender as Button).Parent as StackLayout).Children[inx] as VisualElement).IsVisible) = false;
-        ((((sender as Button).Parent as StackLayout).Children[inx + 1] as VisualElement).IsVisible) = false;
+        RmButton_Clicked(sender, e);
     }
     /// <summary>
     /// Handles one item's photo button: caps the item at three photos, adds one from gallery or
